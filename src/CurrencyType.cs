@@ -1,0 +1,4 @@
+/// <summary>
+/// Currency kinds; HardCurrency and IAPCurrency are also prefs keys.
+/// </summary>
+public enum CurrencyType { HardCurrency, SoftCurrency, IAPCurrency}

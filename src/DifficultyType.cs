@@ -1,0 +1,4 @@
+/// <summary>
+/// Difficulty levels from easiest to hardest.
+/// </summary>
+public enum DifficultyType { Normal, Hard, Veteran}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Special abilities of equipment; None means none.
+/// </summary>
+[System.Serializable]
+public enum EquipmentAbility { None, Ramming, Speed, Damage, AutoGetLoot }

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class InstantKillTrigger : MonoBehaviour
+{
+    private float damage;
+
+    private void Start()
+    {
+    }
+
+    private void OnTriggerEnter(Collider col)
+    {
+        Health h = col.transform.root.GetComponent<Health>();
+
+        if (h != null)
+        {
+            h.Damage(damage);
+        }
+    }
+}

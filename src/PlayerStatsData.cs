@@ -1,0 +1,27 @@
+using UnityEngine;
+
+using GooglePlayGames;
+using GooglePlayGames.BasicApi;
+
+public class PlayerStatsData : MonoBehaviour
+{
+    // Use this for initialization
+    void Awake()
+    {
+        ((PlayGamesLocalUser)Social.localUser).GetStats((rc, stats) =>
+            {
+                // Success is the lowest accepted status; values at or below it pass, and any
+                // higher status skips the log.
+                if (rc <= CommonStatusCodes.Success && stats.HasDaysSinceLastPlayed())
+                {
+                    Debug.Log("It has been " + stats.DaysSinceLastPlayed + " days");
+                }
+            });
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

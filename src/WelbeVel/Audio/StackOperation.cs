@@ -1,0 +1,7 @@
+namespace WelbeVel.Audio
+{
+    /// <summary>
+    /// Stack operations
+    /// </summary>
+    public enum StackOperation { Pop, Push }
+}

@@ -1,0 +1,7 @@
+namespace WelbeVel.IO
+{
+    /// <summary>
+    /// None is zero and is the idle default when neither loading nor saving.
+    /// </summary>
+    public enum IOState { None, Loading, Saving }
+}

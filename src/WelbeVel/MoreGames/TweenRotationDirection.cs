@@ -1,0 +1,7 @@
+namespace WelbeVel.MoreGames
+{
+    /// <summary>
+    /// Rotation directions.
+    /// </summary>
+    public enum TweenRotationDirection { Clockwise, CounterClockwise }
+}

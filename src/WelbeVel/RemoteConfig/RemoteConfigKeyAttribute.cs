@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace WelbeVel.RemoteConfig
+{
+    public class RemoteConfigKeyAttribute : PropertyAttribute
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelbeVel.UI.SK
+{
+    /// <summary>
+    /// Selection state
+    /// </summary>
+    public enum SelectionState { CheckForSelection, CheckForDeselection, Reset }
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace WelbeVel.UI
+{
+  [RequireComponent(typeof(LayoutElement))]
+  public class UISlotSlider : UISlotAdvanced
+  {
+    public int Index { get; set; }
+
+    [Space]
+    [Header("Slider Functionality")]
+    protected SlotAndKeyOwner owner;
+
+    protected UIKeySlider equipedKey;
+
+    protected LayoutElement layoutElement;
+
+    private Action<UISlotSlider> onSelected;
+
+    /// <summary>
+    /// Does not call base.Awake, so setup done by the base class is skipped for slider slots.
+    /// </summary>
+    protected override void Awake()
+    {
+      layoutElement = GetComponent<LayoutElement>();
+    }
+
+    /// <summary>
+    /// Only p_placement past the end of the list is rejected; a negative value reaches the list
+    /// indexer in SetKey and throws.
+    /// </summary>
+    public void InitialSetup(int p_placement, List<KeyItem> p_scrollListData, UIKeySlider p_key, float p_elementSize, ScrollRect p_holder)
+    {
+      if (p_placement >= p_scrollListData.Count)
+      {
+        Debug.LogError("Placement exceeds scrolllistdata.");
+        return;
+      }
+
+      layoutElement.minHeight = p_elementSize;
+      layoutElement.minWidth = p_elementSize;
+
+      // Creates a new key instance for this slot. Setup below reuses the key created here, so
+      // InitialSetup must run first.
+      SetKey(p_placement, p_scrollListData, p_key, p_holder);
+
+      Index = p_placement;
+    }
+
+    /// <summary>
+    /// Rebinds a pooled slot to another list entry without creating a key; equipedKey must already
+    /// exist.
+    /// </summary>
+    public void Setup(int p_placement, List<KeyItem> p_scrollListData, float p_elementSize)
+    {
+      if (p_placement >= p_scrollListData.Count)
+      {
+        Debug.LogError("Placement exceeds scrolllistdata.");
+        return;
+      }
+
+      layoutElement.minHeight = p_elementSize;
+      layoutElement.minWidth = p_elementSize;
+
+      SetKey(p_placement, p_scrollListData);
+
+      Index = p_placement;
+    }
+
+    protected void SetKey(int p_placement, List<KeyItem> p_scrollListData, UIKeySlider p_key, ScrollRect p_holder)
+    {
+      KeyItem keyItem = p_scrollListData[p_placement];
+
+      if (keyItem != null)
+      {
+        equipedKey = Instantiate(p_key);
+        equipedKey.transform.SetParent(transform, false);
+        equipedKey.keyItem = p_scrollListData[p_placement];
+      }
+      else
+      {
+        
+      }
+    }
+
+    /// <summary>
+    /// A null entry leaves the previous keyItem in place, so the slot keeps showing its earlier
+    /// item.
+    /// </summary>
+    protected void SetKey(int p_placement, List<KeyItem> p_scrollListData)
+    {
+      KeyItem keyItem = p_scrollListData[p_placement];
+
+      if (keyItem != null)
+      {
+        equipedKey.keyItem = p_scrollListData[p_placement];
+      }
+      else
+      {
+        Debug.Log("No item has been added.");
+      }
+    }
+
+    public void SetCallback(Action<UISlotSlider> cb)
+    {
+      onSelected = cb;
+    }
+
+    public int GetIndex()
+    {
+      return Index;
+    }
+  }
+}
