@@ -1,6 +1,5 @@
 using WelbeVel;
 using WelbeVel.IAP;
-using WelbeVel.LevelManagement;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -28,7 +28,7 @@ public class AllyFireable : Fireable
         }
 
         // The scene difficulty can only raise the stored difficulty here, never lower it.
-        DifficultyType derp = Singleton<LoadInScenes>.Instance.Difficulty;
+        DifficultyType derp = (DifficultyType)Singleton<LoadInScenes>.Instance.Difficulty;
 
         if (derp > difficulty)
         {

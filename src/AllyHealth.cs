@@ -1,6 +1,5 @@
 using UnityEngine;
 using WelbeVel.Utility;
-using WelbeVel.Gameplay;
 
 /// <summary>
 /// Health component

@@ -35,7 +35,7 @@ public class DefeatedShipInventory : ShipInventory
 
         for (int i = 0; i < InventorySlots.Count; i++)
         {
-            if ((int)InventorySlots[i].Type == (int)ItemType.Gold)
+            if ((int)InventorySlots[i].Type == (int)ItemType.None)
             {
                 // GoldReward adds up across calls; it is not reset here.
                 GoldReward += InventorySlots[i].CurrentAmount;
@@ -48,7 +48,7 @@ public class DefeatedShipInventory : ShipInventory
 
         for (int i = 0; i < curItems.Count; i++)
         {
-            if ((int)curItems[i].Type == (int)ItemType.Gold)
+            if ((int)curItems[i].Type == (int)ItemType.None)
             {
                 curItems.RemoveAt(i);
                 // The index steps back after each removal so the next element is not skipped.

@@ -497,6 +497,7 @@ public enum KeyInteraction
     Drop,
     Destroy,
     Undefined,
+    Nothing,
 }
 
 public enum InventoryType

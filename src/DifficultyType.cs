@@ -1,4 +1,4 @@
 /// <summary>
 /// Difficulty levels from easiest to hardest.
 /// </summary>
-public enum DifficultyType { Normal, Hard, Veteran}
+public enum DifficultyType { Easy = -1, Normal, Hard, Veteran}

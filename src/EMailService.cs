@@ -16,6 +16,11 @@ public class EMailService : MonoBehaviour
     [SerializeField]
     private Text mailPasswordText;
 
+    // Where the feedback is sent; a test points these at a local SMTP sink.
+    public static string SmtpHost = "smtp.gmail.com";
+    public static int SmtpPort = 587;
+    public static bool SmtpSsl = true;
+
     private InputField inputfieldText;
     private InputField inputfieldSenderText;
 
@@ -33,10 +38,10 @@ public class EMailService : MonoBehaviour
         // Body layout: sender text, a blank line, then the message.
         mForMessage.Body = sender+System.Environment.NewLine+System.Environment.NewLine+message;
 
-        System.Net.Mail.SmtpClient SmtpServer = new System.Net.Mail.SmtpClient("smtp.gmail.com");
-        SmtpServer.Port = 587;
+        System.Net.Mail.SmtpClient SmtpServer = new System.Net.Mail.SmtpClient(SmtpHost);
+        SmtpServer.Port = SmtpPort;
         SmtpServer.Credentials = new System.Net.NetworkCredential("feedback@mailer.example", "<SMTP_PASSWORD>") as System.Net.ICredentialsByHost;
-        SmtpServer.EnableSsl = true;
+        SmtpServer.EnableSsl = SmtpSsl;
 
         // This callback is process-wide and affects every later TLS connection in the app. Only
         // certificates without policy errors are accepted.

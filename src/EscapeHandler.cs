@@ -5,6 +5,7 @@ using WelbeVel;
 
 public class EscapeHandler : Singleton<EscapeHandler>
 {
+    public static class State { public const int Tutorial = 1; }
     /// <summary>
     /// Maps a priority to its callback; each priority is held by at most one caller at a time.
     /// </summary>

@@ -9,7 +9,6 @@ using WelbeVel.UI;
 using System.Collections.Generic;
 using WelbeVel.Utility;
 using BattleShip.IAP;
-using BattleShip.Items;
 using I2.Loc;
 
 /// <summary>

@@ -107,7 +107,7 @@ public static class InventoryBehaviour
         }
     }
 
-    public static void DeductInventoryItem(this List<InventoryItem> items, ItemType type, int amount, bool overflow)
+    public static void DeductInventoryItem(this List<InventoryItem> items, ItemType type, int amount, bool overflow = false)
     {
         items.RemoveAll(x => x == null);
         if (!overflow)
@@ -195,7 +195,7 @@ public static class InventoryBehaviour
         List<InventoryItem> items = new List<InventoryItem>();
         // Starts at 1 to skip the type with value 0 and stops before Count, giving one empty entry
         // per real type.
-        for (int i = 1, j = (int)ItemType.Count; i < j; i++)
+        for (int i = 1, j = (int)ItemType.COUNT; i < j; i++)
         {
             items.Add(new InventoryItem((ItemType)i, 0));
         }
@@ -208,7 +208,7 @@ public static class InventoryBehaviour
     public static List<InventoryItem> RepairWarehouseInventory(this List<InventoryItem> inventory)
     {
         //Verify all items in the warehouse, because new items were added
-        for (int i = 0, j = (int)ItemType.Count; i < j; i++)
+        for (int i = 0, j = (int)ItemType.COUNT; i < j; i++)
         {
             if (i == 0) continue;
             if (inventory.FindIndex(x => (int)x.Type == i) == -1)

@@ -223,7 +223,7 @@ public class InventoryTransfer : MonoBehaviour
         {
             InventoryItem item = items[i];
 
-            if (item.Type == ItemType.HardCurrency)
+            if (item.Type == ItemType.None)
             {
                 // Hard currency goes to the account balance and never takes ship space.
                 AddCurrency((int)item.Amount);

@@ -1,5 +1,4 @@
 using WelbeVel;
-using WelbeVel.Financial;
 using UnityEngine;
 using GameSparks.Core;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using WelbeVel.Financial;
 using DG.Tweening;
 
 public class LevelUpHandler : MonoBehaviour

@@ -251,7 +251,7 @@ public class MissionFinishUI : MonoBehaviour
 				var rewardCount = rewards.Length;
 				for (int i = 0; i < rewardCount; ++i)
 				{
-					if (rewards[i].Type == InventoryType.None)
+					if (rewards[i].Type == ItemType.None)
 					{
 						continue;
 					}

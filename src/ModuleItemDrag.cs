@@ -2,7 +2,6 @@ using I2.Loc;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using WelbeVel.Data;
 
  /// <summary>
  /// Holds no behaviour; Start and Update are empty.

@@ -14,6 +14,7 @@ internal class PlayerStatsUpdater : MonoBehaviour
     /// </summary>
     public static readonly string Destroyed_Ship = "destroyed_ship";
     public static readonly string Leveled_Up = "leveled_up";
+    public static readonly string Loot_Collected = "loot_collected";
 
     public static readonly string Cannon_Normal = "cannon_normal";
     public static readonly string Cannon_Chain = "cannon_chain";

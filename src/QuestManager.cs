@@ -199,7 +199,7 @@ public class QuestManager {
         // the same quest object.
         if(!quest.RewardClaimed) {
             switch(quest.RewardType) {
-                case ItemType.HardCurrency:
+                case ItemType.None:
                     account.HardCurrencyProperty.AddCurrency((int)quest.Reward, UIPosition);
                     break;
                 default:

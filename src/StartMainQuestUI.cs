@@ -63,7 +63,7 @@ public class StartMainQuestUI : MonoBehaviour
     {
         // The intro image appears only the first time this story quest is briefed; the "ShowImage"
         // flag then blocks it.
-        if (MQID == StoryQuestID.Daniel_Introduction_1 && PlayerPrefs.GetInt("ShowImage") == 0)
+        if (MQID == StoryQuestID.StoryQuest1 && PlayerPrefs.GetInt("ShowImage") == 0)
         {
            ShipImage.SetActive(true);
             PlayerPrefs.SetInt("ShowImage", 1);

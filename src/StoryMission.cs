@@ -50,7 +50,7 @@ public class StoryMission : Mission
         {
             for (int tCondition = 0; tCondition < this.Objectives[tObjective].ObjectiveConditionData.Count; tCondition++)
             {
-                if (this.Objectives[tObjective].ObjectiveConditionData[tCondition].ConditionType == ObjectiveConditionType.DestroyObjects)
+                if (this.Objectives[tObjective].ObjectiveConditionData[tCondition].ConditionType == ConditionType.DestroyTargets)
                 {
                     objCondData = this.Objectives[tObjective].ObjectiveConditionData[tCondition];
                 }

@@ -5,8 +5,6 @@ using UnityEngine.Events;
 using WelbeVel;
 using WelbeVel.UI;
 using WelbeVel.Utility;
-using WelbeVel.Missions;
-using WelbeVel.Core;
 using WelbeVel.Analytics;
 
 namespace MissionMap
@@ -124,7 +122,7 @@ namespace MissionMap
             // update the enemies ship loot
             for (int i = 0; i < LootUI.Length; i++) // for all of the loot slots
             {
-                if (i < data.Cargo.Length && data.Cargo[i].Type != ItemType.NONE) // if the crew has a cargo slot and the item is not none
+                if (i < data.Cargo.Length && data.Cargo[i].Type != ItemType.None) // if the crew has a cargo slot and the item is not none
                 {
                     // is an item required by a quest
                     var requiredByQuest = QuestManager.IsItemRequiredByQuest(data.Cargo[i].Type);

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using WelbeVel;
-using Database;
+using static Database;
 
 namespace MissionMap
 {

@@ -1,4 +1,4 @@
-using Database;
+using static Database;
 using DG.Tweening;
 using DYP;
 using GameSparks.Api.Responses;
@@ -16,7 +16,7 @@ namespace MissionMap
 	public class MissionMapUI : MonoBehaviour
 	{
 		[SerializeField] private RectTransform UIMenuRoot = null;
-		[SerializeField] private ShopMenuUI ShopMenu = null;
+		[SerializeField] private WelbeVel.Hub.ShopMenuUI ShopMenu = null;
 		[SerializeField] private RectTransform UIMenuParent = null;
 		[SerializeField] private GameObject SettlementUIPrefab = null, PortUIPrefab = null, QuestUIPrefab = null;
 		private SettlementUI settlementUI = null;

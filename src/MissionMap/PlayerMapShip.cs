@@ -1,4 +1,4 @@
-using Database;
+using static Database;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WelbeVel.GameData;
 using WelbeVel.IAP.Products;
 using UnityEngine.UI;
 using I2.Loc;

@@ -1,9 +1,7 @@
 using UnityEngine;
-using WelbeVel.Music;
 using WelbeVel.UI;
 using WelbeVel.Analytics;
 using WelbeVel.IAP;
-using WelbeVel.UI.ButtonEffects;
 using WelbeVel.Utility;
 using WelbeVel.IAP.Products;
 

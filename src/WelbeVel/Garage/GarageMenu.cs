@@ -11,7 +11,6 @@ using WelbeVel.IAP.Products;
 using WelbeVel.Hud;
 using WelbeVel.UI;
 using WelbeVel.Hub;
-using WelbeVel.Core;
 using WelbeVel.Analytics;
 
 #endregion
@@ -450,7 +449,7 @@ namespace WelbeVel.Garage {
                     InventoryItem itemValues = shipInventory[i];
                     // Each item's amount that will not fit in the warehouse is counted as what
                     // would remain aboard.
-                    int remainingSpace = InventoryBehaviour.GetAvailableSpaceLeft(Account.Instance.HubInventory.Property, itemValues.Type, false, stackSize);
+                    int remainingSpace = InventoryBehaviour.GetAvailableSpaceLeft(Account.Instance.HubInventory.Property, itemValues.Type, false, stackSize, 0);
                     if (remainingSpace < itemValues.Amount)
                     {
                         discardedShipInventory.Add(new InventoryItem(itemValues.Type, itemValues.Amount - remainingSpace));

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel;
-using WelbeVelcripts.Utility;
 using WelbeVel.UI;
 
 namespace WelbeVel.Hub

@@ -135,7 +135,7 @@ namespace WelbeVel.Hub {
 
           var item = _structureRequirementItems[i];
 
-          if (item.Type == ItemType.Credit) {
+          if (item.Type == ItemType.None) {
             //currency
             _upgradePrice = Mathf.RoundToInt(item.Amount);
 

@@ -195,7 +195,7 @@ namespace WelbeVel.Hub
 			int itemAmount       = Mathf.RoundToInt(InventoryBehaviour.GetInventoryAmount(_currentInventoryItems, itemStats.ItemType));
 			// Warehouse limits are per item (warehouse stack size times the item's max stack);
 			// ship limits are the shared hold capacity.
-			int maxAmount        = (_currentInventoryType == InventoryType.Warehouse) ? Mathf.RoundToInt(Account.Instance.WarehouseStackSize.Property * marketItem.MaxStackSize) : _maxStackSize;
+			int maxAmount        = (_currentInventoryType == InventoryType.HubInventory) ? Mathf.RoundToInt(Account.Instance.WarehouseStackSize.Property * marketItem.MaxStackSize) : _maxStackSize;
 			int addAmount        = Mathf.RoundToInt(Array.Find(_inventoryItems, x => x.Type == itemStats.ItemType).Amount);
 			item.SetState(stateType);
 			item.SetMaxAmount(maxAmount);
@@ -214,7 +214,7 @@ namespace WelbeVel.Hub
 			MarketBuyTab.MarketItem marketItem    = _marketTab.GetMarketItem(itemStats.ItemType);
 			int itemPrice                         = Mathf.RoundToInt(itemStats.BuyPrice * marketItem.Multiplier);
 			int itemAmount                        = Mathf.RoundToInt(InventoryBehaviour.GetInventoryAmount(_currentInventoryItems, itemStats.ItemType));
-			int maxAmount                         = (_currentInventoryType == InventoryType.Warehouse) ? Mathf.RoundToInt(Account.Instance.WarehouseStackSize.Property * marketItem.MaxStackSize) : _maxStackSize;
+			int maxAmount                         = (_currentInventoryType == InventoryType.HubInventory) ? Mathf.RoundToInt(Account.Instance.WarehouseStackSize.Property * marketItem.MaxStackSize) : _maxStackSize;
 			int ownedAmount                       = Mathf.RoundToInt(Array.Find(_inventoryItems, x => x.Type == itemStats.ItemType).Amount);
 			if (item != null)
 			{
@@ -246,7 +246,7 @@ namespace WelbeVel.Hub
 				int itemAmount                        = Mathf.RoundToInt(InventoryBehaviour.GetInventoryAmount(_currentInventoryItems, marketResourceItem.Stats.ItemType));
 				InventoryItem inventoryItem           = Array.Find(_inventoryItems, a => a.Type == marketResourceItem.Stats.ItemType);
 				MarketBuyTab.MarketItem marketItem    = _marketTab.GetMarketItem(marketResourceItem.Stats.ItemType);
-				int maxAmount                         = (_currentInventoryType == InventoryType.Warehouse) ? Mathf.RoundToInt(Account.Instance.WarehouseStackSize.Property * marketItem.MaxStackSize) : _maxStackSize;
+				int maxAmount                         = (_currentInventoryType == InventoryType.HubInventory) ? Mathf.RoundToInt(Account.Instance.WarehouseStackSize.Property * marketItem.MaxStackSize) : _maxStackSize;
 				int itemPrice                         = Mathf.RoundToInt(itemStats.BuyPrice * marketItem.Multiplier);
 				if (inventoryItem != null)
 				{

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
+using WelbeVel.UI;
 
 namespace WelbeVel.Hub
 {

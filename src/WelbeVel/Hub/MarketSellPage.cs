@@ -63,7 +63,7 @@ namespace WelbeVel.Hub
 			// The price uses BuyPrice scaled by the sell tab's multiplier.
 			int itemPrice                          = Mathf.RoundToInt(itemStats.BuyPrice * marketItem.Multiplier);
 			int itemAmount                         = Mathf.RoundToInt(InventoryBehaviour.GetInventoryAmount(_currentInventoryItems, itemStats.ItemType));
-			int maxAmount                          = (_currentInventoryType == InventoryType.Warehouse) ? Mathf.RoundToInt(Account.Instance.WarehouseStackSize.Property * marketBuyItem.MaxStackSize) : _maxStackSize;
+			int maxAmount                          = (_currentInventoryType == InventoryType.HubInventory) ? Mathf.RoundToInt(Account.Instance.WarehouseStackSize.Property * marketBuyItem.MaxStackSize) : _maxStackSize;
 			int addAmount                          = Mathf.RoundToInt(Array.Find(_inventoryItems, x => x.Type == itemStats.ItemType).Amount);
 			item.SetState(stateType);
 			item.SetMaxAmount(maxAmount);
@@ -90,7 +90,7 @@ namespace WelbeVel.Hub
 			MarketBuyTab.MarketItem marketBuyItem  = _marketBuyTab.GetMarketItem(itemStats.ItemType);
 			int itemPrice                          = Mathf.RoundToInt(itemStats.BuyPrice * marketItem.Multiplier);
 			int itemAmount                         = Mathf.RoundToInt(InventoryBehaviour.GetInventoryAmount(_currentInventoryItems, itemStats.ItemType));
-			int maxAmount                          = (_currentInventoryType == InventoryType.Warehouse) ? Mathf.RoundToInt(Account.Instance.WarehouseStackSize.Property * marketBuyItem.MaxStackSize) : _maxStackSize;
+			int maxAmount                          = (_currentInventoryType == InventoryType.HubInventory) ? Mathf.RoundToInt(Account.Instance.WarehouseStackSize.Property * marketBuyItem.MaxStackSize) : _maxStackSize;
 			int ownedAmount                        = Mathf.RoundToInt(Array.Find(_inventoryItems, x => x.Type == itemStats.ItemType).Amount);
 			if (item != null)
 			{

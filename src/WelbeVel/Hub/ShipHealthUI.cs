@@ -4,7 +4,6 @@
 	using DG.Tweening;
 	using WelbeVel.Utility;
 	using WelbeVel;
-	using WelbeVel.Enumerators;
 
 namespace WelbeVel.Hub
 {

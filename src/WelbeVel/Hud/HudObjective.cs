@@ -1,7 +1,6 @@
 #region
 
 using System.Linq;
-using WelbeVel.Core;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;

@@ -113,7 +113,7 @@ namespace WelbeVel.Tutorial
 
         public void GenerateEnemyData()
         {
-            PlayerData.CurrentEnemy = new EnemyShipData(1);
+            PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(1);
             PlayerData.CurrentEnemy.SetTutorial();
         }
 

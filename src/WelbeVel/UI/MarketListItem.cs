@@ -239,7 +239,7 @@ namespace WelbeVel.UI
         { 
             if ( !scrollisLocked)
             { 
-                WelbeVel.Hub.HubEvents.MarketScrollLockActive();
+                HubEvents.MarketScrollLockActive();
                 scrollisLocked = true;
             }
         }
@@ -250,7 +250,7 @@ namespace WelbeVel.UI
         { 
             if ( scrollisLocked || forceUnlock)
             { 
-                WelbeVel.Hub.HubEvents.MarketScrollLockUnactive();
+                HubEvents.MarketScrollLockUnactive();
                 if (!forceUnlock)
                 {
                     scrollisLocked = false;

@@ -94,7 +94,7 @@ namespace WelbeVel.UI
         {
             // Other keys are deselected before deciding, so a click never leaves two keys
             // selected.
-            SolveDeselection(notifyOthers:true);
+            SolveDeselection(true, MultipleSelections.DeselectAll);
 
             switch (GetKeyInteraction(p_uiKey, p_forceSwitch))
             {
@@ -467,7 +467,7 @@ namespace WelbeVel.UI
             this.Refresh();
             if (onDrop != null)
             {
-                onDrop();
+                onDrop.Invoke();
             }
         }
 

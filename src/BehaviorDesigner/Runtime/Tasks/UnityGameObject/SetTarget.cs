@@ -1,7 +1,6 @@
 using UnityEngine;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks.UnityGameObject;
-using WelbeVel.Gameplay;
 using Object = UnityEngine.Object;
 
 namespace BehaviorDesigner.Runtime.Tasks.UnityGameObject {

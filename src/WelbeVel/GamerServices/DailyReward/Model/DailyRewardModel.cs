@@ -6,15 +6,6 @@ namespace WelbeVel.GamerServices.DailyReward.Model
 {
     #region enums
 
-    public enum RewardType
-    {
-        Money,
-        Gold,
-        Gems,
-        Ship1,
-        Item,
-        Mystery
-    }
 
     #endregion
 

@@ -14,6 +14,9 @@ namespace WelbeVel.GamerServices.DailyReward.Service
         private const string LAST_REWARDED_TIME_PREFIX = "LAST_REWARDED_TIME_PREFIX";
         #endregion
 
+        // The page fetched by CheckInternetConnectivity; a test points it at a local address.
+        public static string ConnectivityCheckUrl = "http://google.com";
+
         #region private fields
         private ILoadSave loadSave;
         #endregion
@@ -63,7 +66,7 @@ namespace WelbeVel.GamerServices.DailyReward.Service
         public bool CheckInternetConnectivity()
         {
             // Counts as online only when the first 80 characters contain the schema marker.
-            string html = GetHtmlFromUrl("http://google.com");
+            string html = GetHtmlFromUrl(ConnectivityCheckUrl);
 
             if (html == string.Empty)
                 return false;

@@ -1,0 +1,51 @@
+using UnityEngine;
+using UnityEngine.UI;
+using WelbeVel.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The first scene as Unity would load it: the StartMenu with the objects its Inspector fields name.
+    /// Every object is built inactive and switched on at the end, so Awake runs once the scene is whole.
+    /// </summary>
+    public static class StartScene
+    {
+        public const int WhatsNewScreens = 3;
+
+        public static StartMenu Load()
+        {
+            GameObject root = new GameObject("StartMenu");
+            root.SetActive(false);
+            StartMenu menu = root.AddComponent<StartMenu>();
+
+            menu.Continuebutton = Child(root, "ContinueButton").AddComponent<Button>();
+            menu.NewGameWarning = Child(root, "NewGameWarning");
+            menu.NewGameWarning.SetActive(false);
+            menu.WatchTutorial = Child(root, "WatchTutorial");
+            menu.WatchTutorial.SetActive(false);
+            menu.NewMessageNotification = Child(root, "NewMessageNotification");
+            menu.NewMessageNotification.SetActive(false);
+            menu.NewMessageAmount = Child(menu.NewMessageNotification, "Amount").AddComponent<Text>();
+            menu.WhatsNewMenuButton = Child(root, "WhatsNewButton").AddComponent<UIButton>();
+
+            GameObject whatsNew = Child(root, "WhatsNewMenu");
+            whatsNew.SetActive(false);
+            menu.WhatsNewMenu = whatsNew.AddComponent<WhatsNewMenu>();
+            menu.WhatsNewMenu.Screens = new GameObject[WhatsNewScreens];
+            for (int i = 0; i < WhatsNewScreens; i++)
+            {
+                menu.WhatsNewMenu.Screens[i] = Child(whatsNew, "Screen" + i);
+            }
+
+            root.SetActive(true);
+            return menu;
+        }
+
+        static GameObject Child(GameObject parent, string name)
+        {
+            GameObject go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+    }
+}

@@ -1,0 +1,75 @@
+// Stand-in for Unity's UnityEngine.Debug (log to the console; debug drawing is a no-op).
+using System;
+
+namespace UnityEngine
+{
+    public enum LogType
+    {
+        Error = 0,
+        Assert = 1,
+        Warning = 2,
+        Log = 3,
+        Exception = 4
+    }
+
+    public static class Debug
+    {
+        /// <summary>Raised for every message logged (text, stack trace or empty, type), like Application.logMessageReceived.</summary>
+        internal static event Action<string, string, LogType> LogReceived;
+
+        public static bool isDebugBuild { get { return true; } }
+
+        static void Write(LogType type, string text, string stack)
+        {
+            string prefix = type == LogType.Log ? "" : (type == LogType.Warning ? "Warning: " : (type == LogType.Exception ? "Exception: " : "Error: "));
+            if (type == LogType.Log) Console.Out.WriteLine(prefix + text);
+            else Console.Error.WriteLine(prefix + text);
+            Action<string, string, LogType> handler = LogReceived;
+            if (handler != null) handler(text, stack ?? "", type);
+            Application.RaiseLogMessage(text, stack ?? "", type);
+        }
+
+        static string Str(object message) { return message == null ? "Null" : message.ToString(); }
+
+        public static void Log(object message) { Write(LogType.Log, Str(message), null); }
+        public static void Log(object message, Object context) { Write(LogType.Log, Str(message), null); }
+        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
+        public static void LogFormat(Object context, string format, params object[] args) { Write(LogType.Log, string.Format(format, args), null); }
+        public static void LogWarning(object message) { Write(LogType.Warning, Str(message), null); }
+        public static void LogWarning(object message, Object context) { Write(LogType.Warning, Str(message), null); }
+        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
+        public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args), null); }
+        public static void LogError(object message) { Write(LogType.Error, Str(message), null); }
+        public static void LogError(object message, Object context) { Write(LogType.Error, Str(message), null); }
+        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
+        public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args), null); }
+        public static void LogException(Exception exception) { Write(LogType.Exception, exception == null ? "Null" : exception.GetType().Name + ": " + exception.Message, exception == null ? null : exception.ToString()); }
+        public static void LogException(Exception exception, Object context) { LogException(exception); }
+
+
+
+        public static void DrawLine(Vector3 start, Vector3 end) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
+        public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
+    }
+
+    /// <summary>Editor gizmo drawing: nothing is drawn; the colour and matrix are kept.</summary>
+    public static class Gizmos
+    {
+        public static Color color { get; set; }
+        public static Matrix4x4 matrix { get; set; }
+
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawRay(Vector3 from, Vector3 direction) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+        public static void DrawIcon(Vector3 center, string name) { }
+    }
+}

@@ -1,0 +1,198 @@
+// Stand-in for Unity's UnityEngine.UI controls (Selectable, Button, Toggle, Slider, InputField): state and UnityEvents work; a tap is the host's or a test's call to OnPointerClick.
+using System;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
+    {
+        [SerializeField] bool m_Interactable = true;
+
+        public Graphic targetGraphic;
+
+        public bool interactable
+        {
+            get { return m_Interactable; }
+            set { m_Interactable = value; }
+        }
+
+        /// <summary>Interactable, and no CanvasGroup above it forbids interaction.</summary>
+        public virtual bool IsInteractable()
+        {
+            if (!m_Interactable)
+                return false;
+            Transform t = transform;
+            while (t != null)
+            {
+                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
+                {
+                    if (g.enabled && !g.interactable)
+                        return false;
+                    if (g.enabled && g.ignoreParentGroups)
+                        return true;
+                }
+                t = t.parent;
+            }
+            return true;
+        }
+
+        public virtual void Select()
+        {
+            EventSystem es = EventSystem.current;
+            if (es == null || es.alreadySelecting)
+                return;
+            es.SetSelectedGameObject(gameObject);
+        }
+
+        public virtual void OnSelect(BaseEventData eventData) { }
+        public virtual void OnDeselect(BaseEventData eventData) { }
+    }
+
+    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent { }
+
+        [SerializeField] ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return m_OnClick; }
+            set { m_OnClick = value; }
+        }
+
+        void Press()
+        {
+            if (!IsActive() || !IsInteractable())
+                return;
+            m_OnClick.Invoke();
+        }
+
+        /// <summary>A left click on an active, interactable button invokes onClick.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
+                return;
+            Press();
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            Press();
+        }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        [SerializeField] bool m_IsOn;
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        /// <summary>Setting a new value invokes onValueChanged.</summary>
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value)
+                    return;
+                m_IsOn = value;
+                onValueChanged.Invoke(m_IsOn);
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
+                return;
+            if (IsActive() && IsInteractable())
+                isOn = !isOn;
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            if (IsActive() && IsInteractable())
+                isOn = !isOn;
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float> { }
+
+        [SerializeField] float m_MinValue;
+        [SerializeField] float m_MaxValue = 1f;
+        [SerializeField] bool m_WholeNumbers;
+        [SerializeField] float m_Value;
+
+        public SliderEvent onValueChanged = new SliderEvent();
+
+        public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value, false); } }
+        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value, false); } }
+        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; Set(m_Value, false); } }
+
+        /// <summary>The value, clamped to minValue..maxValue (rounded when wholeNumbers); a change invokes onValueChanged.</summary>
+        public float value
+        {
+            get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
+            set { Set(value, true); }
+        }
+
+        public float normalizedValue
+        {
+            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
+            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
+        }
+
+        void Set(float input, bool sendCallback)
+        {
+            float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
+            if (m_WholeNumbers)
+                v = Mathf.Round(v);
+            if (m_Value == v)
+                return;
+            m_Value = v;
+            if (sendCallback)
+                onValueChanged.Invoke(v);
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string> { }
+
+        [Serializable]
+        public class SubmitEvent : UnityEvent<string> { }
+
+        [SerializeField] string m_Text = string.Empty;
+
+        public int characterLimit;
+        public Text textComponent;
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public SubmitEvent onEndEdit = new SubmitEvent();
+
+        /// <summary>The text (cut to characterLimit when set); a change invokes onValueChanged and shows in textComponent.</summary>
+        public string text
+        {
+            get { return m_Text; }
+            set
+            {
+                string v = value ?? string.Empty;
+                if (characterLimit > 0 && v.Length > characterLimit)
+                    v = v.Substring(0, characterLimit);
+                if (m_Text == v)
+                    return;
+                m_Text = v;
+                if (textComponent != null)
+                    textComponent.text = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+    }
+}
