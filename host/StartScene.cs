@@ -11,6 +11,7 @@ namespace Host
     public static class StartScene
     {
         public const int WhatsNewScreens = 3;
+        public const string LanguageMenu = "Language";
 
         public static StartMenu Load()
         {
@@ -36,6 +37,18 @@ namespace Host
             {
                 menu.WhatsNewMenu.Screens[i] = Child(whatsNew, "Screen" + i);
             }
+
+            // The house-ad plugin's object, and the menus with the first-launch language popup.
+            Child(root, "HouseAds").AddComponent<vg_interstitial>();
+            GameObject menus = Child(root, "Menus");
+            MenuManager menuManager = menus.AddComponent<MenuManager>();
+            MenuInfo language = new MenuInfo();
+            language.Name = LanguageMenu;
+            GameObject languageMenu = new GameObject("LanguageMenu", typeof(RectTransform));
+            languageMenu.transform.SetParent(menus.transform, false);
+            language.MenuRect = (RectTransform)languageMenu.transform;
+            menuManager.Menus = new MenuInfo[] { language };
+            menus.AddComponent<ShowLanguagePopup>().MenuName = LanguageMenu;
 
             root.SetActive(true);
             return menu;

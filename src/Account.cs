@@ -823,6 +823,8 @@ public class Account : Singleton<Account>
         PlayerData.SetMapLocation(SecurePlayerPrefs.GetString("PlayerMapPosition", "0.00%0.00%0.00%0.00%0.00%0.00"));
         PlayerData.SetHealthModifiers(SecurePlayerPrefs.GetString("PlayerMapHealth", string.Empty));
         CameraZoomDistance.Property = SecurePlayerPrefs.GetInt("CameraZoomDistance", 0);
+        _rotateControls.Property = (ControlType)SecurePlayerPrefs.GetInt("RotateControls", (int)ControlType.Touch);
+        _movementControls.Property = (ThrottleType)SecurePlayerPrefs.GetInt("MovementControls", (int)ThrottleType.Paddels);
         PowerUpsData.Property = SecurePlayerPrefs.GetString("PowerUps", string.Empty);
 
         // The specials dictionary is rebuilt on every load, with one entry per SpecialType and a
@@ -835,6 +837,14 @@ public class Account : Singleton<Account>
             // Specials are stored under the enum member name, so renaming a SpecialType member
             // orphans its saved count.
             SpecialPowerAmounts.Property.Add((SpecialType)i, SecurePlayerPrefs.GetInt(((SpecialType)i).ToString(), 0));
+        }
+
+        // Ammo is rebuilt the same way, under the names SaveAmmo writes ("Ammo_" keeps torpedo
+        // ammo apart from the Torpedo special).
+        AmmoAmounts.Property.Clear();
+        for (int i = 0; i < Enum.GetValues(typeof(ProjectileType)).Length; i++)
+        {
+            AmmoAmounts.Property.Add((ProjectileType)i, SecurePlayerPrefs.GetInt("Ammo_" + ((ProjectileType)i).ToString(), 0));
         }
     }
 
@@ -883,10 +893,11 @@ public class Account : Singleton<Account>
             + "%" + PlayerData.MapLocation.y + "%" + PlayerData.MapLocation.z + "%" + PlayerData.MapRotation.x + "%" + PlayerData.MapRotation.y + "%" + PlayerData.MapRotation.z);
         SecurePlayerPrefs.SetString("PlayerMapHealth", PlayerData.GetHealthString());
         SecurePlayerPrefs.SetString("PowerUps", PowerUpsData.Property);
-        // Ammo amounts are not written here because SaveAmmo is not called, and Load never
-        // restores AmmoAmounts from storage.
+        SaveAmmo();
         SaveSpecialPowers();
         SecurePlayerPrefs.SetInt("CameraZoomDistance", CameraZoomDistance.Property);
+        SecurePlayerPrefs.SetInt("RotateControls", (int)_rotateControls.Property);
+        SecurePlayerPrefs.SetInt("MovementControls", (int)_movementControls.Property);
         SecurePlayerPrefs.Save();
 
         // Saving also arms the save triggers if they are not yet active.
@@ -901,7 +912,7 @@ public class Account : Singleton<Account>
             // Unlimited-ammo projectiles are always stored as -1, whatever the in-memory count.
             if (data != null && data.IsUnlimitedAmmo)
             {
-                SecurePlayerPrefs.SetInt(((ProjectileType)i).ToString(), -1);
+                SecurePlayerPrefs.SetInt("Ammo_" + ((ProjectileType)i).ToString(), -1);
             }
             else
             {
@@ -909,7 +920,7 @@ public class Account : Singleton<Account>
                 // TryGetValue sets the out value to 0 when the key is missing, so absent types
                 // save as 0.
                 AmmoAmounts.Property.TryGetValue((ProjectileType)i, out DEFAULT);
-                SecurePlayerPrefs.SetInt(((ProjectileType)i).ToString(), DEFAULT);
+                SecurePlayerPrefs.SetInt("Ammo_" + ((ProjectileType)i).ToString(), DEFAULT);
             }
         }
     }

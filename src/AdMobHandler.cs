@@ -58,7 +58,7 @@ public class AdMobHandler : AAdsHandler
 
 	public override void ShowRewardedVideoAds()
 	{
-		
+		_rewardBasedVideoAd.Show();
 	}
 
 	public override void ShowRewardedVideoAds(string tag)
@@ -97,7 +97,7 @@ public class AdMobHandler : AAdsHandler
 
     public override void ShowInterstitialAd()
     {
-		
+		_interstitialAd.Show();
 	}
 
 	public override void ShowInterstitialAd(string tag)
@@ -138,6 +138,9 @@ public class AdMobHandler : AAdsHandler
 
     protected override void Init()
     {
+		InitRewardedVideoAd();
+		InitInterstitialAd();
+		InitBannerAd();
 	}
 
 	private void InitRewardedVideoAd()
@@ -150,7 +153,7 @@ public class AdMobHandler : AAdsHandler
 		// handler below.
 		_rewardBasedVideoAd = RewardBasedVideoAd.Instance;
 
-		_rewardBasedVideoAd.OnAdRewarded += (sender, args) => this.SafelyCall(OnRewardedVideoAdResultComplete, "admob-rw-complete");
+		_rewardBasedVideoAd.OnAdRewarded += (sender, args) => this.OnRewardedVideoSuccessfullyWatched();
 		_rewardBasedVideoAd.OnAdRewarded += (sender, args) => this.OnAdAudioFinished();
 		_rewardBasedVideoAd.OnAdFailedToLoad += (sender, args) =>
 			this.SafelyCall(OnRewardedVideoAdFetchFailed, string.Format("admob-rw-fetch-failed:{0}", args.Message));

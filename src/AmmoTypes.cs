@@ -105,8 +105,8 @@ public class AmmoTypes : MonoBehaviour
         if (slot.Amount != -1)
         {
             slot.Label.text = slot.Amount.ToString();
-            // An empty slot shows its zero in red.
-            slot.Label.color = slot.Amount == 0 ? Color.red : Color.white;
+            // An empty slot shows its zero in EmptyColor.
+            slot.Label.color = slot.Amount == 0 ? EmptyColor : NormalColor;
         }
         else
         {

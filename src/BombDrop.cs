@@ -41,9 +41,8 @@ public class BombDrop : MonoBehaviour,IFireLoad {
 
 		isFiring = true;
 		int i = Amount;
-		// Runs for i from Amount down to 0, which is Amount + 1 bombs spaced Frequency apart. The
-		// default 5 drops 6.
-		while (i>-1) {
+		// Drops Amount bombs spaced Frequency apart.
+		while (i>0) {
 						i--;
 						GameObject g = (GameObject)Instantiate (Bomb, this.transform.position, Quaternion.identity);
 						IDirectionMover m = g.GetComponent<IDirectionMover>();

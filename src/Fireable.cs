@@ -223,6 +223,7 @@ public class Fireable : MonoBehaviour
 
 	private void PlaySound(float volume, float pitch)
 	{
+		Singleton<WelbeVel.Audio.AudioManager>.Instance.PlayOneShot(FireClip, volume, WelbeVel.Audio.SoundType.FX, pitch);
 	}
 
 	protected virtual void OnGunFired()

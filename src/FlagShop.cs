@@ -6,10 +6,11 @@ using WelbeVel.UI;
 using WelbeVel.Analytics;
 using WelbeVel.Utility;
 using System.Linq;
+using WelbeVel.Serialize;
 
 /// <summary>
 /// Pages through flags of one category, buys locked ones for 20 hard currency and equips owned
-/// ones. Unlocks persist as a space-separated list.
+/// ones. Unlocks persist as an XML list of ids.
 /// </summary>
 public class FlagShop : MonoBehaviour
 {
@@ -63,10 +64,10 @@ public class FlagShop : MonoBehaviour
 
 	private void DeSerializeLocks()
 	{
-		// An empty stored string splits to a single empty entry, which is the first-run case.
-		string[] flags = SecurePlayerPrefs.GetString("FlagUnlocks", string.Empty).Split(' ');
-		if (!string.IsNullOrEmpty (flags[0])) {
-			for (int i = 0; i < flags.Length; i++)
+		// Nothing stored (or unreadable) is the first-run case. The list is XML, as the flags page and chests store it.
+		List<string> flags = SerializeToString.XmlDeserializeFromString<List<string>>(SecurePlayerPrefs.GetString("FlagUnlocks", string.Empty));
+		if (flags != null) {
+			for (int i = 0; i < flags.Count; i++)
 				unlocked.Add (flags [i]);
 		} else {
 			// The default flag is always owned. It is saved at once so the next load skips this
@@ -78,14 +79,8 @@ public class FlagShop : MonoBehaviour
 
 	void Serialize()
 	{
-		string flags = string.Empty;
-		// IDs containing a space would split into separate entries on reload.
-		foreach (string flag in unlocked) {
-			flags += flag + " ";
-		}
-		if (flags.Length > 0)
-			flags = flags.Remove (flags.Length - 1);
-		SecurePlayerPrefs.SetString ("FlagUnlocks", flags);
+		List<string> flags = new List<string>(unlocked);
+		SecurePlayerPrefs.SetString ("FlagUnlocks", SerializeToString.XmlSerializeToString(flags));
 	}
 
 	public void Purchase(int Index)

@@ -73,6 +73,25 @@ public class GaragePlayer : CharacterShip
     }
 
     /// <summary>
+    /// Spawns the hull like any ship. Without a hull model (no prefab) the ship still takes its
+    /// id, data and save record, so the shipyard can list, sell and upgrade it.
+    /// </summary>
+    public new void SpawnShip(string id)
+    {
+        base.SpawnShip(id);
+
+        ShipID = id;
+        if (Data == null)
+        {
+            Data = Singleton<Database>.Instance.GetShipData(id);
+        }
+        if (ShipSaveStats == null)
+        {
+            Load();
+        }
+    }
+
+    /// <summary>
     /// A shipyard ship shows its own save record, read before the hull is set up.
     /// </summary>
     protected override void InitializeShip(ShipObject obj)

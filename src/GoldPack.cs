@@ -29,8 +29,6 @@ public class GoldPack : IAPButtonDefault
         // The cast throws if the product is not a HardCurrencyProduct, before any handler is
         // attached.
         this.product = (HardCurrencyProduct)product;
-        // Subscribed here only; the string overload never subscribes, so OnDestroy may remove a
-        // handler that was never added.
         product.OnPurchase += OnPurchase;
         base.SetProduct(product);
     }
@@ -50,6 +48,7 @@ public class GoldPack : IAPButtonDefault
     {
         IAPProduct = Singleton<IAPManager>.Instance.GetProduct(id);
         product = (HardCurrencyProduct)IAPProduct;
+        if (product != null) product.OnPurchase += OnPurchase;
         base.SetProduct(id);
     }
 

@@ -91,8 +91,7 @@ public class HeaderUI : MonoBehaviour
 
         ClosePanel.SetActive(false);
 
-        // The flag is read once per enable, so ToggleHeader can log the first-toggle event again
-        // until the header is disabled and enabled.
+        // The flag is read once per enable; ToggleHeader sets it when it logs the first toggle.
         hasLoggedAnalytics = PlayerPrefs.GetInt("HasLoggedHeaderToggle", 0) == 1;
     }
 
@@ -248,6 +247,7 @@ public class HeaderUI : MonoBehaviour
         if (headerOpen && !hasLoggedAnalytics)
         {
             PlayerPrefs.SetInt("HasLoggedHeaderToggle", 1);
+            hasLoggedAnalytics = true;
             AnalyticsManager.CreateEvent("Header", "First time toggle");
         }
     }

@@ -16,11 +16,14 @@ public class HelpMenu : MonoBehaviour
     public bool IsTranslateReady;
 
     /// <summary>
-    /// Buttons are added on every enable and never removed here, so disabling and re-enabling the
-    /// menu adds another set.
+    /// The topic buttons of an earlier enable are removed before the new set is added.
     /// </summary>
     void OnEnable()
     {
+        foreach (Transform child in topicPanel.transform)
+        {
+            Destroy(child.gameObject);
+        }
         data =(HelpMenuObject)Resources.Load("WelbeVel/HelpMenuData");
         int lenght = data.topics.Count;
         for (int i = 0; i < lenght; i++)

@@ -21,10 +21,10 @@ public class HeyzapRemoveBanner : MonoBehaviour
 	}
 
     /// <summary>
-    /// Removes the banner; currently does nothing.
+    /// Hides the banner of the ad layer.
     /// </summary>
     protected void RemoveBanner()
     {
-        
+        AAdsHandler.Instance.HideBannerAd();
 	}
 }

@@ -330,7 +330,7 @@ public class IAPPurchaceInfo : MonoBehaviour
 		else if (CurrentPreview == IAPInfo.Gems)
 		{
 			// Gems are bought with real money through the store.
-			Singleton<IAPManager>.Instance.BuyProduct(IAPProduct.ID);
+			Singleton<IAPManager>.Instance.BuyProduct(IAPCurrenctyProduct.ID);
 		}
 		else if (CurrentPreview == IAPInfo.Chests)
 		{
@@ -361,9 +361,10 @@ public class IAPPurchaceInfo : MonoBehaviour
 		{
 			// Ships and packs can be owned only once; the button is disabled until the product
 			// view is refreshed.
-			if (!IAPProduct.IsPurchased)
+			IAPProduct product = CurrentPreview == IAPInfo.Ships ? (IAPProduct)ShipProduct : PackProduct;
+			if (!product.IsPurchased)
 			{
-				Singleton<IAPManager>.Instance.BuyProduct(IAPProduct.ID);
+				Singleton<IAPManager>.Instance.BuyProduct(product.ID);
 				PurchaseBtn.Interactable = false;
 			}
 		}

@@ -101,7 +101,7 @@ public class LeaderboardHighscore : MonoBehaviour
             // Reposts when the stored local kills beat the board value.
             if (localScore > data.PlayerScore.value)
             {
-                PostScore();
+                Social.ReportScore(localScore, LeaderboardID, (success) => Debug.Log("Post score success: " + success));
             }
         });
 

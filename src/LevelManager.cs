@@ -183,8 +183,7 @@ public class LevelManager : MonoBehaviour
 
         UnlockedDifficulty(LoadInScenes.Instance.CurrentMission, (DifficultyType)LoadInScenes.Instance.Difficulty);
 
-        // Reads the counter from SecurePlayerPrefs but writes it to PlayerPrefs.
-        PlayerPrefs.SetInt("AskToRate", SecurePlayerPrefs.GetInt("AskToRate", 0) + 1);
+        PlayerPrefs.SetInt("AskToRate", PlayerPrefs.GetInt("AskToRate", 0) + 1);
     }
 
     /// <summary>

@@ -54,7 +54,7 @@ public class LoadingScreenTips : MonoBehaviour
 			index = Random.Range(0, Tips.Length);
 		}
 
-		// lastTip is not updated here, so only GetTip calls prevent repeats.
+		lastTip = index;
 		text = ScriptLocalization.Get("Loading Screen/Tip " + index);
 
 		this.text.text = text;

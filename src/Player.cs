@@ -236,8 +236,8 @@ public class Player : PlayerShip
 	{
 		GameObject prefab = null;
 		ShipDataObject.GunSlot gunSlot = base.Data.GunSlots.Find((ShipDataObject.GunSlot x) => x.SlotType == slot);
-		// shipID is always 0 here, so each ternary below picks its first name.
-		int shipID = 0;
+		// The gun variant follows the gun upgrade: Default picks the first name, the next upgrades the second and third.
+		int shipID = Mathf.Max(0, Singleton<Database>.Instance.GunsUpgrades.FindIndex((GunModifiere x) => x.ID == Singleton<Account>.Instance.CurrentGunUpgradeId.Property));
 		string empty = string.Empty;
 		// Only the Jap A1, B1, B2, C and D slots have Gold variants. The US, Ger and Jap A2 slots
 		// ignore this flag.
@@ -359,7 +359,6 @@ public class Player : PlayerShip
 					break;
 				}
 		}
-		Debug.LogError("SET GUN BASED ON UPGRADE");
 		// A slot with no case leaves the name empty, and the lookup then runs with an empty
 		// string.
 		prefab = Singleton<Database>.Instance.GetGun(empty).Prefab;

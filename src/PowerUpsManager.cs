@@ -181,10 +181,6 @@ public class PowerUpsManager : Singleton<PowerUpsManager>
 					powerUps[i].RemainingTime--;
 					if (powerUps[i].RemainingTime <= 0)
 					{
-						// Expiry takes one more from Amount, clamped at 0, on top of the one used
-						// by Activate.
-						powerUps[i].Amount = Mathf.Max(0, powerUps[i].Amount - 1);
-
 						powerUps[i].Active = false;
                         if (OnPowerUpsUpdated != null)
                             OnPowerUpsUpdated();

@@ -139,7 +139,8 @@ public class QuestManager {
     }
 
     /// <summary>
-    /// An unknown ID does nothing. A found quest is removed, and the list is saved and announced.
+    /// An unknown ID does nothing. A found quest is removed, its flags rebuilt, and the list is
+    /// saved and announced.
     /// </summary>
     public static void AbandonQuest(int questID) {
         Quest quest = quests.Find(x => x.QuestID == questID);
@@ -148,6 +149,7 @@ public class QuestManager {
             quests.Remove(quest);
             --TotalQuestsCount;
 
+            HandleRequirements();
             Save();
             HubEvents.QuestListUpdated();
         }
@@ -425,10 +427,9 @@ public class QuestManager {
         if(TotalQuestsCount == QUESTS_MAX) {
             return null;
         } else {
-            uint currentAmount = 0;
-            // Progress starts at 0 and is filled in only when the next inventory change event
-            // runs.
-            Debug.Log("<color=yellow>Todo:</color> Set amount from the inventory");
+            // Progress starts from what the hub and the ship hold, as the inventory change event
+            // counts it.
+            uint currentAmount = (uint)(InventoryBehaviour.GetInventoryAmount(Account.Instance.HubInventory.Property, itemType) + InventoryBehaviour.GetInventoryAmount(Account.Instance.ShipInventory.Property, itemType));
             quests.Add(new Quest(questType, amount, FactionType.None, itemType, LocationID.None, reward, rewardType, experience, rewardInventory, currentAmount, MainQuestID.None, StoryQuestID.None));
             ++TotalQuestsCount;
 

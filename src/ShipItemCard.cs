@@ -274,5 +274,6 @@ public class ShipItemCard : MonoBehaviour
 
     	protected virtual void SwitchEnabled()
     	{
+    		gameObject.SetActive(Used);
     	}
 }

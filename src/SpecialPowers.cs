@@ -35,6 +35,7 @@ public class SpecialPowers : MonoBehaviour
 				Onclick(temptype);
 			});
 		}
+		EventManager.RequestSpecialAmount(OnSpecialAmountReceived);
 	}
 	
 	protected void OnEnable()

@@ -124,6 +124,8 @@ namespace WelbeVel.Cloud
             this.cloudData = new AndroidCloudSaving();
 
             this.initialized = true;
+
+            Load();
         }
 
         /// <summary>

@@ -38,9 +38,10 @@ namespace WelbeVel.Currency
 
 		protected void OnEnable()
 		{
-			// Returns null for any CurrencyType other than the two handled here. A null result
-			// would throw on the subscriptions below.
+			// Returns null for any CurrencyType other than the two handled here; such a label
+			// is left as it is.
 			_currencyProperty = GetCurrency(Currency);
+			if (_currencyProperty == null) return;
 			_currencyProperty.OnChanged += OnChanged;
 			_currencyProperty.OnAddCurrencyFx += PlayAddCurrencyFx;
 			_currencyProperty.OnRemoveCurrencyFx += PlayRemoveCurrencyFx;
@@ -52,6 +53,7 @@ namespace WelbeVel.Currency
 
 		protected void OnDisable()
 		{
+			if (_currencyProperty == null) return;
 			_currencyProperty.OnChanged -= OnChanged;
 			_currencyProperty.OnAddCurrencyFx -= PlayAddCurrencyFx;
 			_currencyProperty.OnRemoveCurrencyFx -= PlayRemoveCurrencyFx;

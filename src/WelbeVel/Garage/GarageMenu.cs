@@ -342,7 +342,7 @@ namespace WelbeVel.Garage {
 		}
 
 		public virtual void ItemPurchased(int index) {
-			GaragePlayer player = GetItem();
+			GaragePlayer player = GetItem(index);
 			player.Load ();
 
 			player.ShipSaveStats.Unlocked = true;
@@ -369,7 +369,7 @@ namespace WelbeVel.Garage {
 			AnalyticsManager.CreateEvent("Shipyard", "Bought Ship " + player.Data.UIFriendlyName);
 
 			// Makes the bought ship current, which runs the cargo transfer check first.
-			SelectItem (CurrentItemIndex);
+			SelectItem (index);
 		}
 
 		protected virtual void LockedEvent(bool value) {

@@ -1,6 +1,7 @@
 #region
 
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using WelbeVel.Hub;
@@ -63,9 +64,18 @@ namespace WelbeVel.Garage {
 			instances[gameObject.name] = this;
 		}
 
+		/// <summary>
+		/// Spawns the items; the current one is shown on the next frame, once every Start (the
+		/// derived menu's and its listeners') has run.
+		/// </summary>
 		protected virtual void Start() {
 			Items = SpawnShopItems () ?? new List<T> ();
 			ShowItems ();
+			StartCoroutine (ShowFirstItem ());
+		}
+
+		private IEnumerator ShowFirstItem() {
+			yield return null;
 			if (Items.Count > 0) {
 				ShowItem (Mathf.Clamp (_currentItemIndex, 0, Items.Count - 1));
 			}

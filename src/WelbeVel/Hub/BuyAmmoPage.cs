@@ -70,7 +70,7 @@ namespace WelbeVel.Hub
             // cannot be bought.
             if (shopItem.ShopLvlRequired > MenuData.GetLevel())
             {
-                upgradeListItem.SetLevel(shopItem.ShopLvlRequired);
+                upgradeListItem.SetLevel(shopItem.ShopLvlRequired + 1);
                 upgradeListItem.SetButtonState(ActiveType.LevelRequired);
             }
             else

@@ -70,7 +70,7 @@ namespace WelbeVel.Hub
             // Powers above the player's level show the required level instead of a price.
             if (shopItem.ShopLvlRequired > MenuData.GetLevel())
             {
-                upgradeListItem.SetLevel(shopItem.ShopLvlRequired);
+                upgradeListItem.SetLevel(shopItem.ShopLvlRequired + 1);
                 upgradeListItem.SetButtonState(ActiveType.LevelRequired);
             }
             else

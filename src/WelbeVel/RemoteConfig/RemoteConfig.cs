@@ -57,7 +57,7 @@ namespace WelbeVel.RemoteConfig
 
 			FirebaseRemoteConfig.SetDefaults(configData);
 			Task fetchTask = FirebaseRemoteConfig.FetchAsync();
-			fetchTask.ContinueWith(FetchComplete);
+			fetchTask.ContinueWith(FetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
 
 			OnFetched();
 		}

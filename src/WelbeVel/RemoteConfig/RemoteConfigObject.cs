@@ -66,9 +66,9 @@ namespace WelbeVel.RemoteConfig
 
 					if (callback != null)
 						callback(configValue);
-					else if (disabledCallback != null)
-						disabledCallback();
 				}
+				else if (disabledCallback != null)
+					disabledCallback();
 			}
 		}
 

@@ -159,7 +159,7 @@ namespace WelbeVel.SocialPlatforms
         }
 
         /// <summary>
-        /// ConstraintValues is not copied, so a copy always accepts values unchecked.
+        /// A copy keeps the original's rules and progress.
         /// </summary>
         public static Achievement Copy(Achievement original)
         {
@@ -169,6 +169,7 @@ namespace WelbeVel.SocialPlatforms
                 Collection = original.Collection,
                 ProgressType = original.ProgressType,
                 Condition = original.Condition,
+                ConstraintValues = original.ConstraintValues,
                 Goal = original.Goal,
                 current = original.current,
                 AllowReset = original.AllowReset,

@@ -31,7 +31,7 @@ namespace WelbeVel.SocialPlatforms {
 		public string FacebookAppURL { get { return socialInfo.FacebookAppURL; } }
 		public string TwitterURL { get { return socialInfo.TwitterURL; } }
 		public string InstagramURL { get { return socialInfo.InstagramURL; } }
-		public string MoreGamesURL {
+		public string RateMeURL {
 			get {
 				SocialLinkID storeID = socialInfo.GetRateMe(Application.platform);
 				if (storeID == null)
@@ -47,7 +47,7 @@ namespace WelbeVel.SocialPlatforms {
 				}
 			}
 		}
-		public string RateMeURL {
+		public string MoreGamesURL {
 			get {
 				SocialLinkID storeID = socialInfo.GetMoreGames(Application.platform);
 				if (storeID == null)
@@ -71,6 +71,7 @@ namespace WelbeVel.SocialPlatforms {
 		/// </summary>
 		protected override void Ini() {
 			socialInfo = LoadSocialInfo();
+			SignIn(true);
 		}
 
 		public static SocialInfo LoadSocialInfo() {
@@ -99,6 +100,7 @@ namespace WelbeVel.SocialPlatforms {
 		public static Action<bool> OnAuthenticated;
 
 		public static void SignIn(bool automatic = false, Action<bool> callback = null) {
+            PlayGamesPlatform.Activate();
             // A missing key counts as 1, so the first launch prompts; 0 means automatic sign-in is
             // skipped.
             bool logAtstart = PlayerPrefs.GetInt("PromptGoogleLogin", 1) == 1;

@@ -162,6 +162,8 @@ namespace WelbeVel.SpinTheWheel {
 			// Subtracts whole turns, 60 by default, so the wheel spins that many full turns and
 			// still stops on the same slice.
 			wheelAngle = wheelAngle - 360f * totalSpins;
+			// LocalAxisAdd turns from the current angle, so the start angle is taken off.
+			wheelAngle -= Wheel.transform.localEulerAngles.z;
 			PlaySpinEffect(wheelAngle);
             if(WaveFx != null)
             {

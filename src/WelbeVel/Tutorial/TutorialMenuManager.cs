@@ -169,6 +169,8 @@ namespace WelbeVel.Tutorial
 
         public virtual void CloseCurrentMenu()
         {
+            if (currentMenu != null)
+                SetMenuState(currentMenu, MenuState.Close);
             EventManager.ChangeTimeScale(resetTimeScale, true);
             MenuChanged(null);
         }
@@ -196,7 +198,7 @@ namespace WelbeVel.Tutorial
 
         public virtual void ContinueTutorial()
         {
-
+            TutorialManager.NextChapter();
         }
 
         public virtual void TutorialComplete()

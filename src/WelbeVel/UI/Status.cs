@@ -53,14 +53,14 @@ namespace WelbeVel.UI
             if (HealthBar != null)
                 HealthBar.DOFillAmount(value, 0.5f);
 
-            // Reads fillAmount right after starting a half-second tween, so the threshold is
-            // tested against the bar's current value rather than the new target.
-            if (HealthBar.fillAmount > 0.25f && HealthBar.color != startColor)
+            // The threshold is tested against the new value, which the bar reaches over half a
+            // second.
+            if (value > 0.25f && HealthBar.color != startColor)
             {
                 HealthBar.color = startColor;
             }
 
-            if (HealthBar.fillAmount <= 0.25f)
+            if (value <= 0.25f)
             {
                 // Starts the red pulse only once; the yoyo loop is endless and runs until Kill is
                 // called when health climbs above a quarter.

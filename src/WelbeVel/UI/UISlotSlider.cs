@@ -22,10 +22,11 @@ namespace WelbeVel.UI
     private Action<UISlotSlider> onSelected;
 
     /// <summary>
-    /// Does not call base.Awake, so setup done by the base class is skipped for slider slots.
+    /// Runs the base setup (collider, colour, selection entry) first.
     /// </summary>
     protected override void Awake()
     {
+      base.Awake();
       layoutElement = GetComponent<LayoutElement>();
     }
 

@@ -45,10 +45,9 @@ namespace WelbeVel.UI
         }
 
         /// <summary>
-        /// Unity does not call a method with this name by itself, so removal happens only when
-        /// something calls it.
+        /// The marker is removed when this object is destroyed.
         /// </summary>
-        protected virtual void Destroy()
+        protected virtual void OnDestroy()
         {
             if (WorldItemsUIDrawer.Instance != null)
             {

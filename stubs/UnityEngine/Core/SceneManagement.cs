@@ -207,7 +207,8 @@ namespace UnityEngine.SceneManagement
         {
             if (FindLoaded(sceneName) == null)
             {
-                throw new ArgumentException("Scene to unload is invalid");
+                Debug.LogError("Scene to unload is invalid");
+                return null;
             }
             return Enqueue(sceneName, LoadSceneMode.Additive, true);
         }

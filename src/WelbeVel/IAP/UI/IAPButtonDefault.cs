@@ -17,34 +17,52 @@ namespace WelbeVel.IAP.UI
 
 		public override void SetProduct(string id) {
 			base.SetProduct(id);
-			if (IAPProduct != null) {
-				SetButtonInfo();
-			}
+			ShowProduct();
 		}
 
 		public override void SetProduct(Products.IAPProduct product) {
 			base.SetProduct(product);
-			if (IAPProduct != null) {
-				SetButtonInfo();
-			}
+			ShowProduct();
 		}
 
 		/// <summary>
-		/// Fills the texts and image from the product. The metadata callback stays registered, so
-		/// the texts follow when the store answers later.
+		/// Shows the product and asks it for its metadata. The callback stays registered, so the
+		/// texts follow when the store answers later.
+		/// </summary>
+		private void ShowProduct() {
+			if (IAPProduct == null) {
+				return;
+			}
+
+			SetButtonInfo();
+
+			var defaultProduct = IAPProduct as Products.DefaultProduct;
+			if (defaultProduct != null) {
+				// Removed first so a button set up twice registers once.
+				defaultProduct.RemoveProductMetadata(OnProductMetadata);
+			}
+			IAPProduct.GetProductMetadata(OnProductMetadata);
+		}
+
+		/// <summary>
+		/// Metadata arrived: the store's texts first, then the button's own info on top (a button
+		/// sold for gems shows its gem price).
+		/// </summary>
+		private void OnProductMetadata(ProductMetadata metadata) {
+			if (this == null) {
+				return;
+			}
+			SetProductInfo(metadata);
+			SetButtonInfo();
+		}
+
+		/// <summary>
+		/// Fills what does not come from the store: the product's image.
 		/// </summary>
 		protected virtual void SetButtonInfo() {
 			var defaultProduct = IAPProduct as Products.DefaultProduct;
-			if (defaultProduct != null) {
-				if (Image != null) {
-					Image.sprite = defaultProduct.Sprite;
-				}
-				// Removed first so a button set up twice registers once.
-				defaultProduct.RemoveProductMetadata(SetProductInfo);
-			}
-
-			if (IAPProduct != null) {
-				IAPProduct.GetProductMetadata(SetProductInfo);
+			if (defaultProduct != null && Image != null) {
+				Image.sprite = defaultProduct.Sprite;
 			}
 		}
 
@@ -66,7 +84,7 @@ namespace WelbeVel.IAP.UI
 		public override void OnDestroy() {
 			var defaultProduct = IAPProduct as Products.DefaultProduct;
 			if (defaultProduct != null) {
-				defaultProduct.RemoveProductMetadata(SetProductInfo);
+				defaultProduct.RemoveProductMetadata(OnProductMetadata);
 			}
 			base.OnDestroy();
 		}

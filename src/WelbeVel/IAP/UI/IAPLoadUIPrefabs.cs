@@ -86,8 +86,7 @@ namespace WelbeVel.IAP.UI
                 }
             }
             
-            // This sort always uses Price and ignores OrderProperty; OrderList is the method that
-            // honours OrderProperty.
+            // OrderList then orders by OrderProperty; this price sort only breaks its ties.
             switch (OrderBy)
             {
                 case OrderByType.Ascend:
@@ -99,6 +98,7 @@ namespace WelbeVel.IAP.UI
                     products = products.OrderByDescending(x => x.Price).ToList();
                     break;
             }
+            products = OrderList(products);
 
             CreateButtons(products);
         }

@@ -118,7 +118,8 @@ namespace WelbeVel.Services.Impl
             {
                 // Connect calls the delegate synchronously on this thread, which is why date and
                 // _state are already filled in when the callback below runs.
-                this._connection.Connect(delegate(NetworkStream NetworkStream) 
+                // A failed connect reports the connection's error and keeps the default date.
+                if (!this._connection.Connect(delegate(NetworkStream NetworkStream) 
                     {
                         var networkStream = NetworkStream;
                         // Error is compared with string.Empty, so the connection must keep it
@@ -134,7 +135,10 @@ namespace WelbeVel.Services.Impl
                         var response = this._streamResponse.GetResponse(networkStream);
 
                         date = this._dateTimeParser.ParseDate(response);
-                    });
+                    }))
+                {
+                    _state = _connection.Error;
+                }
             }
 
             // The callback always runs, even on failure, with the default date and the failure

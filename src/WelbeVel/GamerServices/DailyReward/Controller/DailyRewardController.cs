@@ -244,10 +244,10 @@ namespace WelbeVel.GamerServices.DailyReward.Controller
                             else if (timeDifference >= 2)
                             {
                                 if (DEBUG) Debug.Log("Difference is more then 2, so its more then 1 day! Reset progress and reward day one again.");
-                                // Reset sets the day to 0 and saves; the next check then offers
-                                // the first reward again.
+                                // Reset sets the day to 0 and saves; the first reward is offered
+                                // again at once.
                                 Reset();
-                                return false;
+                                return true;
                             }
                         }
                         if (DEBUG) Debug.Log("SecureTime DayOfYear is above of LastRewardedTime DayOfYear.");

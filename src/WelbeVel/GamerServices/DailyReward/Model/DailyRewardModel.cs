@@ -116,16 +116,15 @@ namespace WelbeVel.GamerServices.DailyReward.Model
         #region model methodes
 
         /// <summary>
-        /// Also clears maxDays and both reset flags, so the claimed array sized afterwards by
-        /// ClaimReward becomes empty until MaxDays is set again.
+        /// Starts a new streak: day, last reward time and the claimed flags are cleared; maxDays and
+        /// the reset flags stay.
         /// </summary>
         public void Reset()
         {
             currentDay = 0;
             lastRewardedTime = DateTime.MinValue;
-            maxDays = 0;
-            resetAfterAbsence = false;
-            resetAfterMaxDays = false;
+            claimedRewards = new bool[maxDays];
+            SecurePlayerPrefs.SetString("claimedRewards", claimedRewards.XmlSerializeToString());
         }
 
         public virtual void ClaimReward(int index)

@@ -1,0 +1,750 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using WelbeVel;
+using WelbeVel.Hub;
+using WelbeVel.UI;
+using Xunit;
+
+public class HubTests : GameTest
+{
+    #region Scene building
+
+    // An object built inactive, its fields set, then activated, so Awake runs on a whole object.
+    static T Build<T>(string name, Action<T> setup, Transform parent = null) where T : Component
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.SetActive(false);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent, false);
+        }
+        T component = go.AddComponent<T>();
+        if (setup != null)
+        {
+            setup(component);
+        }
+        go.SetActive(true);
+        return component;
+    }
+
+    static T Child<T>(Component parent, string name) where T : Component
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<T>();
+    }
+
+    // A button with its label, as the prefabs hold them.
+    static UIButton Button(Component parent, string name)
+    {
+        UIButton button = Child<UIButton>(parent, name);
+        Child<Text>(button, "Text");
+        return button;
+    }
+
+    static void Click(UIButton button)
+    {
+        button.OnPointerClick(null);
+    }
+
+    // A building's data asset: name and save id are its serialized fields, loaded as the asset's
+    // OnEnable loads them.
+    static T BuildingData<T>(string name, BuildingType type, int levels, params MenuTab[] tabs) where T : MenuBaseData
+    {
+        T data = ScriptableObject.CreateInstance<T>();
+        JsonUtility.FromJsonOverwrite("{\"_Name\":\"" + name + "\",\"_SaveId\":\"" + name + "_Save\"}", data);
+        data.buildingType = type;
+        data.ShopUpgrades = new ShopUpgrade[levels];
+        for (int i = 0; i < levels; i++)
+        {
+            ShopUpgrade upgrade = ScriptableObject.CreateInstance<ShopUpgrade>();
+            upgrade.TreasureRequirements = new TreasureID[0];
+            upgrade.MenuTabs.AddRange(tabs);
+            data.ShopUpgrades[i] = upgrade;
+        }
+        data.Load();
+        return data;
+    }
+
+    // The list row prefab of the shop pages (kept inactive, as a prefab is not in the scene).
+    static UpgradeListItem UpgradeRowPrefab()
+    {
+        return Build<UpgradeListItem>("UpgradeRow", row =>
+        {
+            row.NameText = Child<Text>(row, "Name");
+            row.DescriptionText = Child<Text>(row, "Description");
+            row.EffectText = Child<Text>(row, "Effect");
+            row.BuyButton = Button(row, "Buy");
+            row.SelectButton = Button(row, "Select");
+            row.LevelRequiredButton = Button(row, "LevelRequired");
+            row.gameObject.SetActive(false);
+        });
+    }
+
+    // The hub's MenuManager with the gold shop ("IAP") that an unpaid purchase opens.
+    static MenuManager HubMenus(params MenuInfo[] more)
+    {
+        List<MenuInfo> menus = new List<MenuInfo>();
+        MenuInfo iap = new MenuInfo();
+        iap.Name = "IAP";
+        iap.MenuRect = (RectTransform)new GameObject("IAP", typeof(RectTransform)).transform;
+        menus.Add(iap);
+        menus.AddRange(more);
+        return Build<MenuManager>("MenuManager", m => m.Menus = menus.ToArray());
+    }
+
+    static List<UpgradeListItem> Rows(Transform content)
+    {
+        List<UpgradeListItem> rows = new List<UpgradeListItem>();
+        foreach (Transform child in content)
+        {
+            rows.Add(child.GetComponent<UpgradeListItem>());
+        }
+        return rows;
+    }
+
+    #endregion
+
+    #region J4.1-J4.3 Buildings
+
+    // The hub scene around one building: its model, its world button (drawn by the HUD's
+    // WorldItemsUIDrawer), the shop camera and the menus with the shop and its upgrade page.
+    class Hub
+    {
+        public ShopData Data;
+        public MenuManager Menus;
+        public WelbeVel.Hub.ShopMenuUI ShopUI;
+        public HubMenuUpgrade Upgrade;
+        public ShopCamera Camera;
+        public Building Building;
+        public HubMenuButton WorldButton;
+
+        public HubMenuBase Page
+        {
+            get { return ShopUI.CurrentMenu.GetComponent<HubMenuBase>(); }
+        }
+
+        public BuySpecialPowersPage PowersPage
+        {
+            get { return ShopUI.CurrentMenu.GetComponentInChildren<BuySpecialPowersPage>(true); }
+        }
+    }
+
+    static Hub HubScene(int buildSeconds)
+    {
+        Hub hub = new Hub();
+
+        // The blacksmith: 10 lumber for its next level (1600 xp x 5 % / 8 gold a lumber).
+        SpecialPowersTab powersTab = ScriptableObject.CreateInstance<SpecialPowersTab>();
+        powersTab.Unlocks = new SpecialPowersTab.UnlockInfo[0];
+        hub.Data = BuildingData<ShopData>("Blacksmith", BuildingType.BlackSmith, 3, powersTab);
+        hub.Data.ExperienceEarned = 1600;
+        hub.Data.BuildTimeInSeconds = new[] { 0, buildSeconds, buildSeconds };
+        foreach (ShopUpgrade upgrade in hub.Data.ShopUpgrades)
+        {
+            upgrade.UpgradeItems.Add(new InventoryItem(ItemType.Lumber, 1));
+        }
+
+        // The shop page prefab: tier labels, the upgrade toggle and one tab, the special powers.
+        UpgradeListItem row = UpgradeRowPrefab();
+        hub.Data.ShopPrefab = Build<HubMenuBase>("BlacksmithShop", page =>
+        {
+            page.buildingType = BuildingType.BlackSmith;
+            page.MenuName = Child<Text>(page, "Name");
+            page.MenuLevel = Child<Text>(page, "Tier");
+            page.MenuLevelNumber = Child<Text>(page, "TierNumber");
+            page.UpgradeBtn = Button(page, "Upgrade");
+            BuySpecialPowersPage powers = Child<BuySpecialPowersPage>(page, "Powers");
+            powers.UpgradeListItem = row;
+            powers.Content = Child<RectTransform>(powers, "Content");
+            powers.gameObject.SetActive(false);
+            page.UISwitchMenu = Child<UISwitchMenu>(page, "Tabs");
+            page.UISwitchMenu.Menus = new[] { (RectTransform)powers.transform };
+            page.gameObject.SetActive(false);
+        }).gameObject;
+        hub.Data.ShopPrefab.SetActive(false);
+
+        HubResourceItem resourcePrefab = Build<HubResourceItem>("Resource", r =>
+        {
+            r.Button = Button(r, "Button");
+            r.AmountText = Child<Text>(r, "Amount");
+            r.ItemIcon = Child<Image>(r, "Icon");
+            r.gameObject.SetActive(false);
+        });
+
+        hub.ShopUI = Build<WelbeVel.Hub.ShopMenuUI>("Shop", ui =>
+        {
+            ui.Shop = Child<RectTransform>(ui, "Pages").gameObject;
+            ui.HubMenuUpgrade = Child<HubMenuUpgrade>(ui, "UpgradeMenu");
+            HubMenuUpgrade upgrade = ui.HubMenuUpgrade;
+            upgrade.DescriptionText = Child<Text>(upgrade, "Description");
+            upgrade.ResourceHolder = Child<RectTransform>(upgrade, "Resources");
+            upgrade.ResourceItemPrefab = resourcePrefab;
+            upgrade.UpgradeBtnText = Child<Text>(upgrade, "UpgradeLabel");
+            upgrade.SkipBuildTimeBtn = Button(upgrade, "SkipBuildTime");
+            upgrade.BackButton = Button(upgrade, "Back");
+            upgrade.UpgradeBtn = Child<ButtonStateGroup>(upgrade, "UpgradeButton");
+            upgrade.UpgradeBtn.Button = Button(upgrade.UpgradeBtn, "Button");
+            upgrade.UpgradeBtn.Texts = new[] { Child<Text>(upgrade.UpgradeBtn, "Price") };
+            upgrade.TransferGoodsUI = Child<TransferGoodsUI>(upgrade, "TransferGoods");
+            TransferGoodsUI transfer = upgrade.TransferGoodsUI;
+            transfer.CloseButtons = new[] { Button(transfer, "Close") };
+            transfer.DeliverButton = Button(transfer, "Deliver");
+            transfer.AmountText = Child<Text>(transfer, "Amount");
+            transfer.DeliverAmountText = Child<Text>(transfer, "DeliverAmount");
+            transfer.ItemImage = Child<Image>(transfer, "Item");
+            transfer.DeliverSlider = Child<Slider>(transfer, "Slider");
+        });
+        hub.Upgrade = hub.ShopUI.HubMenuUpgrade;
+
+        MenuInfo hubMenu = new MenuInfo();
+        hubMenu.Name = "Hub";
+        hubMenu.MenuRect = (RectTransform)new GameObject("HubHud", typeof(RectTransform)).transform;
+        MenuInfo shop = new MenuInfo();
+        shop.Name = "Shop";
+        shop.MenuRect = (RectTransform)hub.ShopUI.transform;
+        hub.Menus = HubMenus(hubMenu, shop);
+        hub.Menus.StartupMenu = "Hub";
+
+        hub.Camera = Build<ShopCamera>("Main Camera", c =>
+        {
+            c.gameObject.AddComponent<Camera>();
+            c.TouchPanel = Child<CameraTouchPanel>(c, "TouchPanel");
+        });
+        Canvas canvas = Build<Canvas>("HUD", null);
+        Build<WorldItemsUIDrawer>("WorldItems", d => d.MainCamera = hub.Camera.GetComponent<Camera>(), canvas.transform);
+
+        HubMenuButton buttonPrefab = Build<HubMenuButton>("BuildingButton", b =>
+        {
+            b.MenuId = "Shop";
+            b.HubMenu = "Hub";
+            b.MenuData = hub.Data;
+            b.Button = Button(b, "Button");
+            b.LevelSlider = Child<Image>(b, "LevelBar");
+            b.CameraSetting = new CameraSetting();
+            b.CameraSetting.Distance = 20;
+            b.CameraSetting.DurationOffset = 0.5f;
+            b.CameraSetting.DurationDistance = 0.5f;
+            b.gameObject.SetActive(false);
+        });
+        GameObject level0 = new GameObject("Smithy_Level0");
+        level0.SetActive(false);
+        GameObject level1 = new GameObject("Smithy_Level1");
+        level1.SetActive(false);
+        hub.Building = Build<Building>("Blacksmith", b =>
+        {
+            b.buildingType = BuildingType.BlackSmith;
+            b.menuData = hub.Data;
+            SetField(b, "buildings", new[] { level0, level1, level1 });
+            b.transform.position = new Vector3(50, 0, 50);
+            SetField(b.gameObject.AddComponent<WorldUIObject>(), "_UIPrefab", buttonPrefab.gameObject);
+        });
+        hub.WorldButton = canvas.GetComponentInChildren<HubMenuButton>();
+        EngineHost.Frame();
+        return hub;
+    }
+
+    static string Model(Building building)
+    {
+        foreach (Transform child in building.transform)
+        {
+            return child.name;
+        }
+        return null;
+    }
+
+    [Fact]
+    public void J4_1_OpenABuildingsShopFromTheTown()
+    {
+        Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Clear();
+        List<string> opened = new List<string>();
+        EventManager.GenericDelegate<string> onOpened = id => opened.Add(id);
+        HubEvents.OnMenuOpened += onOpened;
+        try
+        {
+            Hub hub = HubScene(60);
+            Assert.Equal(hub.Building.transform, hub.WorldButton.Target);
+
+            Click(hub.WorldButton.Button);
+            EngineHost.RunFor(1f);
+
+            Assert.Equal("Shop", hub.Menus.CurrentMenu.Name);
+            HubMenuBase page = hub.Page;
+            Assert.Same(hub.Data, page.MenuData);
+            Assert.Same(hub.Data, hub.PowersPage.MenuData);
+            Assert.True(hub.PowersPage.gameObject.activeInHierarchy);
+            Assert.Equal("1", page.MenuLevelNumber.text);
+            Assert.Contains("Shop", opened);
+            Assert.Contains("Blacksmith", opened);
+            Assert.Contains(Firebase.Analytics.FirebaseAnalytics.LoggedEvents, e => e.Name == "screen_view" && e.Parameters[0].Value == "Shop: BlackSmith");
+
+            // The camera closes in on the building and the town's buttons shrink away.
+            Assert.Equal(hub.Building.transform, hub.Camera.Target);
+            Assert.Equal(20f, Vector3.Distance(hub.Camera.transform.position, hub.Building.transform.position), 2);
+            Assert.Equal(Vector3.zero, hub.WorldButton.transform.localScale);
+            Assert.False(hub.WorldButton.Button.Interactable);
+        }
+        finally
+        {
+            HubEvents.OnMenuOpened -= onOpened;
+        }
+    }
+
+    [Fact]
+    public void J4_2_UpgradeABuildingWithGoodsAndGold()
+    {
+        Account account = Account.Instance;
+        account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Lumber, 15));
+        List<int> upgraded = new List<int>();
+        EventManager.GenericDoubleDelegate<BuildingType, int> onUpgraded = (type, level) => upgraded.Add(level);
+        HubEvents.OnBuildingUpgraded += onUpgraded;
+        try
+        {
+            Hub hub = HubScene(2);
+            Assert.Equal("Smithy_Level0(Clone)", Model(hub.Building));
+            Click(hub.WorldButton.Button);
+            EngineHost.Frame();
+            UIButton torpedo = Rows(hub.PowersPage.Content)[1].BuyButton;
+            Assert.False(torpedo.gameObject.activeSelf);
+
+            // The upgrade page asks for 10 lumber; the player delivers them from the warehouse.
+            Click(hub.Page.UpgradeBtn);
+            HubResourceItem lumber = hub.Upgrade.ResourceHolder.GetComponentInChildren<HubResourceItem>();
+            Assert.Equal("<color=red>0</color>/10", lumber.AmountText.text);
+            Assert.False(hub.Upgrade.UpgradeBtn.Button.Interactable);
+            Click(lumber.Button);
+            hub.Upgrade.TransferGoodsUI.DeliverSlider.value = 1f;
+            Click(hub.Upgrade.TransferGoodsUI.DeliverButton);
+            Assert.Equal(5, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+            Assert.Equal(10f, hub.Data.GetUpgradeItemAmount(ItemType.Lumber));
+            Assert.True(hub.Upgrade.UpgradeBtn.Button.Interactable);
+
+            // The build runs on the clock, shown on the button.
+            Click(hub.Upgrade.UpgradeBtn.Button);
+            Assert.Equal(1, hub.Data.SaveData.LevelBuffer);
+            Assert.Equal(0, hub.Data.GetLevel());
+            Assert.True(hub.Upgrade.SkipBuildTimeBtn.gameObject.activeSelf);
+
+            // The player goes back to the tabs, to the town, and into the shop again while it builds.
+            Click(hub.Page.UpgradeBtn);
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.RunFor(1f);
+            Assert.Equal("Hub", hub.Menus.CurrentMenu.Name);
+            Click(hub.WorldButton.Button);
+            EngineHost.Frame();
+            Assert.True(hub.PowersPage.gameObject.activeInHierarchy);
+            DateTime until = DateTime.Now.AddSeconds(6);
+            while (hub.Data.GetLevel() == 0 && DateTime.Now < until)
+            {
+                EngineHost.RunFor(0.5f);
+                System.Threading.Thread.Sleep(100);
+            }
+
+            Assert.Equal(1, hub.Data.GetLevel());
+            Assert.Equal(new[] { 1 }, upgraded.ToArray());
+            EngineHost.Frame();
+            Assert.Equal("Smithy_Level1(Clone)", Model(hub.Building));
+            Assert.Equal("2", hub.Page.MenuLevelNumber.text);
+            Assert.True(torpedo.gameObject.activeSelf);
+
+            EngineHost.Restart();
+            Hub again = HubScene(2);
+            Assert.Equal(1, again.Data.GetLevel());
+            Assert.Equal("Smithy_Level1(Clone)", Model(again.Building));
+            Assert.Equal(5, Account.Instance.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+        }
+        finally
+        {
+            HubEvents.OnBuildingUpgraded -= onUpgraded;
+        }
+    }
+
+    [Fact]
+    public void J4_3_SkipABuildTimerByWatchingAVideo()
+    {
+        Account.Instance.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Lumber, 10));
+        Build<AdMobHandler>("Ads", a => SetField(a, "shouldPreloadRewardedVideo", true));
+        Hub hub = HubScene(3600);
+        Click(hub.WorldButton.Button);
+        EngineHost.Frame();
+        Click(hub.Page.UpgradeBtn);
+        Click(hub.Upgrade.ResourceHolder.GetComponentInChildren<HubResourceItem>().Button);
+        hub.Upgrade.TransferGoodsUI.DeliverSlider.value = 1f;
+        Click(hub.Upgrade.TransferGoodsUI.DeliverButton);
+        Click(hub.Upgrade.UpgradeBtn.Button);
+        Assert.Equal(0, hub.Data.GetLevel());
+        Assert.Equal(1, hub.Data.SaveData.LevelBuffer);
+
+        // A video closed early grants nothing.
+        Click(hub.Upgrade.SkipBuildTimeBtn);
+        EngineHost.Frames(5);
+        Assert.Equal(0, hub.Data.GetLevel());
+
+        // The next tap finds no video loaded and loads one; the tap after that plays it.
+        Click(hub.Upgrade.SkipBuildTimeBtn);
+        EngineHost.Frames(5);
+        GoogleMobileAds.Api.AdStandIn.CompleteNextVideo = true;
+        Click(hub.Upgrade.SkipBuildTimeBtn);
+        EngineHost.Frames(5);
+        Assert.Equal(1, hub.Data.GetLevel());
+        Assert.False(hub.Upgrade.SkipBuildTimeBtn.gameObject.activeSelf);
+        Assert.Equal("Smithy_Level1(Clone)", Model(hub.Building));
+    }
+
+    #endregion
+
+    #region J4.4 Ammo and special powers
+
+    [Fact]
+    public void J4_4_BuyAmmoAndSpecialPowers()
+    {
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 500;
+        AmmoTab ammoTab = ScriptableObject.CreateInstance<AmmoTab>();
+        AmmoTab.UnlockInfo fire = new AmmoTab.UnlockInfo();
+        fire.Type = ProjectileType.Fireball;
+        fire.Price = 0.8f;
+        ammoTab.Unlocks = new[] { fire };
+        ShopData armory = BuildingData<ShopData>("Armory", BuildingType.BlackSmith, 5, ammoTab);
+
+        Transform content = new GameObject("Content", typeof(RectTransform)).transform;
+        UpgradeListItem prefab = UpgradeRowPrefab();
+        BuyAmmoPage page = Build<BuyAmmoPage>("BuyAmmoPage", p => { p.UpgradeListItem = prefab; p.Content = content; });
+        page.MenuData = armory;
+        EngineHost.Frame();
+
+        // Cannonball is unlimited and not sold: Fireball (0.8 x 100 x 0.5 = 40) and Chain (tier 3).
+        List<UpgradeListItem> rows = Rows(content);
+        Assert.Equal(2, rows.Count);
+        Assert.Equal(40, rows[0].price);
+        Assert.Equal("<size=30><color=red>0</color></size>", rows[0].EffectText.text);
+        Assert.False(rows[1].BuyButton.gameObject.activeSelf);
+        Assert.True(rows[1].LevelRequiredButton.gameObject.activeSelf);
+        // Chain shot needs building level 2, which the shop shows as tier 3.
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("General/Tier") + " 3", rows[1].LevelRequiredButton.Text.text);
+
+        Click(rows[0].BuyButton);
+        Assert.Equal(460, account.HardCurrencyProperty.Property);
+        Assert.Equal(1, account.AmmoAmounts.Property[ProjectileType.Fireball]);
+        Assert.Equal("<size=30>1</size>", rows[0].EffectText.text);
+
+        // Special powers: Repair costs 1 x 100 x 0.5 = 50.
+        SpecialPowersTab powersTab = ScriptableObject.CreateInstance<SpecialPowersTab>();
+        powersTab.Unlocks = new SpecialPowersTab.UnlockInfo[0];
+        ShopData tavern = BuildingData<ShopData>("Powers", BuildingType.Tavern, 5, powersTab);
+        Transform powersContent = new GameObject("PowersContent", typeof(RectTransform)).transform;
+        BuySpecialPowersPage powers = Build<BuySpecialPowersPage>("BuySpecialPowersPage", p => { p.UpgradeListItem = prefab; p.Content = powersContent; });
+        powers.MenuData = tavern;
+        UpgradeListItem repair = Rows(powersContent)[0];
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("General/Tier") + " 2", Rows(powersContent)[1].LevelRequiredButton.Text.text);
+        Click(repair.BuyButton);
+        Assert.Equal(410, account.HardCurrencyProperty.Property);
+        Assert.Equal(1, account.SpecialPowerAmounts.Property[SpecialType.Repair]);
+
+        // The hud's own buy button for a special power.
+        PurchaseSpecialPower hudButton = Build<PurchaseSpecialPower>("BuyAirstrike", b =>
+        {
+            b.gameObject.AddComponent<UIButton>();
+            b.SpecialType = SpecialType.Airstrike;
+            b.Price = 100;
+            b.currencyType = CurrencyType.HardCurrency;
+        });
+        Click(hudButton.GetComponent<UIButton>());
+        Assert.Equal(310, account.HardCurrencyProperty.Property);
+        Assert.Equal(1, account.SpecialPowerAmounts.Property[SpecialType.Airstrike]);
+
+        // Bought stock outlives a restart of the game.
+        EngineHost.Restart();
+        Assert.Equal(310, Account.Instance.HardCurrencyProperty.Property);
+        Assert.Equal(1, Account.Instance.AmmoAmounts.Property[ProjectileType.Fireball]);
+        Assert.Equal(1, Account.Instance.SpecialPowerAmounts.Property[SpecialType.Repair]);
+    }
+
+    [Fact]
+    public void BuyingAmmoWithTooLittleGoldOpensTheGoldShop()
+    {
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 30;
+        MenuManager menus = HubMenus();
+        AmmoTab ammoTab = ScriptableObject.CreateInstance<AmmoTab>();
+        ammoTab.Unlocks = new AmmoTab.UnlockInfo[0];
+        ShopData armory = BuildingData<ShopData>("Armory", BuildingType.BlackSmith, 5, ammoTab);
+        Transform content = new GameObject("Content", typeof(RectTransform)).transform;
+        BuyAmmoPage page = Build<BuyAmmoPage>("BuyAmmoPage", p => { p.UpgradeListItem = UpgradeRowPrefab(); p.Content = content; });
+        page.MenuData = armory;
+        EngineHost.Frame();
+
+        Click(Rows(content)[0].BuyButton);
+
+        Assert.Equal(30, account.HardCurrencyProperty.Property);
+        Assert.Equal(0, account.AmmoAmounts.Property[ProjectileType.Fireball]);
+        Assert.Equal("IAP", menus.CurrentMenu.Name);
+    }
+
+    #endregion
+
+    #region J4.5 Gun upgrades
+
+    static GunUpgradePage GunPage(out Transform content)
+    {
+        Transform rows = new GameObject("Content", typeof(RectTransform)).transform;
+        UpgradeListItem prefab = UpgradeRowPrefab();
+        GunUpgradePage page = Build<GunUpgradePage>("GunUpgradePage", p => { p.UpgradeListItem = prefab; p.Content = rows; });
+        page.MenuData = BuildingData<ShopData>("Blacksmith", BuildingType.BlackSmith, 5);
+        content = rows;
+        return page;
+    }
+
+    [Fact]
+    public void J4_5_BuyAndPickAGunUpgrade()
+    {
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 500;
+        Transform content;
+        GunUpgradePage page = GunPage(out content);
+        List<UpgradeListItem> rows = Rows(content);
+
+        // Standard cannons are free, iron cannons cost 0.3 x 1000, golden ones wait for a treasure.
+        Assert.True(rows[0].SelectButton.gameObject.activeSelf);
+        Assert.True(rows[1].BuyButton.gameObject.activeSelf);
+        Assert.Equal("300", rows[1].BuyButton.Text.text);
+        Assert.False(rows[2].gameObject.activeSelf);
+
+        Click(rows[1].BuyButton);
+        Assert.Equal(200, account.HardCurrencyProperty.Property);
+        Assert.True(rows[1].SelectButton.gameObject.activeSelf);
+
+        Click(rows[1].SelectButton);
+        Assert.Equal("IronCannons", account.CurrentGunUpgradeId.Property);
+        Assert.True(rows[1].Select);
+
+        EngineHost.Restart();
+        Assert.Equal("IronCannons", Account.Instance.CurrentGunUpgradeId.Property);
+        Assert.Equal(200, Account.Instance.HardCurrencyProperty.Property);
+        GunPage(out content);
+        Assert.True(Rows(content)[1].Select);
+    }
+
+    [Fact]
+    public void GunUpgradesWaitForTreasureAndTierAndGold()
+    {
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 100;
+        MenuManager menus = HubMenus();
+        account.CollectedTreasures.Property.Add(TreasureID.Treasure_1);
+        Transform content;
+        GunPage(out content);
+        List<UpgradeListItem> rows = Rows(content);
+
+        // Golden cannons show once their treasure is found, and need tier 3.
+        Assert.True(rows[2].gameObject.activeSelf);
+        Assert.True(rows[2].LevelRequiredButton.gameObject.activeSelf);
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("General/Tier") + " 3", rows[2].LevelRequiredButton.Text.text);
+
+        // 300 asked, 100 held.
+        Click(rows[1].BuyButton);
+        Assert.Equal(100, account.HardCurrencyProperty.Property);
+        Assert.True(rows[1].BuyButton.gameObject.activeSelf);
+        Assert.Equal("IAP", menus.CurrentMenu.Name);
+    }
+
+    #endregion
+
+    #region J4.8 / J4.9 Market
+
+    // The market page with its tier rows, the current-item picker and the hold/warehouse toggle.
+    static T MarketPage<T>(ShopData market) where T : MarketBuyPage
+    {
+        MarketResourceItem product = Build<MarketResourceItem>("Product", p =>
+        {
+            p.Button = Button(p, "Button");
+            p.Price = Child<Text>(p, "Price");
+            p.gameObject.SetActive(false);
+        });
+        MarketTier tier = Build<MarketTier>("Tier", t =>
+        {
+            t.TierText = Child<Text>(t, "TierText");
+            t.Content = Child<RectTransform>(t, "Products");
+            t.MarketProductPrefab = product;
+            t.gameObject.SetActive(false);
+        });
+        MarketCurrentItem current = Build<MarketCurrentItem>("CurrentItem", c =>
+        {
+            c.AmountText = Child<Text>(c, "Amount");
+            c.OwendText = Child<Text>(c, "Owned");
+            c.AddButton = Button(c, "Add");
+            c.SubtractButton = Button(c, "Subtract");
+            c.AddAll = Button(c, "AddAll");
+            c.RemoveAll = Button(c, "RemoveAll");
+        });
+        UIToggleGroup toggle = Build<UIToggleGroup>("Inventories", g =>
+        {
+            g.UIButtons = new[] { Button(g, "Warehouse"), Button(g, "Hold") };
+        });
+        T page = Build<T>("MarketPage", p =>
+        {
+            p.MarketTierPrefab = tier;
+            p.Content = new GameObject("Tiers", typeof(RectTransform)).transform;
+            p.MarketCurrentItem = current;
+            p.ToggleGroup = toggle;
+            p.BuyButton = Button(p, "Buy");
+            p.ShipHold = Child<Text>(p, "Hold");
+        });
+        page.MenuData = market;
+        EngineHost.Frame();
+        return page;
+    }
+
+    static ShopData Market(float lumberMultiplier)
+    {
+        MarketBuyTab buy = ScriptableObject.CreateInstance<MarketBuyTab>();
+        MarketBuyTab.MarketItem lumber = new MarketBuyTab.MarketItem();
+        lumber.ItemType = ItemType.Lumber;
+        lumber.Multiplier = lumberMultiplier;
+        buy.ItemMultipliere = new[] { lumber };
+        MarketSellTab sell = ScriptableObject.CreateInstance<MarketSellTab>();
+        MarketBuyTab.MarketItem lumberSold = new MarketBuyTab.MarketItem();
+        lumberSold.ItemType = ItemType.Lumber;
+        lumberSold.Multiplier = 0.5f;
+        sell.ItemMultipliere = new[] { lumberSold };
+        return BuildingData<ShopData>("Market", BuildingType.Market, 5, buy, sell);
+    }
+
+    static void Press(UIButton button)
+    {
+        button.OnPointerDown(null);
+        button.OnPointerUp(null);
+    }
+
+    [Fact]
+    public void J4_8_BuyGoodsAtTheMarket()
+    {
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 1000;
+        HubMenus();
+        MarketBuyPage page = MarketPage<MarketBuyPage>(Market(1.2f));
+
+        // Lumber (tier 1, 10 gold x 1.2) is picked first; the warehouse holds 50 of it.
+        page.MarketCurrentItem.AddAll.OnPointerClick(null);
+        Assert.Equal("600", page.BuyButton.Text.text);
+        Assert.True(page.BuyButton.Interactable);
+
+        Click(page.BuyButton);
+        Assert.Equal(400, account.HardCurrencyProperty.Property);
+        Assert.Equal(50, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+        Assert.Equal("0", page.BuyButton.Text.text);
+
+        // Into the ship's hold: 3 lumber for 36.
+        Click(page.ToggleGroup.UIButtons[1]);
+        Press(page.MarketCurrentItem.AddButton);
+        Press(page.MarketCurrentItem.AddButton);
+        Press(page.MarketCurrentItem.AddButton);
+        Click(page.BuyButton);
+        Assert.Equal(364, account.HardCurrencyProperty.Property);
+        Assert.Equal(3, account.GetItemCount(InventoryType.ShipInventory, ItemType.Lumber));
+
+        EngineHost.Restart();
+        Assert.Equal(364, Account.Instance.HardCurrencyProperty.Property);
+        Assert.Equal(50, Account.Instance.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+        Assert.Equal(3, Account.Instance.GetItemCount(InventoryType.ShipInventory, ItemType.Lumber));
+    }
+
+    [Fact]
+    public void MarketBasketStopsAtTheRoomLeftAndNeedsTheGold()
+    {
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 500;
+        MenuManager menus = HubMenus();
+        MarketBuyPage page = MarketPage<MarketBuyPage>(Market(1.2f));
+
+        // A press past the warehouse's room adds nothing to the basket.
+        page.MarketCurrentItem.AddAll.OnPointerClick(null);
+        Press(page.MarketCurrentItem.AddButton);
+        Assert.Equal(50, page.MarketCurrentItem.Amount);
+        Assert.Equal("600", page.BuyButton.Text.text);
+
+        // 600 gold asked, 500 held: nothing bought, the gold shop opens, the basket stays.
+        Click(page.BuyButton);
+        Assert.Equal(500, account.HardCurrencyProperty.Property);
+        Assert.Equal(0, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+        Assert.Equal("IAP", menus.CurrentMenu.Name);
+        Assert.Equal("600", page.BuyButton.Text.text);
+    }
+
+    [Fact]
+    public void J4_9_SellGoodsAtTheMarket()
+    {
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 100;
+        account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Lumber, 20));
+        HubMenus();
+        MarketSellPage page = MarketPage<MarketSellPage>(Market(1.2f));
+
+        // 4 lumber sold at 10 x 0.5 = 5 each.
+        for (int i = 0; i < 4; i++)
+        {
+            Press(page.MarketCurrentItem.AddButton);
+        }
+        Assert.Equal("20", page.BuyButton.Text.text);
+        Click(page.BuyButton);
+
+        Assert.Equal(120, account.HardCurrencyProperty.Property);
+        Assert.Equal(16, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+        Assert.Equal("0", page.BuyButton.Text.text);
+
+        EngineHost.Restart();
+        Assert.Equal(120, Account.Instance.HardCurrencyProperty.Property);
+        Assert.Equal(16, Account.Instance.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+    }
+
+    #endregion
+
+    #region J4.10 Repair
+
+    [Fact]
+    public void J4_10_RepairTheShip()
+    {
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 1000;
+        PlayerData.SetHealthModifier(0.75f);
+
+        ShipHealthUI ui = Build<ShipHealthUI>("ShipHealth", h =>
+        {
+            SetField(h, "shipHealthBar", Child<Image>(h, "Bar"));
+            SetField(h, "repairShipButton", Button(h, "Repair"));
+            SetField(h, "shipRepairCostText", Child<Text>(h, "Cost"));
+            SetField(h, "GoldLocation", h.transform);
+            SetField(h, "canvasGroup", h.gameObject.AddComponent<CanvasGroup>());
+        });
+        Text cost = GetField<Text>(ui, "shipRepairCostText");
+        UIButton repair = GetField<UIButton>(ui, "repairShipButton");
+
+        // 20 % of 1000 gold is 200 (under the hull cap), a quarter of it missing: 50.
+        Assert.Equal("50", cost.text);
+        Assert.True(repair.Interactable);
+
+        Click(repair);
+        Assert.Equal(950, account.HardCurrencyProperty.Property);
+        Assert.Equal(1f, PlayerData.GetHealthModifier());
+        Assert.Equal("0", cost.text);
+        Assert.False(repair.Interactable);
+
+        EngineHost.Restart();
+        Assert.Equal(950, Account.Instance.HardCurrencyProperty.Property);
+        Assert.Equal(1f, PlayerData.GetHealthModifier());
+    }
+
+    #endregion
+
+    static void SetField(object target, string name, object value)
+    {
+        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+    }
+
+    static T GetField<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+    }
+}
