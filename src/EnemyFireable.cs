@@ -126,7 +126,8 @@ public class EnemyFireable : Fireable
 
         if(target != null)
         {
-            OnFireCommand(target.position);
+            // Hard and Veteran (the difficulties that keep the player) lead the player's ship.
+            OnFireCommand(player != null && target == player.transform ? GetProjectedPosition(difficulty) : target.position);
         }
     }
 

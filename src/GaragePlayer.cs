@@ -26,15 +26,7 @@ public class GaragePlayer : CharacterShip
     /// </summary>
     public PlayerShipData PlayerShipData
     {
-        get
-        {
-            PlayerShipData data = Data as PlayerShipData;
-            if (data == null && !string.IsNullOrEmpty(ShipID))
-            {
-                data = Singleton<Database>.Instance.GetShipData(ShipID);
-            }
-            return data;
-        }
+        get { return Data as PlayerShipData; }
     }
 
     /// <summary>
@@ -87,7 +79,7 @@ public class GaragePlayer : CharacterShip
         }
         if (ShipSaveStats == null)
         {
-            Load();
+            TakeSaveRecord(PlayerShipData);
         }
     }
 
@@ -96,12 +88,25 @@ public class GaragePlayer : CharacterShip
     /// </summary>
     protected override void InitializeShip(ShipObject obj)
     {
-        PlayerShipData data = Singleton<Database>.Instance.GetShipData(ShipID);
-        if (data != null)
+        TakeSaveRecord(Singleton<Database>.Instance.GetShipData(ShipID));
+        base.InitializeShip(obj);
+    }
+
+    /// <summary>
+    /// The ship in use shares the account's record (so unsaved changes such as the crew aboard
+    /// carry over); any other ship reads its own.
+    /// </summary>
+    private void TakeSaveRecord(PlayerShipData data)
+    {
+        Account account = Singleton<Account>.Instance;
+        if (account.CurrentShipId.Property == ShipID)
+        {
+            ShipSaveStats = account.CurrentShipSaveData;
+        }
+        else if (data != null)
         {
             ShipSaveStats = data.GetShipStats();
         }
-        base.InitializeShip(obj);
     }
 
     /// <summary>

@@ -6,6 +6,7 @@ public class InstantKillTrigger : MonoBehaviour
 
     private void Start()
     {
+        damage = float.MaxValue;
     }
 
     private void OnTriggerEnter(Collider col)

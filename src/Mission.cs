@@ -183,10 +183,10 @@ public class Mission : MonoBehaviour {
     /// </summary>
     private void StartCurrentObjective() {
         // The global objective is passed by ref because objectives read its conditions and may
-        // begin them.
-        Objectives[CurrentObjectiveIndex].Begin(ref globalObjective);
+        // begin them. The handlers come first: an objective can complete inside Begin.
         Objectives[CurrentObjectiveIndex].ObjectiveSuccess += OnObjectiveSuccess;
         Objectives[CurrentObjectiveIndex].ObjectiveFail += OnObjectiveFail;
+        Objectives[CurrentObjectiveIndex].Begin(ref globalObjective);
     }
 
     /// <summary>

@@ -103,10 +103,11 @@ public class MissionObjective {
                 // no data entries UpdateObjective does nothing.
                 active = true;
 
-                // The success is raised only after the handlers are attached, so the objective
-                // completes at once and the remaining conditions never begin.
+                // A global condition met earlier completes the objective at once; the remaining
+                // conditions never begin.
                 if (isAlreadyComplete) {
                     objectiveConditions[i].ConditionSuccess();
+                    break;
                 }
             }
         }

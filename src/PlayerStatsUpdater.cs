@@ -67,9 +67,10 @@ internal class PlayerStatsUpdater : MonoBehaviour
     }
 
     /// <summary>
-    /// Adds the whole seconds since the application started; 125.8 seconds adds 125.
+    /// Adds the whole seconds played since the last time recorded; 125.8 seconds adds 125.
     /// </summary>
-    private void OnApplicationQuit()                => PlayerStatsManager.Instance.IncrementStat(Game_Time, (long)Time.unscaledTime);
+    private long recordedTime;
+    private void OnApplicationQuit()                { PlayerStatsManager.Instance.IncrementStat(Game_Time, (long)Time.unscaledTime - recordedTime); recordedTime = (long)Time.unscaledTime; }
     private void OnBoardingComplete(bool success)   { PlayerStatsManager.Instance.IncrementStat(success ? Boarding_Success : Boarding_Failed, 1L); SocialStatsManager.Instance.IncrementCollection(success ? Boarding_Success : Boarding_Failed, 1); }
     private void OnMissionFail()                    { PlayerStatsManager.Instance.IncrementStat(Mission_Failed, 1L); }
     private void OnMissionComplete()                { PlayerStatsManager.Instance.IncrementStat(Mission_Complete, 1L); SocialStatsManager.Instance.IncrementCollection(Mission_Complete, 1); }

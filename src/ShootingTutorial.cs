@@ -71,9 +71,7 @@ public class ShootingTutorial : UIPageSequence
 
         if (r <= 0)
         {
-            // Repair is only given a free charge when torpedo was also empty.
-            if(torpedoWasEmpty)
-                Singleton<Account>.Instance.SpecialPowerAmounts.Property[SpecialType.Repair] = 1;
+            Singleton<Account>.Instance.SpecialPowerAmounts.Property[SpecialType.Repair] = 1;
             RepairWasEmtpy = true;
         }
         else

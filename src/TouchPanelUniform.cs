@@ -61,7 +61,7 @@ public class TouchPanelUniform : MonoBehaviour, IDragHandler
         force.x *= Drag;
         force.y *= Drag;
 
-        if (force.x != prevDrag.x && force.y != prevDrag.y)
+        if (force != prevDrag)
         {
             prevDrag = force;
 

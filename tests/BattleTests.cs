@@ -11,11 +11,6 @@ using Xunit;
 
 public class BattleTests : GameTest
 {
-    public BattleTests()
-    {
-        Application.logMessageReceived += (t, st, ty) => { if (ty == LogType.Exception) Console.Error.WriteLine("DBG " + st); };
-    }
-
     public override void Dispose()
     {
         PlayerData.CurrentEnemy = null;
@@ -25,6 +20,7 @@ public class BattleTests : GameTest
     // ---- scene-building helpers ----
 
     private GameObject assets;
+    private bool shipArtBuilt;
 
     /// <summary>
     /// A prefab: an object kept under an inactive holder, so it never wakes; its clones do.
@@ -55,6 +51,11 @@ public class BattleTests : GameTest
     private void BuildShipArt()
     {
         Database db = Database.Instance;
+        if (shipArtBuilt)
+        {
+            return;
+        }
+        shipArtBuilt = true;
         foreach (string gun in new[] { "US_A1", "US_A2", "US_D" })
         {
             GameObject g = Prefab(gun);
@@ -143,6 +144,7 @@ public class BattleTests : GameTest
         go.transform.position = at;
         go.AddComponent<Rigidbody>();
         go.AddComponent<EnemyHealth>().StartHealth = health;
+        go.AddComponent<ShipDeath>().SinkSpeed = 20f;
         Enemy e = go.AddComponent<Enemy>();
         e.ShipType = ShipType.Erie;
         go.SetActive(true);
@@ -550,5 +552,435 @@ public class BattleTests : GameTest
         powers.Specials[1].Button.OnPointerClick(null);
         Assert.Equal(0, Account.Instance.SpecialPowerAmounts.Property[SpecialType.Torpedo]);
         Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<Projectile>().Count(p => p.Type == ProjectileType.Torpedo));
+    }
+
+    // ---- J7.7 ----
+
+    private static float GunYaw(Enemy enemy)
+    {
+        return enemy.GetComponents<EnemyFireable>().First(f => f.SlotType == SlotType.US_A1).Guns[0].transform.eulerAngles.y;
+    }
+
+    private static void PlayerEntersRange(Enemy enemy, Player player)
+    {
+        // The engine's trigger message: the player's hull enters the gun slot's detection sphere.
+        EnemyDetection detection = enemy.GetComponentsInChildren<EnemyDetection>().First(d => d.name == "PlayerDetectionUS_A1");
+        detection.OnTriggerEnter(player.GetComponentInChildren<BoxCollider>());
+    }
+
+    [Fact]
+    public void J7_7_EnemiesShootBack()
+    {
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
+        BuildShells();
+        Player player = SpawnPlayer(Vector3.zero);
+        Enemy enemy = SpawnEnemy(new Vector3(100f, 0f, 100f));
+        PlayerHealth health = player.GetComponent<PlayerHealth>();
+        float full = health.CurrentHealth;
+
+        PlayerEntersRange(enemy, player);
+        EngineHost.RunFor(5f);
+        Assert.Equal(0, UnityEngine.Object.FindObjectsOfType<Projectile>().Length);
+
+        // After the first 5.5 s the guns turn on the player and fire shells on the enemy-fire layer, which hit.
+        EngineHost.RunFor(5f);
+        Assert.InRange(GunYaw(enemy), 224f, 226f);
+        Assert.True(health.CurrentHealth < full);
+    }
+
+    [Fact]
+    public void J7_7_VeteranGunnersLeadAMovingShip()
+    {
+        LoadInScenes.Instance.Difficulty = (int)DifficultyType.Veteran;
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
+        BuildShells();
+        BuildShipArt();
+        Enemy enemy = SpawnEnemy(new Vector3(100f, 0f, 100f));
+        Player player = SpawnPlayer(Vector3.zero);
+        InputManager input;
+        GameObject touch;
+        input = BuildControls(out touch);
+        input.Sail1Toggle(true);
+        input.Sail2Toggle(true);
+        EngineHost.RunFor(2f);
+
+        PlayerEntersRange(enemy, player);
+        EngineHost.RunFor(6f);
+        // The ship sails north (+z): the guns aim ahead of it, not at it.
+        float bearing = Quaternion.LookRotation(player.transform.position - enemy.transform.position).eulerAngles.y;
+        Assert.True(Mathf.DeltaAngle(bearing, GunYaw(enemy)) > 1f);
+    }
+
+    // ---- J7.8 ----
+
+    [Fact]
+    public void J7_8_ShipsTakeDamageDieAndSink()
+    {
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
+        GameObject gm = Inactive("GameManager");
+        gm.AddComponent<GameManager>().EnemyDestroyedEffect = Prefab("Explosion");
+        gm.SetActive(true);
+        Player player = SpawnPlayer(Vector3.zero);
+        Enemy enemy = SpawnEnemy(new Vector3(50f, 0f, 80f));
+        List<Transform> killed = new List<Transform>();
+        EventManager.GenericDelegate<Transform> onKilled = t => killed.Add(t);
+        EventManager.OnEnemyKilled += onKilled;
+        try
+        {
+            enemy.Health.Damage(60f);
+            Assert.True(enemy.Health.IsAlive());
+            Assert.Empty(killed);
+
+            enemy.Health.Damage(60f);
+            Assert.Equal(new[] { enemy.transform }, killed);
+            Assert.False(enemy.enabled);
+            Assert.All(enemy.GetComponents<Fireable>(), f => Assert.False(f.enabled));
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name.StartsWith("Explosion") && t.position == enemy.transform.position);
+
+            // The hull rolls over and goes down, and the wreck is removed.
+            EngineHost.Frames(10, 0.1f);
+            Assert.True(enemy.transform.position.y < 0f);
+            EngineHost.Frames(600, 0.1f);
+            Assert.True(enemy == null);
+
+            // A rock that kills outright: the engine's trigger message when a ship runs into it.
+            Enemy other = SpawnEnemy(new Vector3(-50f, 0f, 80f));
+            GameObject rock = new GameObject("Rocks");
+            rock.AddComponent<InstantKillTrigger>();
+            EngineHost.Frame();
+            rock.SendMessage("OnTriggerEnter", other.GetComponentInChildren<BoxCollider>());
+            Assert.False(other.Health.IsAlive());
+            Assert.Equal(2, killed.Count);
+        }
+        finally
+        {
+            EventManager.OnEnemyKilled -= onKilled;
+        }
+    }
+
+    // ---- J7.9 ----
+
+    private Boarding BuildBoardingPanel()
+    {
+        GameObject go = Inactive("Boarding");
+        go.AddComponent<CanvasGroup>();
+        Boarding boarding = go.AddComponent<Boarding>();
+        boarding.Window = new GameObject("Window", typeof(RectTransform)).GetComponent<RectTransform>();
+        boarding.Window.SetParent(go.transform, false);
+        boarding.EndScreen = new GameObject("EndScreen", typeof(RectTransform)).GetComponent<RectTransform>();
+        boarding.EndScreen.SetParent(go.transform, false);
+        boarding.EndScreen.gameObject.SetActive(false);
+        boarding.StatWindows = new Boarding.Stats[2];
+        for (int i = 0; i < 2; i++)
+        {
+            boarding.StatWindows[i] = new Boarding.Stats();
+            boarding.StatWindows[i].Frame = new GameObject("Frame" + i, typeof(RectTransform)).GetComponent<RectTransform>();
+            boarding.StatWindows[i].Frame.SetParent(boarding.Window, false);
+            boarding.StatWindows[i].Crew = Child("Crew", boarding.StatWindows[i].Frame).AddComponent<Text>();
+        }
+        boarding.SendToDockButton = Button("SendToDock", boarding.EndScreen);
+        go.SetActive(true);
+        return boarding;
+    }
+
+    [Fact]
+    public void J7_9_BoardAnEnemyShip()
+    {
+        GameObject gm = Inactive("GameManager");
+        GameManager manager = gm.AddComponent<GameManager>();
+        gm.SetActive(true);
+        Boarding boarding = BuildBoardingPanel();
+        Player player = SpawnPlayer(Vector3.zero);
+        Enemy enemy = SpawnEnemy(new Vector3(0f, 0f, 30f));
+        EngineHost.Frame();
+        Assert.False(boarding.Window.gameObject.activeSelf);
+        int completed = 0;
+        MissionEvents.Event onComplete = () => completed++;
+        MissionEvents.OnMissionComplete += onComplete;
+        try
+        {
+            // Grapeshot has thinned the enemy crew; alongside, the boarding window opens with both crews.
+            enemy.Health.TakeDamage(45f, ProjectileType.Scatter);
+            EventManager.BoardingTriggered(true, enemy.Health);
+            Assert.True(boarding.Window.gameObject.activeSelf);
+            PlayerHealth crew = player.GetComponent<PlayerHealth>();
+            Assert.Equal("Crew <color=green>" + crew.CurrentCrew + "</color>/" + crew.StartCrew, boarding.StatWindows[0].Crew.text);
+            Assert.Equal("Crew <color=red>" + enemy.Health.CurrentCrew + "</color>/" + enemy.Health.StartCrew, boarding.StatWindows[1].Crew.text);
+
+            // The crews fight it out; the larger crew wins and the enemy strikes its colours.
+            float enemyCrew = enemy.Health.CurrentCrew;
+            boarding.InitiateCombat();
+            EngineHost.RunFor(10f);
+            Assert.True(enemy.Health.CurrentCrew < enemyCrew);
+            Assert.True(EventManager.IsBoardingComplete());
+            Assert.True(boarding.EndScreen.gameObject.activeSelf);
+
+            // Sending the prize to the dock ends the mission.
+            boarding.SendToDock();
+            EngineHost.Frame();
+            Assert.True(enemy == null);
+            Assert.Equal(1, completed);
+            Assert.False(boarding.EndScreen.gameObject.activeSelf);
+        }
+        finally
+        {
+            MissionEvents.OnMissionComplete -= onComplete;
+        }
+    }
+
+    // ---- J7.10 ----
+
+    [Fact]
+    public void J7_10_LootTheBeatenShip()
+    {
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(10);
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
+        GameObject pile = Prefab("LootPile");
+        pile.AddComponent<SphereCollider>().isTrigger = true;
+        pile.AddComponent<TriggerObject>();
+        GameObject gm = Inactive("GameManager");
+        GameManager manager = gm.AddComponent<GameManager>();
+        manager.EnemyDestroyedEffect = Prefab("Explosion");
+        manager.LootPilePrefab = pile;
+        gm.SetActive(true);
+
+        GameObject lootMenu = Inactive("LootMenu");
+        Looting looting = lootMenu.AddComponent<Looting>();
+        looting.Window = Child("Window", lootMenu.transform);
+        looting.Window.SetActive(false);
+        GameObject shipSide = Child("ShipInventory", looting.Window.transform);
+        shipSide.AddComponent<ScrollRect>();
+        looting.ShipInventory = shipSide.AddComponent<ShipInventory>();
+        GameObject enemySide = Child("EnemyInventory", looting.Window.transform);
+        enemySide.AddComponent<ScrollRect>();
+        looting.EnemyInventory = enemySide.AddComponent<ShipInventory>();
+        looting.OpenTreasureMenu = "TreasureChest";
+        lootMenu.SetActive(true);
+
+        GameObject menus = Inactive("Menus");
+        WelbeVel.UI.MenuManager menuManager = menus.AddComponent<WelbeVel.UI.MenuManager>();
+        WelbeVel.UI.MenuInfo chest = new WelbeVel.UI.MenuInfo();
+        chest.Name = "TreasureChest";
+        chest.MenuRect = new GameObject("TreasureChest", typeof(RectTransform)).GetComponent<RectTransform>();
+        chest.MenuRect.SetParent(menus.transform, false);
+        menuManager.Menus = new[] { chest };
+        menus.SetActive(true);
+
+        GameObject touch;
+        InputManager input = BuildControls(out touch);
+        Player player = SpawnPlayer(Vector3.zero);
+        Enemy enemy = SpawnEnemy(new Vector3(0f, 0f, 60f));
+        Vector3 wreck = enemy.transform.position;
+
+        // The last enemy sinks: a loot pile floats where it went down.
+        enemy.Health.Damage(1000f);
+        TriggerObject floating = UnityEngine.Object.FindObjectsOfType<TriggerObject>().Single();
+        Assert.Equal(wreck, floating.transform.position);
+
+        // The player sails into it (the engine's trigger message) and the loot button shows.
+        floating.SendMessage("OnTriggerEnter", player.GetComponentInChildren<BoxCollider>());
+        Assert.True(input.LootButton.gameObject.activeSelf);
+
+        // Tapping it rolls for a treasure chest (1 in 3 for this ship, sure on the third try): here the chest comes up.
+        SecurePlayerPrefs.SetInt("ChestCounter", 2);
+        input.LootButton.OnPointerClick(null);
+        Assert.Equal("TreasureChest", menuManager.CurrentMenu.Name);
+        Assert.Equal(0, SecurePlayerPrefs.GetInt("ChestCounter", 1));
+        Assert.False(looting.Window.activeSelf);
+
+        // The mission ends with the cargo still aboard the wreck: it is dropped as a pile to recover on the sea map.
+        int piles = Account.Instance.DeathInventoryPileCount;
+        MissionEvents.MissionComplete();
+        Assert.Equal(piles + 1, Account.Instance.DeathInventoryPileCount);
+    }
+
+    // ---- J7.11 ----
+
+    private static void SetField(object target, string name, object value)
+    {
+        System.Reflection.FieldInfo f = null;
+        for (Type t = target.GetType(); f == null && t != null; t = t.BaseType)
+        {
+            f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+        }
+        f.SetValue(target, value);
+    }
+
+    private static ObjectiveConditionData Condition(ConditionType type)
+    {
+        ObjectiveConditionData data = new ObjectiveConditionData();
+        data.ConditionType = type;
+        return data;
+    }
+
+    private static MissionObjective Objective(string text, params ObjectiveConditionData[] conditions)
+    {
+        MissionObjective o = new MissionObjective();
+        o.ObjectiveDescription = text;
+        o.ObjectiveConditionData = new List<ObjectiveConditionData>(conditions);
+        return o;
+    }
+
+    /// <summary>
+    /// A mission as its scene holds it: Inspector lists of objectives and of global conditions.
+    /// </summary>
+    private static Mission BuildMission(List<ObjectiveConditionData> globals, params MissionObjective[] objectives)
+    {
+        GameObject go = Inactive("Mission");
+        Mission mission = go.AddComponent<Mission>();
+        SetField(mission, "Objectives", new List<MissionObjective>(objectives));
+        SetField(mission, "GlobalConditions", globals);
+        go.SetActive(true);
+        return mission;
+    }
+
+    private static void Reach(Transform destination, Player player)
+    {
+        destination.SendMessage("OnTriggerEnter", player.GetComponentInChildren<BoxCollider>());
+    }
+
+    [Fact]
+    public void J7_11_PlayAMissionWithObjectivesInOrder()
+    {
+        Player player = SpawnPlayer(Vector3.zero);
+        Transform bay = new GameObject("Bay").transform;
+        Transform cape = new GameObject("Cape").transform;
+        bay.gameObject.SetActive(false);
+        cape.gameObject.SetActive(false);
+        ObjectiveConditionData atBay = Condition(ConditionType.ReachDestination);
+        atBay.Destination = bay;
+        ObjectiveConditionData atCape = Condition(ConditionType.ReachDestination);
+        atCape.Destination = cape;
+        ObjectiveConditionData globalBay = Condition(ConditionType.SubscribeToGlobal);
+        globalBay.GlobalIndex = 0;
+        ObjectiveConditionData globalBayAgain = Condition(ConditionType.SubscribeToGlobal);
+        globalBayAgain.GlobalIndex = 0;
+
+        int objectivesDone = 0, missionsDone = 0;
+        MissionEvents.Event onObjective = () => objectivesDone++;
+        EventManager.Event onMission = () => missionsDone++;
+        MissionEvents.OnObjectiveComplete += onObjective;
+        EventManager.OnPreMissionComplete += onMission;
+        try
+        {
+            // Sail to the cape, then to the bay (a condition the whole mission shares), then "hold the bay",
+            // which is met already and completes at once.
+            Mission mission = BuildMission(new List<ObjectiveConditionData> { atBay },
+                Objective("Reach the cape", atCape), Objective("Reach the bay", globalBay), Objective("Hold the bay", globalBayAgain));
+            EngineHost.Frame();
+            Assert.True(mission.IsActive);
+            Assert.True(cape.gameObject.activeSelf);
+            Assert.False(bay.gameObject.activeSelf);
+
+            Reach(bay, player);
+            Assert.Equal(0, mission.CurrentObjectiveIndex);
+
+            Reach(cape, player);
+            EngineHost.Frame();
+            Assert.Equal(1, mission.CurrentObjectiveIndex);
+            Assert.True(bay.gameObject.activeSelf);
+
+            Reach(bay, player);
+            EngineHost.Frame();
+            Assert.Equal(2, objectivesDone);
+            Assert.Equal(1, missionsDone);
+            Assert.False(mission.IsActive);
+        }
+        finally
+        {
+            MissionEvents.OnObjectiveComplete -= onObjective;
+            EventManager.OnPreMissionComplete -= onMission;
+        }
+    }
+
+    [Fact]
+    public void J7_11_TimeRunsOutAndTheMissionFails()
+    {
+        ObjectiveConditionData clock = Condition(ConditionType.TimeLimit);
+        clock.TimeLimit = 3f;
+        int failed = 0;
+        MissionEvents.Event onFail = () => failed++;
+        MissionEvents.OnMissionFail += onFail;
+        try
+        {
+            Mission mission = BuildMission(new List<ObjectiveConditionData>(), Objective("Escape", clock));
+            EngineHost.RunFor(2f);
+            Assert.Equal(0, failed);
+            EngineHost.RunFor(2f);
+            Assert.Equal(1, failed);
+            Assert.False(mission.IsActive);
+        }
+        finally
+        {
+            MissionEvents.OnMissionFail -= onFail;
+        }
+    }
+
+    // ---- J7.12 ----
+
+    [Fact]
+    public void J7_12_FightARandomEncounter()
+    {
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(10);
+        BuildShipArt();
+        GameObject wanderer = Prefab("Wanderer");
+        wanderer.AddComponent<Rigidbody>();
+        wanderer.AddComponent<EnemyHealth>();
+        wanderer.AddComponent<ShipDeath>();
+        wanderer.AddComponent<Enemy>();
+        Database.Instance.GetEnemy("Wanderer").Prefab = wanderer;
+
+        // Two linked sea nodes.
+        GameObject net = Inactive("Nodes");
+        NodeNetwork network = net.AddComponent<NodeNetwork>();
+        Transform a = Child("A", net.transform).transform;
+        Transform b = Child("B", net.transform).transform;
+        a.position = new Vector3(0f, 0f, 0f);
+        b.position = new Vector3(300f, 0f, 0f);
+        NodeNetwork.Node na = new NodeNetwork.Node();
+        na.myTransform = a;
+        na.NodeConnections = new[] { b };
+        NodeNetwork.Node nb = new NodeNetwork.Node();
+        nb.myTransform = b;
+        nb.NodeConnections = new[] { a };
+        network.Nodes = new[] { na, nb };
+        net.SetActive(true);
+
+        int done = 0;
+        EventManager.Event onDone = () => done++;
+        EventManager.OnPreMissionComplete += onDone;
+        try
+        {
+            GameObject go = Inactive("Mission");
+            DynamicMission mission = go.AddComponent<DynamicMission>();
+            mission.PlayerSpawner = Child("PlayerSpawner", go.transform).transform;
+            mission.DynamicDestructibles = Child("Targets", go.transform).AddComponent<MissionDestructibles>();
+            SetField(mission, "Objectives", new List<MissionObjective> { Objective("Sink them", Condition(ConditionType.DestroyTargets)) });
+            SetField(mission, "GlobalConditions", new List<ObjectiveConditionData>());
+            go.SetActive(true);
+            EngineHost.Frames(3);
+
+            // The encounter's ship and its escorts sail in at the node linked to the player's spawn.
+            Enemy[] enemies = UnityEngine.Object.FindObjectsOfType<Enemy>();
+            MissionMap.EnemyShipData data = PlayerData.CurrentEnemy;
+            Assert.Equal(1 + (data.Adds == null ? 0 : data.Adds.Length), enemies.Length);
+            Enemy leader = enemies.First(e => e.Name == data.Name);
+            Assert.Equal(data.ShipType, leader.ShipType);
+            Assert.Equal(data.Faction, leader.Faction);
+            Assert.True(Vector3.Distance(mission.PlayerSpawner.position, leader.transform.position) == 300f);
+
+            // Sinking every one of them completes the mission.
+            foreach (Enemy e in enemies)
+            {
+                Assert.Equal(0, done);
+                e.Health.Damage(1e6f);
+                EngineHost.Frame();
+            }
+            Assert.Equal(1, done);
+        }
+        finally
+        {
+            EventManager.OnPreMissionComplete -= onDone;
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel;
+using WelbeVel.Garage;
 using WelbeVel.Hub;
 using WelbeVel.UI;
 using Xunit;
@@ -29,6 +30,33 @@ public class HubTests : GameTest
         return component;
     }
 
+    static GameObject s_prefabs;
+
+    // A prefab: a whole object kept under an inactive root, so it never wakes itself and its
+    // clones wake where they are put, as Unity's prefab assets do.
+    static T Prefab<T>(string name, Action<T> setup) where T : Component
+    {
+        GameObject go = PrefabObject(name);
+        T component = go.AddComponent<T>();
+        if (setup != null)
+        {
+            setup(component);
+        }
+        return component;
+    }
+
+    static GameObject PrefabObject(string name)
+    {
+        if (s_prefabs == null)
+        {
+            s_prefabs = new GameObject("Prefabs");
+            s_prefabs.SetActive(false);
+        }
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(s_prefabs.transform, false);
+        return go;
+    }
+
     static T Child<T>(Component parent, string name) where T : Component
     {
         GameObject go = new GameObject(name, typeof(RectTransform));
@@ -40,7 +68,7 @@ public class HubTests : GameTest
     static UIButton Button(Component parent, string name)
     {
         UIButton button = Child<UIButton>(parent, name);
-        Child<Text>(button, "Text");
+        SetField(button, "_text", Child<Text>(button, "Text"));
         return button;
     }
 
@@ -71,7 +99,7 @@ public class HubTests : GameTest
     // The list row prefab of the shop pages (kept inactive, as a prefab is not in the scene).
     static UpgradeListItem UpgradeRowPrefab()
     {
-        return Build<UpgradeListItem>("UpgradeRow", row =>
+        return Prefab<UpgradeListItem>("UpgradeRow", row =>
         {
             row.NameText = Child<Text>(row, "Name");
             row.DescriptionText = Child<Text>(row, "Description");
@@ -79,7 +107,6 @@ public class HubTests : GameTest
             row.BuyButton = Button(row, "Buy");
             row.SelectButton = Button(row, "Select");
             row.LevelRequiredButton = Button(row, "LevelRequired");
-            row.gameObject.SetActive(false);
         });
     }
 
@@ -149,7 +176,7 @@ public class HubTests : GameTest
 
         // The shop page prefab: tier labels, the upgrade toggle and one tab, the special powers.
         UpgradeListItem row = UpgradeRowPrefab();
-        hub.Data.ShopPrefab = Build<HubMenuBase>("BlacksmithShop", page =>
+        hub.Data.ShopPrefab = Prefab<HubMenuBase>("BlacksmithShop", page =>
         {
             page.buildingType = BuildingType.BlackSmith;
             page.MenuName = Child<Text>(page, "Name");
@@ -162,16 +189,13 @@ public class HubTests : GameTest
             powers.gameObject.SetActive(false);
             page.UISwitchMenu = Child<UISwitchMenu>(page, "Tabs");
             page.UISwitchMenu.Menus = new[] { (RectTransform)powers.transform };
-            page.gameObject.SetActive(false);
         }).gameObject;
-        hub.Data.ShopPrefab.SetActive(false);
 
-        HubResourceItem resourcePrefab = Build<HubResourceItem>("Resource", r =>
+        HubResourceItem resourcePrefab = Prefab<HubResourceItem>("Resource", r =>
         {
             r.Button = Button(r, "Button");
             r.AmountText = Child<Text>(r, "Amount");
             r.ItemIcon = Child<Image>(r, "Icon");
-            r.gameObject.SetActive(false);
         });
 
         hub.ShopUI = Build<WelbeVel.Hub.ShopMenuUI>("Shop", ui =>
@@ -216,7 +240,7 @@ public class HubTests : GameTest
         Canvas canvas = Build<Canvas>("HUD", null);
         Build<WorldItemsUIDrawer>("WorldItems", d => d.MainCamera = hub.Camera.GetComponent<Camera>(), canvas.transform);
 
-        HubMenuButton buttonPrefab = Build<HubMenuButton>("BuildingButton", b =>
+        HubMenuButton buttonPrefab = Prefab<HubMenuButton>("BuildingButton", b =>
         {
             b.MenuId = "Shop";
             b.HubMenu = "Hub";
@@ -227,12 +251,9 @@ public class HubTests : GameTest
             b.CameraSetting.Distance = 20;
             b.CameraSetting.DurationOffset = 0.5f;
             b.CameraSetting.DurationDistance = 0.5f;
-            b.gameObject.SetActive(false);
         });
-        GameObject level0 = new GameObject("Smithy_Level0");
-        level0.SetActive(false);
-        GameObject level1 = new GameObject("Smithy_Level1");
-        level1.SetActive(false);
+        GameObject level0 = PrefabObject("Smithy_Level0");
+        GameObject level1 = PrefabObject("Smithy_Level1");
         hub.Building = Build<Building>("Blacksmith", b =>
         {
             b.buildingType = BuildingType.BlackSmith;
@@ -293,7 +314,7 @@ public class HubTests : GameTest
     }
 
     [Fact]
-    public void J4_2_UpgradeABuildingWithGoodsAndGold()
+    public void J4_2_UpgradeABuildingWithGoods()
     {
         Account account = Account.Instance;
         account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Lumber, 15));
@@ -552,23 +573,278 @@ public class HubTests : GameTest
 
     #endregion
 
+    #region J4.6 Flags
+
+    static ShopData Atelier()
+    {
+        FlagsTab flags = ScriptableObject.CreateInstance<FlagsTab>();
+        FlagsTab.UnlockInfo national = new FlagsTab.UnlockInfo();
+        national.FlagCategory = FlagCategory.National;
+        national.Price = 0.5f;
+        FlagsTab.UnlockInfo special = new FlagsTab.UnlockInfo();
+        special.FlagCategory = FlagCategory.Special;
+        special.LockedLevel = 2;
+        flags.Unlocks = new[] { national, special };
+        return BuildingData<ShopData>("Atelier", BuildingType.Atelier, 3, flags);
+    }
+
+    static FlagsPage FlagsShop(ShopData atelier)
+    {
+        FlagListItem prefab = Prefab<FlagListItem>("FlagRow", row =>
+        {
+            row.FlagIconImage = Child<Image>(row, "Icon");
+            row.BuyButton = Button(row, "Buy");
+            row.SelectButton = Button(row, "Select");
+            row.LevelRequiredButton = Button(row, "LevelRequired");
+        });
+        FlagsPage page = Build<FlagsPage>("FlagsPage", p =>
+        {
+            p.ListItem = prefab;
+            p.Content = Child<RectTransform>(p, "Content");
+        });
+        page.MenuData = atelier;
+        return page;
+    }
+
+    static string LastAction(string eventName)
+    {
+        List<Firebase.Analytics.FirebaseAnalytics.LoggedEvent> events = Firebase.Analytics.FirebaseAnalytics.LoggedEvents.FindAll(e => e.Name == eventName);
+        return events.Count == 0 ? null : events[events.Count - 1].Parameters[0].Value;
+    }
+
+    [Fact]
+    public void J4_6_BuyPickAndEquipShipFlags()
+    {
+        Firebase.Analytics.FirebaseAnalytics.LoggedEvents.Clear();
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 500;
+        GarageMenu garage = Shipyard();
+        GaragePlayer erie = garage.GetItem("Erie");
+        ShopData atelier = Atelier();
+        FlagsPage page = FlagsShop(atelier);
+        Transform rows = page.Content;
+        FlagListItem british = rows.GetChild(1).GetComponent<FlagListItem>();
+        FlagListItem defaultFlag = rows.GetChild(0).GetComponent<FlagListItem>();
+
+        // The ship flies the default flag; national flags cost 0.5 x 200, the Jolly Roger needs tier 3.
+        Assert.True(defaultFlag.Select);
+        Assert.Equal("100", british.BuyButton.Text.text);
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("General/Tier") + " 3", rows.GetChild(3).GetComponent<FlagListItem>().LevelRequiredButton.Text.text);
+
+        Click(british.BuyButton);
+        Assert.Equal(400, account.HardCurrencyProperty.Property);
+        Assert.Equal("British", erie.ShipSaveStats.FlagId);
+        Assert.True(british.Select);
+        Assert.Equal("British", LastAction("bought_flags_flags_customization"));
+
+        Click(defaultFlag.SelectButton);
+        Assert.Equal("Default", erie.ShipSaveStats.FlagId);
+        Assert.Equal("Default", LastAction("set_flags_flags_customization"));
+
+        // The garage's flag picker previews the bought flags on the ship and equips one.
+        FlagsCustomize customize = Build<FlagsCustomize>("FlagsCustomize", c =>
+        {
+            c.NextButton = Button(c, "Next");
+            c.PreviousButton = Button(c, "Previous");
+            c.EquipButton = Button(c, "Equip");
+        });
+        customize.MenuData = atelier;
+        Assert.True(customize.NextButton.gameObject.activeSelf);
+        Click(customize.NextButton);
+        Assert.Equal("British", erie.ShipSaveStats.FlagId);
+        Assert.True(customize.EquipButton.gameObject.activeSelf);
+        Click(customize.EquipButton);
+        Assert.False(customize.EquipButton.gameObject.activeSelf);
+        Assert.Equal("British", LastAction("set_flags_flags_customization"));
+
+        EngineHost.Restart();
+        Assert.Equal("British", Database.Instance.GetShipData("Erie").GetShipStats().FlagId);
+        Assert.Equal(400, Account.Instance.HardCurrencyProperty.Property);
+        Shipyard();
+        FlagsPage again = FlagsShop(Atelier());
+        Assert.True(again.Content.GetChild(1).GetComponent<FlagListItem>().Select);
+        Assert.True(again.Content.GetChild(2).GetComponent<FlagListItem>().BuyButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AFlagOnlyPreviewedIsPutBackAndAFlagNeedsTheGold()
+    {
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 50;
+        MenuManager menus = HubMenus();
+        GarageMenu garage = Shipyard();
+        GaragePlayer erie = garage.GetItem("Erie");
+        ShopData atelier = Atelier();
+        SecurePlayerPrefs.SetString("FlagUnlocks", WelbeVel.Serialize.SerializeToString.XmlSerializeToString(new List<string> { "Spanish" }));
+        FlagsPage page = FlagsShop(atelier);
+        Click(page.Content.GetChild(0).GetComponent<FlagListItem>().SelectButton);
+
+        // A flag browsed to but not equipped is taken down when the picker closes.
+        FlagsCustomize customize = Build<FlagsCustomize>("FlagsCustomize", c =>
+        {
+            c.NextButton = Button(c, "Next");
+            c.PreviousButton = Button(c, "Previous");
+            c.EquipButton = Button(c, "Equip");
+        });
+        customize.MenuData = atelier;
+        Click(customize.NextButton);
+        Assert.Equal("Spanish", erie.ShipSaveStats.FlagId);
+        customize.gameObject.SetActive(false);
+        Assert.Equal("Default", erie.ShipSaveStats.FlagId);
+
+        // 100 asked, 50 held.
+        FlagListItem british = page.Content.GetChild(1).GetComponent<FlagListItem>();
+        Click(british.BuyButton);
+        Assert.Equal(50, account.HardCurrencyProperty.Property);
+        Assert.True(british.BuyButton.gameObject.activeSelf);
+        Assert.Equal("IAP", menus.CurrentMenu.Name);
+    }
+
+    #endregion
+
+    #region J4.7 Crew and first mates
+
+    // The shipyard carousel ("Shop") that the tavern's pages ask for the current ship.
+    static GarageMenu Shipyard()
+    {
+        GameObject boat = Prefab<GaragePlayer>("Boat", null).gameObject;
+        GarageMenu garage = Build<GarageMenu>("Shop", g =>
+        {
+            g.BoatPrefab = boat;
+            g.ItemParent = new GameObject("Boats").transform;
+        });
+        EngineHost.Frames(2);
+        return garage;
+    }
+
+    static ShopData Tavern(int level)
+    {
+        ShopData tavern = BuildingData<ShopData>("Tavern", BuildingType.Tavern, 3);
+        tavern.SaveData.Level = level;
+        tavern.SaveData.LevelBuffer = level;
+        tavern.Save();
+        return tavern;
+    }
+
+    [Fact]
+    public void J4_7_HireCrewAndFirstMates()
+    {
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 5000;
+        GarageMenu garage = Shipyard();
+        ShopData tavern = Tavern(1);
+
+        CrewPage crew = Build<CrewPage>("CrewPage", c =>
+        {
+            c.CrewAmmountSlider = Child<Slider>(c, "Slider");
+            c.CurrentFill = Child<Image>(c, "Fill");
+            c.CrewAmmountText = Child<Text>(c, "Amount");
+            c.RecruitButton = Button(c, "Recruit");
+        });
+        crew.MenuData = tavern;
+        Assert.Equal("20 / 45", crew.CrewAmmountText.text);
+        Assert.False(crew.RecruitButton.Interactable);
+
+        // 25 more hands at 12.5 gold each (half way from 20 to 5 at the tavern's middle tier).
+        crew.CrewAmmountSlider.value = 1f;
+        Assert.Equal("45 / 45", crew.CrewAmmountText.text);
+        Assert.Equal("312", crew.RecruitButton.Text.text);
+        Click(crew.RecruitButton);
+        Assert.Equal(4688, account.HardCurrencyProperty.Property);
+        Assert.Equal(45, garage.GetItem("Erie").ShipSaveStats.CurrentCrew);
+
+        // Morgan is for sale at 500 x 1.5 (his boosts' average) x 2; Anne is free.
+        FirstMatesPage mates = FirstMates(tavern);
+        CommanderUI anne = mates.Content.GetChild(0).GetComponent<CommanderUI>();
+        CommanderUI morgan = mates.Content.GetChild(1).GetComponent<CommanderUI>();
+        Assert.Equal("1500", morgan.HardCurrencyButton.Text.text);
+        Click(morgan.HardCurrencyButton);
+        Assert.Equal(3188, account.HardCurrencyProperty.Property);
+        Assert.True(account.CommandorUnlocked(1));
+        Assert.Equal(1, account.CurrentCommandorIndex.Property);
+        Assert.True(morgan.Selected.gameObject.activeSelf);
+        Assert.True(morgan.SelectButton.gameObject.activeSelf);
+
+        Click(anne.SelectButton);
+        Assert.Equal(0, account.CurrentCommandorIndex.Property);
+        Assert.False(morgan.Selected.gameObject.activeSelf);
+
+        EngineHost.Restart();
+        Assert.Equal(3188, Account.Instance.HardCurrencyProperty.Property);
+        Assert.Equal(45, Database.Instance.GetShipData("Erie").GetShipStats().CurrentCrew);
+        Assert.True(Account.Instance.CommandorUnlocked(1));
+        Assert.Equal(0, Account.Instance.CurrentCommandorIndex.Property);
+    }
+
+    static FirstMatesPage FirstMates(ShopData tavern)
+    {
+        FirstMatesPage mates = Build<FirstMatesPage>("FirstMatesPage", p =>
+        {
+            p.Content = Child<RectTransform>(p, "Content");
+            p.FirstMatesPrefab = Prefab<CommanderUI>("FirstMate", m =>
+            {
+                m.Name = Child<Text>(m, "Name");
+                m.Selected = Child<Image>(m, "Selected");
+                m.HardCurrencyButton = Button(m, "Buy");
+                m.SelectButton = Button(m, "Select");
+                m.LevelRequiredButton = Button(m, "LevelRequired");
+            });
+        });
+        mates.MenuData = tavern;
+        return mates;
+    }
+
+    [Fact]
+    public void HiringWaitsForTheTavernsTierAndTheGold()
+    {
+        Account account = Account.Instance;
+        account.HardCurrencyProperty.Property = 100;
+        MenuManager menus = HubMenus();
+        GarageMenu garage = Shipyard();
+        ShopData tavern = Tavern(0);
+
+        // Morgan needs the tavern's second tier.
+        CommanderUI morgan = FirstMates(tavern).Content.GetChild(1).GetComponent<CommanderUI>();
+        Assert.True(morgan.LevelRequiredButton.gameObject.activeSelf);
+        Assert.False(morgan.HardCurrencyButton.gameObject.activeSelf);
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("General/Tier") + " 2", morgan.LevelRequiredButton.Text.text);
+
+        // The crew slider can't drop below the hands on board; 25 more cost 500 at tier 1.
+        CrewPage crew = Build<CrewPage>("CrewPage", c =>
+        {
+            c.CrewAmmountSlider = Child<Slider>(c, "Slider");
+            c.CurrentFill = Child<Image>(c, "Fill");
+            c.CrewAmmountText = Child<Text>(c, "Amount");
+            c.RecruitButton = Button(c, "Recruit");
+        });
+        crew.MenuData = tavern;
+        crew.CrewAmmountSlider.value = 0f;
+        Assert.Equal("20 / 45", crew.CrewAmmountText.text);
+        crew.CrewAmmountSlider.value = 1f;
+        Assert.Equal("500", crew.RecruitButton.Text.text);
+        Click(crew.RecruitButton);
+        Assert.Equal(100, account.HardCurrencyProperty.Property);
+        Assert.Equal(20, garage.GetItem("Erie").ShipSaveStats.CurrentCrew);
+        Assert.Equal("IAP", menus.CurrentMenu.Name);
+    }
+
+    #endregion
+
     #region J4.8 / J4.9 Market
 
     // The market page with its tier rows, the current-item picker and the hold/warehouse toggle.
     static T MarketPage<T>(ShopData market) where T : MarketBuyPage
     {
-        MarketResourceItem product = Build<MarketResourceItem>("Product", p =>
+        MarketResourceItem product = Prefab<MarketResourceItem>("Product", p =>
         {
             p.Button = Button(p, "Button");
             p.Price = Child<Text>(p, "Price");
-            p.gameObject.SetActive(false);
         });
-        MarketTier tier = Build<MarketTier>("Tier", t =>
+        MarketTier tier = Prefab<MarketTier>("Tier", t =>
         {
             t.TierText = Child<Text>(t, "TierText");
             t.Content = Child<RectTransform>(t, "Products");
             t.MarketProductPrefab = product;
-            t.gameObject.SetActive(false);
         });
         MarketCurrentItem current = Build<MarketCurrentItem>("CurrentItem", c =>
         {
@@ -697,6 +973,141 @@ public class HubTests : GameTest
         EngineHost.Restart();
         Assert.Equal(120, Account.Instance.HardCurrencyProperty.Property);
         Assert.Equal(16, Account.Instance.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+    }
+
+    #endregion
+
+    #region J4.12 Cargo
+
+    static InventorySlot SlotPrefab(string name)
+    {
+        return Prefab<InventorySlot>(name, slot =>
+        {
+            slot.Spritefield = Child<Image>(slot, "Icon");
+            slot.CapacitySlider = Child<Image>(slot, "Capacity");
+            slot.AmountText = Child<Text>(slot, "Amount");
+        });
+    }
+
+    class Warehouse
+    {
+        public InventoryTransfer Transfer;
+        public WarehouseInventory Stock;
+        public ShipInventory Hold;
+    }
+
+    // The warehouse page: the transfer screen, the warehouse's five tiers and the ship's hold.
+    static Warehouse WarehouseScene()
+    {
+        Warehouse w = new Warehouse();
+        w.Transfer = Build<InventoryTransfer>("TransferGoods", t =>
+        {
+            t.TransferScreen = Child<RectTransform>(t, "TransferScreen").gameObject;
+            t.ThrowOverboardScreen = Child<RectTransform>(t, "ThrowOverboard").gameObject;
+            t.ItemStats = Database.Instance.GlobalStats;
+            t.Amount = Child<Text>(t, "Amount");
+            t.CurrentSelectedIcon = Child<Image>(t, "Icon");
+            t.CurrentSelectedAmount = Child<Text>(t, "SelectedAmount");
+            t.CurrentSelectedCapacitySlider = Child<Image>(t, "Capacity");
+            t.CurrentSelectedName = Child<Text>(t, "Name");
+            t.TitleText = Child<Text>(t, "Title");
+        });
+        InventorySlot tierSlot = SlotPrefab("TierSlot");
+        WarehouseTierUI tierPrefab = Prefab<WarehouseTierUI>("Tier", tier =>
+        {
+            tier.TierText = Child<Text>(tier, "TierText");
+            tier.InventorySlots = new InventorySlot[4];
+            for (int i = 0; i < 4; i++)
+            {
+                tier.InventorySlots[i] = UnityEngine.Object.Instantiate(tierSlot, tier.transform);
+            }
+        });
+        w.Stock = Build<WarehouseInventory>("Warehouse", inv =>
+        {
+            inv.gameObject.AddComponent<ScrollRect>();
+            inv.InventoryType = InventoryType.HubInventory;
+            SetField(inv, "WarehouseTierPrefab", tierPrefab.gameObject);
+            SetField(inv, "TierParent", Child<RectTransform>(inv, "Tiers"));
+        });
+        InventorySlot holdSlot = SlotPrefab("HoldSlot");
+        w.Hold = Build<ShipInventory>("Hold", inv =>
+        {
+            inv.gameObject.AddComponent<ScrollRect>();
+            inv.InventoryType = InventoryType.ShipInventory;
+            SetField(inv, "SlotPrefab", holdSlot.gameObject);
+            SetField(inv, "SlotParent", Child<RectTransform>(inv, "Slots"));
+        });
+        EngineHost.Frame();
+        return w;
+    }
+
+    static InventorySlot SlotOf(Inventory inventory, ItemType type)
+    {
+        return inventory.InventorySlotsClone.Find(slot => slot.Type == type && slot.CurrentAmount > 0);
+    }
+
+    [Fact]
+    public void J4_12_MoveCargoBetweenHoldAndWarehouse()
+    {
+        Account account = Account.Instance;
+        account.AddInventoryItem(InventoryType.ShipInventory, new InventoryItem(ItemType.Lumber, 6));
+        account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Stone, 10));
+        List<string> changes = new List<string>();
+        EventManager.GenericDoubleDelegate<InventoryType, ItemType> onChanged = (inventory, item) => changes.Add(inventory + ":" + item);
+        HubEvents.OnItemAmountChanged += onChanged;
+        try
+        {
+            Warehouse w = WarehouseScene();
+            int hold = account.GetShipInventorySpace() * Mathf.CeilToInt(account.GetShipUpgradeStats(UpgradeSlotType.Cargo));
+            Console.WriteLine("DBG hold " + hold + " slots " + account.GetShipInventorySpace());
+
+            // 4 of the 6 lumber go ashore: all, then two back.
+            SlotOf(w.Hold, ItemType.Lumber).OnClick();
+            Assert.True(w.Transfer.TransferScreen.activeSelf);
+            Assert.True(w.Transfer.ThrowOverboardScreen.activeSelf);
+            w.Transfer.OnAllClick();
+            w.Transfer.OnArrowClick(-2);
+            Assert.Equal("x4", w.Transfer.Amount.text);
+            w.Transfer.DoTransfer();
+            Assert.False(w.Transfer.TransferScreen.activeSelf);
+            Assert.Equal(2, account.GetItemCount(InventoryType.ShipInventory, ItemType.Lumber));
+            Assert.Equal(4, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+            Assert.Contains("HubInventory:Lumber", changes);
+            Assert.Contains("ShipInventory:Lumber", changes);
+
+            // Stone comes aboard, one at a time with the arrow held down.
+            SlotOf(w.Stock, ItemType.Stone).OnClick();
+            Assert.False(w.Transfer.ThrowOverboardScreen.activeSelf);
+            w.Transfer.OnArrowDown(1);
+            EngineHost.RunFor(0.6f);
+            w.Transfer.OnArrowUp(1);
+            int moved = int.Parse(w.Transfer.Amount.text.Substring(1));
+            Assert.InRange(moved, 2, 10);
+            w.Transfer.DoTransfer();
+            Assert.Equal(moved, account.GetItemCount(InventoryType.ShipInventory, ItemType.Stone));
+            Assert.Equal(10 - moved, account.GetItemCount(InventoryType.HubInventory, ItemType.Stone));
+
+            // The last lumber goes over the side.
+            SlotOf(w.Hold, ItemType.Lumber).OnClick();
+            w.Transfer.OnAllClick();
+            w.Transfer.ThrowOverboard();
+            Assert.Equal(0, account.GetItemCount(InventoryType.ShipInventory, ItemType.Lumber));
+
+            // The warehouse's stone is sold off at its base price of 10.
+            InventorySlot stone = SlotOf(w.Stock, ItemType.Stone);
+            int gold = account.HardCurrencyProperty.Property;
+            w.Transfer.ConvertItemToCurrency(stone, stone.CurrentAmount);
+            Assert.Equal(gold + (10 - moved) * 10, account.HardCurrencyProperty.Property);
+
+            EngineHost.Restart();
+            Assert.Equal(4, Account.Instance.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+            Assert.Equal(moved, Account.Instance.GetItemCount(InventoryType.ShipInventory, ItemType.Stone));
+            Assert.Equal(0, Account.Instance.GetItemCount(InventoryType.ShipInventory, ItemType.Lumber));
+        }
+        finally
+        {
+            HubEvents.OnItemAmountChanged -= onChanged;
+        }
     }
 
     #endregion

@@ -19,6 +19,14 @@ public class MenusTests : GameTest
 {
     EventManager.Event languageListener;
 
+    public MenusTests()
+    {
+        lock (FirebaseAnalytics.LoggedEvents)
+        {
+            FirebaseAnalytics.LoggedEvents.Clear();
+        }
+    }
+
     public override void Dispose()
     {
         if (languageListener != null)
@@ -342,7 +350,6 @@ public class MenusTests : GameTest
     [Fact]
     public void J3_3_FirstHeaderToggleIsLoggedOnce()
     {
-        Account account = Account.Instance;
         GameObject content;
         HeaderUI header = BuildHeader(out content);
         EngineHost.Frame();
@@ -520,6 +527,41 @@ public class MenusTests : GameTest
         Assert.False(help.IsShowing);
         Assert.False(overlay.gameObject.activeSelf);
         Assert.False(screens[1].gameObject.activeSelf);
+    }
+
+    static InfoOverlay Overlay(string name, string screenId)
+    {
+        GameObject root = Ui(name);
+        InfoScreen screen = Child<InfoScreen>(name + "Info", root);
+        screen.gameObject.SetActive(false);
+        InfoOverlay overlay = root.AddComponent<InfoOverlay>();
+        overlay.Screen = screen;
+        overlay.AnalyticsScreenID = screenId;
+        root.SetActive(true);
+        EngineHost.Frames(3);
+        return overlay;
+    }
+
+    [Fact]
+    public void J3_5_HelpStaysOnForTheNextMenusInfoScreen()
+    {
+        InfoScreenManager manager = InfoScreenManager.Instance;
+        InfoOverlay market = Overlay("Market", "Help: Market");
+        Assert.False(market.Screen.gameObject.activeSelf);
+
+        manager.Toggle();
+        Assert.True(market.Screen.gameObject.activeSelf);
+        Assert.Equal(1, Logged("screen_view"));
+
+        // Another menu opens while help is on: its info shows and the market's goes.
+        InfoOverlay shipyard = Overlay("Shipyard", "Help: Shipyard");
+        Assert.False(market.Screen.gameObject.activeSelf);
+        Assert.True(shipyard.Screen.gameObject.activeSelf);
+        Assert.Equal(2, Logged("screen_view"));
+
+        manager.Toggle();
+        Assert.False(shipyard.IsShowing);
+        Assert.False(shipyard.Screen.gameObject.activeSelf);
     }
 
     // ---- J3.6 Rate the app ------------------------------------------------------------------
@@ -1029,8 +1071,7 @@ public class MenusTests : GameTest
         return slot;
     }
 
-    [Fact]
-    public void J3_11_TwoSelectedEquipmentKeysAreComparedAndCombinedOnCards()
+    static ShipItemCardManager CardManager()
     {
         GameObject cards = Ui("Cards");
         ShipItemCardManager manager = cards.AddComponent<ShipItemCardManager>();
@@ -1042,6 +1083,13 @@ public class MenusTests : GameTest
         manager.CombineBTN = Child<UIButton>("Combine", cards);
         manager.CombineBTN.onClick.AddListener(manager.EnableCombinationMenu);
         cards.SetActive(true);
+        return manager;
+    }
+
+    [Fact]
+    public void J3_11_TwoSelectedEquipmentKeysAreComparedAndCombinedOnCards()
+    {
+        ShipItemCardManager manager = CardManager();
 
         GameObject hold = Ui("Equipment");
         WelbeVel.UI.SK.ShipEquipmentSlot bow = EquipmentSlot("Bow", hold, new Vector3(0, 0, 0));
@@ -1145,5 +1193,39 @@ public class MenusTests : GameTest
         Assert.Same(parts[3], scroll.ActiveElements[2].MyPart);
         Assert.True(scroll.ActiveElements[2].IsSelected);
         Assert.Equal(3, picked.Count);
+    }
+
+    [Fact]
+    public void J3_11_AThirdTappedKeyReplacesBothSelectedOnesWhenSetToDeselectAll()
+    {
+        ShipItemCardManager manager = CardManager();
+        GameObject hold = Ui("Equipment");
+        ShipKey[] keys = new ShipKey[3];
+        for (int i = 0; i < keys.Length; i++)
+        {
+            WelbeVel.UI.SK.ShipEquipmentSlot slot = EquipmentSlot("Slot" + i, hold, new Vector3(200 * i, 0, 0));
+            keys[i] = EquipmentKey("Key" + i, hold, Equipment(EquipmentType.Sail, 10 * (i + 1), 5, 1));
+            keys[i]._deselectionMethod = WelbeVel.UI.SK.DeselectionMethod.DeselectAll;
+        }
+        hold.SetActive(true);
+        for (int i = 0; i < keys.Length; i++)
+        {
+            hold.transform.Find("Slot" + i).GetComponent<WelbeVel.UI.SK.ShipEquipmentSlot>().AddKey(keys[i]);
+        }
+        EngineHost.RunFor(0.3f);
+
+        Tap(keys[0]);
+        Tap(keys[1]);
+        Assert.Equal(CardMenuState.TwoCards, manager.MenuState);
+
+        Tap(keys[2]);
+        EngineHost.RunFor(0.6f);
+        Assert.False(keys[0].Selected);
+        Assert.False(keys[1].Selected);
+        Assert.True(keys[2].Selected);
+        Assert.Equal(new List<WelbeVel.UI.SK.KeyDrag<ShipEquipment>> { keys[2] }, WelbeVel.UI.SK.KeySelect<ShipEquipment>.S_dicCurSelectedKeys["ShipYardKeys"]);
+        Assert.Equal(CardMenuState.OneCard, manager.MenuState);
+        Assert.Same(keys[2].item, manager.RightCard.Item);
+        Assert.False(manager.LeftCard.gameObject.activeSelf);
     }
 }

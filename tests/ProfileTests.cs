@@ -14,11 +14,16 @@ using Xunit;
 /// </summary>
 public class ProfileTests : GameTest
 {
+    Action cloudLoaded;
+
     public override void Dispose()
     {
         QuestManager.ClearStoryQuest();
         QuestManager.ClearMainQuest();
         PlayerData.CurrentEnemy = null;
+        WelbeVel.Cloud.CloudDatabase.OnDataLoaded -= cloudLoaded;
+        GooglePlayGames.PlayGamesPlatform.ClearServerForTest();
+        GameSparks.Core.GameSparksStandIn.ClearServer();
         base.Dispose();
     }
 
@@ -464,13 +469,15 @@ public class ProfileTests : GameTest
     /// The player signed in to Google Play Games, the house-ad plugin (which sets the device id)
     /// and the cloud database, as the first scene holds them.
     /// </summary>
-    static GameObject BuildCloud(Action onLoaded)
+    GameObject BuildCloud(Action onLoaded)
     {
         GooglePlayGames.PlayGamesPlatform.Instance.SignInForTest("Ann");
         new GameObject("HouseAds").AddComponent<vg_interstitial>();
         EngineHost.Frames(2);
         Assert.True(Social.localUser.authenticated);
-        WelbeVel.Cloud.CloudDatabase.OnDataLoaded = onLoaded;
+        WelbeVel.Cloud.CloudDatabase.OnDataLoaded -= cloudLoaded;
+        cloudLoaded = onLoaded;
+        WelbeVel.Cloud.CloudDatabase.OnDataLoaded += cloudLoaded;
         GameObject go = new GameObject("CloudDatabase");
         go.SetActive(false);
         WelbeVel.Cloud.CloudDatabase cloud = go.AddComponent<WelbeVel.Cloud.CloudDatabase>();
@@ -498,10 +505,146 @@ public class ProfileTests : GameTest
         Assert.False(go.transform.GetChild(0).gameObject.activeSelf);
 
         EngineHost.Restart();
-        GooglePlayGames.PlayGamesPlatform.ClearServerForTest();
         loads = 0;
         BuildCloud(() => loads++);
         Assert.Equal(1, loads);
-        Assert.Equal(7, WelbeVel.Cloud.CloudDatabase.GetInt("Gold", 7));
+        Assert.Equal(300, WelbeVel.Cloud.CloudDatabase.GetInt("Gold", 7));
+        Assert.Equal("Jolly", WelbeVel.Cloud.CloudDatabase.GetString("Flag", string.Empty));
+    }
+
+    [Fact]
+    public void J2_9_PlayTimeCountsEachSecondOnce()
+    {
+        BuildCloud(() => { });
+        WelbeVel.Cloud.CloudDatabase.SetInt("Gold", 1);
+        EngineHost.RunFor(10f);
+        double start = Time.realtimeSinceStartup;
+        WelbeVel.Cloud.CloudDatabase.Save();
+        EngineHost.Frames(3);
+        Assert.Equal(start, WelbeVel.Cloud.CloudDatabase.GetTimePlayedInSeconds(), 1);
+
+        EngineHost.RunFor(10f);
+        WelbeVel.Cloud.CloudDatabase.Save();
+        EngineHost.Frames(3);
+        Assert.Equal(Time.realtimeSinceStartup - 3 / 60f, WelbeVel.Cloud.CloudDatabase.GetTimePlayedInSeconds(), 1);
+    }
+
+    [Fact]
+    public void J2_9_KeepValuesOnTheGameSparksServer()
+    {
+        new GameObject("GameSparks").AddComponent<GameSparksUnity>();
+        EngineHost.Frame();
+        new GameSparks.Api.Requests.RegistrationRequest().SetUserName("ann").SetPassword("pw").Send(response => { });
+        EngineHost.Frames(2);
+
+        GameSparksDatabase.SaveValue("SavedShip", 2);
+        GameSparksDatabase.SaveValue("Flags", new List<string> { "Jolly", "Union" });
+        EngineHost.Frames(2);
+
+        int ship = -1;
+        List<string> flags = null;
+        GameSparksDatabase.LoadIntValue("SavedShip", value => ship = value);
+        GameSparksDatabase.LoadStringListValue("Flags", value => flags = value);
+        EngineHost.Frames(2);
+        Assert.Equal(2, ship);
+        Assert.Equal(new List<string> { "Jolly", "Union" }, flags);
+
+        int stored = 0;
+        GameSparksDatabase.Load(all => stored = all.Count);
+        EngineHost.Frames(2);
+        Assert.Equal(2, stored);
+    }
+
+    static GameObject BuildStatsUpdater()
+    {
+        GameObject go = new GameObject("PlayerStats");
+        go.AddComponent(typeof(Account).Assembly.GetType("PlayerStatsUpdater"));
+        return go;
+    }
+
+    static GameStatInfo Stat(string id, GameStatInfo.GameStatsValueType type)
+    {
+        GameStatInfo info = new GameStatInfo();
+        info.Name = id;
+        info.ID = id;
+        info.ValueType = type;
+        return info;
+    }
+
+    [Fact]
+    public void J2_10_RecordAndViewPlayerStatistics()
+    {
+        BuildStatsUpdater();
+        EngineHost.Frame();
+        GameObject enemy = new GameObject("Enemy");
+        EventManager.EnemyKilled(enemy.transform);
+        EventManager.EnemyKilled(enemy.transform);
+        EventManager.AmmoUsed(ProjectileType.Chain, 1);
+        EventManager.MissionComplete();
+        EngineHost.RunFor(65.5f);
+        EventManager.ApplicationQuit();
+
+        EngineHost.Restart();
+        GameObject tile = new GameObject("Tile");
+        tile.SetActive(false);
+        GameStatsDisplay display = tile.AddComponent<GameStatsDisplay>();
+        display.Icon = Child(tile, "Icon").AddComponent<Image>();
+        display.Title = Child(tile, "Title").AddComponent<Text>();
+        display.Stat = Child(tile, "Stat").AddComponent<Text>();
+        GameObject canvasObject = new GameObject("GameStats");
+        canvasObject.SetActive(false);
+        GameStatsCanvas canvas = canvasObject.AddComponent<GameStatsCanvas>();
+        canvas.Tile = tile;
+        canvas.ScrolableContent = (RectTransform)new GameObject("Content", typeof(RectTransform)).transform;
+        canvas.StatDisplay = new[]
+        {
+            Stat("destroyed_ship", GameStatInfo.GameStatsValueType.Number),
+            Stat("cannon_used", GameStatInfo.GameStatsValueType.Number),
+            Stat("mission_complete", GameStatInfo.GameStatsValueType.Number),
+            Stat("game_time", GameStatInfo.GameStatsValueType.Time),
+        };
+        canvasObject.SetActive(true);
+
+        Assert.Equal(4, canvas.ScrolableContent.childCount);
+        string[] shown = new string[4];
+        for (int i = 0; i < 4; i++)
+        {
+            shown[i] = canvas.ScrolableContent.GetChild(i).GetComponent<GameStatsDisplay>().Stat.text;
+        }
+        Assert.Equal(new[] { "2", "1", "1", "00:01:05" }, shown);
+        Assert.Equal("Game Stats/destroyed_ship", canvas.ScrolableContent.GetChild(0).GetComponent<GameStatsDisplay>().Title.text);
+
+        canvasObject.SetActive(false);
+        EngineHost.Frame();
+        Assert.Equal(0, canvas.ScrolableContent.childCount);
+    }
+
+    [Fact]
+    public void J2_10_PlayTimeCountsEachSecondOnce()
+    {
+        BuildStatsUpdater();
+        EngineHost.RunFor(10f);
+        EventManager.LoadScene();
+        EngineHost.RunFor(10f);
+        EventManager.ApplicationPause();
+        EngineHost.RunFor(10f);
+        EventManager.ApplicationQuit();
+        Assert.Equal((long)Time.unscaledTime, PlayerStatsManager.Instance.GetStat("game_time"));
+    }
+
+    [Fact]
+    public void J2_1_AReloadedProfileStillOpensTheHubQuestPage()
+    {
+        Account account = Account.Instance;
+        EngineHost.Frame();
+        // The cloud load at start reloads the profile through SecurePlayerPrefs.OnDataLoaded.
+        BuildCloud(() => { });
+        Console.WriteLine("DBG " + (Account.Instance.generatedQuests.Property == null) + " " + SecurePlayerPrefs.GetString("generatedQuests", "none"));
+
+        GameObject page = new GameObject("ActiveQuests");
+        page.SetActive(false);
+        page.AddComponent<ActiveQuests>().LocationID = LocationID.Hub;
+        page.SetActive(true);
+        Assert.Empty(page.GetComponent<ActiveQuests>().GetQuests());
     }
 }

@@ -29,7 +29,7 @@ public class RewardsTests : GameTest
 
     // The daily-reward panel as the hub scene holds it: mediator and view on one object, one card
     // (DailyCard + Button) per reward as children.
-    private static DailyRewardUI BuildDailyReward(bool resetAfterAbsence)
+    private static DailyRewardUI BuildDailyReward(bool resetAfterAbsence, bool resetAfterMaxDays = false)
     {
         var go = new GameObject("DailyReward");
         go.SetActive(false);
@@ -45,12 +45,14 @@ public class RewardsTests : GameTest
         {
             var card = new GameObject("Card" + i);
             card.transform.SetParent(go.transform);
+            card.transform.localPosition = new Vector3(100f * i, 0f, 0f);
             card.AddComponent<Button>();
             ui.dailyCards[i] = card.AddComponent<DailyCard>();
         }
         var mediator = go.AddComponent<DailyRewardMediator>();
         mediator.Rewards = rewards;
         mediator.ResetAfterAbscence = resetAfterAbsence;
+        mediator.ResetAfterMaxDays = resetAfterMaxDays;
         go.SetActive(true);
         EngineHost.Frame();
         return ui;
@@ -79,7 +81,6 @@ public class RewardsTests : GameTest
         Assert.True(ui.Model.RewardClaimed(0));
 
         EngineHost.Restart();
-        DailyRewardModel.OnRewardClaimed = null;
         ui = BuildDailyReward(true);
         // Same day: the claimed card stays claimed, nothing new is offered, the gold is kept.
         Assert.Equal(1, ui.Model.CurrentDay);
@@ -97,13 +98,15 @@ public class RewardsTests : GameTest
         var ui = BuildDailyReward(true);
         int gems = Account.Instance.IapCurrencyProperty.Property;
         Assert.Equal(2, ui.Model.CurrentDay);
+        Vector3 fxFrom = Vector3.zero;
+        Account.Instance.IapCurrencyProperty.OnAddCurrencyFx += (amount, spawn, at) => fxFrom = at;
         Tap(ui.dailyCards[2]); // not its day yet
         Tap(ui.dailyCards[1]);
         Assert.Equal(gems + 5, Account.Instance.IapCurrencyProperty.Property);
+        Assert.Equal(ui.dailyCards[1].transform.position, fxFrom); // the gems fly from the card
         Assert.Equal(0, Account.Instance.HardCurrencyProperty.Property);
 
         EngineHost.Restart();
-        DailyRewardModel.OnRewardClaimed = null;
         SaveStreak(2, DateTime.Now.AddDays(-3), true, true, false);
         ui = BuildDailyReward(true);
         Assert.Equal(1, ui.Model.CurrentDay);
@@ -111,6 +114,66 @@ public class RewardsTests : GameTest
         Tap(ui.dailyCards[0]);
         Assert.Equal(100, Account.Instance.HardCurrencyProperty.Property);
         Assert.True(ui.Model.RewardClaimed(0));
+    }
+
+    [Fact]
+    public void J6_1_LastCardOfTheCycleIsClaimable_ThenTheCycleStartsAgain()
+    {
+        SaveStreak(2, DateTime.Now.AddDays(-1), true, true, false);
+        var ui = BuildDailyReward(true, true);
+        Tap(ui.dailyCards[2]);
+        Assert.Equal(300, Account.Instance.HardCurrencyProperty.Property);
+        Assert.True(ui.Model.RewardClaimed(2));
+
+        EngineHost.Restart();
+        var service = new DailyRewardService { LoadSave = new PlayerPrefsLoadSave() };
+        Assert.Equal(3, service.LoadCurrentDay());
+        service.SaveLastRewardedDay(DateTime.Now.AddDays(-1));
+        ui = BuildDailyReward(true, true);
+        Assert.Equal(1, ui.Model.CurrentDay);
+        Assert.False(ui.Model.RewardClaimed(2));
+        Tap(ui.dailyCards[0]);
+        Assert.Equal(400, Account.Instance.HardCurrencyProperty.Property);
+    }
+
+    // The hub's reminder: its own mediator with the message view, and the menus it opens.
+    private static MenuManager BuildDailyRewardReminder()
+    {
+        var menusGo = new GameObject("Menus");
+        menusGo.SetActive(false);
+        var menus = menusGo.AddComponent<MenuManager>();
+        menus.Menus = new[] { new MenuInfo { Name = "DailyRewards", MenuRect = Panel("DailyRewards", menusGo.transform) } };
+        menusGo.SetActive(true);
+        var go = new GameObject("DailyRewardMessage");
+        go.SetActive(false);
+        go.AddComponent<DailyRewardMessage>().RewardMenu = "DailyRewards";
+        go.AddComponent<DailyRewardMediator>().Rewards = new[] { new RewardModel { Name = "Gold", Amount = 100, RewardType = RewardType.Money } };
+        go.SetActive(true);
+        return menus;
+    }
+
+    [Fact]
+    public void J6_1_UnclaimedRewardPopsUpAfterTwoSeconds_NotInTheTutorial()
+    {
+        var panel = BuildDailyRewardReminder().Menus[0].MenuRect.gameObject;
+        EngineHost.RunFor(1.5f);
+        Assert.False(panel.activeSelf);
+        EngineHost.RunFor(1f);
+        Assert.True(panel.activeSelf);
+
+        EngineHost.Restart();
+        DailyRewardModel.OnRewardClaimed = null;
+        WelbeVel.Analytics.AnalyticsManager.IsTutorial = true;
+        try
+        {
+            panel = BuildDailyRewardReminder().Menus[0].MenuRect.gameObject;
+            EngineHost.RunFor(3f);
+            Assert.False(panel.activeSelf);
+        }
+        finally
+        {
+            WelbeVel.Analytics.AnalyticsManager.IsTutorial = false;
+        }
     }
 
     #endregion
@@ -918,13 +981,16 @@ public class RewardsTests : GameTest
         var player = SpawnPlayer();
         var hud = BuildHud();
         var camera = new GameObject("GameCamera");
+        camera.SetActive(false);
         camera.tag = "GameCamera";
+        camera.AddComponent<GameCamera>().YawCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        camera.SetActive(true);
         var specials = Account.Instance.SpecialPowerAmounts.Property;
         specials[SpecialType.Torpedo] = 2;
         specials[SpecialType.Repair] = 0;
         specials[SpecialType.Airstrike] = 0;
         int completed = 0;
-        EventManager.Event onComplete = () => completed++;
+        MissionEvents.Event onComplete = () => completed++;
         MissionEvents.OnExternalCompleteMission += onComplete;
         try
         {
@@ -969,6 +1035,218 @@ public class RewardsTests : GameTest
         {
             MissionEvents.OnExternalCompleteMission -= onComplete;
         }
+    }
+
+    #endregion
+
+    #region J6.3 treasure chests in the slots
+
+    // One chest slot as its prefab holds it: the slot button, timer text, and open / gem / ad
+    // buttons (the gem button shows its price in a child text).
+    private GameObject SlotPrefab()
+    {
+        GameObject slot = Prefab("Slot");
+        UnityEngine.Object.DestroyImmediate(slot.transform);
+        var rt = new GameObject("TreasureSlot", typeof(RectTransform));
+        rt.transform.SetParent(assets.transform, false);
+        slot = rt;
+        var item = slot.AddComponent<TreasurySlotItem>();
+        item.Button = slot.AddComponent<UIButton>();
+        item.TimerText = Child("Timer", slot.transform).AddComponent<Text>();
+        item.OpenButton = Child("Open", slot.transform).AddComponent<UIButton>();
+        item.GemUnlockButton = Child("Gems", slot.transform).AddComponent<UIButton>();
+        Child("Price", item.GemUnlockButton.transform).AddComponent<Text>();
+        item.AdButton = Child("Ad", slot.transform).AddComponent<UIButton>();
+        foreach (var b in new[] { item.OpenButton, item.GemUnlockButton, item.AdButton })
+        {
+            b.gameObject.SetActive(false);
+        }
+        return slot;
+    }
+
+    private static UIButton PanelButton(GameObject parent, string name)
+    {
+        var b = Child(name, parent.transform).AddComponent<UIButton>();
+        Child("Label", b.transform).AddComponent<Text>();
+        b.gameObject.SetActive(false);
+        return b;
+    }
+
+    // The battle's "chest found" panel with its four slots, as the gameplay scene holds it, and
+    // the scene loader of the treasure room.
+    private ClaimTreasureUI BuildClaimPanel(TreasuryItemsData data)
+    {
+        if (UnityEngine.Object.FindObjectOfType<TreasureSceneLoaderUI>() == null)
+        {
+            var loaderGo = new GameObject("TreasureSceneLoader");
+            loaderGo.SetActive(false);
+            var loader = loaderGo.AddComponent<TreasureSceneLoaderUI>();
+            loader.Window = new GameObject("Window");
+            loader.LoadingFinish = new UnityEvent();
+            loaderGo.SetActive(true);
+        }
+        var go = new GameObject("ClaimTreasure");
+        go.SetActive(false);
+        var panel = go.AddComponent<ClaimTreasureUI>();
+        panel.Data = data;
+        panel.TreasurySlotPrefab = SlotPrefab().GetComponent<TreasurySlotItem>();
+        panel.SlotParent = Child("Slots", go.transform).transform;
+        panel.ClaimButton = Child("Claim", go.transform).AddComponent<UIButton>();
+        panel.OpenButton = PanelButton(go, "Open");
+        panel.GemUnlockButton = PanelButton(go, "Gems");
+        panel.AdUnlockButton = PanelButton(go, "Ad");
+        panel.SlotsFull = Child("SlotsFull", go.transform);
+        panel.TreasureMenu = "Treasure";
+        go.SetActive(true);
+        EngineHost.Frame();
+        return panel;
+    }
+
+    private static TreasurySlotItem Slot(ClaimTreasureUI panel, int i)
+    {
+        return panel.SlotParent.GetChild(i).GetComponent<TreasurySlotItem>();
+    }
+
+    // The gameplay scene: its GameManager, the menus and the player's ship.
+    private void BuildBattle()
+    {
+        var menus = new GameObject("Menus");
+        menus.SetActive(false);
+        menus.AddComponent<MenuManager>().Menus = new[] { new MenuInfo { Name = "IAP", MenuRect = Panel("IAP", menus.transform) } };
+        menus.SetActive(true);
+        new GameObject("GameManager").AddComponent<GameManager>();
+        SpawnPlayer();
+    }
+
+    [Fact]
+    public void J6_3_StoreUnlockAndOpenTreasureChests()
+    {
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(10);
+        BuildBattle();
+        var data = BuildTreasury();
+        var badgeGo = new GameObject("TreasureBadge");
+        badgeGo.SetActive(false);
+        var badge = badgeGo.AddComponent<TreasureNotificationUI>();
+        badge.TreasuryItemsData = data;
+        badge.NotificationObject = Child("Dot", badgeGo.transform);
+        Child("Count", badge.NotificationObject.transform).AddComponent<Text>();
+        badgeGo.SetActive(true);
+        Assert.False(badge.NotificationObject.activeSelf);
+
+        // The chest is kept: it goes to the first slot, locked.
+        var panel = BuildClaimPanel(data);
+        panel.ClaimButton.OnPointerClick(null);
+        Assert.Single(data.TreasureSaveData);
+        Assert.True(badge.NotificationObject.activeSelf);
+        Assert.Equal("1", badge.NotificationText.text);
+        Assert.Equal("TreasureChest/Locked", Slot(panel, 0).TimerText.text);
+
+        // Tapping it starts its hour: the slot counts down.
+        Slot(panel, 0).Button.OnPointerClick(null);
+        EngineHost.Frame();
+        Assert.True(data.TreasureSaveData[0].Unlocking);
+        Assert.StartsWith("00:59:", Slot(panel, 0).TimerText.text);
+
+        // An hour later (the saved end time has passed) the slot reads READY, opens for free and
+        // pays its gold in the treasure room.
+        EngineHost.Restart();
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(10);
+        data = BuildTreasury();
+        data.TreasureSaveData[0].RemainingTime = DateTime.UtcNow.AddSeconds(-5).Ticks;
+        data.Save();
+        BuildBattle();
+        panel = BuildClaimPanel(data);
+        Assert.Equal("TreasureChest/READY", Slot(panel, 0).TimerText.text);
+        int value = data.TreasureSaveData[0].Value;
+        int gems = Account.Instance.IapCurrencyProperty.Property;
+        int gold = Account.Instance.HardCurrencyProperty.Property;
+        Assert.True(Slot(panel, 0).OpenButton.gameObject.activeSelf);
+        Slot(panel, 0).OpenButton.OnPointerClick(null);
+        EngineHost.Frames(5);
+        Assert.Equal(gold + value, Account.Instance.HardCurrencyProperty.Property);
+        Assert.Empty(data.TreasureSaveData);
+        Assert.Equal(gems, Account.Instance.IapCurrencyProperty.Property);
+        Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("TreasureRoom").isLoaded);
+    }
+
+    [Fact]
+    public void J6_3_GemUnlockIsPaidAndKept_FullSlotsRefuseMore()
+    {
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(10);
+        BuildBattle();
+        var data = BuildTreasury();
+        for (int i = 0; i < 3; i++)
+        {
+            data.GetNewRandom(true, true);
+        }
+        var panel = BuildClaimPanel(data);
+        panel.ClaimButton.OnPointerClick(null);
+        Assert.Equal(4, data.TreasureSaveData.Count);
+        Assert.False(panel.ClaimButton.Interactable);
+        Assert.True(panel.SlotsFull.activeSelf);
+
+        // An hour's wait costs one gem; without gems nothing happens.
+        Account.Instance.IapCurrencyProperty.HardSetProperty = 0;
+        Slot(panel, 1).GemUnlockButton.OnPointerClick(null);
+        Assert.False(data.TreasureSaveData[1].Unlocking);
+        Assert.True(GameObject.Find("IAP").activeSelf); // the gem shop opens instead
+        Account.Instance.IapCurrencyProperty.HardSetProperty = 3;
+        Slot(panel, 1).GemUnlockButton.OnPointerClick(null);
+        Assert.Equal(2, Account.Instance.IapCurrencyProperty.Property);
+        Assert.True(Slot(panel, 1).OpenButton.gameObject.activeSelf);
+
+        EngineHost.Restart();
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(10);
+        data = BuildTreasury();
+        Assert.True(data.TreasureSaveData[1].Unlocking);
+        Assert.Equal(-1, data.TreasureSaveData[1].RemainingTime);
+        Assert.Equal(2, Account.Instance.IapCurrencyProperty.Property);
+    }
+
+    #endregion
+
+    #region J6.12 steering tutorial
+
+    [Fact]
+    public void J6_12_LearnSteeringInTheTutorialMission()
+    {
+        var player = SpawnPlayer();
+        var hud = BuildHud();
+        var controls = new GameObject("Controls");
+        controls.SetActive(false);
+        var input = controls.AddComponent<InputManager>();
+        input.TouchControlsScreen = Child("TouchControls", controls.transform);
+        input.ThrottleControls = new[] { Child("Paddels", controls.transform) };
+        input.LootButton = Child("Loot", controls.transform).AddComponent<UIButton>();
+        input.LootScale = input.LootButton.transform;
+        input.Cooldown = Child("Cooldown", controls.transform).AddComponent<Image>();
+        controls.SetActive(true);
+        var tutorial = BuildPages<SteeringTutorial>(5);
+        tutorial.Target = new GameObject("Target");
+        tutorial.gameObject.SetActive(true);
+        EngineHost.Frame();
+        Assert.False(hud.transform.Find("Radar").gameObject.activeSelf);
+        Assert.False(tutorial.Target.activeSelf);
+
+        // Sails up: after 300 units the touch-steering page shows.
+        input.Sail1Toggle(true);
+        input.Sail2Toggle(true);
+        for (int i = 0; i < 200 && Page(tutorial) == 0; i++)
+        {
+            EngineHost.RunFor(1f, 0.1f);
+        }
+        Assert.True(player.CurrentSpeed > 0f);
+        Assert.Equal(1, Page(tutorial));
+
+        // Three seconds of steering on the touch screen: the radar and the target come.
+        EventManager.UpdateXAcceleration(0.5f);
+        EngineHost.RunFor(3.5f, 0.1f);
+        Assert.Equal(3, Page(tutorial));
+        Assert.True(tutorial.Target.activeSelf);
+        Assert.True(hud.transform.Find("Radar").gameObject.activeSelf);
+
+        MissionEvents.MissionComplete();
+        Assert.Equal(4, Page(tutorial));
     }
 
     #endregion

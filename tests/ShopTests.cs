@@ -49,6 +49,13 @@ public class ShopTests : GameTest
         return go.AddComponent<T>();
     }
 
+    private static RectTransform Rect(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        return (RectTransform)go.transform;
+    }
+
     /// <summary>A MenuManager holding the shop menu ("IAP") that Account opens when money runs out.</summary>
     private static MenuManager ShopMenus()
     {
@@ -221,7 +228,7 @@ public class ShopTests : GameTest
         Assert.Equal(0, Gold);
         Assert.False(message.gameObject.activeSelf);
 
-        // No video loaded yet: the tap only loads one; completing it later grants nothing.
+        // No video loaded yet: the tap only loads one; the next tap plays it.
         GoogleMobileAds.Api.AdStandIn.CompleteNextVideo = true;
         Tap(button);
         Assert.Equal(0, Gold);
@@ -348,10 +355,12 @@ public class ShopTests : GameTest
         {
             b.AmmoUIItems = new WelbeVel.IAP.UI.IAPStarterPackButton.AmmoUIItem[0];
             b.SubtractFxPosition = b.transform;
+            b.AddFxPosition = b.transform;
         });
         starter.Purchase();
         Assert.Equal(250, Gems);
         Assert.Equal(15000, Gold);
+        Assert.Equal(new[] { 5000, 10000 }, fx.ToArray());
         Assert.True(starter.IAPProduct.IsPurchased);
     }
 
@@ -415,6 +424,7 @@ public class ShopTests : GameTest
         public WelbeVel.Garage.ShopSelectButton Select;
         public WelbeVel.Garage.GarageLevelRequiredUI LevelRequired;
         public WelbeVel.Hub.MenuBaseData Data;
+        public UICamera View;
     }
 
     /// <summary>The shipyard as the hub scene holds it: the carousel named "Shop" and its buttons.</summary>
@@ -432,6 +442,10 @@ public class ShopTests : GameTest
         hub.transform.SetParent(menus.transform, false);
         GameObject shopMenu = new GameObject("IAP", typeof(RectTransform));
         shopMenu.transform.SetParent(menus.transform, false);
+        GameObject view = new GameObject("Shipyard", typeof(RectTransform));
+        view.transform.SetParent(menus.transform, false);
+        yard.View = view.AddComponent<UICamera>();
+        yard.View.CameraSetting = new CameraSetting();
         GameObject box = new GameObject("YesNo", typeof(RectTransform));
         box.transform.SetParent(menus.transform, false);
         yard.Message = box.AddComponent<MessageMenu>();
@@ -440,6 +454,7 @@ public class ShopTests : GameTest
         {
             new MenuInfo { Name = "Hub", MenuRect = (RectTransform)hub.transform },
             new MenuInfo { Name = "IAP", MenuRect = (RectTransform)shopMenu.transform },
+            new MenuInfo { Name = "Shipyard", MenuRect = (RectTransform)view.transform },
             new MenuInfo { Name = "YesNo", MenuRect = (RectTransform)box.transform },
         };
         menus.SetActive(true);
@@ -509,6 +524,10 @@ public class ShopTests : GameTest
         Shipyard yard = ShipyardScene();
         var locked = new List<bool>();
         yard.Menu.Itemlocked.AddListener(locked.Add);
+
+        // Opening the shipyard menu moves the camera to the shipyard view.
+        yard.Menus.OpenMenu("Shipyard");
+        Assert.Same(yard.View.CameraSetting, yard.Camera.CurrentCameraSettings);
 
         Assert.Equal("Erie", yard.Menu.ItemName.text);
         Assert.Equal(new[] { "Erie", "Gearing", "Nicholas" }, yard.Menu.Items.ConvertAll(i => i.ShipID).ToArray());
@@ -754,7 +773,7 @@ public class ShopTests : GameTest
         tabs.Buttons = new UIButton[5];
         for (int i = 0; i < 5; i++)
         {
-            tabs.Menus[i] = Child<RectTransform>("Page" + i, root.transform);
+            tabs.Menus[i] = Rect("Page" + i, root.transform);
             tabs.Buttons[i] = Child<UIButton>("Tab" + i, root.transform);
         }
         IAPPurchaceInfo info = root.AddComponent<IAPPurchaceInfo>();
@@ -770,13 +789,13 @@ public class ShopTests : GameTest
         info.PreviewBonusOnlyText = Child<Text>("BonusOnly", root.transform);
         info.BookKeeper = Child<Image>("BookKeeper", root.transform);
         info.BookKeeperText = Child<Text>("BookKeeperText", root.transform);
-        info.PackItems = Child<RectTransform>("PackItems", root.transform).gameObject;
-        info.PreviewShipStatsObject = Child<RectTransform>("ShipStats", root.transform).gameObject;
+        info.PackItems = Rect("PackItems", root.transform).gameObject;
+        info.PreviewShipStatsObject = Rect("ShipStats", root.transform).gameObject;
         for (int i = 0; i < 5; i++)
         {
             info.BookKeeperColors.Add(new Color32(0, 0, 0, 255));
             info.BookKeeperTexts.Add("Tab " + i);
-            info.BookKeeperTabs.Add(Child<RectTransform>("BookTab" + i, root.transform).gameObject);
+            info.BookKeeperTabs.Add(Rect("BookTab" + i, root.transform).gameObject);
         }
         info.StartIAP.AddRange(new IAPProduct[] { iap.GetProduct("ship_nicholas"), iap.GetProduct("gems_small"), iap.GetProduct("gold_small"), iap.GetProduct("starter_pack"), null });
 
@@ -858,7 +877,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J5_8_GarageShipOfferButtons()
+    public void ShipyardOffer_ShownForTheStoreShipUntilOwned()
     {
         IAPManager iap = Store();
         IAPShopButton offer = null;
@@ -874,7 +893,7 @@ public class ShopTests : GameTest
             sp.transform.SetParent(menu.transform, false);
             special = sp.AddComponent<IAPSpecialButton>();
             special.GarageMenu = menu;
-            special.RewardModifierObject = Child<RectTransform>("Reward", sp.transform).gameObject;
+            special.RewardModifierObject = Rect("Reward", sp.transform).gameObject;
             special.RewardModifier = Child<Text>("RewardText", special.RewardModifierObject.transform);
         });
         var menuOf = offer.GarageMenu;
@@ -940,7 +959,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void ShopPreview_Sideways_DragSpinsTheItem()
+    public void ShopPreview_SidewaysDragSpinsTheItem()
     {
         GameObject cam = new GameObject("UICamera");
         cam.AddComponent<Camera>();
@@ -960,5 +979,21 @@ public class ShopTests : GameTest
         EngineHost.Frames(3);
 
         Assert.True(pivot.localEulerAngles.y > 0.5f);
+    }
+
+    [Fact]
+    public void IAPPurchase_GemMineMinesForADay()
+    {
+        IAPManager iap = Store();
+        StandInStore.SetPaid("gem_mine");
+        iap.BuyProduct("gem_mine");
+        EngineHost.Frame();
+
+        var mine = WelbeVel.Hub.GemMineSaveData.Load();
+        Assert.InRange(mine.Gems, 3, 5);
+        Assert.InRange(new DateTime(mine.ActiveUntil) - DateTime.UtcNow, TimeSpan.FromHours(23.9), TimeSpan.FromHours(24));
+        Assert.True(WelbeVel.Hub.GemMineTreasureSaveData.Load().StartTime > 0);
+        // A consumable: it can be bought again.
+        Assert.False(iap.GetProduct("gem_mine").IsPurchased);
     }
 }

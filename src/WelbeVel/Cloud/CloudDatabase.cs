@@ -109,6 +109,11 @@ namespace WelbeVel.Cloud
         private static float loadTime;
 
         /// <summary>
+        /// realtimeSinceStartup at the last save.
+        /// </summary>
+        private float lastSaveRealtime;
+
+        /// <summary>
         /// Releases the current data.
         /// </summary>
         ~CloudDatabase()
@@ -240,9 +245,9 @@ namespace WelbeVel.Cloud
             saving = true;
 
             var currentSave = Singleton<CloudDatabase>.Instance.currentData;
-            // Adds the whole time since app start on every save, so saving twice in one session
-            // counts that time twice. Example: 100 s played, saves at 60 s and 100 s add 160 s.
-            currentSave.TotalTimePlayed = currentSave.TotalTimePlayed.Add(TimeSpan.FromSeconds(Time.realtimeSinceStartup));
+            // Adds only the time since the last save of this session.
+            currentSave.TotalTimePlayed = currentSave.TotalTimePlayed.Add(TimeSpan.FromSeconds(Time.realtimeSinceStartup - Singleton<CloudDatabase>.Instance.lastSaveRealtime));
+            Singleton<CloudDatabase>.Instance.lastSaveRealtime = Time.realtimeSinceStartup;
             currentSave.DeviceIdentifier = vg_interstitial.UniqueIdentifier;
             currentSave.Count++;
 

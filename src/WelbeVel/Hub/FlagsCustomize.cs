@@ -151,8 +151,7 @@ namespace WelbeVel.Hub {
             GarageMenu.CurrentItem.Save();
             equippedItem = index;
             EquipButton.gameObject.SetActive(false);
-            // item is never set in this class, so the event carries its initial value.
-            AnalyticsEvent(item);
+            AnalyticsEvent(_unLockedItem[index]);
         }
         protected virtual void AnalyticsEvent(string eventID) {
             Analytics.AnalyticsManager.CreateEvent("Set Flags/Flags Customization", eventID);

@@ -106,8 +106,7 @@ namespace WelbeVel.Hub {
             _garagePlayer.ShipSaveStats.FlagId = ShopList[index].ID;
             _garagePlayer.Save();
             UpdateList();
-            // item holds the id of the last row that was drawn, not necessarily the clicked one.
-            Analytics.AnalyticsManager.CreateEvent("Set Flags/Flags Customization", item);
+            Analytics.AnalyticsManager.CreateEvent("Set Flags/Flags Customization", ShopList[index].ID);
         }
         protected override void OnClickBuy(int index, BuySelectListItem listItem) {
 
@@ -124,7 +123,7 @@ namespace WelbeVel.Hub {
                 _garagePlayer.Save();
                 UpdateList();
                 Save();
-                Analytics.AnalyticsManager.CreateEvent("Bought Flags/Flags Customization", item);
+                Analytics.AnalyticsManager.CreateEvent("Bought Flags/Flags Customization", id);
             }
         }
 

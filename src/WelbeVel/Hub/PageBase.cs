@@ -53,6 +53,10 @@ namespace WelbeVel.Hub
 			}
 			MenuBaseData oldData = _menuData;
 			_menuData            = MenuData;
+			if (MenuData != null && isActiveAndEnabled)
+			{
+				MenuData.OnDataChange += MenuUpdate;
+			}
 			if (MenuData != null)
 			{
 				// Init runs once, on the first non-null data, before the first MenuUpdate.

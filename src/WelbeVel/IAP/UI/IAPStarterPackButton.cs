@@ -32,7 +32,6 @@ namespace WelbeVel.IAP.UI
         {
             // Throws if the product is not a StarterPackProduct.
             this.product = (StarterPackProduct)product;
-            // Subscribed only in this overload; the string overload leaves the event unhooked.
             product.OnPurchase += OnPurchase;
             base.SetProduct(product);
         }
@@ -41,6 +40,7 @@ namespace WelbeVel.IAP.UI
         {
             IAPProduct = Singleton<IAPManager>.Instance.GetProduct(id);
             product = (StarterPackProduct)IAPProduct;
+            if (product != null) product.OnPurchase += OnPurchase;
             base.SetProduct(id);
         }
 

@@ -95,9 +95,13 @@ namespace WelbeVel.MiniGames.Treasury
             _slotOnlyTreasureIndex = Data.GetSavedSlotOnlyTreasureIndex();            
         }
 
+        /// <summary>
+        /// Tapping a locked chest in a slot starts its timed unlock.
+        /// </summary>
         protected virtual void ShowTreasure(int index)
         {
-
+            if (index < _slotOnlyTreasureIndex.Count && !Data.TreasureSaveData[_slotOnlyTreasureIndex[index]].Unlocking)
+                Data.UnlockTreasure(Data.TreasureSaveData[_slotOnlyTreasureIndex[index]]);
         }
     }
 }

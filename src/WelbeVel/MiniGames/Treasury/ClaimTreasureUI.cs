@@ -168,6 +168,8 @@ namespace WelbeVel.MiniGames.Treasury
                     if(info != null && info.RemainingTime >= 0)
                     {
                         slot.SetBottomText(info);
+                        // A chest that just became READY gets its Open button.
+                        if (info.RemainingTime == -1) UpdateSlotsUI();
                     }
                 }
             }
@@ -379,6 +381,7 @@ namespace WelbeVel.MiniGames.Treasury
                 treasure.RemainingTime = -1;
 
                 OnChanged();
+                Data.Save();
             }
 
             UpdateSlotsUI();

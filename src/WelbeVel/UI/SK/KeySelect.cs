@@ -176,7 +176,7 @@ namespace WelbeVel.UI.SK
 
         public override void SolveKeyDeselectInteraction(List<KeyDrag<T>> p_keys)
         {
-            // Count is read once; DeselectAll indexes by it while Deselect may remove keys from
+            // Count is read once; DeselectAll walks back from it, as Deselect may remove keys from
             // the shared list.
             int count = p_keys.Count;
             switch (_deselectionMethod)
@@ -196,7 +196,7 @@ namespace WelbeVel.UI.SK
                 case DeselectionMethod.DeselectNone:
                     break;
                 case DeselectionMethod.DeselectAll:
-                    for (int i = 0; i < count; i++)
+                    for (int i = count - 1; i >= 0; i--)
                     {
                         p_keys[i].Deselect();
                     }

@@ -84,7 +84,6 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
                     lastHealth = objectHealth.CurrentHealth;
                 }
             }
-            lastTargetPosition = target.Value.transform.position;
             IsTargetMoving();
 
             if(NewPositionOnDamage.Value)
@@ -240,6 +239,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
             // The target counts as moving after shifting more than 5 units (25 squared).
             if(Vector3.SqrMagnitude(target.Value.transform.position - lastTargetPosition) > 25f)
             {
+                lastTargetPosition = target.Value.transform.position;
                 if(CircleOnInterval.Value)
                 {
                     StartCoroutine(Reset(Interval.Value));

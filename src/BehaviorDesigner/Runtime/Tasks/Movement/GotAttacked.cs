@@ -93,7 +93,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
 			}
 			else
 			{
-				if(goTowardsAttacker && attacker != null && attackTime < Time.time)
+				if(goTowardsAttacker && attacker != null && attackTime >= Time.time)
 				{
 					returnedObject.Value = attacker.gameObject;
 					return TaskStatus.Success;

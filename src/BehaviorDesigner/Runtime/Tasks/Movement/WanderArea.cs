@@ -36,8 +36,10 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
         // The agent has begun a new behavior. 
         public override void OnStart()
         {
+            base.OnStart();
             startposition = transform.position;
-            SetDestination(new Vector3(-77f, 4.3f, -1277.3f));
+            destinationReachTime = -1;
+            TrySetTarget();
         }
 
         // Called every frame while the task is active.

@@ -165,22 +165,21 @@ namespace WelbeVel.GamerServices.DailyReward.Controller
 
             onlyOnce = false;
 
+            // A finished cycle starts again at the first reward when ResetAfterMaxDays is set.
+            if (model.ResetAfterMaxDays && model.CurrentDay >= model.MaxDays)
+            {
+                Reset();
+            }
+
             // CurrentDay counts rewards granted so far; after the increment, day N means reward
             // index N-1 is current.
             model.CurrentDay++;
             onRewarded(model.CurrentDay);
 
-            // At or past MaxDays the day is not saved here; with ResetAfterMaxDays set, Reset
-            // saves zero instead.
-            if (model.CurrentDay < model.MaxDays)
-                Save();
-
             // Without ResetAfterMaxDays the counter can pass MaxDays in memory but is never saved
-            // above MaxDays-1.
-            if (model.ResetAfterMaxDays && model.CurrentDay >= model.MaxDays)
-            {
-                Reset();
-            }
+            // above MaxDays.
+            if (model.CurrentDay <= model.MaxDays)
+                Save();
         }
 
         private void onRewarded(int day)

@@ -59,9 +59,8 @@ namespace WelbeVel.GamerServices.DailyReward.View
                     FreeShip1(reward.ShipName);
                     break;
                 case RewardType.Gems:
-                    // Gems go to the same currency as Gold, and the effect starts from this view's
-                    // position instead of the card.
-                    Account.Instance.IapCurrencyProperty.AddCurrency(reward.Amount, transform.position);
+                    // Gems go to the same currency as Gold; the effect starts from the card.
+                    Account.Instance.IapCurrencyProperty.AddCurrency(reward.Amount, trans.position);
                     break;
             }
         }

@@ -13,7 +13,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Basic.UnityBehaviour
         public SharedGameObject Self;
         protected GameObject _currentTarget;
         protected Tactical.IDamageable health;
-        private SharedGameObject targetSelfObj;
+        private SharedGameObject targetSelfObj = new SharedGameObject();
         protected Tactical.IDamageable health2;
         private bool alive1 = true;
         private bool alive2 = true;
@@ -44,10 +44,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Basic.UnityBehaviour
             
             if (!TargetBoth)
             {
-                if (TargetSelf)
-                {
-                    targetSelfObj.Value = gameObject;
-                }
+                targetSelfObj.Value = TargetSelf ? gameObject : Target.Value;
                 if (targetSelfObj == null || targetSelfObj.Value == null)
                 {
                     return TaskStatus.Failure;

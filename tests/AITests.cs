@@ -1,0 +1,712 @@
+using System.Collections.Generic;
+using System.Linq;
+using BehaviorDesigner.Runtime;
+using BehaviorDesigner.Runtime.Tasks;
+using BehaviorDesigner.Runtime.Tasks.Movement;
+using BehaviorDesigner.Runtime.Tasks.UnityGameObject;
+using BehaviorDesigner.Runtime.Tasks.Basic.UnityBehaviour;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+public class AITests : GameTest
+{
+    // ---- scene-building helpers ----
+
+    private static GameObject Inactive(string name, Vector3 at = default(Vector3))
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.position = at;
+        return go;
+    }
+
+    private static ExternalBehaviorTree Tree(Task root)
+    {
+        ExternalBehaviorTree tree = ScriptableObject.CreateInstance<ExternalBehaviorTree>();
+        tree.RootTask = root;
+        return tree;
+    }
+
+    /// <summary>
+    /// An AI agent as a scene holds it: NavMeshAgent and BehaviorTree on one object, optionally
+    /// the ship component (Enemy) the movement tasks read their speed caps from.
+    /// </summary>
+    private static BehaviorTree Agent(string name, Vector3 at, Task root, float shipSpeed = 0f)
+    {
+        GameObject go = Inactive(name, at);
+        go.AddComponent<NavMeshAgent>();
+        if (shipSpeed > 0f)
+        {
+            Enemy ship = go.AddComponent<Enemy>();
+            ship.Speed = shipSpeed;
+            ship.RotationSpeed = 90f;
+        }
+        BehaviorTree bt = go.AddComponent<BehaviorTree>();
+        bt.ExternalBehavior = Tree(root);
+        go.SetActive(true);
+        return bt;
+    }
+
+    private static GameObject Target(string name, Vector3 at, string tag = null)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = at;
+        if (tag != null)
+        {
+            go.tag = tag;
+        }
+        return go;
+    }
+
+    private static Vector3 Flat(Vector3 v)
+    {
+        return new Vector3(v.x, 0f, v.z);
+    }
+
+    // ---- J8.1 ----
+
+    [Fact]
+    public void J8_1_GiveAnAIShipItsRoleAndTree()
+    {
+        GameObject wayPoint = Target("WayPoint", new Vector3(0f, 0f, 400f));
+        GameObject player = Target("Player", new Vector3(0f, 0f, -100f), "Player");
+
+        List<ExternalBehaviorTree> trees = new List<ExternalBehaviorTree>();
+        for (int i = 0; i < 5; i++)
+        {
+            trees.Add(Tree(new FollowPath()));
+        }
+
+        GameObject go = Inactive("PatrolShip");
+        go.tag = "UnassignedShip";
+        go.AddComponent<NavMeshAgent>();
+        BehaviorTree bt = go.AddComponent<BehaviorTree>();
+        SetAI ai = go.AddComponent<SetAI>();
+        ai.AI = SetAI.AItype.enemy_Patrol;
+        ai.behaviortrees = trees;
+        ai.speedValues = new SetAI.SetSpeedValues { setSpeed = true, movementSpeed = 12f, rotationSpeed = 40f };
+        ai.convoyVariables = new SetAI.SetConvoy();
+        ai.protectorVariables = new SetAI.SetProtector();
+        ai.patrolVariables = new SetAI.SetPatrol();
+        ai.patrolVariables.wayPoints.Add(wayPoint);
+        go.SetActive(true);
+
+        // The patrol role: an enemy ship with health, visibility and death, the patrol tree, its variables and tag.
+        Enemy enemy = go.GetComponent<Enemy>();
+        Assert.NotNull(enemy);
+        Assert.Null(go.GetComponent<AllyShip>());
+        Assert.NotNull(go.GetComponent<EnemyHealth>());
+        Assert.NotNull(go.GetComponent<IsShipVisibleListener>());
+        Assert.NotNull(go.GetComponent<ShipDeath>());
+        Assert.Equal("Enemy", go.tag);
+        Assert.Same(trees[2], bt.ExternalBehavior);
+        Assert.Equal(12f, enemy.Speed);
+        Assert.Equal(new[] { wayPoint }, ((SharedGameObjectList)bt.GetVariable("WayPoints")).Value);
+
+        // The tree runs: the ship heads for its waypoint at its speed.
+        EngineHost.RunFor(1f);
+        NavMeshAgent agent = go.GetComponent<NavMeshAgent>();
+        Assert.Equal(wayPoint.transform.position, agent.destination);
+        Assert.InRange(go.transform.position.z, 10f, 13f);
+
+        // Both ship sizes registered: the move and stop distances of the tree follow them.
+        EventManager.RegisterShipSize(go.transform, 10f);
+        EventManager.RegisterShipSize(player.transform, 20f);
+        Assert.Equal(45f, (float)bt.GetVariable("moveDistance").GetValue());
+        Assert.Equal(42f, (float)bt.GetVariable("stopDistance").GetValue());
+    }
+
+    [Fact]
+    public void SetAI_WithoutTreesAddsNothing()
+    {
+        GameObject go = Inactive("Ship");
+        go.AddComponent<NavMeshAgent>();
+        go.AddComponent<BehaviorTree>();
+        go.AddComponent<SetAI>().AI = SetAI.AItype.ally_convoy;
+        go.SetActive(true);
+        EngineHost.Frame();
+
+        Assert.Null(go.GetComponent<Enemy>());
+        Assert.Null(go.GetComponent<Health>());
+    }
+
+    // ---- J8.2 ----
+
+    [Fact]
+    public void J8_2_SteerAIShipsOnTheNavMeshWithinSpeedCaps()
+    {
+        GameObject target = Target("Target", new Vector3(0f, 0f, 500f));
+        Follow follow = new Follow();
+        follow.target = target;
+        BehaviorTree bt = Agent("Ship", Vector3.zero, follow, 8f);
+        NavMeshAgent agent = bt.GetComponent<NavMeshAgent>();
+
+        // The ship's speed becomes the agent's; it sails toward the target at that speed.
+        EngineHost.RunFor(2f);
+        Assert.Equal(8f, agent.speed);
+        Assert.Equal(90f, agent.angularSpeed);
+        Assert.InRange(bt.transform.position.z, 14f, 17f);
+
+        // The tree stops: the agent stops too.
+        bt.enabled = false;
+        float z = bt.transform.position.z;
+        EngineHost.RunFor(1f);
+        Assert.Equal(z, bt.transform.position.z);
+    }
+
+    // ---- J8.3 ----
+
+    [Fact]
+    public void J8_3_AttackByCirclingOrFlanking()
+    {
+        GameObject target = Target("Target", new Vector3(0f, 0f, 200f));
+        CircleAttack circle = new CircleAttack();
+        circle.target = target;
+        circle.arriveDistance = 5f;
+        BehaviorTree bt = Agent("Ship", Vector3.zero, circle, 40f);
+        NavMeshAgent agent = bt.GetComponent<NavMeshAgent>();
+
+        // The first point is on a circle of radius 30-60 around the target, on the near side.
+        EngineHost.Frame();
+        float radius = Vector3.Distance(Flat(agent.destination), Flat(target.transform.position));
+        Assert.InRange(radius, 30f, 60f);
+        Assert.True(agent.destination.z < 200f);
+
+        // Arriving, it goes on to the next point of the same circle.
+        Vector3 first = agent.destination;
+        EngineHost.RunFor(6f);
+        Assert.NotEqual(first, agent.destination);
+        Assert.Equal(radius, Vector3.Distance(Flat(agent.destination), Flat(target.transform.position)), 2);
+
+        // The target moves away: the ship re-paths to the circle around its new place.
+        target.transform.position = new Vector3(300f, 0f, 200f);
+        EngineHost.Frame();
+        Assert.Equal(radius, Vector3.Distance(Flat(agent.destination), Flat(target.transform.position)), 2);
+
+        // Flanking: a ship behind the target heads for the point 100 to its side and 25 back.
+        GameObject fleeing = Target("Fleeing", new Vector3(-500f, 0f, 200f));
+        FlankSides flank = new FlankSides();
+        flank.Target = fleeing;
+        BehaviorTree flanker = Agent("Flanker", new Vector3(-500f, 0f, 0f), flank, 20f);
+        EngineHost.Frame();
+        Assert.Equal(new Vector3(-600f, 0f, 175f), flanker.GetComponent<NavMeshAgent>().destination);
+    }
+
+    // ---- J8.4 ----
+
+    [Fact]
+    public void J8_4_FollowATargetAPathOrTheWaypointGraph()
+    {
+        // From behind: the ship makes for the point TargetDistance behind the target.
+        GameObject leader = Target("Leader", new Vector3(0f, 0f, 100f));
+        leader.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+        FollowFromBehind behind = new FollowFromBehind();
+        behind.target = leader;
+        behind.TargetDistance = 30f;
+        BehaviorTree escort = Agent("Escort", Vector3.zero, behind, 10f);
+        EngineHost.Frame();
+        Assert.Equal(-30f, escort.GetComponent<NavMeshAgent>().destination.x, 3);
+        Assert.Equal(100f, escort.GetComponent<NavMeshAgent>().destination.z, 3);
+
+        // With a timer: it follows, and gives up with Failure after 10 s.
+        FollowWithTimer timed = new FollowWithTimer();
+        timed.target = leader;
+        BehaviorTree chaser = Agent("Chaser", new Vector3(0f, 0f, -200f), timed, 10f);
+        EngineHost.RunFor(9.5f);
+        Assert.Equal(leader.transform.position, chaser.GetComponent<NavMeshAgent>().destination);
+        Assert.Equal(TaskStatus.Running, chaser.ExecutionStatus);
+        EngineHost.RunFor(1f);
+        Assert.Equal(TaskStatus.Failure, chaser.ExecutionStatus);
+
+        // A path: waypoint after waypoint, the next once within 150 of the current one.
+        GameObject a = Target("A", new Vector3(0f, 0f, 300f));
+        GameObject b = Target("B", new Vector3(0f, 0f, 900f));
+        FollowPath path = new FollowPath();
+        path.WayPoints = new List<GameObject> { a, b };
+        BehaviorTree patrol = Agent("Patrol", Vector3.zero, path, 100f);
+        EngineHost.Frame();
+        Assert.Equal(a.transform.position, patrol.GetComponent<NavMeshAgent>().destination);
+        EngineHost.RunFor(2f);
+        Assert.Equal(b.transform.position, patrol.GetComponent<NavMeshAgent>().destination);
+    }
+
+    [Fact]
+    public void FollowPath_PastTheLastWaypointKeepsTrackingIt()
+    {
+        GameObject a = Target("A", new Vector3(0f, 0f, 100f));
+        GameObject b = Target("B", new Vector3(0f, 0f, 200f));
+        FollowPath path = new FollowPath();
+        path.WayPoints = new List<GameObject> { a, b };
+        BehaviorTree patrol = Agent("Patrol", Vector3.zero, path, 50f);
+        EngineHost.RunFor(1f);
+
+        // The last waypoint drifts away: the ship goes after it.
+        b.transform.position = new Vector3(0f, 0f, 1000f);
+        EngineHost.Frame();
+        Assert.Equal(b.transform.position, patrol.GetComponent<NavMeshAgent>().destination);
+        Assert.Equal(TaskStatus.Running, patrol.ExecutionStatus);
+    }
+
+    [Fact]
+    public void NodeNetwork_NodesFromDummiesInsideItsBox()
+    {
+        GameObject map = Inactive("Map");
+        BoxCollider box = map.AddComponent<BoxCollider>();
+        box.size = new Vector3(100f, 10f, 100f);
+        NodeNetwork network = map.AddComponent<NodeNetwork>();
+        Transform inside = Target("Node_1", new Vector3(10f, 0f, 10f)).transform;
+        inside.SetParent(map.transform, true);
+        Transform twin = Target("Node_2", new Vector3(10f, 0f, 10f)).transform;
+        twin.SetParent(map.transform, true);
+        Transform outside = Target("Node_3", new Vector3(500f, 0f, 0f)).transform;
+        outside.SetParent(map.transform, true);
+        Transform ignored = Target("Node_ignore", new Vector3(-10f, 0f, 0f)).transform;
+        ignored.SetParent(map.transform, true);
+        map.SetActive(true);
+
+        network.GenerateNodesFromDummies("Node", "ignore");
+
+        Assert.Single(network.Nodes);
+        Assert.Same(inside, network.GetNode(inside).myTransform);
+        Assert.Null(network.GetNode(outside));
+    }
+
+    // ---- J8.5 ----
+
+    [Fact]
+    public void J8_5_TakeABroadsideFiringPosition()
+    {
+        GameObject target = Target("Target", new Vector3(0f, 0f, 100f));
+        SetFiringPosition firing = new SetFiringPosition();
+        firing.Target = target;
+        BehaviorTree bt = Agent("Ship", new Vector3(-10f, 0f, 0f), firing, 10f);
+
+        // Facing the target bow-on, the hull turns side-on to it.
+        EngineHost.RunFor(6f);
+        Assert.Equal(90f, bt.transform.eulerAngles.y, 0);
+        Assert.False(bt.GetComponent<NavMeshAgent>().updateRotation);
+        Assert.Equal(10100f, (float)bt.FindTask<SetFiringPosition>().DistanceFromTarget.Value, 0);
+    }
+
+    // ---- J8.6 ----
+
+    [Fact]
+    public void J8_6_FireAtTargetsFromTheTree()
+    {
+        GameObject near = Target("Near", new Vector3(0f, 0f, 50f), "Enemy");
+        Target("Far", new Vector3(0f, 0f, 100f), "Enemy");
+        GameObject chosen = Target("Chosen", new Vector3(0f, 0f, 300f));
+
+        // By tag: the nearest tagged ship is fired at.
+        ShipAttack byTag = new ShipAttack();
+        byTag.useTags = true;
+        byTag.targetTag = "Enemy";
+        GameObject go = Inactive("Ally");
+        go.AddComponent<NavMeshAgent>();
+        BehaviorEventListener listener = go.AddComponent<BehaviorEventListener>();
+        BehaviorTree bt = go.AddComponent<BehaviorTree>();
+        bt.ExternalBehavior = Tree(byTag);
+        List<Transform> shots = new List<Transform>();
+        listener.OnShipAttack += t => shots.Add(t);
+        go.SetActive(true);
+        EngineHost.Frame();
+        Assert.Same(near.transform, shots.Last());
+        Assert.Same(near, bt.FindTask<ShipAttack>().returnedObject.Value);
+
+        // By target: the given ship is fired at.
+        ShipAttack byTarget = new ShipAttack();
+        byTarget.target = chosen;
+        bt.ExternalBehavior = Tree(byTarget);
+        EngineHost.Frame();
+        Assert.Same(chosen.transform, shots.Last());
+    }
+
+    // ---- J8.7 ----
+
+    [Fact]
+    public void J8_7_FlyAttackAircraft()
+    {
+        GameObject assets = Inactive("Assets");
+        GameObject bomb = new GameObject("Bomb");
+        bomb.transform.SetParent(assets.transform, false);
+        bomb.AddComponent<MoveInDirection>();
+        GameObject plane = Inactive("Aircraft");
+        AirCraftController craft = plane.AddComponent<AirCraftController>();
+        BombDrop bay = plane.AddComponent<BombDrop>();
+        bay.Bomb = bomb;
+        BehaviorTree bt = plane.AddComponent<BehaviorTree>();
+        Transform target = Target("Target", new Vector3(200f, 0f, 0f)).transform;
+        TurnToTarget turn = new TurnToTarget();
+        turn.Target = target;
+        bt.ExternalBehavior = Tree(turn);
+        plane.SetActive(true);
+
+        // Turning: the target on the right, the aircraft banks right and comes round toward it.
+        EngineHost.RunFor(1f);
+        Assert.True(plane.transform.forward.x > 0.1f);
+
+        // Throttle: far away it speeds up to its top throttle, close in it slows to the lowest.
+        Throttle throttle = new Throttle();
+        throttle.Target = target;
+        throttle.DistanceToDeAccelerate = 50f;
+        bt.ExternalBehavior = Tree(throttle);
+        EngineHost.Frame();
+        Assert.Equal(craft.MaxThrottle, craft.Throttle);
+        target.position = plane.transform.position + Vector3.forward * 10f;
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(craft.MinThrottle, craft.Throttle);
+
+        // In range: the bombs go.
+        WithinRange inRange = new WithinRange();
+        inRange.Target = target;
+        inRange.Distance = 20f;
+        bt.ExternalBehavior = Tree(inRange);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
+        AirCraftFire fire = new AirCraftFire();
+        fire.Target = target;
+        bt.ExternalBehavior = Tree(fire);
+        EngineHost.RunFor(3f);
+        Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
+        Assert.Equal(bay.Amount, Object.FindObjectsOfType<MoveInDirection>().Length);
+
+        // Release the turn, then climb away 45 degrees.
+        bt.ExternalBehavior = Tree(new ReleaseTurn());
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
+        float pitch = plane.transform.eulerAngles.x;
+        bt.ExternalBehavior = Tree(new TurnUp());
+        EngineHost.RunFor(5.5f);
+        Assert.Equal(Mathf.Repeat(pitch - 45f, 360f), plane.transform.eulerAngles.x, 0);
+    }
+
+    [Fact]
+    public void AircraftTasks_FailWithoutTarget()
+    {
+        GameObject plane = Inactive("Aircraft");
+        plane.AddComponent<AirCraftController>();
+        BehaviorTree bt = plane.AddComponent<BehaviorTree>();
+        bt.ExternalBehavior = Tree(new TurnToTarget());
+        plane.SetActive(true);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+
+        // Out of range, and no bomb bay to fire.
+        WithinRange inRange = new WithinRange();
+        inRange.Target = Target("Far", new Vector3(0f, 0f, 500f)).transform;
+        inRange.Distance = 20f;
+        bt.ExternalBehavior = Tree(inRange);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+        bt.ExternalBehavior = Tree(new AirCraftFire());
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+    }
+
+    // ---- J8.8 ----
+
+    [Fact]
+    public void J8_8_WanderAnArea()
+    {
+        WanderArea wander = new WanderArea();
+        wander.minPauseDuration = 1f;
+        wander.maxPauseDuration = 1.5f;
+        Vector3 start = new Vector3(500f, 0f, 500f);
+        BehaviorTree bt = Agent("Wanderer", start, wander, 40f);
+        NavMeshAgent agent = bt.GetComponent<NavMeshAgent>();
+
+        // A random point 20 ahead-ish of where it is, at sea level.
+        EngineHost.Frame();
+        Vector3 first = agent.destination;
+        Assert.InRange(Vector3.Distance(Flat(start), first), 1f, 20.01f);
+        Assert.Equal(0f, first.y);
+        Assert.Equal(40f, agent.speed);
+
+        // Arrived, it pauses at least a second, then picks the next point.
+        EngineHost.RunFor(1.2f);
+        Assert.Equal(first, agent.destination);
+        EngineHost.RunFor(2f);
+        Assert.NotEqual(first, agent.destination);
+        Assert.InRange(Vector3.Distance(first, agent.destination), 1f, 20.01f);
+    }
+
+    // ---- J8.9 ----
+
+    /// <summary>An AI ship: the hull with its health at the root, the agent and its tree on a child.</summary>
+    private static BehaviorTree ShipWithAgent(string name, Vector3 at, Task root, out Health health)
+    {
+        GameObject ship = Inactive(name, at);
+        health = ship.AddComponent<EnemyHealth>();
+        health.StartHealth = 100f;
+        GameObject ai = new GameObject("AI");
+        ai.transform.SetParent(ship.transform, false);
+        ai.AddComponent<NavMeshAgent>();
+        BehaviorTree bt = ai.AddComponent<BehaviorTree>();
+        bt.RestartWhenComplete = true;
+        bt.ExternalBehavior = Tree(root);
+        ship.SetActive(true);
+        return bt;
+    }
+
+    [Fact]
+    public void J8_9_SenseHitsTargetsAndRange()
+    {
+        Health health;
+        BehaviorTree bt = ShipWithAgent("Ship", Vector3.zero, new GotAttacked(), out health);
+        GameObject attacker = Target("Attacker", new Vector3(0f, 0f, 80f), "Player");
+
+        // Not hit: Failure.
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+
+        // Hit by a shell: Success, with the attacker stored, for the 10 s search time.
+        health.lastAttacker = attacker.transform;
+        health.Damage(10f);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
+        Assert.Same(attacker, bt.FindTask<GotAttacked>().returnedObject.Value);
+        EngineHost.RunFor(10.5f);
+        Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+
+        // SetTarget: the tagged ship becomes the target.
+        SetTarget set = new SetTarget();
+        set.tag = "Player";
+        bt.ExternalBehavior = Tree(set);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
+        Assert.Same(attacker, bt.FindTask<SetTarget>().targetVariable.Value);
+
+        // ObjectIsAlive on itself: Success while afloat, Failure once sunk.
+        ObjectIsAlive alive = new ObjectIsAlive();
+        alive.TargetSelf = true;
+        bt.ExternalBehavior = Tree(alive);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
+        health.Damage(1000f);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+    }
+
+    [Fact]
+    public void Conditionals_OnOtherObjects()
+    {
+        Health health;
+        GameObject other = Target("Other", new Vector3(0f, 0f, 50f));
+        Health otherHealth = other.AddComponent<Health>();
+        otherHealth.StartHealth = 50f;
+        ObjectIsAlive alive = new ObjectIsAlive();
+        alive.Target = other;
+        BehaviorTree bt = ShipWithAgent("Ship", Vector3.zero, alive, out health);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
+        otherHealth.Damage(100f);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+
+        // IsEnabled follows a component's enabled switch; a non-component fails.
+        IsEnabled isEnabled = new IsEnabled();
+        isEnabled.specifiedObject = otherHealth;
+        bt.ExternalBehavior = Tree(isEnabled);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
+        otherHealth.enabled = false;
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+        IsEnabled onObject = new IsEnabled();
+        onObject.specifiedObject = other;
+        bt.ExternalBehavior = Tree(onObject);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+
+        // SetTarget with no tagged ship but its own: no target, still Success.
+        SetTarget set = new SetTarget();
+        set.tag = "Enemy";
+        bt.transform.root.tag = "Enemy";
+        bt.ExternalBehavior = Tree(set);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
+        Assert.Null(bt.FindTask<SetTarget>().targetVariable.Value);
+    }
+
+    // ---- J8.10 ----
+
+    [Fact]
+    public void J8_10_PickBehaviourByDifficulty()
+    {
+        GameObject easy = Target("Easy", new Vector3(0f, 0f, 100f));
+        GameObject normal = Target("Normal", new Vector3(100f, 0f, 0f));
+        GameObject hard = Target("Hard", new Vector3(-100f, 0f, 0f));
+
+        // The normal branch is the wanderer's own tree, referenced.
+        Follow normalFollow = new Follow();
+        normalFollow.target = normal;
+        BehaviorTreeWanderer wanderer = new BehaviorTreeWanderer();
+        wanderer.externalBehaviors = new ExternalBehavior[] { Tree(normalFollow) };
+
+        Follow easyFollow = new Follow();
+        easyFollow.target = easy;
+        Follow hardFollow = new Follow();
+        hardFollow.target = hard;
+        DifficultySelector selector = new DifficultySelector();
+        selector.Children = new List<Task> { easyFollow, wanderer, hardFollow };
+        ExternalBehaviorTree tree = Tree(selector);
+        tree.SetVariable("gameDifficulty", (SharedInt)1);
+
+        GameObject go = Inactive("Ship");
+        go.AddComponent<NavMeshAgent>();
+        go.AddComponent<BehaviorTree>().ExternalBehavior = tree;
+        go.SetActive(true);
+        EngineHost.Frame();
+        Assert.Equal(normal.transform.position, go.GetComponent<NavMeshAgent>().destination);
+
+        // The hard branch on another ship of the same tree.
+        GameObject go2 = Inactive("Ship2");
+        go2.AddComponent<NavMeshAgent>();
+        BehaviorTree bt2 = go2.AddComponent<BehaviorTree>();
+        bt2.ExternalBehavior = tree;
+        bt2.SetVariableValue("gameDifficulty", 2);
+        go2.SetActive(true);
+        EngineHost.Frame();
+        Assert.Equal(hard.transform.position, go2.GetComponent<NavMeshAgent>().destination);
+    }
+
+    // ---- J8.11 ----
+
+    [Fact]
+    public void J8_11_OrderAlliesAndTheStoryAlly()
+    {
+        GameObject panel = Inactive("AllyOrders");
+        panel.transform.localPosition = new Vector3(-300f, 0f, 0f);
+        AllyOrders orders = panel.AddComponent<AllyOrders>();
+        orders.MoveDistance = 200f;
+        GameObject button = new GameObject("Attack");
+        button.SetActive(false);
+        orders.Buttons.Add(button);
+        panel.SetActive(true);
+
+        OnOrder listen = new OnOrder();
+        BehaviorTree bt = Agent("Ally", Vector3.zero, listen);
+        EngineHost.Frame();
+        OnOrder order = bt.FindTask<OnOrder>();
+        try
+        {
+            // The panel slides in with its buttons.
+            EventManager.ShowAllyCommandScreen();
+            EngineHost.RunFor(1.1f);
+            Assert.True(button.activeSelf);
+            Assert.Equal(-100f, panel.transform.localPosition.x, 0);
+
+            // Stay, then Attack: one order flag at a time.
+            orders.GiveCommand(2);
+            Assert.Equal(new[] { false, false, true, false }, new[] { order.Event1IsActive.Value, order.Event2IsActive.Value, order.Event3IsActive.Value, order.Event4IsActive.Value });
+            orders.GiveCommand(0);
+            Assert.Equal(new[] { true, false, false, false }, new[] { order.Event1IsActive.Value, order.Event2IsActive.Value, order.Event3IsActive.Value, order.Event4IsActive.Value });
+            Assert.Equal(TaskStatus.Running, bt.ExecutionStatus);
+
+            EventManager.HideAllyCommandScreen();
+            EngineHost.RunFor(1.1f);
+            Assert.Equal(-300f, panel.transform.localPosition.x, 0);
+        }
+        finally
+        {
+            order.OnDisable();
+        }
+
+        // The story ally waits, then moves along its points, then turns hostile.
+        StoryAlly ally = StoryAllyShip();
+        Assert.False(ally.GetComponent<BehaviorTree>().enabled);
+        ally.MoveToPoint();
+        EngineHost.Frame();
+        Assert.Equal(StoryEnemyState.Moving, ally.state);
+        Assert.Same(ally.MoveToPointBehaviour, ally.GetComponent<BehaviorTree>().ExternalBehavior);
+        Assert.Equal(ally.DestinationsHolder[0].transform.position, ally.GetComponent<NavMeshAgent>().destination);
+        ally.BecomeHostile();
+        Assert.Equal(StoryEnemyState.Hostile, ally.state);
+        Assert.Same(ally.AttackBehaviour, ally.GetComponent<BehaviorTree>().ExternalBehavior);
+        Assert.True(ally.FiringCones.activeSelf);
+    }
+
+    private StoryAlly StoryAllyShip()
+    {
+        GameObject go = Inactive("StoryAlly");
+        go.AddComponent<NavMeshAgent>();
+        go.AddComponent<BehaviorTree>();
+        go.AddComponent<AllyHealth>().StartHealth = 100f;
+        StoryAlly ally = go.AddComponent<StoryAlly>();
+        ally.Speed = 20f;
+        ally.WaitOnStart = true;
+        ally.FiringCones = new GameObject("Cones");
+        ally.FiringCones.SetActive(false);
+        ally.DestinationsHolder.Add(Target("Point1", new Vector3(0f, 0f, 300f)));
+        FollowPath path = new FollowPath();
+        path.WayPoints.Name = "WayPoint";
+        ally.MoveToPointBehaviour = Tree(path);
+        ally.AttackBehaviour = Tree(new OnOrder());
+        go.SetActive(true);
+        EngineHost.Frame();
+        return ally;
+    }
+
+    [Fact]
+    public void StoryAlly_HostileAgainAfterWaiting()
+    {
+        StoryAlly ally = StoryAllyShip();
+        ally.BecomeHostile();
+        EngineHost.Frame();
+        ally.Wait();
+        Assert.False(ally.GetComponent<BehaviorTree>().enabled);
+        ally.BecomeHostile();
+        Assert.True(ally.GetComponent<BehaviorTree>().enabled);
+        ally.GetComponent<BehaviorTree>().FindTask<OnOrder>().OnDisable();
+    }
+
+    // ---- J8.12 ----
+
+    [Fact]
+    public void J8_12_PickTargetsInRangeAndNotifyTreesOfDeaths()
+    {
+        GameObject sensor = Inactive("PlayerDetection");
+        EnemyDetection detection = sensor.AddComponent<EnemyDetection>();
+        sensor.SetActive(true);
+        List<Transform> fired = new List<Transform>();
+        detection.FireOnEnemy.AddListener(t => fired.Add(t));
+
+        Health strong = Target("Strong", new Vector3(0f, 0f, 50f)).AddComponent<Health>();
+        strong.StartHealth = 100f;
+        Health weak = Target("Weak", new Vector3(0f, 0f, 60f)).AddComponent<Health>();
+        weak.StartHealth = 100f;
+        weak.Damage(70f);
+        detection.OnTriggerEnter(strong.gameObject.AddComponent<BoxCollider>());
+        detection.OnTriggerEnter(weak.gameObject.AddComponent<BoxCollider>());
+
+        // The first shot waits 5.5 s.
+        EngineHost.RunFor(5.3f);
+        Assert.Empty(fired);
+        EngineHost.RunFor(0.5f);
+        Assert.Single(fired);
+
+        // Then every half second at the weakest ship in range.
+        EngineHost.RunFor(0.5f);
+        Assert.Same(weak.transform, fired.Last());
+
+        // The weakest leaves: fire stops, then turns to the other one.
+        detection.OnTriggerExit(weak.GetComponent<BoxCollider>());
+        Assert.Null(fired.Last());
+        EngineHost.RunFor(0.6f);
+        Assert.Same(strong.transform, fired.Last());
+
+        // The player sinks: every running tree hears "OnPlayerDeath".
+        GameObject playerShip = Inactive("Player");
+        Health playerHealth = playerShip.AddComponent<Health>();
+        playerHealth.StartHealth = 100f;
+        playerShip.AddComponent<NotifyEntityDeath>();
+        playerShip.SetActive(true);
+        BehaviorTree bt = Agent("Enemy", new Vector3(0f, 0f, 200f), new Follow());
+        EngineHost.Frame();
+        int heard = 0;
+        bt.RegisterEvent("OnPlayerDeath", () => heard++);
+        playerHealth.Damage(1000f);
+        Assert.Equal(1, heard);
+    }
+}
