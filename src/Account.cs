@@ -772,10 +772,8 @@ public class Account : Singleton<Account>
 
 
         _newQuestID.Property = SecurePlayerPrefs.GetInt("NewQuestID", 0);
-        // These two quest lists have no null fallback and can be null after a load with no stored
-        // value.
-        generatedQuests.Property = SerializeToString.XmlDeserializeFromString<List<QuestGenerator.generatedQuests>>(SecurePlayerPrefs.GetString("generatedQuests", string.Empty));
-        CurrentQuests.Property = SerializeToString.XmlDeserializeFromString<List<QuestGenerator.generatedQuests>>(SecurePlayerPrefs.GetString("currentQuests", string.Empty));
+        generatedQuests.Property = SerializeToString.XmlDeserializeFromString<List<QuestGenerator.generatedQuests>>(SecurePlayerPrefs.GetString("generatedQuests", string.Empty)) ?? new List<QuestGenerator.generatedQuests>();
+        CurrentQuests.Property = SerializeToString.XmlDeserializeFromString<List<QuestGenerator.generatedQuests>>(SecurePlayerPrefs.GetString("currentQuests", string.Empty)) ?? new List<QuestGenerator.generatedQuests>();
 
         List<int> intIndices = SerializeToString.XmlDeserializeFromString<List<int>>(SecurePlayerPrefs.GetString("CollectedTreasureMaps", string.Empty));
         if(intIndices != null)

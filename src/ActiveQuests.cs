@@ -44,11 +44,9 @@ public class ActiveQuests : QuestPage
 
         if (LocationID == LocationID.Hub)
         {
-            // The loop count comes from generatedQuests but the data is read from QuestData, so
-            // QuestData must hold at least as many entries.
             for (int i = 0; i < Account.Instance.generatedQuests.Property.Count; i++)
             {
-                QuestData _data = Account.Instance.QuestData.Property[i];
+                QuestData _data = Account.Instance.generatedQuests.Property[i].quests;
                 Quest _quest = new Quest(
                 _data.QuestType,
                 _data.Amount,

@@ -36,7 +36,7 @@ public class BossSliderUI : MonoBehaviour
     {
         if (BossSlider != null)
         {
-            // Sets the object by registration, then hides it only if fill is zero.
+            // Shown once a boss is registered, and hidden again when its fill reaches zero.
             HideObject.gameObject.SetActive(_BossEnemyHealth != null);
             if (_BossEnemyHealth != null)
             {
@@ -44,7 +44,7 @@ public class BossSliderUI : MonoBehaviour
                 // from 0 to 1.
                 BossSlider.fillAmount = Mathf.Clamp01(_BossEnemyHealth.CurrentHealth / _BossEnemyHealth.StartHealth);
                 BossName.text = "Enemy Boss: "+_BossEnemy.Data.UIFriendlyName;
-                HideObject.SetActive(BossSlider.fillAmount == 0);
+                HideObject.SetActive(BossSlider.fillAmount > 0);
             }
         }
     }

@@ -142,9 +142,8 @@ public class EndlessManager : MonoBehaviour
             {
                 curWeight += weightIncrease;
                 weightIncrease += ExponentialWeightIncrease;
-                // Integer division: with StatsIncreasePerLevel 10 this adds 1/10 per wave, but
-                // zero throws and any value above 100 divides by zero.
-                statsModifier += 1f / (100 / StatsIncreasePerLevel);
+                // StatsIncreasePerLevel is a percentage: 15 adds 0.15 per wave.
+                statsModifier += StatsIncreasePerLevel / 100f;
             }
         }
         else
@@ -238,7 +237,7 @@ public class EndlessManager : MonoBehaviour
 		curWeight += weightIncrease;
 		weightIncrease += ExponentialWeightIncrease;
 
-        statsModifier += 1f / (100 / StatsIncreasePerLevel);
+        statsModifier += StatsIncreasePerLevel / 100f;
 
 		wave++;
 	}

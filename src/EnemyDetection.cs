@@ -43,6 +43,7 @@ public class EnemyDetection : MonoBehaviour
     {
         Target target = new Target(other.transform.root);
         targets.Add(target);
+        EventManager.ShipInFiringRange(transform.root, Vector3.Distance(transform.position, other.transform.position));
 
         // Only the first entry starts the loop, so a single coroutine runs however many ships
         // enter.
@@ -59,6 +60,7 @@ public class EnemyDetection : MonoBehaviour
         if (targets.Count == 0)
         {
             StopCoroutine("LoopThroughTargets");
+            EventManager.NoShipInFiringRange();
         }
 
         if (curTarget == other.transform.root)

@@ -20,6 +20,7 @@ public class HomingMissileDrop : BombDrop {
 	protected override IEnumerator FireAway(Transform target){
 		this.isFiring = true;
 		this.Attack (target);
+		this.isFiring = false;
 		StartCoroutine (Reload());
 		yield return null;
 		}

@@ -275,8 +275,7 @@ public class TreasureFinishUI : MonoBehaviour
             // of the list.
             if (overflow < item.Amount)
             {
-                item.Amount -= overflow;
-                items.Add(item);
+                items.Add(new InventoryItem(item.Type, item.Amount - overflow));
             }
         }
 

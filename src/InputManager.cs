@@ -238,10 +238,7 @@ public class InputManager : MonoBehaviour
         // overwrite the keyboard values.
         EventManager.UpdateThrottleInputChanged(_PressedThrottle ? 1 : 0);
         EventManager.UpdateBrakeInputChanged(_PressedBrake ? 1 : 0);
-        EventManager.UpdateSteeringInputChanged(_PressedRight ? 1 : 0);
-        // The left call comes after the right call and always sends a value, so holding right
-        // alone still ends with 0 steering.
-        EventManager.UpdateSteeringInputChanged(_PressedLeft ? -1 : 0);
+        EventManager.UpdateSteeringInputChanged((_PressedRight ? 1 : 0) - (_PressedLeft ? 1 : 0));
     }
 
     /// <summary>

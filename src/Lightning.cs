@@ -44,7 +44,7 @@ public class Lightning : MonoBehaviour
     protected SpriteRenderer _lightningObj;
 
     /// <summary>
-    /// Lightning fade tween.
+    /// Lightning fade tween, or the delayed call of the next flash.
     /// </summary>
     protected Tween _lightningTween;
 
@@ -108,8 +108,7 @@ public class Lightning : MonoBehaviour
 	/// </summary>
 	protected void OnDisable()
 	{
-        // Killing the fade tween stops its OnComplete from scheduling the next flash; the pending
-        // delayed call is not tracked here.
+        // Killing the pending tween (the fade or the delayed call) stops the next flash.
         if (_lightningTween != null)
         {
             _lightningTween.Kill();
@@ -187,7 +186,7 @@ public class Lightning : MonoBehaviour
         _lightningObj.gameObject.SetActive(false);
 
 		// do a delay call for random time then show lightning
-		DOVirtual.DelayedCall(Random.Range(RandomTimeMin, RandomTimeMax), ShowLightningFx);
+		_lightningTween = DOVirtual.DelayedCall(Random.Range(RandomTimeMin, RandomTimeMax), ShowLightningFx);
 	}
 
     /// <summary>

@@ -97,6 +97,7 @@ public class PiratesNetworkGameHandler : NetworkGameHandler
             case (int)ReservedRPC.NetMessageType.TIME_END:
                 {
                     Debug.Log("Timer ended!");
+                    NetworkEvents.TimeLeftUpdated(0);
                     break;
                 }
             case (int)ReservedRPC.NetMessageType.PLAYER_SYNC:

@@ -66,10 +66,11 @@ internal class PlayerStatsUpdater : MonoBehaviour
         EventManager.OnApplicationLostFocus -= OnApplicationQuit;
     }
 
+    private long recordedTime;
+
     /// <summary>
     /// Adds the whole seconds played since the last time recorded; 125.8 seconds adds 125.
     /// </summary>
-    private long recordedTime;
     private void OnApplicationQuit()                { PlayerStatsManager.Instance.IncrementStat(Game_Time, (long)Time.unscaledTime - recordedTime); recordedTime = (long)Time.unscaledTime; }
     private void OnBoardingComplete(bool success)   { PlayerStatsManager.Instance.IncrementStat(success ? Boarding_Success : Boarding_Failed, 1L); SocialStatsManager.Instance.IncrementCollection(success ? Boarding_Success : Boarding_Failed, 1); }
     private void OnMissionFail()                    { PlayerStatsManager.Instance.IncrementStat(Mission_Failed, 1L); }

@@ -77,14 +77,14 @@ public class StoryAlly : Enemy {
 
     public void Wait()
     {
-        // Waiting is never set in this class, so this guard only holds if state is set to Waiting
-        // elsewhere.
+        // A second Wait while already waiting does nothing.
         if (StoryEnemyState.Waiting == state)
         {
             return;
         }
         EventManager.HideAllyCommandScreen();
         behaviorTree.enabled = false;
+        state = StoryEnemyState.Waiting;
     }
 
     public void MoveToPoint()

@@ -10,9 +10,7 @@ public class WaterLichtSource : MonoBehaviour
     {
         if(LichtSource != null && WaterMaterial != null)
         {
-            // The direction comes from this object's forward vector and not from LichtSource;
-            // LichtSource only has to be non-null.
-            WaterMaterial.SetVector("_WorldLightDir", transform.rotation * Vector3.forward);
+            WaterMaterial.SetVector("_WorldLightDir", LichtSource.rotation * Vector3.forward);
         }
     }
 }

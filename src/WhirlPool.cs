@@ -56,10 +56,10 @@ public class WhirlPool : MonoBehaviour
         // 1 at the centre and 0 at the edge; a radius of 10 and a ship 4 away give 0.6.
         float distance = 1 - (Vector3.Distance(transform.position, shipTransform.position) / size);        
         // With a Speed of 10, a drag of 0.7 and a distance of 0.6, this gives 5 × 1.3 = 6.5, and
-        // 0.4875 damage.
+        // 0.4875 damage per second.
         float pullForce = maxDragForce * (dragforce + distance); //Should have the highst force if both conditions are valid
-        // Damage is applied on every physics step while the ship is inside.
-        health.TakeDamage(pullForce * DamagePerSecond, ProjectileType.None);
+        // Damage is applied on every physics step while the ship is inside, scaled to the step.
+        health.TakeDamage(pullForce * DamagePerSecond * Time.fixedDeltaTime, ProjectileType.None);
 
         player.SetPullForce(pullForce, transform.position);
     }

@@ -118,6 +118,43 @@ public class AITests : GameTest
     }
 
     [Fact]
+    public void SetAI_ConvoyAllySailsToItsWayPoint()
+    {
+        GameObject wayPoint = Target("WayPoint", new Vector3(0f, 0f, 300f));
+        List<ExternalBehaviorTree> trees = new List<ExternalBehaviorTree>();
+        for (int i = 0; i < 5; i++)
+        {
+            // The tree asset binds the follow target to its "WayPoint" variable.
+            Follow follow = new Follow();
+            follow.target = new SharedGameObject();
+            follow.target.Name = "WayPoint";
+            trees.Add(Tree(follow));
+        }
+
+        GameObject go = Inactive("ConvoyShip");
+        go.AddComponent<NavMeshAgent>();
+        BehaviorTree bt = go.AddComponent<BehaviorTree>();
+        SetAI ai = go.AddComponent<SetAI>();
+        ai.AI = SetAI.AItype.ally_convoy;
+        ai.behaviortrees = trees;
+        ai.speedValues = new SetAI.SetSpeedValues();
+        ai.convoyVariables = new SetAI.SetConvoy();
+        ai.convoyVariables.followPlayer = false;
+        ai.convoyVariables.wayPoint = wayPoint;
+        ai.patrolVariables = new SetAI.SetPatrol();
+        ai.protectorVariables = new SetAI.SetProtector();
+        go.SetActive(true);
+
+        Assert.NotNull(go.GetComponent<AllyShip>());
+        Assert.NotNull(go.GetComponent<AllyHealth>());
+        Assert.Equal("Ally", go.tag);
+        Assert.Same(trees[0], bt.ExternalBehavior);
+        EngineHost.RunFor(1f);
+        Assert.Equal(wayPoint.transform.position, go.GetComponent<NavMeshAgent>().destination);
+        Assert.InRange(go.transform.position.z, 4f, 6f);
+    }
+
+    [Fact]
     public void SetAI_WithoutTreesAddsNothing()
     {
         GameObject go = Inactive("Ship");
@@ -191,6 +228,20 @@ public class AITests : GameTest
         BehaviorTree flanker = Agent("Flanker", new Vector3(-500f, 0f, 0f), flank, 20f);
         EngineHost.Frame();
         Assert.Equal(new Vector3(-600f, 0f, 175f), flanker.GetComponent<NavMeshAgent>().destination);
+
+        // A random attack point within 100 of the target, held for TimeToAttack (10 s), then Failure.
+        GameObject other = Target("Other", new Vector3(500f, 0f, -500f));
+        RandomAttackLocation random = new RandomAttackLocation();
+        random.Target = other;
+        BehaviorTree raider = Agent("Raider", new Vector3(500f, 0f, -800f), random, 20f);
+        EngineHost.Frame();
+        Vector3 offset = raider.GetComponent<NavMeshAgent>().destination - other.transform.position;
+        Assert.InRange(Mathf.Abs(offset.x), 0f, 100f);
+        Assert.InRange(Mathf.Abs(offset.z), 0f, 100f);
+        EngineHost.RunFor(9.5f);
+        Assert.Equal(TaskStatus.Running, raider.ExecutionStatus);
+        EngineHost.RunFor(1f);
+        Assert.Equal(TaskStatus.Failure, raider.ExecutionStatus);
     }
 
     // ---- J8.4 ----
@@ -239,7 +290,8 @@ public class AITests : GameTest
         FollowPath path = new FollowPath();
         path.WayPoints = new List<GameObject> { a, b };
         BehaviorTree patrol = Agent("Patrol", Vector3.zero, path, 50f);
-        EngineHost.RunFor(1f);
+        EngineHost.RunFor(5f);
+        Assert.Equal(200f, patrol.transform.position.z, 1);
 
         // The last waypoint drifts away: the ship goes after it.
         b.transform.position = new Vector3(0f, 0f, 1000f);
@@ -426,7 +478,7 @@ public class AITests : GameTest
         // Arrived, it pauses at least a second, then picks the next point.
         EngineHost.RunFor(1.2f);
         Assert.Equal(first, agent.destination);
-        EngineHost.RunFor(2f);
+        EngineHost.RunFor(1.3f);
         Assert.NotEqual(first, agent.destination);
         Assert.InRange(Vector3.Distance(first, agent.destination), 1f, 20.01f);
     }
@@ -437,7 +489,7 @@ public class AITests : GameTest
     private static BehaviorTree ShipWithAgent(string name, Vector3 at, Task root, out Health health)
     {
         GameObject ship = Inactive(name, at);
-        health = ship.AddComponent<EnemyHealth>();
+        health = ship.AddComponent<Health>();
         health.StartHealth = 100f;
         GameObject ai = new GameObject("AI");
         ai.transform.SetParent(ship.transform, false);
@@ -489,6 +541,40 @@ public class AITests : GameTest
     }
 
     [Fact]
+    public void OnEvent_ShipInFiringRange()
+    {
+        Health health;
+        BehaviorTree bt = ShipWithAgent("Ship", Vector3.zero, new OnEvent(), out health);
+        GameObject sensor = new GameObject("PlayerDetection");
+        sensor.transform.SetParent(bt.transform.root, false);
+        EnemyDetection detection = sensor.AddComponent<EnemyDetection>();
+        GameObject player = Target("Player", new Vector3(0f, 0f, 40f), "Player");
+        player.AddComponent<Health>();
+        OnEvent heard = bt.FindTask<OnEvent>();
+        try
+        {
+            EngineHost.Frame();
+            Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+
+            // The player sails into the guns' range: Success, with this ship and the distance stored.
+            detection.OnTriggerEnter(player.AddComponent<BoxCollider>());
+            EngineHost.Frame();
+            Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
+            Assert.Same(bt.transform.root, heard.storedValue1.Value);
+            Assert.Equal(40f, heard.storedValue2.Value, 3);
+
+            // Out of range again: Failure.
+            detection.OnTriggerExit(player.GetComponent<BoxCollider>());
+            EngineHost.Frame();
+            Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+        }
+        finally
+        {
+            heard.OnDisable();
+        }
+    }
+
+    [Fact]
     public void Conditionals_OnOtherObjects()
     {
         Health health;
@@ -527,6 +613,29 @@ public class AITests : GameTest
         EngineHost.Frame();
         Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
         Assert.Null(bt.FindTask<SetTarget>().targetVariable.Value);
+    }
+
+    [Fact]
+    public void ObjectIsAlive_HandsTheShipBaseValuesToTheTree()
+    {
+        ExternalBehaviorTree tree = Tree(new ObjectIsAlive());
+        tree.SetVariable("BaseSpeed", new SharedFloat());
+        tree.SetVariable("BaseAcceleration", new SharedFloat());
+        tree.SetVariable("BaseRotationSpeed", new SharedFloat());
+        GameObject go = Inactive("Ship");
+        go.AddComponent<NavMeshAgent>();
+        Enemy ship = go.AddComponent<Enemy>();
+        ship.Speed = 12f;
+        ship.Acceleration = 0.3f;
+        ship.RotationSpeed = 40f;
+        BehaviorTree bt = go.AddComponent<BehaviorTree>();
+        bt.ExternalBehavior = tree;
+        go.SetActive(true);
+        EngineHost.Frame();
+
+        Assert.Equal(12f, (float)bt.GetVariable("BaseSpeed").GetValue());
+        Assert.Equal(0.3f, (float)bt.GetVariable("BaseAcceleration").GetValue());
+        Assert.Equal(40f, (float)bt.GetVariable("BaseRotationSpeed").GetValue());
     }
 
     // ---- J8.10 ----
@@ -629,6 +738,12 @@ public class AITests : GameTest
 
     private StoryAlly StoryAllyShip()
     {
+        // The hull art: its info points at the hull's mesh.
+        GameObject hull = WelbeVel.Singleton<Database>.Instance.GetShip("Erie").Prefab;
+        GameObject mesh = new GameObject("Mesh");
+        mesh.transform.SetParent(hull.transform, false);
+        hull.AddComponent<ShipInfo>().MeshRenderer = mesh.AddComponent<MeshRenderer>();
+
         GameObject go = Inactive("StoryAlly");
         go.AddComponent<NavMeshAgent>();
         go.AddComponent<BehaviorTree>();
@@ -640,6 +755,7 @@ public class AITests : GameTest
         ally.FiringCones.SetActive(false);
         ally.DestinationsHolder.Add(Target("Point1", new Vector3(0f, 0f, 300f)));
         FollowPath path = new FollowPath();
+        path.WayPoints = new SharedGameObjectList();
         path.WayPoints.Name = "WayPoint";
         ally.MoveToPointBehaviour = Tree(path);
         ally.AttackBehaviour = Tree(new OnOrder());
@@ -702,7 +818,9 @@ public class AITests : GameTest
         playerHealth.StartHealth = 100f;
         playerShip.AddComponent<NotifyEntityDeath>();
         playerShip.SetActive(true);
-        BehaviorTree bt = Agent("Enemy", new Vector3(0f, 0f, 200f), new Follow());
+        Follow follow = new Follow();
+        follow.target = playerShip;
+        BehaviorTree bt = Agent("Enemy", new Vector3(0f, 0f, 200f), follow);
         EngineHost.Frame();
         int heard = 0;
         bt.RegisterEvent("OnPlayerDeath", () => heard++);

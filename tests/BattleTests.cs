@@ -14,6 +14,8 @@ public class BattleTests : GameTest
     public override void Dispose()
     {
         PlayerData.CurrentEnemy = null;
+        PlayerData.CurrentTreasureID = TreasureID.Treasure_1;
+        PlayerData.SetHealthModifiers(string.Empty);
         base.Dispose();
     }
 
@@ -81,6 +83,16 @@ public class BattleTests : GameTest
     /// </summary>
     private Player SpawnPlayer(Vector3 at)
     {
+        PlayerSpawnPoint(at).SetActive(true);
+        EngineHost.Frames(2);
+        return UnityEngine.Object.FindObjectOfType<Player>();
+    }
+
+    /// <summary>
+    /// The spawn point, not yet woken.
+    /// </summary>
+    private GameObject PlayerSpawnPoint(Vector3 at)
+    {
         BuildShipArt();
         GameObject cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
@@ -99,14 +111,7 @@ public class BattleTests : GameTest
         GameObject spawn = Inactive("PlayerSpawner");
         spawn.transform.position = at;
         spawn.AddComponent<PlayerSpawner>().PlayerPrefab = prefab;
-        spawn.SetActive(true);
-        EngineHost.Frames(2);
-        return UnityEngine.Object.FindObjectOfType<Player>();
-    }
-
-    private static T Add<T>(GameObject go) where T : Component
-    {
-        return go.AddComponent<T>();
+        return spawn;
     }
 
     private static GameObject Inactive(string name, Transform parent = null)
@@ -137,7 +142,7 @@ public class BattleTests : GameTest
     /// <summary>
     /// An enemy ship as a mission scene holds it: the AI ship with its health, sailing the "Erie" hull.
     /// </summary>
-    private Enemy SpawnEnemy(Vector3 at, float health = 100f)
+    private Enemy SpawnEnemy(Vector3 at, float health = 100f, bool boss = false)
     {
         GameObject go = Inactive("EnemyShip");
         go.tag = "Enemy";
@@ -147,6 +152,7 @@ public class BattleTests : GameTest
         go.AddComponent<ShipDeath>().SinkSpeed = 20f;
         Enemy e = go.AddComponent<Enemy>();
         e.ShipType = ShipType.Erie;
+        e.IsBoss = boss;
         go.SetActive(true);
         EngineHost.Frame();
         return e;
@@ -360,6 +366,33 @@ public class BattleTests : GameTest
         Assert.Equal(ControlType.Tilt, Account.Instance.RotateControls);
     }
 
+    [Fact]
+    public void J7_3_RammingAShipIsFeltOncePerSecond()
+    {
+        Player player = SpawnPlayer(Vector3.zero);
+        Enemy enemy = SpawnEnemy(new Vector3(0f, 0f, 25f));
+        int rams = 0;
+        EventManager.GenericDelegate<float> onRam = v => rams++;
+        EventManager.OnShipRammed += onRam;
+        try
+        {
+            // The engine's collision message: the player's hull strikes the enemy's.
+            Collider mine = player.GetComponentInChildren<BoxCollider>();
+            Collider theirs = enemy.GetComponentInChildren<BoxCollider>();
+            Collision hit = new Collision(theirs, new[] { new ContactPoint(new Vector3(0f, 0f, 15f), Vector3.back, mine, theirs) }, Vector3.forward * 10f);
+            player.SendMessage("OnCollisionEnter", hit);
+            player.SendMessage("OnCollisionEnter", hit);
+            Assert.Equal(1, rams);
+            EngineHost.RunFor(1.1f);
+            player.SendMessage("OnCollisionEnter", hit);
+            Assert.Equal(2, rams);
+        }
+        finally
+        {
+            EventManager.OnShipRammed -= onRam;
+        }
+    }
+
     // ---- J7.4 ----
 
     [Fact]
@@ -554,6 +587,35 @@ public class BattleTests : GameTest
         Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<Projectile>().Count(p => p.Type == ProjectileType.Torpedo));
     }
 
+    [Fact]
+    public void J7_6_AMissileBayReloadsAndFiresAgain()
+    {
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
+        GameObject missile = Prefab("Missile");
+        missile.AddComponent<HomingAirstrike>().Type = ProjectileType.HomingMissile;
+        Database.Instance.Projectiles.Add(new ProjectileData { Type = ProjectileType.HomingMissile, Shell = missile });
+        Enemy enemy = SpawnEnemy(new Vector3(0f, 0f, 300f));
+        GameObject aircraft = Inactive("Aircraft");
+        aircraft.transform.position = new Vector3(0f, 100f, 0f);
+        HomingMissileDrop bay = aircraft.AddComponent<HomingMissileDrop>();
+        bay.ReloadTime = 1f;
+        aircraft.SetActive(true);
+
+        bay.Use(enemy.transform);
+        EngineHost.Frame();
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<HomingAirstrike>());
+        Assert.True(bay.IsReloading);
+
+        // Reloaded, it fires its next missile.
+        EngineHost.RunFor(1.5f);
+        Assert.False(bay.IsFiring);
+        Assert.False(bay.IsReloading);
+        bay.Use(enemy.transform);
+        EngineHost.Frame();
+        Assert.True(bay.IsReloading);
+        Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<HomingAirstrike>());
+    }
+
     // ---- J7.7 ----
 
     private static float GunYaw(Enemy enemy)
@@ -571,6 +633,8 @@ public class BattleTests : GameTest
     [Fact]
     public void J7_7_EnemiesShootBack()
     {
+        // Fixed dice for the shells' spread.
+        UnityEngine.Random.InitState(7);
         new GameObject("SpawnManager").AddComponent<SpawnManager>();
         BuildShells();
         Player player = SpawnPlayer(Vector3.zero);
@@ -686,6 +750,8 @@ public class BattleTests : GameTest
     [Fact]
     public void J7_9_BoardAnEnemyShip()
     {
+        // Fixed dice for the crew duel.
+        UnityEngine.Random.InitState(9);
         GameObject gm = Inactive("GameManager");
         GameManager manager = gm.AddComponent<GameManager>();
         gm.SetActive(true);
@@ -982,5 +1048,570 @@ public class BattleTests : GameTest
         {
             EventManager.OnPreMissionComplete -= onDone;
         }
+    }
+
+    [Fact]
+    public void J7_12_DefendTheTerritoryAgainstWeightedWaves()
+    {
+        BuildShipArt();
+        GameObject raider = Prefab("Raider");
+        raider.AddComponent<Rigidbody>();
+        raider.AddComponent<EnemyHealth>().StartHealth = 50f;
+        raider.AddComponent<ShipDeath>();
+        raider.AddComponent<Enemy>();
+
+        GameObject go = Inactive("Defend");
+        DefendTerritoryObjective defend = go.AddComponent<DefendTerritoryObjective>();
+        defend.EnemyPrefab = raider;
+        defend.SpawnLocationsParent = Child("Spawns", go.transform).transform;
+        for (int i = 0; i < 3; i++)
+        {
+            Child("Spawn" + i, defend.SpawnLocationsParent).transform.position = new Vector3(500f * i, 0f, 800f);
+        }
+        defend.TerritoryTriggersParent = Child("Territory", go.transform).transform;
+        GameObject harbour = Child("Harbour", defend.TerritoryTriggersParent);
+        Type spawnType = typeof(DefendTerritoryObjective).GetNestedType("EnemySpawnType", System.Reflection.BindingFlags.NonPublic);
+        Array spawns = Array.CreateInstance(spawnType, 2);
+        foreach (int i in new[] { 0, 1 })
+        {
+            object entry = Activator.CreateInstance(spawnType);
+            SetField(entry, "EnemyType", i == 0 ? ShipType.Erie : ShipType.Gearing);
+            SetField(entry, "SpawnWeight", i + 1);
+            spawns.SetValue(entry, i);
+        }
+        SetField(defend, "EnemySpawns", spawns);
+        go.SetActive(true);
+
+        // Easy: a wave every 12 s, up to a weight of 3. The heaviest type that fits comes first.
+        EngineHost.RunFor(11f, 0.1f);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<Enemy>());
+        EngineHost.RunFor(2f, 0.1f);
+        Assert.Equal(new[] { ShipType.Gearing }, UnityEngine.Object.FindObjectsOfType<Enemy>().Select(e => e.ShipType));
+        EngineHost.RunFor(12f, 0.1f);
+        Assert.Equal(new[] { ShipType.Erie, ShipType.Gearing }, UnityEngine.Object.FindObjectsOfType<Enemy>().Select(e => e.ShipType).OrderBy(t => t));
+        EngineHost.RunFor(13f, 0.1f);
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Enemy>().Length);
+
+        // An enemy holds the harbour for more than 15 s: the mission fails.
+        int failed = 0;
+        MissionEvents.Event onFail = () => failed++;
+        MissionEvents.OnExternalFailMission += onFail;
+        try
+        {
+            Enemy intruder = UnityEngine.Object.FindObjectsOfType<Enemy>().First(e => e.ShipType == ShipType.Erie);
+            harbour.SendMessage("OnTriggerEnter", intruder.GetComponentInChildren<BoxCollider>());
+            EngineHost.RunFor(14f, 0.1f);
+            Assert.Equal(0, failed);
+            EngineHost.RunFor(2f, 0.1f);
+            Assert.Equal(1, failed);
+        }
+        finally
+        {
+            MissionEvents.OnExternalFailMission -= onFail;
+        }
+    }
+
+    [Fact]
+    public void J7_12_AStoryAmbushWaitsUntilHit()
+    {
+        BuildShipArt();
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(10);
+        // The ambush ships are awake in the scene when the mission wakes up.
+        GameObject go = Inactive("StoryMission");
+        StoryMission mission = go.AddComponent<StoryMission>();
+        GameObject ambushGroup = new GameObject("Ambush");
+        mission.DynamicDestructibles = ambushGroup.AddComponent<MissionDestructibles>();
+        List<Enemy> ambush = new List<Enemy>();
+        for (int i = 0; i < 2; i++)
+        {
+            GameObject ship = Child("Ambusher" + i, mission.DynamicDestructibles.transform);
+            ship.transform.position = new Vector3(100f * i, 0f, 400f);
+            ship.AddComponent<Rigidbody>();
+            ship.AddComponent<EnemyHealth>().StartHealth = 1000f;
+            ship.AddComponent<ShipDeath>();
+            Enemy e = ship.AddComponent<Enemy>();
+            e.ShipType = ShipType.Erie;
+            ambush.Add(e);
+        }
+        EngineHost.Frame();
+        ambushGroup.transform.SetParent(go.transform, true);
+        SetField(mission, "Objectives", new List<MissionObjective> { Objective("Sink the ambush", Condition(ConditionType.DestroyTargets)) });
+        SetField(mission, "GlobalConditions", new List<ObjectiveConditionData>());
+        int done = 0;
+        EventManager.Event onDone = () => done++;
+        EventManager.OnPreMissionComplete += onDone;
+        try
+        {
+            go.SetActive(true);
+            EngineHost.Frames(2);
+
+            // The ambushers lie in wait with the story's stats, and the objective needs them all.
+            Assert.All(ambush, e => Assert.Null(e.transform.parent));
+            Assert.All(ambush, e => Assert.True(e.Pause));
+            Assert.All(ambush, e => Assert.Equal(ambush[0].Health.StartHealth, e.Health.StartHealth));
+            Assert.NotEqual(1000f, ambush[0].Health.StartHealth);
+
+            // A hit wakes a ship; sinking both completes the mission.
+            ambush[0].Health.Damage(1f);
+            Assert.False(ambush[0].Pause);
+            Assert.True(ambush[1].Pause);
+            foreach (Enemy e in ambush)
+            {
+                e.Health.Damage(1e6f);
+                EngineHost.Frame();
+            }
+            Assert.Equal(1, done);
+        }
+        finally
+        {
+            EventManager.OnPreMissionComplete -= onDone;
+        }
+    }
+
+    // ---- J7.13 ----
+
+    [Fact]
+    public void J7_13_FindAHiddenTreasure()
+    {
+        PlayerData.CurrentTreasureID = TreasureID.Treasure_2;
+        Account.Instance.ActiveTreasureMaps.Property.Add(TreasureID.Treasure_2);
+        Player player = SpawnPlayer(Vector3.zero);
+
+        GameObject ui = Inactive("TreasureHud");
+        HiddenTreasureMission hunt = ui.AddComponent<HiddenTreasureMission>();
+        hunt.ShowTreasureUI = Child("Collect", ui.transform);
+        hunt.TreasureMapObject = Child("Map", ui.transform);
+        hunt.TreasureMapObject.SetActive(false);
+        hunt.TreasureMapImage = hunt.TreasureMapObject.AddComponent<Image>();
+        hunt.BarClose = Child("BarClose", ui.transform);
+        hunt.BarMedium = Child("BarMedium", ui.transform);
+        hunt.BarFar = Child("BarFar", ui.transform);
+        hunt.ShipClose = Child("ShipClose", ui.transform);
+        hunt.ShipMedium = Child("ShipMedium", ui.transform);
+        hunt.ShipFar = Child("ShipFar", ui.transform);
+        hunt.MediumFarSound = AudioClip.Create("Ping", 100, 1, 100, false);
+        hunt.CloseSound = AudioClip.Create("PingClose", 100, 1, 100, false);
+
+        GameObject spot = Inactive("Treasure");
+        spot.transform.position = new Vector3(0f, 0f, 1000f);
+        spot.AddComponent<SphereCollider>().isTrigger = true;
+        TriggerObject trigger = spot.AddComponent<TriggerObject>();
+        TreasureObjectMission marker = spot.AddComponent<TreasureObjectMission>();
+        SetField(marker, "fadeRenderers", Array.CreateInstance(typeof(TreasureObjectMission).GetNestedType("RendererGroup", System.Reflection.BindingFlags.NonPublic), 0));
+        SetField(marker, "faceCameraTransforms", new Transform[0]);
+        spot.SetActive(true);
+        ui.SetActive(true);
+        EngineHost.Frames(3);
+
+        // The map shows, and the pings tell how far the treasure is.
+        Assert.True(hunt.TreasureMapObject.activeSelf);
+        Assert.True(hunt.ShipFar.activeSelf);
+        player.transform.position = new Vector3(0f, 0f, 500f);
+        EngineHost.Frame();
+        Assert.True(hunt.ShipMedium.activeSelf);
+        Assert.False(hunt.ShipFar.activeSelf);
+        player.transform.position = new Vector3(0f, 0f, 900f);
+        EngineHost.Frame();
+        Assert.True(hunt.ShipClose.activeSelf);
+        Assert.True(hunt.BarClose.activeSelf && hunt.BarMedium.activeSelf && hunt.BarFar.activeSelf);
+
+        // Over the spot the collect button shows; collecting it ends the mission with the map used up.
+        int complete = 0;
+        MissionEvents.Event onComplete = () => complete++;
+        MissionEvents.OnMissionComplete += onComplete;
+        try
+        {
+            spot.SendMessage("OnTriggerEnter", player.GetComponentInChildren<BoxCollider>());
+            Assert.True(hunt.ShowTreasureUI.activeSelf);
+            hunt.OnCollectTreasure();
+            Assert.Equal(1, complete);
+            Assert.Contains(TreasureID.Treasure_2, Account.Instance.CollectedTreasures.Property);
+            Assert.DoesNotContain(TreasureID.Treasure_2, Account.Instance.ActiveTreasureMaps.Property);
+        }
+        finally
+        {
+            MissionEvents.OnMissionComplete -= onComplete;
+        }
+    }
+
+    private static InventorySlot RewardCard(string name, Transform parent)
+    {
+        GameObject go = Child(name, parent);
+        InventorySlot slot = go.AddComponent<InventorySlot>();
+        slot.Spritefield = Child("Icon", go.transform).AddComponent<Image>();
+        slot.AmountText = Child("Amount", go.transform).AddComponent<Text>();
+        go.SetActive(false);
+        return slot;
+    }
+
+    [Fact]
+    public void J7_13_TreasureRewardsWithAFullHold()
+    {
+        PlayerData.CurrentTreasureID = TreasureID.Treasure_1;
+        Account account = Account.Instance;
+        TreasureData treasure = Database.Instance.GetTreasureQuest(TreasureID.Treasure_1).TreasureData;
+        int ironReward = (int)Array.Find(treasure.Rewards, r => r.Type == ItemType.Iron).Amount;
+        // The hold has room for only 5 more iron.
+        int space;
+        account.InventoryHasSpace(InventoryType.ShipInventory, ItemType.Iron, 100000, out space);
+        account.AddInventoryItem(InventoryType.ShipInventory, new InventoryItem(ItemType.Iron, space - 5));
+        int gold = account.HardCurrency;
+        int piles = account.DeathInventoryPileCount;
+
+        GameObject go = Inactive("TreasureFinish");
+        TreasureFinishUI screen = go.AddComponent<TreasureFinishUI>();
+        screen.ItemRequirementText = Label("Requirement", go.transform);
+        screen.Items = new[] { RewardCard("Gold", go.transform), RewardCard("Goods", go.transform) };
+        go.SetActive(true);
+        EngineHost.RunFor(4.5f);
+
+        // Gold paid, both cards shown; what did not fit is left in a pile on the sea.
+        Assert.Equal(gold + 1000, account.HardCurrency);
+        Assert.True(screen.Items[1].gameObject.activeSelf);
+        Assert.Equal(piles + 1, account.DeathInventoryPileCount);
+        Assert.Equal(ironReward - 5, (int)account.DeathPilePosition(piles).Inventory[0].Amount);
+        // The treasure's reward itself is unchanged.
+        Assert.Equal(ironReward, (int)Array.Find(treasure.Rewards, r => r.Type == ItemType.Iron).Amount);
+    }
+
+    // ---- J7.14 ----
+
+    private static MissionFinishUI.StatsBar Bar(string name, Transform parent)
+    {
+        MissionFinishUI.StatsBar bar = new MissionFinishUI.StatsBar();
+        bar.CashText = Label(name + "Cash", parent);
+        bar.GoldText = Label(name + "Gold", parent);
+        return bar;
+    }
+
+    private MissionFinishUI BuildFinishScreen(MissionFinishUI.eFailType result)
+    {
+        GameObject go = Inactive(result + "Screen");
+        MissionFinishUI screen = go.AddComponent<MissionFinishUI>();
+        screen.FailType = result;
+        screen.CurrentCurrency = Bar("Current", go.transform);
+        screen.Reward = Bar("Reward", go.transform);
+        screen.CrewLost = Bar("CrewLost", go.transform);
+        screen.LootBar = Child("LootBar", go.transform);
+        screen.MissionStats = Child("Stats", go.transform);
+        return screen;
+    }
+
+    [Fact]
+    public void J7_14_CollectTheResultsAndSailHome()
+    {
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(10);
+        new GameObject("GameManager").AddComponent<GameManager>();
+        Player player = SpawnPlayer(Vector3.zero);
+        Account account = Account.Instance;
+        int gold = account.HardCurrency;
+        int xp = account.Experience;
+        float difficulty = account.DynamicDifficulty;
+        int crew = player.ShipSaveStats.CurrentCrew;
+
+        // The battle was won with the hull at half strength.
+        PlayerHealth health = player.GetComponent<PlayerHealth>();
+        health.SetHealth(health.StartHealth / 2f);
+        MissionFinishUI screen = BuildFinishScreen(MissionFinishUI.eFailType.Complete);
+        screen.gameObject.SetActive(true);
+
+        int reward = (int)PlayerData.CurrentEnemy.GoldReward.Amount;
+        Assert.Equal(gold + reward, account.HardCurrency);
+        Assert.Equal("+" + reward, screen.Reward.CashText.text);
+        Assert.Equal(account.HardCurrency.ToString(), screen.CurrentCurrency.CashText.text);
+        Assert.True(account.Experience > xp || account.Level > 0);
+        Assert.Equal(difficulty + 1f / 3f, account.DynamicDifficulty, 4);
+        Assert.Equal(0.5f, PlayerData.GetHealthModifier(), 3);
+        Assert.True(player.ShipSaveStats.CurrentCrew < crew);
+        Assert.Equal((crew - player.ShipSaveStats.CurrentCrew).ToString(), screen.CrewLost.CashText.text);
+        Assert.Equal(0f, Time.timeScale);
+
+        // Back to port.
+        screen.GoToPort();
+        EngineHost.Frames(5);
+        Assert.True(SceneManager.GetSceneByName("Hub").isLoaded);
+    }
+
+    [Fact]
+    public void J7_14_ALostBattleLeavesTheShipBattered()
+    {
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(10);
+        new GameObject("GameManager").AddComponent<GameManager>();
+        Player player = SpawnPlayer(Vector3.zero);
+        Account.Instance.DynamicDifficulty = 1f;
+        int gold = Account.Instance.HardCurrency;
+
+        MissionFinishUI screen = BuildFinishScreen(MissionFinishUI.eFailType.Failed);
+        screen.gameObject.SetActive(true);
+        Assert.Equal(gold, Account.Instance.HardCurrency);
+        Assert.Equal(1f - 1f / 3f, Account.Instance.DynamicDifficulty, 4);
+        Assert.Equal(0.1f, PlayerData.GetHealthModifier(), 3);
+        Assert.False(screen.LootBar.activeSelf);
+    }
+
+    // ---- J7.15 ----
+
+    [Fact]
+    public void J7_15_AbandonTheBattleForABribe()
+    {
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(10);
+        Account.Instance.HardCurrency = 1000;
+        ObjectiveConditionData clock = Condition(ConditionType.TimeLimit);
+        clock.TimeLimit = 600f;
+        clock.SuccessOnZero = true;
+        BuildMission(new List<ObjectiveConditionData>(), Objective("Hold out", clock));
+        EngineHost.Frame();
+
+        // The abandon-battle menu and the HUD's quit button.
+        GameObject menus = Inactive("Menus");
+        WelbeVel.UI.MenuManager menuManager = menus.AddComponent<WelbeVel.UI.MenuManager>();
+        WelbeVel.UI.MenuInfo info = new WelbeVel.UI.MenuInfo();
+        info.Name = "AbandonBattle";
+        info.MenuRect = new GameObject("AbandonBattle", typeof(RectTransform)).GetComponent<RectTransform>();
+        info.MenuRect.SetParent(menus.transform, false);
+        info.MenuRect.gameObject.SetActive(false);
+        AbandonBattleUI abandon = info.MenuRect.gameObject.AddComponent<AbandonBattleUI>();
+        abandon.BribeCostText = new[] { Label("Cost", info.MenuRect) };
+        abandon.PayLeaveAreaButton = Button("PayAndLeave", info.MenuRect);
+        abandon.FreeLeaveAreaButton = Button("LeaveFree", info.MenuRect);
+        abandon.RemoveBribeButton = Button("WatchVideo", info.MenuRect);
+        menuManager.Menus = new[] { info };
+        menus.SetActive(true);
+
+        GameObject quitGo = Inactive("Quit");
+        quitGo.AddComponent<UIButton>();
+        MissionQuitButton quit = quitGo.AddComponent<MissionQuitButton>();
+        quitGo.SetActive(true);
+        SpawnPlayer(Vector3.zero);
+        Assert.True(quitGo.activeSelf);
+
+        // Quitting mid-mission asks for a bribe of a tenth of the gold.
+        quitGo.GetComponent<UIButton>().OnPointerClick(null);
+        Assert.True(info.MenuRect.gameObject.activeSelf);
+        Assert.Equal("-100", abandon.BribeCostText[0].text);
+        Assert.True(abandon.PayLeaveAreaButton.gameObject.activeSelf);
+        Assert.False(abandon.FreeLeaveAreaButton.gameObject.activeSelf);
+
+        // Paying it leaves for the sea map.
+        abandon.PayLeaveAreaButton.OnPointerClick(null);
+        Assert.Equal(900, Account.Instance.HardCurrency);
+        EngineHost.Frames(5);
+        Assert.True(SceneManager.GetSceneByName("MissionMap").isLoaded);
+    }
+
+    // ---- J7.16 ----
+
+    private static EndlessManager.EndlessEnemy Wave(ShipType type, int startLevel, int weight)
+    {
+        EndlessManager.EndlessEnemy e = new EndlessManager.EndlessEnemy();
+        e.Type = type;
+        e.StartLevel = startLevel;
+        e.Weight = weight;
+        return e;
+    }
+
+    [Fact]
+    public void J7_16_PlayEndlessWaves()
+    {
+        new GameObject("GameStats").AddComponent<GameStats>();
+        GameObject menus = Inactive("Menus");
+        WelbeVel.UI.MenuManager menuManager = menus.AddComponent<WelbeVel.UI.MenuManager>();
+        WelbeVel.UI.MenuInfo waveComplete = new WelbeVel.UI.MenuInfo();
+        waveComplete.Name = "WaveComplete";
+        waveComplete.MenuRect = new GameObject("WaveComplete", typeof(RectTransform)).GetComponent<RectTransform>();
+        waveComplete.MenuRect.SetParent(menus.transform, false);
+        menuManager.Menus = new[] { waveComplete };
+        menus.SetActive(true);
+
+        GameObject enemy = Prefab("EndlessEnemy");
+        enemy.tag = "Enemy";
+        enemy.AddComponent<Rigidbody>();
+        enemy.AddComponent<EnemyHealth>().StartHealth = 100f;
+        enemy.AddComponent<ShipDeath>();
+        enemy.AddComponent<Enemy>();
+        enemy.AddComponent<EndlessAI>();
+
+        GameObject spawnPoint = PlayerSpawnPoint(Vector3.zero);
+        GameObject go = Inactive("Endless");
+        EndlessManager endless = go.AddComponent<EndlessManager>();
+        endless.StartWeight = 3f;
+        endless.WeightIncreasePerLevel = 2f;
+        endless.StatsIncreasePerLevel = 15;
+        endless.BossSpawnInterval = 5;
+        endless.EnemyPrefab = enemy;
+        endless.Enemies.Add(Wave(ShipType.Erie, 1, 1));
+        endless.Enemies.Add(Wave(ShipType.Gearing, 1, 2));
+        endless.Enemies.Add(Wave(ShipType.Nicholas, 5, 3));
+        for (int i = 0; i < 2; i++)
+        {
+            Transform sp = Child("Spawn" + i, go.transform).transform;
+            sp.position = new Vector3(1500f * (i == 0 ? 1f : -1f), 0f, 0f);
+            endless.Spawns.Add(sp);
+        }
+        spawnPoint.SetActive(true);
+        go.SetActive(true);
+        EngineHost.Frames(2);
+
+        // Wave 1 fills a budget of 3: a Gearing (2) and an Erie (1).
+        EndlessAI[] first = UnityEngine.Object.FindObjectsOfType<EndlessAI>();
+        Assert.Equal(1, endless.CurrentWave);
+        Assert.Equal(new[] { ShipType.Erie, ShipType.Gearing }, first.Select(a => a.GetComponent<Enemy>().ShipType).OrderBy(t => t));
+
+        int cleared = 0;
+        EventManager.GenericDelegate<int> onClear = w => cleared = w;
+        EventManager.OnWaveClear += onClear;
+        try
+        {
+            foreach (EndlessAI ai in first)
+            {
+                ai.GetComponent<Health>().Damage(1000f);
+            }
+            Assert.Equal(1, cleared);
+            Assert.Equal(75 + 25, endless.CurrentWaveStats.WaveRewardsSoft);
+
+            // The clear animation ends (its animation event): the wave-complete menu opens; "next wave" starts wave 2.
+            EventManager.WaveClearAnimationFinished();
+            Assert.Equal("WaveComplete", menuManager.CurrentMenu.Name);
+            endless.LoadNextWave();
+            EngineHost.Frames(2);
+            Assert.Equal(2, endless.CurrentWave);
+            EndlessAI[] second = UnityEngine.Object.FindObjectsOfType<EndlessAI>();
+            Assert.Equal(3, second.Length);
+            // Each wave makes the enemies 15 % stronger.
+            Assert.All(second, a => Assert.Equal(115f, a.GetComponent<Health>().StartHealth, 3));
+        }
+        finally
+        {
+            EventManager.OnWaveClear -= onClear;
+        }
+    }
+
+    // ---- J7.17 ----
+
+    [Fact]
+    public void J7_17_RunTheMatch()
+    {
+        new GameObject("GameManager").AddComponent<GameManager>();
+        Player player = SpawnPlayer(Vector3.zero);
+        Enemy enemy = SpawnEnemy(new Vector3(0f, 0f, 200f));
+        GameObject touch;
+        InputManager input = BuildControls(out touch);
+
+        // The behaviour trees see the two sides.
+        BehaviorDesigner.Runtime.GlobalVariables globals = BehaviorDesigner.Runtime.GlobalVariables.Instance;
+        Assert.Contains(enemy.gameObject, ((BehaviorDesigner.Runtime.SharedGameObjectList)globals.GetVariable("EnemyList")).Value);
+        Assert.Contains(player.gameObject, ((BehaviorDesigner.Runtime.SharedGameObjectList)globals.GetVariable("AllyList")).Value);
+
+        // Pause and resume.
+        input.ToggleFreezeGame(true);
+        Assert.Equal(0f, Time.timeScale);
+        input.ToggleFreezeGame(false);
+        Assert.Equal(1f, Time.timeScale);
+
+        // The emergency repair (after its video) restores the hull and a tenth of the crew.
+        PlayerHealth health = player.GetComponent<PlayerHealth>();
+        health.TakeDamage(health.StartHealth / 2f, ProjectileType.Cannonball);
+        health.TakeDamage(health.CurrentCrew, ProjectileType.Scatter);
+        EventManager.EmergencyRepairShip();
+        Assert.Equal(health.StartHealth, health.CurrentHealth);
+        Assert.Equal(health.StartCrew / 10, (int)health.CurrentCrew);
+    }
+
+    // ---- J7.18 ----
+
+    [Fact]
+    public void J7_18_BossBarAndBattleTotals()
+    {
+        GameObject stats = new GameObject("GameStats");
+        GameStats totals = stats.AddComponent<GameStats>();
+        GameObject hud = Inactive("BossBar");
+        BossSliderUI bar = hud.AddComponent<BossSliderUI>();
+        bar.HideObject = Child("Bar", hud.transform);
+        bar.BossSlider = bar.HideObject.AddComponent<Image>();
+        bar.BossName = Child("Name", bar.HideObject.transform).AddComponent<Text>();
+        hud.SetActive(true);
+        Player player = SpawnPlayer(Vector3.zero);
+        Enemy boss = SpawnEnemy(new Vector3(0f, 0f, 300f), 400f, true);
+        EngineHost.Frame();
+
+        // The boss bar shows while the boss lives and follows its hull.
+        Assert.True(bar.HideObject.activeSelf);
+        Assert.Equal("Enemy Boss: Erie", bar.BossName.text);
+        boss.Health.Damage(100f);
+        EngineHost.Frame();
+        Assert.Equal(0.75f, bar.BossSlider.fillAmount, 3);
+        Assert.True(bar.HideObject.activeSelf);
+        boss.Health.Damage(1000f);
+        EngineHost.Frame();
+        Assert.False(bar.HideObject.activeSelf);
+
+        // Totals: picked-up gold and cash, and the damage the ship has taken.
+        EventManager.Pickup(PickupType.Gold, 5f);
+        EventManager.Pickup(PickupType.Cash, 120f);
+        PlayerHealth health = player.GetComponent<PlayerHealth>();
+        health.TakeDamage(42f, ProjectileType.Cannonball);
+        Assert.Equal(5f, totals.TotalPickedUpGold);
+        Assert.Equal(120f, totals.TotalPickedUpCash);
+        Assert.Equal(Mathf.RoundToInt(health.StartHealth - health.CurrentHealth), totals.DamageCost);
+        Assert.True(totals.DamageCost >= 42);
+    }
+
+    // ---- J7.19 ----
+
+    [Fact]
+    public void J7_19_AWhirlpoolPullsAndGrindsTheShip()
+    {
+        Player player = SpawnPlayer(Vector3.zero);
+        GameObject pool = Inactive("WhirlPool");
+        pool.transform.position = new Vector3(0f, 0f, 60f);
+        pool.AddComponent<SphereCollider>().radius = 100f;
+        WhirlPool whirl = pool.AddComponent<WhirlPool>();
+        whirl.DamagePerSecond = 0.075f;
+        whirl.whirlPool = Child("Vortex", pool.transform);
+        pool.SetActive(true);
+        EngineHost.Frame();
+
+        PlayerHealth health = player.GetComponent<PlayerHealth>();
+        float before = health.CurrentHealth;
+        float distance = Vector3.Distance(player.transform.position, pool.transform.position);
+        pool.SendMessage("OnTriggerEnter", player.GetComponentInChildren<BoxCollider>());
+        EngineHost.RunFor(1f);
+
+        // Drawn toward the centre, and ground down by at most the strongest pull times DamagePerSecond in a second.
+        Assert.True(Vector3.Distance(player.transform.position, pool.transform.position) < distance);
+        float strongestPull = player.Speed * 0.5f * 2.2f;
+        float lost = before - health.CurrentHealth;
+        Assert.InRange(lost, 0.01f, strongestPull * whirl.DamagePerSecond * 1.05f);
+
+        // Out of it, the pull stops.
+        pool.SendMessage("OnTriggerExit", player.GetComponentInChildren<BoxCollider>());
+        float after = health.CurrentHealth;
+        EngineHost.RunFor(1f);
+        Assert.Equal(after, health.CurrentHealth);
+    }
+
+    [Fact]
+    public void J7_19_TheWorldEdgeMarkerFollowsTheShip()
+    {
+        Player player = SpawnPlayer(new Vector3(30f, 0f, 10f));
+        GameObject edge = Inactive("WorldEdge");
+        edge.AddComponent<BoxCollider>().size = new Vector3(20f, 10f, 200f);
+        WorldEdge worldEdge = edge.AddComponent<WorldEdge>();
+        worldEdge.PlaneLengte = 20f;
+        worldEdge.WorldEdgeObj = Child("Marker", edge.transform);
+        worldEdge.WorldEdgeObj.SetActive(false);
+        edge.SetActive(true);
+
+        Collider hull = player.GetComponentInChildren<BoxCollider>();
+        edge.SendMessage("OnTriggerEnter", hull);
+        Assert.True(worldEdge.WorldEdgeObj.activeSelf);
+        edge.SendMessage("OnTriggerStay", hull);
+        Assert.Equal(new Vector3(0f, 0f, 10f), worldEdge.WorldEdgeObj.transform.position);
+        // The marker stays within the edge's line.
+        player.transform.position = new Vector3(30f, 0f, 500f);
+        edge.SendMessage("OnTriggerStay", hull);
+        Assert.Equal(new Vector3(0f, 0f, 90f), worldEdge.WorldEdgeObj.transform.position);
+        edge.SendMessage("OnTriggerExit", hull);
+        Assert.False(worldEdge.WorldEdgeObj.activeSelf);
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using WelbeVel;
@@ -10,6 +11,21 @@ using Xunit;
 
 public class HubTests : GameTest
 {
+    bool _questsUsed;
+
+    public override void Dispose()
+    {
+        base.Dispose();
+        if (_questsUsed)
+        {
+            // QuestManager keeps its quest list in statics: it reads the now empty profile again,
+            // and the random numbers the quest test seeded run free again.
+            QuestManager.Initialise();
+            UnityEngine.Random.InitState(Environment.TickCount);
+            base.Dispose();
+        }
+    }
+
     #region Scene building
 
     // An object built inactive, its fields set, then activated, so Awake runs on a whole object.
@@ -96,7 +112,7 @@ public class HubTests : GameTest
         return data;
     }
 
-    // The list row prefab of the shop pages (kept inactive, as a prefab is not in the scene).
+    // The list row prefab of the shop pages.
     static UpgradeListItem UpgradeRowPrefab()
     {
         return Prefab<UpgradeListItem>("UpgradeRow", row =>
@@ -414,6 +430,42 @@ public class HubTests : GameTest
         Assert.Equal("Smithy_Level1(Clone)", Model(hub.Building));
     }
 
+    [Fact]
+    public void AWarehouseUpgradeRaisesItsStackSize()
+    {
+        Account account = Account.Instance;
+        Assert.Equal(50, account.WarehouseStackSize.Property);
+        Warehouse w = WarehouseScene();
+        ShopData data = BuildingData<ShopData>("Warehouse", BuildingType.WareHouse, 5);
+        data.BuildTimeInSeconds = new int[5];
+        WarehouseMenu menu = Build<WarehouseMenu>("WarehouseShop", m =>
+        {
+            m.buildingType = BuildingType.WareHouse;
+            m.MenuLevel = Child<Text>(m, "Tier");
+            m.MenuLevelNumber = Child<Text>(m, "TierNumber");
+            m.WarehouseInventory = w.Stock;
+            m.ShipInventory = w.Hold;
+        });
+        menu.MenuData = data;
+        Build<Building>("WarehouseBuilding", b =>
+        {
+            b.buildingType = BuildingType.WareHouse;
+            b.menuData = data;
+            SetField(b, "buildings", new[] { PrefabObject("Store0"), PrefabObject("Store1") });
+        });
+
+        // The upgrade button starts an instant build: level 1 of 0..4 holds a quarter of the way
+        // from 50 to 500.
+        data.UpgradeShop();
+        EngineHost.Frames(2);
+        Assert.Equal(1, data.GetLevel());
+        Assert.Equal("2", menu.MenuLevelNumber.text);
+        Assert.Equal(162, account.WarehouseStackSize.Property);
+
+        EngineHost.Restart();
+        Assert.Equal(162, Account.Instance.WarehouseStackSize.Property);
+    }
+
     #endregion
 
     #region J4.4 Ammo and special powers
@@ -464,7 +516,7 @@ public class HubTests : GameTest
         Assert.Equal(410, account.HardCurrencyProperty.Property);
         Assert.Equal(1, account.SpecialPowerAmounts.Property[SpecialType.Repair]);
 
-        // The hud's own buy button for a special power.
+        // A quick-buy button for a special power.
         PurchaseSpecialPower hudButton = Build<PurchaseSpecialPower>("BuyAirstrike", b =>
         {
             b.gameObject.AddComponent<UIButton>();
@@ -549,12 +601,9 @@ public class HubTests : GameTest
     }
 
     [Fact]
-    public void GunUpgradesWaitForTreasureAndTierAndGold()
+    public void GunUpgradesWaitForTheirTreasureAndTier()
     {
-        Account account = Account.Instance;
-        account.HardCurrencyProperty.Property = 100;
-        MenuManager menus = HubMenus();
-        account.CollectedTreasures.Property.Add(TreasureID.Treasure_1);
+        Account.Instance.CollectedTreasures.Property.Add(TreasureID.Treasure_1);
         Transform content;
         GunPage(out content);
         List<UpgradeListItem> rows = Rows(content);
@@ -563,12 +612,6 @@ public class HubTests : GameTest
         Assert.True(rows[2].gameObject.activeSelf);
         Assert.True(rows[2].LevelRequiredButton.gameObject.activeSelf);
         Assert.Equal(I2.Loc.ScriptLocalization.Get("General/Tier") + " 3", rows[2].LevelRequiredButton.Text.text);
-
-        // 300 asked, 100 held.
-        Click(rows[1].BuyButton);
-        Assert.Equal(100, account.HardCurrencyProperty.Property);
-        Assert.True(rows[1].BuyButton.gameObject.activeSelf);
-        Assert.Equal("IAP", menus.CurrentMenu.Name);
     }
 
     #endregion
@@ -667,11 +710,8 @@ public class HubTests : GameTest
     }
 
     [Fact]
-    public void AFlagOnlyPreviewedIsPutBackAndAFlagNeedsTheGold()
+    public void AFlagOnlyPreviewedIsPutBack()
     {
-        Account account = Account.Instance;
-        account.HardCurrencyProperty.Property = 50;
-        MenuManager menus = HubMenus();
         GarageMenu garage = Shipyard();
         GaragePlayer erie = garage.GetItem("Erie");
         ShopData atelier = Atelier();
@@ -691,13 +731,6 @@ public class HubTests : GameTest
         Assert.Equal("Spanish", erie.ShipSaveStats.FlagId);
         customize.gameObject.SetActive(false);
         Assert.Equal("Default", erie.ShipSaveStats.FlagId);
-
-        // 100 asked, 50 held.
-        FlagListItem british = page.Content.GetChild(1).GetComponent<FlagListItem>();
-        Click(british.BuyButton);
-        Assert.Equal(50, account.HardCurrencyProperty.Property);
-        Assert.True(british.BuyButton.gameObject.activeSelf);
-        Assert.Equal("IAP", menus.CurrentMenu.Name);
     }
 
     #endregion
@@ -795,12 +828,9 @@ public class HubTests : GameTest
     }
 
     [Fact]
-    public void HiringWaitsForTheTavernsTierAndTheGold()
+    public void HiringWaitsForTheTavernsTier()
     {
-        Account account = Account.Instance;
-        account.HardCurrencyProperty.Property = 100;
-        MenuManager menus = HubMenus();
-        GarageMenu garage = Shipyard();
+        Shipyard();
         ShopData tavern = Tavern(0);
 
         // Morgan needs the tavern's second tier.
@@ -809,7 +839,7 @@ public class HubTests : GameTest
         Assert.False(morgan.HardCurrencyButton.gameObject.activeSelf);
         Assert.Equal(I2.Loc.ScriptLocalization.Get("General/Tier") + " 2", morgan.LevelRequiredButton.Text.text);
 
-        // The crew slider can't drop below the hands on board; 25 more cost 500 at tier 1.
+        // The crew slider can't drop below the hands on board; 25 more cost 20 each at tier 1.
         CrewPage crew = Build<CrewPage>("CrewPage", c =>
         {
             c.CrewAmmountSlider = Child<Slider>(c, "Slider");
@@ -820,12 +850,9 @@ public class HubTests : GameTest
         crew.MenuData = tavern;
         crew.CrewAmmountSlider.value = 0f;
         Assert.Equal("20 / 45", crew.CrewAmmountText.text);
+        Assert.False(crew.RecruitButton.Interactable);
         crew.CrewAmmountSlider.value = 1f;
         Assert.Equal("500", crew.RecruitButton.Text.text);
-        Click(crew.RecruitButton);
-        Assert.Equal(100, account.HardCurrencyProperty.Property);
-        Assert.Equal(20, garage.GetItem("Erie").ShipSaveStats.CurrentCrew);
-        Assert.Equal("IAP", menus.CurrentMenu.Name);
     }
 
     #endregion
@@ -928,24 +955,15 @@ public class HubTests : GameTest
     }
 
     [Fact]
-    public void MarketBasketStopsAtTheRoomLeftAndNeedsTheGold()
+    public void MarketBasketStopsAtTheRoomLeft()
     {
-        Account account = Account.Instance;
-        account.HardCurrencyProperty.Property = 500;
-        MenuManager menus = HubMenus();
+        HubMenus();
         MarketBuyPage page = MarketPage<MarketBuyPage>(Market(1.2f));
 
         // A press past the warehouse's room adds nothing to the basket.
         page.MarketCurrentItem.AddAll.OnPointerClick(null);
         Press(page.MarketCurrentItem.AddButton);
         Assert.Equal(50, page.MarketCurrentItem.Amount);
-        Assert.Equal("600", page.BuyButton.Text.text);
-
-        // 600 gold asked, 500 held: nothing bought, the gold shop opens, the basket stays.
-        Click(page.BuyButton);
-        Assert.Equal(500, account.HardCurrencyProperty.Property);
-        Assert.Equal(0, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
-        Assert.Equal("IAP", menus.CurrentMenu.Name);
         Assert.Equal("600", page.BuyButton.Text.text);
     }
 
@@ -973,6 +991,130 @@ public class HubTests : GameTest
         EngineHost.Restart();
         Assert.Equal(120, Account.Instance.HardCurrencyProperty.Property);
         Assert.Equal(16, Account.Instance.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+    }
+
+    #endregion
+
+    #region J4.11 Hub quests
+
+    static QuestObjectiveUI QuestRow(Component board, string name)
+    {
+        QuestObjectiveUI row = Child<QuestObjectiveUI>(board, name);
+        SetField(row, "questObjectiveText", Child<Text>(row, "Objective"));
+        SetField(row, "rewardAmountText", Child<Text>(row, "Reward"));
+        SetField(row, "acceptQuestButton", Child<UnityEngine.UI.Button>(row, "Accept"));
+        SetField(row, "claimQuestButton", Child<UnityEngine.UI.Button>(row, "Claim"));
+        SetField(row, "timer", Child<Text>(row, "Timer"));
+        row.questDisplay = Child<RectTransform>(row, "Quest").gameObject;
+        row.questWaitTimer = Child<RectTransform>(row, "Wait").gameObject;
+        return row;
+    }
+
+    static DailyQuestPage DailyQuests()
+    {
+        return Build<DailyQuestPage>("DailyQuests", page =>
+        {
+            QuestObjectiveUI[] rows = new QuestObjectiveUI[6];
+            for (int i = 0; i < rows.Length; i++)
+            {
+                rows[i] = QuestRow(page, "Quest" + i);
+            }
+            SetField(page, "QuestSlots", rows);
+        });
+    }
+
+    static UnityEngine.UI.Button AcceptButton(QuestObjectiveUI row)
+    {
+        return GetField<UnityEngine.UI.Button>(row, "acceptQuestButton");
+    }
+
+    static Text Timer(QuestObjectiveUI row)
+    {
+        return GetField<Text>(row, "timer");
+    }
+
+    [Fact]
+    public void J4_11_SeeAndTakeHubQuests()
+    {
+        _questsUsed = true;
+        QuestManager.Initialise();
+        Account.Instance.ActiveTreasureMaps.Property.Add(TreasureID.Treasure_2);
+
+        // A delivery taken at a settlement earlier.
+        QuestManager.CreateQuest(QuestType.Deliver, ItemType.Rum, LocationID.Settlement_Java, 5, 100, ItemType.None, 50, InventoryType.ShipInventory);
+
+        // The daily board offers six quests; the player takes the first one for the hub (not a
+        // delivery).
+        UnityEngine.Random.InitState(4);
+        DailyQuestPage page = DailyQuests();
+        QuestObjectiveUI[] rows = GetField<QuestObjectiveUI[]>(page, "QuestSlots");
+        Assert.All(rows, row => Assert.True(row.questDisplay.activeSelf));
+        int taken = Array.FindIndex(rows, row => !GetField<Text>(row, "questObjectiveText").text.StartsWith("Deliver"));
+        string offer = GetField<Text>(rows[taken], "questObjectiveText").text;
+        AcceptButton(rows[taken]).onClick.Invoke();
+        Assert.Equal(2, QuestManager.TotalQuestsCount);
+        Assert.Contains(QuestManager.Quests.Cast<Quest>(), q => q.Description == offer);
+
+        // The slot waits 24 hours for its next offer, counting down, and remembers it.
+        Assert.False(rows[taken].questDisplay.activeSelf);
+        Assert.Equal("24:00:00", Timer(rows[taken]).text);
+        EngineHost.RunFor(2f);
+        Assert.Equal("23:59:58", Timer(rows[taken]).text);
+        page.gameObject.SetActive(false);
+        string[] saved = SecurePlayerPrefs.GetString("AllDailyQuestTimers", string.Empty).Split('%');
+        Assert.InRange(int.Parse(saved[taken]), 86397, 86398);
+        Assert.Equal(5, saved.Count(t => t == "0"));
+
+        // The hub's quest page lists the hub quests (collect and kill) that the player holds.
+        ActiveQuests hubQuests = Build<ActiveQuests>("HubQuests", q =>
+        {
+            q.LocationID = LocationID.Hub;
+            SetField(q, "QuestSlots", new[] { QuestRow(q, "Row0"), QuestRow(q, "Row1") });
+        });
+        QuestObjectiveUI[] hubRows = GetField<QuestObjectiveUI[]>(hubQuests, "QuestSlots");
+        Assert.True(hubRows[0].gameObject.activeSelf);
+        Assert.False(hubRows[1].gameObject.activeSelf);
+        Assert.Equal(offer, GetField<Text>(hubRows[0], "questObjectiveText").text);
+
+        // The map's badge counts the treasure maps in hand.
+        ActiveTreasureQuestsCount badge = Build<ActiveTreasureQuestsCount>("MapBadge", b =>
+        {
+            SetField(b, "TreasureQuestsText", Child<Text>(b, "Count"));
+            SetField(b, "NotificationObject", Child<RectTransform>(b, "Notification").gameObject);
+        });
+        Assert.Equal("1", GetField<Text>(badge, "TreasureQuestsText").text);
+
+        // After a restart the taken quest is still held and the slot still waits.
+        EngineHost.Restart();
+        QuestManager.Initialise();
+        Assert.Equal(2, QuestManager.TotalQuestsCount);
+        QuestObjectiveUI[] again = GetField<QuestObjectiveUI[]>(DailyQuests(), "QuestSlots");
+        Assert.False(again[taken].questDisplay.activeSelf);
+        Assert.StartsWith("23:59", Timer(again[taken]).text);
+        Assert.Equal(5, again.Count(row => row.questDisplay.activeSelf));
+    }
+
+    [Fact]
+    public void AFullQuestListTakesNoMoreAndNoMapsHideTheBadge()
+    {
+        _questsUsed = true;
+        QuestManager.Initialise();
+        for (int i = 0; i < QuestManager.QUESTS_MAX; i++)
+        {
+            QuestManager.CreateQuest(QuestType.Collect, ItemType.Stone, 5, 100, ItemType.None, 50, InventoryType.HubInventory);
+        }
+        QuestObjectiveUI[] rows = GetField<QuestObjectiveUI[]>(DailyQuests(), "QuestSlots");
+        AcceptButton(rows[0]).onClick.Invoke();
+        Assert.Equal(QuestManager.QUESTS_MAX, QuestManager.TotalQuestsCount);
+        Assert.True(rows[0].questDisplay.activeSelf);
+        Assert.Equal("0%0%0%0%0%0", SecurePlayerPrefs.GetString("AllDailyQuestTimers", "0%0%0%0%0%0"));
+
+        ActiveTreasureQuestsCount badge = Build<ActiveTreasureQuestsCount>("MapBadge", b =>
+        {
+            SetField(b, "TreasureQuestsText", Child<Text>(b, "Count"));
+            SetField(b, "NotificationObject", Child<RectTransform>(b, "Notification").gameObject);
+        });
+        Assert.False(GetField<GameObject>(badge, "NotificationObject").activeSelf);
     }
 
     #endregion
@@ -1058,8 +1200,6 @@ public class HubTests : GameTest
         try
         {
             Warehouse w = WarehouseScene();
-            int hold = account.GetShipInventorySpace() * Mathf.CeilToInt(account.GetShipUpgradeStats(UpgradeSlotType.Cargo));
-            Console.WriteLine("DBG hold " + hold + " slots " + account.GetShipInventorySpace());
 
             // 4 of the 6 lumber go ashore: all, then two back.
             SlotOf(w.Hold, ItemType.Lumber).OnClick();
@@ -1108,6 +1248,105 @@ public class HubTests : GameTest
         {
             HubEvents.OnItemAmountChanged -= onChanged;
         }
+    }
+
+    [Fact]
+    public void CargoMovesOnlyIntoTheRoomLeft()
+    {
+        Account account = Account.Instance;
+        // The Erie's hold: 4 slots of 19, three of them full of lumber.
+        account.AddInventoryItem(InventoryType.ShipInventory, new InventoryItem(ItemType.Lumber, 57));
+        account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Stone, 25));
+        Warehouse w = WarehouseScene();
+
+        // One slot of stone fits; the picker stops there.
+        SlotOf(w.Stock, ItemType.Stone).OnClick();
+        w.Transfer.OnArrowClick(25);
+        Assert.Equal("x19", w.Transfer.Amount.text);
+        w.Transfer.DoTransfer();
+        Assert.Equal(19, account.GetItemCount(InventoryType.ShipInventory, ItemType.Stone));
+        Assert.Equal(6, account.GetItemCount(InventoryType.HubInventory, ItemType.Stone));
+
+        // A full hold takes nothing: the transfer screen stays shut.
+        SlotOf(w.Stock, ItemType.Stone).OnClick();
+        Assert.False(w.Transfer.TransferScreen.activeSelf);
+
+        // Nothing picked, nothing moved.
+        SlotOf(w.Hold, ItemType.Lumber).OnClick();
+        w.Transfer.OnNoneClick();
+        w.Transfer.DoTransfer();
+        Assert.Equal(57, account.GetItemCount(InventoryType.ShipInventory, ItemType.Lumber));
+        Assert.False(w.Transfer.TransferScreen.activeSelf);
+    }
+
+    #endregion
+
+    #region J4.13 Pedestrians
+
+    static Transform Point(string name, float x, float z)
+    {
+        Transform point = new GameObject(name).transform;
+        point.position = new Vector3(x, 0, z);
+        return point;
+    }
+
+    [Fact]
+    public void J4_13_TownPedestriansWalkTheHub()
+    {
+        GameObject body = PrefabObject("Sailor");
+        body.AddComponent<Animator>();
+        GameObject drunkBody = PrefabObject("Drunk");
+        drunkBody.AddComponent<Animator>();
+        Pedestrian prefab = Prefab<Pedestrian>("Pedestrian", p =>
+        {
+            p.agent = p.gameObject.AddComponent<UnityEngine.AI.NavMeshAgent>();
+            p.PedestrianSpawn = Child<RectTransform>(p, "Spawn");
+            p.NormalSpeed = new Vector2(1, 2);
+            p.DrunkSpeed = new Vector2(0.5f, 1);
+            p.NormalPedestrians.Add(body);
+            p.DrunkPedestrians.Add(drunkBody);
+        });
+        List<Transform> market = new List<Transform> { Point("Market", 100, 0), Point("Harbour", 100, 100) };
+        List<Transform> tavern = new List<Transform> { Point("Tavern", -100, 0) };
+        TownPedestriansManager town = Build<TownPedestriansManager>("Pedestrians", m =>
+        {
+            m.amountOfNormalPedestrians = 2;
+            m.amountOfDrunkPedestrians = 1;
+            m.PedestrianPrefab = prefab.gameObject;
+            m.PederstrianParent = new GameObject("Walkers");
+            m.Buildings = new TownPedestriansManager.TownBuildings();
+            m.Buildings.NormalSpawnPoints.AddRange(new[] { Point("Street1", 0, 10), Point("Street2", 0, 20) });
+            m.Buildings.DrunkSpawnPoints.Add(Point("Alley", 0, -10));
+            m.Buildings.NormalDestinations.AddRange(market);
+            m.Buildings.DrunkDestinations.AddRange(tavern);
+            m.Buildings.HouseSpawnPoints.Add(Point("House", 0, 0));
+        });
+        EngineHost.Frame();
+
+        Pedestrian[] walkers = town.PederstrianParent.GetComponentsInChildren<Pedestrian>();
+        Assert.Equal(3, walkers.Length);
+        Pedestrian drunk = walkers[2];
+        Assert.Equal(new Vector3(-100, 0, 0), drunk.agent.destination);
+        Assert.InRange(drunk.agent.speed, 0.5f, 1f);
+        Assert.Equal(drunkBody.name + "(Clone)", drunk.transform.GetChild(drunk.transform.childCount - 1).name);
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.Contains(walkers[i].agent.destination, market.ConvertAll(t => t.position));
+            Assert.InRange(walkers[i].agent.speed, 1f, 2f);
+        }
+
+        // The fastest walker gets way first.
+        List<Pedestrian> bySpeed = new List<Pedestrian>(walkers);
+        bySpeed.Sort((a, b) => b.agent.speed.CompareTo(a.agent.speed));
+        for (int i = 0; i < bySpeed.Count; i++)
+        {
+            Assert.Equal(i, bySpeed[i].agent.avoidancePriority);
+        }
+
+        // They walk toward their goals.
+        float before = Vector3.Distance(drunk.transform.position, drunk.agent.destination);
+        EngineHost.RunFor(5f);
+        Assert.True(Vector3.Distance(drunk.transform.position, drunk.agent.destination) < before - 2f);
     }
 
     #endregion

@@ -639,12 +639,76 @@ public class ProfileTests : GameTest
         EngineHost.Frame();
         // The cloud load at start reloads the profile through SecurePlayerPrefs.OnDataLoaded.
         BuildCloud(() => { });
-        Console.WriteLine("DBG " + (Account.Instance.generatedQuests.Property == null) + " " + SecurePlayerPrefs.GetString("generatedQuests", "none"));
 
-        GameObject page = new GameObject("ActiveQuests");
-        page.SetActive(false);
-        page.AddComponent<ActiveQuests>().LocationID = LocationID.Hub;
-        page.SetActive(true);
-        Assert.Empty(page.GetComponent<ActiveQuests>().GetQuests());
+        List<string> errors = new List<string>();
+        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(text); };
+        Application.logMessageReceived += log;
+        try
+        {
+            GameObject page = new GameObject("ActiveQuests");
+            page.SetActive(false);
+            page.AddComponent<ActiveQuests>().LocationID = LocationID.Hub;
+            page.SetActive(true);
+            Assert.Empty(page.GetComponent<ActiveQuests>().GetQuests());
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
+        Assert.Empty(errors);
+    }
+
+    [Fact]
+    public void J2_9_TakeOverANewerSaveFromAnotherDevice()
+    {
+        // The first phone plays 10 s and saves to the player's cloud.
+        BuildCloud(() => { });
+        WelbeVel.Cloud.CloudDatabase.SetInt("Gold", 900);
+        EngineHost.RunFor(10f);
+        WelbeVel.Cloud.CloudDatabase.Save();
+        EngineHost.Frames(3);
+        string firstPhone = vg_interstitial.UniqueIdentifier;
+
+        // A new phone (a fresh install) signs in to the same account and plays 4 s.
+        EngineHost.Reset(DataPath);
+        BuildCloud(() => { });
+        Assert.NotEqual(firstPhone, vg_interstitial.UniqueIdentifier);
+        WelbeVel.Cloud.CloudDatabase.SetInt("Gold", 5);
+        EngineHost.RunFor(4f);
+        WelbeVel.Cloud.CloudDatabase.Save();
+        EngineHost.Frames(3);
+        double local = WelbeVel.Cloud.CloudDatabase.GetTimePlayedInSeconds();
+
+        string found = null;
+        WelbeVel.Cloud.CloudDatabase.CheckForNewSaveData(name => found = name);
+        EngineHost.Frames(3);
+        Assert.Equal(firstPhone, found);
+
+        bool? loaded = null;
+        WelbeVel.Cloud.CloudDatabase.OverrideCurrentSaveData(found, ok => loaded = ok);
+        EngineHost.Frames(5);
+        Assert.True(loaded);
+        Assert.Equal(900, WelbeVel.Cloud.CloudDatabase.GetInt("Gold", 0));
+        // Neither phone's play time is lost or counted twice.
+        Assert.Equal(10 + local, WelbeVel.Cloud.CloudDatabase.GetTimePlayedInSeconds(), 0);
+    }
+
+    [Fact]
+    public void J2_5_AnOldSaveIsBroughtUpToDate()
+    {
+        // An old save kept the ship by index and had no treasure maps for finished main quests.
+        SecurePlayerPrefs.SetInt("CurrentShipIndex", 2);
+        SecurePlayerPrefs.SetInt("CurrentMainQuestIndex", 2);
+        SecurePlayerPrefs.SetString("CollectedTreasureMaps", WelbeVel.Serialize.SerializeToString.XmlSerializeToString(new List<int> { 1 }));
+
+        Account account = Account.Instance;
+        Assert.Equal(Database.Instance.GetShip(2).ID, account.CurrentShipId.Property);
+        Assert.Equal(new List<TreasureID> { (TreasureID)0 }, account.ActiveTreasureMaps.Property);
+        EventManager.LoadScene();
+
+        EngineHost.Restart();
+        Assert.Equal(-1, SecurePlayerPrefs.GetInt("CurrentShipIndex", 0));
+        Assert.Equal(Database.Instance.GetShip(2).ID, Account.Instance.CurrentShipId.Property);
+        Assert.Equal(new List<TreasureID> { (TreasureID)1 }, Account.Instance.CollectedTreasures.Property);
     }
 }

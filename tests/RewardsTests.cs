@@ -20,7 +20,11 @@ public class RewardsTests : GameTest
     public override void Dispose()
     {
         DailyRewardModel.OnRewardClaimed = null;
+        // Each daily-reward controller listens to the time checks for good.
+        typeof(WelbeVel.TimeTools.TimeEvents).GetField("OnCheckResult", System.Reflection.BindingFlags.NonPublic
+            | System.Reflection.BindingFlags.Static).SetValue(null, null);
         PlayerData.CurrentEnemy = null;
+        ClearQuests();
         base.Dispose();
         DailyRewardModel.OnRewardClaimed = null;
     }
@@ -405,6 +409,7 @@ public class RewardsTests : GameTest
         var gem = ScriptableObject.CreateInstance<GemTreasure>();
         data.TreasuryItems.Add(gem);
         new GameObject("Menus").AddComponent<MenuManager>();
+        var room = BuildTreasureRoom(false);
         var loaderGo = new GameObject("TreasureSceneLoader");
         loaderGo.SetActive(false);
         var loader = loaderGo.AddComponent<TreasureSceneLoaderUI>();
@@ -429,6 +434,21 @@ public class RewardsTests : GameTest
         Assert.False(go.activeSelf);
         EngineHost.Frames(5);
         Assert.True(UnityEngine.SceneManagement.SceneManager.GetSceneByName("TreasureRoom").isLoaded);
+
+        // The treasure room shows a gold and a gem card; "open all" opens each of them once.
+        var cards = room.CardSpawnParent.GetComponentsInChildren<Cardfx>(true);
+        Assert.Equal(2, cards.Length);
+        int opened = 0;
+        foreach (var card in cards)
+        {
+            card.OnCardOpen += () => opened++;
+        }
+        EngineHost.RunFor(8f);
+        Assert.True(room.OpenAllCardsButton.gameObject.activeSelf);
+        room.OpenAllCardsButton.OnPointerClick(null);
+        EngineHost.RunFor(3f);
+        Assert.Equal(2, opened);
+        Assert.True(room.CloseButton.gameObject.activeSelf);
     }
 
     #endregion
@@ -490,6 +510,11 @@ public class RewardsTests : GameTest
         typeof(QuestManager).GetProperty("TotalQuestsCount").SetValue(null, 0);
         QuestManager.ClearMainQuest();
         QuestManager.ClearStoryQuest();
+        // Initialise subscribed the manager to the hub's inventory changes: undo that too.
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        HubEvents.OnItemAmountChanged -= (EventManager.GenericDoubleDelegate<InventoryType, ItemType>)Delegate.CreateDelegate(
+            typeof(EventManager.GenericDoubleDelegate<InventoryType, ItemType>), typeof(QuestManager).GetMethod("HubEvents_OnItemAmountChanged", flags));
+        typeof(QuestManager).GetField("init", flags).SetValue(null, false);
     }
 
     [Fact]
@@ -1045,11 +1070,9 @@ public class RewardsTests : GameTest
     // buttons (the gem button shows its price in a child text).
     private GameObject SlotPrefab()
     {
-        GameObject slot = Prefab("Slot");
-        UnityEngine.Object.DestroyImmediate(slot.transform);
-        var rt = new GameObject("TreasureSlot", typeof(RectTransform));
-        rt.transform.SetParent(assets.transform, false);
-        slot = rt;
+        Prefab("Slots");
+        var slot = new GameObject("TreasureSlot", typeof(RectTransform));
+        slot.transform.SetParent(assets.transform, false);
         var item = slot.AddComponent<TreasurySlotItem>();
         item.Button = slot.AddComponent<UIButton>();
         item.TimerText = Child("Timer", slot.transform).AddComponent<Text>();
@@ -1247,6 +1270,82 @@ public class RewardsTests : GameTest
 
         MissionEvents.MissionComplete();
         Assert.Equal(4, Page(tutorial));
+    }
+
+    #endregion
+
+    #region J6.3 treasure room
+
+    // The TreasureRoom scene: the chest-opening stage with its camera, canvas, a chest model and
+    // a card prefab (the card face under a RectTransform root).
+    private OpenTreasureAnimation BuildTreasureRoom(bool openCardsDirect = true)
+    {
+        var mat = new Material(Shader.Find("Standard"));
+        GameObject chest = Prefab("Chest");
+        var fx = chest.AddComponent<TreasureFX>();
+        fx.TreasureMesh = new Renderer[] { Child("Base", chest.transform).AddComponent<MeshRenderer>(), Child("Lid", chest.transform).AddComponent<MeshRenderer>() };
+        fx.GoldMesh = new Renderer[0];
+        fx.SpriteRenderers = new SpriteRenderer[0];
+        fx.OpenGlow = Child("OpenGlow", chest.transform).AddComponent<MeshRenderer>();
+        fx.UnlockGlow = Child("UnlockGlow", chest.transform).AddComponent<MeshRenderer>();
+        fx.FxMaterial = mat;
+        fx.GlowMaterial = mat;
+
+        var card = new GameObject("Card", typeof(RectTransform));
+        card.transform.SetParent(assets.transform, false);
+        var face = Child("Face", card.transform);
+        var cardfx = face.AddComponent<Cardfx>();
+        cardfx.CardImage = face.AddComponent<Image>();
+        cardfx.CardImage.material = mat;
+        cardfx.Animator = face.AddComponent<Animator>();
+        cardfx.TitleText = Child("Title", face.transform).AddComponent<Text>();
+        cardfx.AmountText = Child("Amount", face.transform).AddComponent<Text>();
+
+        var go = new GameObject("TreasureRoom");
+        go.SetActive(false);
+        var room = go.AddComponent<OpenTreasureAnimation>();
+        room.Camera = Child("Camera", go.transform).AddComponent<Camera>();
+        room.Canvas = Child("Canvas", go.transform);
+        room.TreasureSpawnPoint = Child("Spawn", go.transform).transform;
+        room.DefaultChestPrefab = chest;
+        room.DefaultCardPrefab = card;
+        room.CardSpawnParent = Child("Cards", room.Canvas.transform).transform;
+        room.CloseButton = Child("Close", room.Canvas.transform).AddComponent<UIButton>();
+        room.OpenCardsDirect = openCardsDirect;
+        if (!openCardsDirect)
+        {
+            room.OpenAllCardsButton = Child("OpenAll", room.Canvas.transform).AddComponent<UIButton>();
+        }
+        go.SetActive(true);
+        return room;
+    }
+
+    [Fact]
+    public void J6_3_TheTreasureRoomRevealsTheCards()
+    {
+        PlayerData.CurrentEnemy = new MissionMap.EnemyShipData(10);
+        BuildBattle();
+        var data = BuildTreasury();
+        var room = BuildTreasureRoom();
+        var panel = BuildClaimPanel(data);
+        Assert.False(room.Canvas.activeSelf);
+
+        // The chest just won is unlocked with gems and opened at once.
+        Account.Instance.IapCurrencyProperty.HardSetProperty = 5;
+        panel.GemUnlockButton.OnPointerClick(null);
+        Assert.True(panel.OpenButton.gameObject.activeSelf);
+        panel.OpenButton.OnPointerClick(null);
+        EngineHost.RunFor(5f);
+
+        Assert.True(room.Canvas.activeSelf);
+        var cards = room.CardSpawnParent.GetComponentsInChildren<Cardfx>();
+        Assert.Single(cards);
+        Assert.True(cards[0].IsOpen);
+        Assert.Equal("TreasureChest/Gold", cards[0].TitleText.text);
+        Assert.True(room.CloseButton.gameObject.activeSelf);
+
+        room.CloseButton.OnPointerClick(null);
+        Assert.False(room.Canvas.activeSelf);
     }
 
     #endregion

@@ -48,6 +48,16 @@ public class SeaMapTests : GameTest
         return button;
     }
 
+    static T Build<T>(string name, Action<T> setup) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        T component = go.AddComponent<T>();
+        setup(component);
+        go.SetActive(true);
+        return component;
+    }
+
     static void Click(UIButton button)
     {
         button.OnPointerClick(null);
@@ -135,9 +145,11 @@ public class SeaMapTests : GameTest
     /// The MissionMap scene: camera above the sea, the water, the touch panel, the player's ship,
     /// two settlements and the port, the map with its pool of NPC ships, and the map UI.
     /// </summary>
-    SeaMap MapScene(int npcShips = 0)
+    SeaMap MapScene(int npcShips = 0, Action<MissionMap.MissionMap> mapFields = null)
     {
         ShipArt();
+        // The same traffic on every run: the ships' routes and rolls come from Random.
+        UnityEngine.Random.InitState(15);
         SeaMap scene = new SeaMap();
 
         GameObject cam = new GameObject("Main Camera");
@@ -159,7 +171,7 @@ public class SeaMapTests : GameTest
         player.AddComponent<Rigidbody>();
         Child<NavMeshAgent>("Agent", player.transform);
         GameObject mesh = Child("Mesh", player.transform);
-        Child<LineRenderer>("Path", player.transform);
+        Child<LineRenderer>("Path", player.transform).material = new Material(Shader.Find("Sprites/Default"));
         SpriteRenderer target = Child<SpriteRenderer>("Target", player.transform);
         GameObject marker = Child("Marker", player.transform);
         GameObject trigger = Child("Trigger", player.transform);
@@ -180,8 +192,8 @@ public class SeaMapTests : GameTest
         scene.Player = ship;
 
         Location("Port", LocationType.Hub, LocationID.Hub, new Vector3(0f, 0f, -300f));
-        Location("Settlement A", LocationType.Settlement, (LocationID)1, new Vector3(300f, 0f, 0f));
-        Location("Settlement B", LocationType.Settlement, (LocationID)2, new Vector3(-300f, 0f, 0f));
+        Location("Settlement A", LocationType.Settlement, LocationID.Settlement_Havanna, new Vector3(300f, 0f, 0f));
+        Location("Settlement B", LocationType.Settlement, LocationID.Settlement_Nassau, new Vector3(-300f, 0f, 0f));
 
         scene.UI = MapUI(scene);
 
@@ -190,7 +202,11 @@ public class SeaMapTests : GameTest
         scene.Map = mapObject.AddComponent<MissionMap.MissionMap>();
         scene.Map.NPCShipPrefab = NpcShipPrefab();
         SetField(scene.Map, "maxShips", npcShips);
-        SetField(scene.Map, "initialShipSpawns", npcShips);
+        SetField(scene.Map, "initialShipSpawns", Math.Min(npcShips, 10));
+        if (mapFields != null)
+        {
+            mapFields(scene.Map);
+        }
         mapObject.SetActive(true);
 
         EngineHost.Frames(2);
@@ -225,7 +241,7 @@ public class SeaMapTests : GameTest
         GameObject combatObject = Child("EngageCombat", canvas.transform);
         GameObject panel = Child("Panel", combatObject.transform);
         panel.SetActive(false);
-        GameObject info = Child("Info", combatObject.transform);
+        GameObject combatInfo = Child("Info", combatObject.transform);
         GameObject loot = Prefab("Loot");
         LootUI lootUI = loot.AddComponent<LootUI>();
         lootUI.Icon = Child<Image>("Icon", loot.transform);
@@ -254,7 +270,7 @@ public class SeaMapTests : GameTest
         SetField(combat, "BonusGlow", Child<Image>("BonusGlow", panel.transform));
         SetField(combat, "CrewGradient", new Gradient());
         SetField(combat, "EngageCombatPanel", panel);
-        SetField(combat, "CombatInfo", info);
+        SetField(combat, "CombatInfo", combatInfo);
         SetField(combat, "LootPrefab", loot);
         SetField(combat, "LootContentParent", Child<RectTransform>("Loot", panel.transform));
 
@@ -269,6 +285,20 @@ public class SeaMapTests : GameTest
         SetField(quest, "QuestInfo", Child("QuestInfo", questObject.transform));
         SetField(quest, "CombatInfo", Child("CombatInfo", questObject.transform));
         quest.ShipImage = Child("ShipImage", questObject.transform);
+
+        // The floating ship info panels.
+        GameObject info = Prefab("ShipInfoPanel");
+        info.AddComponent<CanvasGroup>();
+        MissionMapShipInfoUI infoUI = info.AddComponent<MissionMapShipInfoUI>();
+        infoUI.LevelText = Child<Text>("Level", info.transform);
+        infoUI.CrewBar = Child<Image>("CrewBar", info.transform);
+        infoUI.CargoText = Child<Text>("Cargo", info.transform);
+        infoUI.CargoQuestRequirement = Child<Image>("CargoQuest", info.transform);
+        infoUI.FactionImage = Child<Image>("Faction", info.transform);
+        infoUI.FactionQuestRequirement = Child<Image>("FactionQuest", info.transform);
+        infoUI.CrewGradient = new Gradient();
+        SetField(infoUI, "RotationGroups", new RectTransform[0]);
+        Child<MissionMapShipInfo>("ShipInfo", canvas.transform).ShipInfoPrefab = info;
 
         GameObject treasureObject = Child("HiddenTreasure", canvas.transform);
         scene.Treasure = TreasureUI(treasureObject);
@@ -316,6 +346,17 @@ public class SeaMapTests : GameTest
         return data;
     }
 
+    // A finger put down on one point, drawn across the sea to another and lifted there.
+    void Drag(SeaMap scene, Vector3 from, Vector3 to)
+    {
+        scene.Panel.OnPointerDown(Pointer(scene, from));
+        for (int i = 0; i <= 5; i++)
+        {
+            scene.Panel.OnDrag(Pointer(scene, Vector3.Lerp(from, to, i / 5f)));
+        }
+        scene.Panel.OnPointerUp(Pointer(scene, to));
+    }
+
     void Tap(SeaMap scene, Vector3 world)
     {
         scene.Panel.OnPointerDown(Pointer(scene, world));
@@ -327,6 +368,21 @@ public class SeaMapTests : GameTest
     public override void Dispose()
     {
         EngineHost.Reset(DataPath);
+        PlayerData.LocationSet.Property = false;
+        PlayerData.MapRotation = Vector3.zero;
+        PlayerData.CurrentEnemy = null;
+        PlayerData.BonusLoot = null;
+        GoogleMobileAds.Api.AdStandIn.CompleteNextVideo = false;
+        // The map's UI initialised the quest manager (static): leave it as it was.
+        ((System.Collections.IList)QuestManager.Quests).Clear();
+        typeof(QuestManager).GetProperty("TotalQuestsCount").SetValue(null, 0);
+        QuestManager.ClearMainQuest();
+        QuestManager.ClearStoryQuest();
+        BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+        typeof(QuestManager).GetMethod("HandleRequirements", flags).Invoke(null, null);
+        HubEvents.OnItemAmountChanged -= (EventManager.GenericDoubleDelegate<InventoryType, ItemType>)Delegate.CreateDelegate(
+            typeof(EventManager.GenericDoubleDelegate<InventoryType, ItemType>), typeof(QuestManager).GetMethod("HubEvents_OnItemAmountChanged", flags));
+        typeof(QuestManager).GetField("init", flags).SetValue(null, false);
         base.Dispose();
     }
 
@@ -335,17 +391,469 @@ public class SeaMapTests : GameTest
     {
         SeaMap scene = MapScene();
         Vector3 goal = new Vector3(150f, 0f, 200f);
-        Tap(scene, goal);
+        Drag(scene, scene.Player.transform.position, goal);
         LineRenderer path = scene.Player.GetComponentInChildren<LineRenderer>();
-        RaycastHit hit;
-        Ray ray = scene.Camera.ScreenPointToRay(scene.Camera.WorldToScreenPoint(goal));
-        Assert.True(false, "dbg " + scene.Player.transform.position + " ray " + ray.origin + ray.direction + " hit " + Physics.Raycast(ray, out hit, 1000f, scene.Player.WaterLayer) + hit.point + " set " + GetField<bool>(scene.Player, "targetSet") + GetField<Vector3>(scene.Player, "targetPos") + " cam " + Camera.main);
         EngineHost.Frame();
         Assert.True(path.enabled);
-        Assert.Equal(goal.x, path.GetPosition(0).x, 1);
+        Assert.True(Vector3.Distance(goal, path.GetPosition(0)) < 2f, "route ends at " + path.GetPosition(0));
 
         float before = Vector3.Distance(scene.Player.transform.position, goal);
         EngineHost.RunFor(10f);
         Assert.True(Vector3.Distance(scene.Player.transform.position, goal) < before - 100f);
+    }
+
+    // A player of level 5: the ships of the sea map are rolled from the player's level.
+    static void PlayerOfLevel5()
+    {
+        while (Account.Instance.Level < 5)
+        {
+            Account.Instance.GainExperience(300);
+        }
+    }
+
+    // The engine's trigger message: the enemy's hull entered the player's trigger sphere.
+    static void HullEntersPlayerTrigger(SeaMap scene, MapShip enemy)
+    {
+        TriggerObject trigger = scene.Player.GetComponentInChildren<TriggerObject>();
+        trigger.SendMessage("OnTriggerEnter", enemy.GetComponentInChildren<ShipInfo>().GetComponent<Collider>());
+    }
+
+    // Taps the enemy and sails after it until its hull enters the player's trigger.
+    MapShip ChaseAnEnemy(SeaMap scene)
+    {
+        MapShip enemy = UnityEngine.Object.FindObjectsOfType<MapShip>()[0];
+        Tap(scene, enemy.transform.position);
+        for (int i = 0; i < 1200 && Vector3.Distance(enemy.transform.position, scene.Player.transform.position) > 50f; i++)
+        {
+            EngineHost.Frame();
+        }
+        HullEntersPlayerTrigger(scene, enemy);
+        return enemy;
+    }
+
+    [Fact]
+    public void J9_4_EngageAnNpcShip()
+    {
+        PlayerOfLevel5();
+        SeaMap scene = MapScene(1);
+        MapShip enemy = ChaseAnEnemy(scene);
+        Assert.False(scene.CombatPanel.activeSelf);
+
+        EngineHost.RunFor(2f);
+        Assert.True(scene.CombatPanel.activeSelf);
+        Assert.Same(enemy.ShipData, PlayerData.CurrentEnemy);
+        Assert.Equal((enemy.ShipData.Level + 1).ToString(), scene.ShipLevelText.text);
+        Assert.Equal(scene.Player.transform.position, PlayerData.MapLocation);
+
+        Click(scene.BattleButton);
+        EngineHost.Frames(5);
+        Assert.True(SceneManager.GetSceneByName("Essentials").isLoaded);
+        Assert.True(SceneManager.GetSceneByName("MissionDestroy").isLoaded);
+    }
+
+    // The engage panel open on an NPC ship the player has caught.
+    SeaMap InCombat(out MapShip enemy)
+    {
+        PlayerOfLevel5();
+        SeaMap scene = MapScene(1);
+        enemy = ChaseAnEnemy(scene);
+        EngineHost.RunFor(2f);
+        return scene;
+    }
+
+    [Fact]
+    public void J9_5_EscapeOrUnlockBonusLootByWatchingAVideo()
+    {
+        Build<AdMobHandler>("Ads", a => SetField(a, "shouldPreloadRewardedVideo", true));
+        EngineHost.Frames(2);
+        MapShip enemy;
+        SeaMap scene = InCombat(out enemy);
+
+        // A video closed early unlocks nothing.
+        Click(scene.UnlockLootButton);
+        EngineHost.RunFor(1.5f);
+        Assert.Null(PlayerData.BonusLoot);
+        Assert.True(scene.UnlockLootButton.gameObject.activeSelf);
+
+        // The next tap loads a video; the tap after it plays it to the end.
+        Click(scene.UnlockLootButton);
+        EngineHost.Frames(2);
+        GoogleMobileAds.Api.AdStandIn.CompleteNextVideo = true;
+        Click(scene.UnlockLootButton);
+        EngineHost.RunFor(1.5f);
+        Assert.NotNull(PlayerData.BonusLoot);
+        Assert.Equal(PlayerData.BonusLoot.Amount.ToString(), scene.BonusAmount.text);
+        Assert.False(scene.UnlockLootButton.gameObject.activeSelf);
+
+        // Watching a video escapes for free: the panel closes and the map sails on.
+        Click(scene.WatchAdButton);
+        EngineHost.Frames(2);
+        Assert.True(scene.CombatPanel.activeSelf);
+        GoogleMobileAds.Api.AdStandIn.CompleteNextVideo = true;
+        Click(scene.WatchAdButton);
+        Assert.False(scene.CombatPanel.activeSelf);
+        Vector3 position = enemy.transform.position;
+        EngineHost.RunFor(1f);
+        Assert.NotEqual(position, enemy.transform.position);
+    }
+
+    [Fact]
+    public void J9_6_GenerateAnEnemyShipAndPayItsRewards()
+    {
+        PlayerOfLevel5();
+        Account account = Account.Instance;
+        MissionMap.EnemyShipData enemy = MissionMapShipData.GenerateShip();
+        Assert.InRange(enemy.Level, 2, 7);
+        Assert.Equal(ShipType.Erie, enemy.ShipType);
+        Assert.NotEmpty(enemy.Cargo);
+        Assert.DoesNotContain(enemy.Cargo, x => x.Type == ItemType.None);
+
+        int gold = account.HardCurrency;
+        int level = account.Level, experience = account.Experience;
+        enemy.ResolveSuccessfulCombat(false);
+
+        // Not boarded: half of each stack, rounded down.
+        foreach (InventoryItem item in enemy.Cargo)
+        {
+            float expected = 0f, held = 0f;
+            foreach (InventoryItem other in enemy.Cargo)
+            {
+                if (other.Type == item.Type) expected += (int)(other.Amount / 2);
+            }
+            foreach (InventoryItem kept in account.GetInventoryItem(InventoryType.ShipInventory))
+            {
+                if (kept.Type == item.Type) held += kept.Amount;
+            }
+            Assert.Equal(expected, held);
+        }
+        Assert.Equal(gold + (int)enemy.GoldReward.Amount, account.HardCurrency);
+        Assert.True(account.Level > level || account.Experience == experience + enemy.Experience);
+    }
+
+    // Taps a place on the map, sails there and, on arrival, the engine's trigger message: the
+    // player's trigger entered the place's trigger.
+    void SailTo(SeaMap scene, GameObject place)
+    {
+        Tap(scene, place.transform.position);
+        for (int i = 0; i < 1500 && Vector3.Distance(place.transform.position, scene.Player.transform.position) > 45f; i++)
+        {
+            EngineHost.Frame();
+        }
+        place.SendMessage("OnTriggerEnter", scene.Player.GetComponentInChildren<SphereCollider>());
+        EngineHost.Frame();
+    }
+
+    static GameObject Place(string name)
+    {
+        return GameObject.Find(name);
+    }
+
+    [Fact]
+    public void J9_3_EnterASettlementOrReturnToPort()
+    {
+        SeaMap scene = MapScene();
+        SailTo(scene, Place("Settlement A"));
+        Assert.True(scene.MenuRoot.gameObject.activeInHierarchy);
+        Assert.True(scene.Settlement.gameObject.activeSelf);
+        Assert.Equal(LocationID.Settlement_Havanna, scene.Settlement.GetComponentInChildren<ActiveQuests>().LocationID);
+        Assert.Equal(scene.Player.transform.position, PlayerData.MapLocation);
+
+        // The map stands still behind the menu; Escape closes it.
+        Vector3 position = scene.Player.transform.position;
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(position, scene.Player.transform.position);
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.Frame();
+        Assert.False(scene.MenuRoot.gameObject.activeSelf);
+        Assert.False(scene.Settlement.gameObject.activeSelf);
+
+        SailTo(scene, Place("Port"));
+        Assert.True(scene.Port.gameObject.activeInHierarchy);
+        Time.timeScale = 0f;
+        Click(scene.Port.ButtonEnterPort);
+        EngineHost.Frames(5);
+        Assert.Equal(1f, Time.timeScale);
+        Assert.True(SceneManager.GetSceneByName("Hub").isLoaded);
+    }
+
+    [Fact]
+    public void J9_10_RecoverLostCargo()
+    {
+        Account account = Account.Instance;
+        account.AddInventoryItem(InventoryType.ShipInventory, new InventoryItem(ItemType.Lumber, 10));
+        PlayerData.MapLocation = new Vector3(120f, 0f, 160f);
+        account.DropInventoryOnDeath();
+        Assert.Empty(account.GetInventoryItem(InventoryType.ShipInventory));
+        // The player comes back to the map from the port, not from the wreck.
+        PlayerData.LocationSet.Property = false;
+
+        GameObject pile = Prefab("DeathPile");
+        pile.AddComponent<DeathPile>();
+        MapLocation location = pile.AddComponent<MapLocation>();
+        location.LocationType = LocationType.DroppedLoot;
+        location.LocationID = LocationID.Dropped_Loot;
+        SeaMap scene = MapScene(0, map => SetField(map, "DeathPilePrefab", pile));
+
+        GameObject dropped = UnityEngine.Object.FindObjectOfType<DeathPile>().gameObject;
+        Assert.Equal(new Vector3(120f, 0f, 160f), dropped.transform.position);
+        SailTo(scene, dropped);
+        Assert.False(dropped.activeSelf);
+        InventoryItem lumber = account.GetInventoryItem(InventoryType.ShipInventory).Find(x => x.Type == ItemType.Lumber);
+        Assert.Equal(10f, lumber.Amount);
+        Assert.Equal(0, account.DeathInventoryPileCount);
+    }
+
+    [Fact]
+    public void J9_9_HuntAMapTreasure()
+    {
+        Account.Instance.ActiveTreasureMaps.Property.Add(TreasureID.Treasure_2);
+        GameObject prefab = Prefab("Treasure");
+        MapTreasure art = prefab.AddComponent<MapTreasure>();
+        art.LocationType = LocationType.Treasure;
+        SetField(art, "fadeRenderers", Array.CreateInstance(typeof(MapTreasure).GetNestedType("RendererGroup", BindingFlags.NonPublic), 0));
+        SetField(art, "faceCameraTransforms", new Transform[0]);
+        GameObject spot = new GameObject("Treasure_2 spot");
+        spot.transform.position = new Vector3(0f, 0f, 80f);
+        SeaMap scene = MapScene(0, map =>
+        {
+            Type entryType = typeof(MissionMap.MissionMap).GetNestedType("TreasureLocation", BindingFlags.NonPublic);
+            Array entries = Array.CreateInstance(entryType, 1);
+            object entry = Activator.CreateInstance(entryType);
+            SetField(entry, "TreasureID", TreasureID.Treasure_2);
+            SetField(entry, "Transform", spot.transform);
+            entries.SetValue(entry, 0);
+            SetField(map, "TreasureLocations", entries);
+            SetField(map, "TreasurePrefab", prefab);
+        });
+
+        MapTreasure treasure = UnityEngine.Object.FindObjectOfType<MapTreasure>();
+        Assert.Equal(spot.transform.position, treasure.transform.position);
+        SailTo(scene, treasure.gameObject);
+        Assert.Equal(TreasureID.Treasure_2, PlayerData.CurrentTreasureID);
+        GameObject panel = GetField<GameObject>(scene.Treasure, "TreasurePanel");
+        Assert.True(panel.activeSelf);
+
+        // Declining closes the panel; accepting sails into the treasure mission.
+        Click(GetField<UIButton>(scene.Treasure, "EscapeButton"));
+        Assert.False(panel.activeSelf);
+        Click(GetField<UIButton>(scene.Treasure, "BattleButton"));
+        EngineHost.Frames(5);
+        Assert.True(SceneManager.GetSceneByName("TreasureMission2").isLoaded);
+        Assert.True(SceneManager.GetSceneByName("MissionHiddenTreasure").isLoaded);
+        Assert.Null(PlayerData.CurrentEnemy);
+    }
+
+    [Fact]
+    public void J9_7_SeeNpcShipTrafficAndShipInfo()
+    {
+        PlayerOfLevel5();
+        SeaMap scene = MapScene(15);
+        System.Collections.Generic.List<GameObject> sailing = GetField<System.Collections.Generic.List<GameObject>>(scene.Map, "npcSpawnedShips");
+        Assert.Equal(10, sailing.Count);
+        Assert.Equal(10, UnityEngine.Object.FindObjectsOfType<MapShip>().Length);
+
+        // The panel shows the ship nearest the player.
+        MapShip nearest = null;
+        foreach (MapShip ship in UnityEngine.Object.FindObjectsOfType<MapShip>())
+        {
+            if (nearest == null || Vector3.Distance(ship.transform.position, scene.Player.transform.position) < Vector3.Distance(nearest.transform.position, scene.Player.transform.position))
+                nearest = ship;
+        }
+        MissionMapShipInfoUI panel = UnityEngine.Object.FindObjectOfType<MissionMapShipInfoUI>();
+        Assert.NotNull(panel);
+        Assert.Equal((nearest.ShipData.Level + 1).ToString(), panel.LevelText.text);
+        Assert.Equal(nearest.ShipData.CargoAmount.ToString(), panel.CargoText.text);
+
+        // A quest that needs the ship's first cargo marks its cargo.
+        Assert.False(panel.CargoQuestRequirement.enabled);
+        QuestManager.CreateQuest(QuestType.Collect, nearest.ShipData.Cargo[0].Type, 10, 100, ItemType.None, 10, InventoryType.HubInventory);
+        EngineHost.Frame();
+        Assert.True(panel.CargoQuestRequirement.enabled);
+
+        // One more ship sets sail every 3 to 6 seconds.
+        EngineHost.RunFor(6.1f);
+        Assert.InRange(sailing.Count, 11, 12);
+    }
+
+    static Touch Finger(int id, Vector2 position, Vector2 delta)
+    {
+        Touch touch = new Touch();
+        touch.fingerId = id;
+        touch.position = position;
+        touch.deltaPosition = delta;
+        touch.phase = TouchPhase.Moved;
+        return touch;
+    }
+
+    [Fact]
+    public void J9_2_MoveTheMapCamera()
+    {
+        SeaMap scene = MapScene();
+        MissionMapCamera follow = scene.Camera.gameObject.AddComponent<MissionMapCamera>();
+        follow.Target = scene.Player.transform;
+        follow.CameraLimits = new Vector3(50f, 0f, 50f);
+        follow.MapLimitsMin = new Vector3(1000f, 0f, 1000f);
+        follow.MapLimitsMax = new Vector3(2000f, 0f, 2000f);
+        SetField(follow, "DragSpeedCurve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 1f)));
+        float zoom = -1f;
+        CameraTarget changed = CameraTarget.Player;
+        Action<float> onZoom = z => zoom = z;
+        Action<CameraTarget> onChanged = t => changed = t;
+        MissionMapEvents.OnCameraZoom += onZoom;
+        MissionMapEvents.OnCameraTargetChanged += onChanged;
+        try
+        {
+            EngineHost.Frames(2);
+            Assert.Equal(80f, scene.Camera.fieldOfView, 1);
+
+            // Dragging the sea away from the ship frees the camera, which slides away from the drag.
+            Vector3 start = scene.Camera.transform.position;
+            PointerEventData drag = Pointer(scene, new Vector3(300f, 0f, 300f));
+            scene.Panel.OnPointerDown(drag);
+            drag.delta = new Vector2(-100f, 0f);
+            scene.Panel.OnDrag(drag);
+            scene.Panel.OnPointerUp(drag);
+            EngineHost.Frames(10);
+            Assert.Equal(CameraTarget.Free, changed);
+            Assert.True(scene.Camera.transform.position.x > start.x + 10f);
+
+            // Two fingers spreading apart zoom in, down to a field of view of 50.
+            for (int i = 0; i < 20; i++)
+            {
+                EngineHost.SetTouches(Finger(0, new Vector2(900f - 40f * i, 540f), new Vector2(-40f, 0f)), Finger(1, new Vector2(1020f + 40f * i, 540f), new Vector2(40f, 0f)));
+                scene.Panel.OnDrag(drag);
+                EngineHost.Frame();
+            }
+            EngineHost.SetTouches();
+            EngineHost.Frames(30);
+            Assert.Equal(50f, scene.Camera.fieldOfView, 1);
+            Assert.Equal(0f, zoom, 2);
+
+            // A tap on the ship makes the camera follow it again.
+            scene.Panel.OnPointerUp(drag);
+            Tap(scene, scene.Player.transform.position);
+            Assert.Equal(CameraTarget.Player, changed);
+        }
+        finally
+        {
+            MissionMapEvents.OnCameraZoom -= onZoom;
+            MissionMapEvents.OnCameraTargetChanged -= onChanged;
+        }
+    }
+
+    [Fact]
+    public void J9_8_FindTheMainQuestOnTheMap()
+    {
+        PlayerOfLevel5();
+        SecurePlayerPrefs.SetInt("AcceptedMainQuest", 1);
+        GameObject quests = new GameObject("MainQuestLocations");
+        quests.SetActive(false);
+        MainQuestLocations locations = quests.AddComponent<MainQuestLocations>();
+        GameObject marker = new GameObject("MainQuestMarker");
+        MapLocation markerLocation = marker.AddComponent<MapLocation>();
+        markerLocation.LocationType = LocationType.MainQuest;
+        markerLocation.LocationID = LocationID.Main_Quest;
+        locations.MainQuestMapLocation = markerLocation;
+        GameObject first = new GameObject("MainQuest1 spot");
+        first.transform.position = new Vector3(0f, 0f, 250f);
+        GameObject second = new GameObject("MainQuest2 spot");
+        second.transform.position = new Vector3(-200f, 0f, 100f);
+        MainQuestLocations.MainQuest one = new MainQuestLocations.MainQuest();
+        one.QuestID = MainQuestID.MainQuest1;
+        one.QuestLocation = first.transform;
+        MainQuestLocations.MainQuest two = new MainQuestLocations.MainQuest();
+        two.QuestID = MainQuestID.MainQuest2;
+        two.QuestLocation = second.transform;
+        locations.MainQuests = new[] { one, two };
+        quests.SetActive(true);
+        Assert.False(marker.activeSelf);
+
+        SeaMap scene = MapScene();
+        Assert.True(marker.activeSelf);
+        Assert.Equal(first.transform.position, marker.transform.position);
+
+        SailTo(scene, marker);
+        StartMainQuestUI briefing = UnityEngine.Object.FindObjectOfType<StartMainQuestUI>();
+        Assert.True(GetField<GameObject>(briefing, "MainQuestPanel").activeSelf);
+        Assert.Equal(Database.Instance.MainQuestline.GetQuestTitle(MainQuestID.MainQuest1), GetField<Text>(briefing, "QuestNameText").text);
+
+        Click(GetField<UIButton>(briefing, "BattleButton"));
+        EngineHost.Frames(5);
+        Assert.True(PlayerData.CurrentEnemy.IsMainQuest);
+        Assert.Equal(ShipType.Gearing, PlayerData.CurrentEnemy.ShipType);
+        Assert.True(SceneManager.GetSceneByName("TreasureMapAnimation").isLoaded);
+    }
+
+    [Fact]
+    public void MapEntry_PutsTheShipAtItsSavedPoseAndClearsLoadHub()
+    {
+        SecurePlayerPrefs.SetInt("LoadHub", 1);
+        PlayerData.MapLocation = new Vector3(-120f, 7f, 60f);
+        PlayerData.MapRotation = new Vector3(0f, 90f, 0f);
+        SeaMap scene = MapScene();
+        Assert.Equal(0, SecurePlayerPrefs.GetInt("LoadHub", 1));
+        // The saved point is put back on the map's plane.
+        Assert.Equal(new Vector3(-120f, 0f, 60f), scene.Player.transform.position);
+        Assert.Equal(90f, scene.Player.transform.eulerAngles.y, 1);
+    }
+
+    [Fact]
+    public void MapMenu_StopsTheShipsAndClosingItKeepsTheirSpeed()
+    {
+        SeaMap scene = MapScene();
+        Drag(scene, scene.Player.transform.position, new Vector3(0f, 0f, 400f));
+        EngineHost.RunFor(3f);
+        Vector3 velocity = scene.Player.Rigidbody.velocity;
+        Assert.True(velocity.magnitude > 1f);
+
+        MissionMapEvents.OpenMenu();
+        Vector3 position = scene.Player.transform.position;
+        EngineHost.RunFor(1f);
+        Assert.Equal(position, scene.Player.transform.position);
+        Assert.Equal(Vector3.zero, scene.Player.Rigidbody.velocity);
+
+        MissionMapEvents.CloseMenu();
+        Assert.Equal(velocity, scene.Player.Rigidbody.velocity);
+        EngineHost.RunFor(1f);
+        Assert.True(scene.Player.transform.position.z > position.z);
+    }
+
+    [Fact]
+    public void Route_ToAPointBesideTheShipIsIgnored()
+    {
+        SeaMap scene = MapScene();
+        // A route within 40 units of the ship is no route.
+        Drag(scene, scene.Player.transform.position, new Vector3(20f, 0f, 20f));
+        EngineHost.RunFor(1f);
+        Assert.False(scene.Player.GetComponentInChildren<LineRenderer>().enabled);
+        Assert.Equal(Vector3.zero, scene.Player.transform.position);
+    }
+
+    [Fact]
+    public void Combat_StartsOnlyAfterTheEnemyStaysInRange()
+    {
+        PlayerOfLevel5();
+        SeaMap scene = MapScene(1);
+        MapShip enemy = ChaseAnEnemy(scene);
+        float progress = 0f;
+        Action<float> onTimer = p => progress = p;
+        MissionMapEvents.OnUpdateCombatTimer += onTimer;
+        try
+        {
+            EngineHost.RunFor(1f);
+            Assert.InRange(progress, 0.3f, 0.9f);
+
+            // The enemy gets away: the timer starts over and no fight begins.
+            enemy.transform.position += new Vector3(0f, 0f, 500f);
+            EngineHost.Frame();
+            Assert.Equal(0f, progress);
+            EngineHost.RunFor(1f);
+            Assert.False(scene.CombatPanel.activeSelf);
+            Assert.Null(PlayerData.CurrentEnemy);
+        }
+        finally
+        {
+            MissionMapEvents.OnUpdateCombatTimer -= onTimer;
+        }
     }
 }

@@ -83,6 +83,7 @@ namespace MissionMap
 		public void SpawnShip()
 		{
 			SpawnMesh( ShipData.ShipType.ToString(), collisionLayerIndex, ShipData.Faction);
+			SetShipActive( true );
 		}
 
         public void ForceScale()

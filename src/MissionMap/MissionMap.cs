@@ -244,7 +244,7 @@ namespace MissionMap
                 ship.PlaySpawnAnimation();
 
                 // Register for MapShip dependent activities
-                TriggerObject shipTrigger = ship.GetComponentInChildren<TriggerObject>();
+                TriggerObject shipTrigger = ship.GetComponentInChildren<TriggerObject>(true);
                 shipTrigger.OnTriggerEnterEvent += OnShipTriggerEnter;
                 shipTrigger.OnTriggerEmptyEvent += OnShipTriggerEmpty;
 
@@ -322,7 +322,7 @@ namespace MissionMap
                 ship.SkipSpawnAnimation();
 
                 // Register for MapShip dependent activities
-                TriggerObject shipTrigger = ship.GetComponentInChildren<TriggerObject>();
+                TriggerObject shipTrigger = ship.GetComponentInChildren<TriggerObject>(true);
                 shipTrigger.OnTriggerEnterEvent += OnShipTriggerEnter;
                 shipTrigger.OnTriggerEmptyEvent += OnShipTriggerEmpty;
             }

@@ -179,8 +179,8 @@ namespace MissionMap
 
 		public bool HasQuestItem()
 		{
-			// Starts at index 1, so the first cargo entry never counts toward quest items.
-			for (int i = 1; i < Cargo.Length; i++)
+			// Gold is already split off from Cargo, so every entry is a good.
+			for (int i = 0; i < Cargo.Length; i++)
 			{
 				if (QuestManager.IsItemRequiredByQuest(Cargo[i].Type)) return true;
 			}

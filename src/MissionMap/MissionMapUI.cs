@@ -102,7 +102,7 @@ namespace MissionMap
 			settlementUI.gameObject.SetActive(false);
 			// Quest pages are gathered once. Pages added to the settlement UI later never receive
 			// a location.
-			questPages = settlementUI.GetComponentsInChildren<QuestPage>();
+			questPages = settlementUI.GetComponentsInChildren<QuestPage>(true);
 			pageCount = questPages.Length;
 
 			portUI = Instantiate(PortUIPrefab, UIMenuParent, false).GetComponent<PortUI>();

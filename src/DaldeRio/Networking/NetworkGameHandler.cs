@@ -56,8 +56,7 @@ namespace DaldeRio.Networking {
                 return gs;
             }
 
-            // Setting this already raises OnStateChanged, so SwitchGameState raises it a second
-            // time for the same change.
+            // Setting this raises OnStateChanged once for every change.
             protected set {
                 gs = value;
 
@@ -384,9 +383,6 @@ namespace DaldeRio.Networking {
 
         private void SwitchGameState(GameState newGameState) {
             gameState = newGameState;
-
-            if (OnStateChanged != null)
-                OnStateChanged(newGameState);
         }
 
         /// <summary>

@@ -149,12 +149,8 @@ namespace WelbeVel.Cloud
                 if (cloudSaveInfo != null)
                 {
                     Singleton<CloudDatabase>.Instance.currentData = cloudSaveInfo;
-                    // Both the played time captured before loading and the old save's played time
-                    // are added to the cloud value; when oldSaveInfo is the same object as
-                    // currentData they are the same amount, so it counts twice. Example: 2 h local
-                    // gives 2 h + 2 h = 4 h.
-                    Singleton<CloudDatabase>.Instance.currentData.TotalTimePlayed = TotalTimePlayed;
-                    Singleton<CloudDatabase>.Instance.currentData.TotalTimePlayed += oldSaveInfo.TotalTimePlayed;
+                    // The played time captured before loading is added to the cloud value.
+                    Singleton<CloudDatabase>.Instance.currentData.TotalTimePlayed += TotalTimePlayed;
                     // Save adds the session's realtimeSinceStartup on top, and it returns at once
                     // if a save is already running or no load has finished.
                     CloudDatabase.Save();
@@ -185,8 +181,6 @@ namespace WelbeVel.Cloud
             bool foundNewSave = false;
             string saveName = string.Empty;
             TimeSpan bestTotalTimePlayed = new TimeSpan();
-            // The found flag is checked right after this call, so a callback only arrives here
-            // when GetAvailableSaves invokes it synchronously.
             Singleton<CloudDatabase>.Instance.cloudData.GetAvailableSaves((availableSaves) => 
             {
                 foreach (SaveMeta saveMeta in availableSaves)
@@ -200,12 +194,12 @@ namespace WelbeVel.Cloud
                         bestTotalTimePlayed = saveMeta.TotalPlayedTime;
                     }
                 }
-            });
 
-            if (foundNewSave && callBack != null)
-            {
-                callBack(saveName);
-            }
+                if (foundNewSave && callBack != null)
+                {
+                    callBack(saveName);
+                }
+            });
         }
 
         public static bool IsSaving

@@ -75,9 +75,6 @@ namespace WelbeVel.MiniGames.Treasury
 		protected virtual void Awake()
 		{
 			_instance = this;
-
-			if (OpenAllCardsButton != null)
-				OpenAllCardsButton.onClick.AddListener(OpenAllCards);
 		}
 
 		protected virtual void OnDestroy()
@@ -92,8 +89,7 @@ namespace WelbeVel.MiniGames.Treasury
 			// until a play call turns them back on.
 			Reset();
 
-			// Awake already adds this listener, so the first enable leaves it registered twice and
-			// it is never removed in OnDisable.
+			// Added on each enable and removed in OnDisable, so it is registered once.
 			if (OpenAllCardsButton != null)
 				OpenAllCardsButton.onClick.AddListener(OpenAllCards);
 
@@ -106,6 +102,9 @@ namespace WelbeVel.MiniGames.Treasury
 
 			if (CloseButton != null)
 				CloseButton.onClick.RemoveListener(OnCloseButton);
+
+			if (OpenAllCardsButton != null)
+				OpenAllCardsButton.onClick.RemoveListener(OpenAllCards);
 
 			// Kills pending delayed calls before Reset so none of them fire against destroyed
 			// cards or a hidden canvas.
@@ -174,8 +173,9 @@ namespace WelbeVel.MiniGames.Treasury
 			Canvas.gameObject.SetActive(true);
 
 			//Treasure
-			GameObject treasureAsset = data.GetTreasureChest(treasureInfo.TreasureChestIndex).MeshPrefab.gameObject;
-			// Falls back to DefaultChestPrefab only when the chest's MeshPrefab object is null.
+			Renderer meshPrefab = data.GetTreasureChest(treasureInfo.TreasureChestIndex).MeshPrefab;
+			GameObject treasureAsset = meshPrefab != null ? meshPrefab.gameObject : null;
+			// Falls back to DefaultChestPrefab when the chest has no MeshPrefab.
 			_treasure = Instantiate(treasureAsset != null ? treasureAsset : DefaultChestPrefab, TreasureSpawnPoint);
 			_treasure.transform.localPosition = Vector3.zero;
 			_treasure.transform.localScale = Vector3.one * SpawnScale;

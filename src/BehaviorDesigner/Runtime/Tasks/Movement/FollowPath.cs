@@ -24,8 +24,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
         public override void OnStart()
         {
             base.OnStart();
-            // The first list entry is the starting destination; OnStart does not reset
-            // currentPoint.
+            // The first list entry is the starting destination.
+            currentPoint = 0;
             if (WayPoints.Value[0] != null)
             {
                 currentWayPoint = WayPoints.Value[0];
@@ -46,8 +46,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
                 {
                     currentPoint += 1;
                     // After the last waypoint, currentWayPoint stays on it and no further
-                    // destination is set, while the index keeps advancing each update within
-                    // range.
+                    // destination is set while within range.
                     if (currentPoint < WayPoints.Value.Count)
                     {
                         if (WayPoints.Value != null)
@@ -64,6 +63,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
                 {
                     // While out of range, the destination is re-issued every update, so a moving
                     // waypoint is tracked.
+                    currentPoint = Mathf.Min(currentPoint, WayPoints.Value.Count - 1);
                     currentWayPoint = WayPoints.Value[currentPoint];
                     SetDestination(currentWayPoint.transform.position);
                 }

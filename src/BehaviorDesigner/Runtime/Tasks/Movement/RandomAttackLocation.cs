@@ -45,6 +45,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
         public override void OnStart() {
             base.OnStart();
             attackIsOver = false;
+            StartCoroutine(AttackTimer());
             if (Target.Value != null) {
                 SetDestinationPoints(false);
 
@@ -83,7 +84,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
                 chooseSide = true;
             }
 
-            // This returns Running until attackIsOver is set, and only AttackTimer sets it.
+            // This returns Running until AttackTimer sets attackIsOver, TimeToAttack after the start.
             if (attackIsOver == false) {
                 return TaskStatus.Running;
             }

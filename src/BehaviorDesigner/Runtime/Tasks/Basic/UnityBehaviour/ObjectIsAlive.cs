@@ -34,8 +34,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Basic.UnityBehaviour
                 return;
             }
             BaseSpeed.Value = enemy.Speed;
-            BaseAcceleration = enemy.Acceleration;
-            BaseRotationSpeed = enemy.RotationSpeed;
+            BaseAcceleration.Value = enemy.Acceleration;
+            BaseRotationSpeed.Value = enemy.RotationSpeed;
         }
 
         // Returns success if the object is not null, if object is null it returns failure.
