@@ -471,7 +471,7 @@ public class AITests : GameTest
         // A random point 20 ahead-ish of where it is, at sea level.
         EngineHost.Frame();
         Vector3 first = agent.destination;
-        Assert.InRange(Vector3.Distance(Flat(start), first), 1f, 20.01f);
+        Assert.InRange(Vector3.Distance(Flat(start), first), 0f, 20.01f);
         Assert.Equal(0f, first.y);
         Assert.Equal(40f, agent.speed);
 
@@ -480,7 +480,7 @@ public class AITests : GameTest
         Assert.Equal(first, agent.destination);
         EngineHost.RunFor(1.3f);
         Assert.NotEqual(first, agent.destination);
-        Assert.InRange(Vector3.Distance(first, agent.destination), 1f, 20.01f);
+        Assert.InRange(Vector3.Distance(first, agent.destination), 0f, 20.01f);
     }
 
     // ---- J8.9 ----

@@ -11,6 +11,12 @@ using Xunit;
 
 public class BattleTests : GameTest
 {
+    public BattleTests()
+    {
+        // Fixed dice, so the random enemy, cargo and sinking rolls are the same on every run.
+        UnityEngine.Random.InitState(1);
+    }
+
     public override void Dispose()
     {
         PlayerData.CurrentEnemy = null;

@@ -312,7 +312,6 @@ public class MultiplayerTests : GameTest
     private class UnetDevice : ITransportListener
     {
         public bool Connected;
-        public readonly List<byte[]> Messages = new List<byte[]>();
 
         public void OnRoomSetupProgress(float percent) { }
         public void OnRoomConnected(bool success) { Connected = success; }
@@ -322,7 +321,7 @@ public class MultiplayerTests : GameTest
         public void OnPeerConnected(string peerID) { }
         public void OnPeersDisconnected(string[] participantIds) { }
         public void OnPeerDisconnected(string peerID) { }
-        public void OnRealTimeMessageReceived(bool isReliable, string senderId, NetworkReader data) { Messages.Add(data.Data); }
+        public void OnRealTimeMessageReceived(bool isReliable, string senderId, NetworkReader data) { }
         public void OnRealTimeMessageReceived(bool isReliable, string senderId, RTPacket data) { }
     }
 

@@ -372,6 +372,7 @@ public class SeaMapTests : GameTest
         PlayerData.MapRotation = Vector3.zero;
         PlayerData.CurrentEnemy = null;
         PlayerData.BonusLoot = null;
+        PlayerData.CurrentTreasureID = default(TreasureID);
         GoogleMobileAds.Api.AdStandIn.CompleteNextVideo = false;
         // The map's UI initialised the quest manager (static): leave it as it was.
         ((System.Collections.IList)QuestManager.Quests).Clear();
@@ -603,31 +604,38 @@ public class SeaMapTests : GameTest
         Assert.Equal(0, account.DeathInventoryPileCount);
     }
 
-    [Fact]
-    public void J9_9_HuntAMapTreasure()
+    // An active treasure map, its spot among the map's treasure locations and the treasure art:
+    // the map places the treasure on the spot.
+    MapTreasure TreasureOnTheMap(TreasureID id, Vector3 at, out SeaMap scene)
     {
-        Account.Instance.ActiveTreasureMaps.Property.Add(TreasureID.Treasure_2);
+        Account.Instance.ActiveTreasureMaps.Property.Add(id);
         GameObject prefab = Prefab("Treasure");
         MapTreasure art = prefab.AddComponent<MapTreasure>();
         art.LocationType = LocationType.Treasure;
         SetField(art, "fadeRenderers", Array.CreateInstance(typeof(MapTreasure).GetNestedType("RendererGroup", BindingFlags.NonPublic), 0));
         SetField(art, "faceCameraTransforms", new Transform[0]);
-        GameObject spot = new GameObject("Treasure_2 spot");
-        spot.transform.position = new Vector3(0f, 0f, 80f);
-        SeaMap scene = MapScene(0, map =>
+        GameObject spot = new GameObject(id + " spot");
+        spot.transform.position = at;
+        scene = MapScene(0, map =>
         {
             Type entryType = typeof(MissionMap.MissionMap).GetNestedType("TreasureLocation", BindingFlags.NonPublic);
             Array entries = Array.CreateInstance(entryType, 1);
             object entry = Activator.CreateInstance(entryType);
-            SetField(entry, "TreasureID", TreasureID.Treasure_2);
+            SetField(entry, "TreasureID", id);
             SetField(entry, "Transform", spot.transform);
             entries.SetValue(entry, 0);
             SetField(map, "TreasureLocations", entries);
             SetField(map, "TreasurePrefab", prefab);
         });
+        return UnityEngine.Object.FindObjectOfType<MapTreasure>();
+    }
 
-        MapTreasure treasure = UnityEngine.Object.FindObjectOfType<MapTreasure>();
-        Assert.Equal(spot.transform.position, treasure.transform.position);
+    [Fact]
+    public void J9_9_HuntAMapTreasure()
+    {
+        SeaMap scene;
+        MapTreasure treasure = TreasureOnTheMap(TreasureID.Treasure_2, new Vector3(0f, 0f, 80f), out scene);
+        Assert.Equal(new Vector3(0f, 0f, 80f), treasure.transform.position);
         SailTo(scene, treasure.gameObject);
         Assert.Equal(TreasureID.Treasure_2, PlayerData.CurrentTreasureID);
         GameObject panel = GetField<GameObject>(scene.Treasure, "TreasurePanel");
@@ -686,9 +694,32 @@ public class SeaMapTests : GameTest
     }
 
     [Fact]
-    public void J9_2_MoveTheMapCamera()
+    public void J9_2_MoveTheMapCameraAndSeeScreenMarkers()
     {
         SeaMap scene = MapScene();
+        GameObject.Find("Port").tag = "MissionMapPort";
+
+        // A cloud over the sea, and the screen markers of the ship and the port.
+        GameObject cloud = new GameObject("Cloud");
+        cloud.SetActive(false);
+        Material cloudMaterial = new Material(Shader.Find("Custom/Cloud"));
+        cloudMaterial.SetFloat("_Alpha", 0.8f);
+        MeshRenderer cloudRenderer = cloud.AddComponent<MeshRenderer>();
+        cloudRenderer.material = cloudMaterial;
+        cloud.AddComponent<CloudFade>().alphaCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+        cloud.SetActive(true);
+        GameObject iconsObject = new GameObject("MapIcons", typeof(RectTransform));
+        iconsObject.SetActive(false);
+        MissionMapPlayerIcon icons = iconsObject.AddComponent<MissionMapPlayerIcon>();
+        icons.PlayerIcon = Child<RectTransform>("PlayerIcon", iconsObject.transform);
+        icons.PlayerArrow = Child<RectTransform>("PlayerArrow", icons.PlayerIcon);
+        icons.PortIcon = Child<RectTransform>("PortIcon", iconsObject.transform);
+        icons.PortArrow = Child<RectTransform>("PortArrow", icons.PortIcon);
+        icons.IconOffScreen = Child("OffScreen", icons.PlayerIcon);
+        icons.IconOnScreen = Child("OnScreen", icons.PlayerIcon);
+        icons.screenScale = Vector2.one;
+        iconsObject.SetActive(true);
+
         MissionMapCamera follow = scene.Camera.gameObject.AddComponent<MissionMapCamera>();
         follow.Target = scene.Player.transform;
         follow.CameraLimits = new Vector3(50f, 0f, 50f);
@@ -705,6 +736,10 @@ public class SeaMapTests : GameTest
         {
             EngineHost.Frames(2);
             Assert.Equal(80f, scene.Camera.fieldOfView, 1);
+            Assert.True(icons.IconOnScreen.activeSelf);
+            Assert.False(icons.IconOffScreen.activeSelf);
+            Assert.False(icons.PortIcon.gameObject.activeSelf);
+            Assert.True(cloudRenderer.enabled);
 
             // Dragging the sea away from the ship frees the camera, which slides away from the drag.
             Vector3 start = scene.Camera.transform.position;
@@ -716,6 +751,7 @@ public class SeaMapTests : GameTest
             EngineHost.Frames(10);
             Assert.Equal(CameraTarget.Free, changed);
             Assert.True(scene.Camera.transform.position.x > start.x + 10f);
+            Assert.False(icons.IconOnScreen.activeSelf);
 
             // Two fingers spreading apart zoom in, down to a field of view of 50.
             for (int i = 0; i < 20; i++)
@@ -728,6 +764,9 @@ public class SeaMapTests : GameTest
             EngineHost.Frames(30);
             Assert.Equal(50f, scene.Camera.fieldOfView, 1);
             Assert.Equal(0f, zoom, 2);
+            // Zoomed in, the cloud fades out of sight.
+            Assert.False(cloudRenderer.enabled);
+            Assert.Equal(0f, cloudRenderer.material.GetFloat("_Alpha"), 2);
 
             // A tap on the ship makes the camera follow it again.
             scene.Panel.OnPointerUp(drag);
@@ -855,5 +894,37 @@ public class SeaMapTests : GameTest
         {
             MissionMapEvents.OnUpdateCombatTimer -= onTimer;
         }
+    }
+
+    [Fact]
+    public void EngagePanel_EscapeKeyClosesItAndTheShipsSailOn()
+    {
+        MapShip enemy;
+        SeaMap scene = InCombat(out enemy);
+        Assert.True(scene.CombatPanel.activeSelf);
+        Vector3 position = enemy.transform.position;
+        EngineHost.RunFor(0.5f);
+        Assert.Equal(position, enemy.transform.position);
+
+        EngineHost.PressKey(KeyCode.Escape);
+        EngineHost.Frame();
+        Assert.False(scene.CombatPanel.activeSelf);
+        EngineHost.RunFor(0.5f);
+        Assert.NotEqual(position, enemy.transform.position);
+        Assert.False(SceneManager.GetSceneByName("Essentials").isLoaded);
+    }
+
+    [Fact]
+    public void Treasure_OutOfSightCannotBeEntered()
+    {
+        SeaMap scene;
+        MapTreasure treasure = TreasureOnTheMap(TreasureID.Treasure_1, new Vector3(0f, 0f, 400f), out scene);
+
+        // Beyond 100 units the treasure is hidden: a tap on it sets no course for it.
+        Assert.False(treasure.Selectable);
+        Tap(scene, treasure.transform.position);
+        Assert.False(treasure.isTargeted);
+        treasure.SendMessage("OnTriggerEnter", scene.Player.GetComponentInChildren<SphereCollider>());
+        Assert.False(GetField<GameObject>(scene.Treasure, "TreasurePanel").activeSelf);
     }
 }

@@ -7,7 +7,8 @@ namespace UnityEngine
 
         public static void InitState(int seed) { rng = new System.Random(seed); }
 
-        internal static void ResetState() { rng = new System.Random(); }
+        // A reset engine draws the same numbers each time, so a run can be repeated.
+        internal static void ResetState() { rng = new System.Random(20261213); }
 
         /// <summary>A float in [0,1] inclusive.</summary>
         public static float value { get { return (float)(rng.Next(0, 16777217) / 16777216.0); } }
