@@ -300,6 +300,10 @@ public class SeaMapTests : GameTest
         SetField(infoUI, "RotationGroups", new RectTransform[0]);
         Child<MissionMapShipInfo>("ShipInfo", canvas.transform).ShipInfoPrefab = info;
 
+        CombatTimer timer = Child<CombatTimer>("CombatTimer", canvas.transform);
+        timer.combatTimerBar = Child<Image>("Bar", timer.transform);
+        timer.combatIcons = new[] { Child<Image>("Swords", timer.transform) };
+
         GameObject treasureObject = Child("HiddenTreasure", canvas.transform);
         scene.Treasure = TreasureUI(treasureObject);
 
@@ -509,9 +513,11 @@ public class SeaMapTests : GameTest
         Assert.NotEmpty(enemy.Cargo);
         Assert.DoesNotContain(enemy.Cargo, x => x.Type == ItemType.None);
 
+        Quest hunt = QuestManager.CreateQuest(QuestType.Kill, enemy.Faction, 3, 100, ItemType.None, 10);
         int gold = account.HardCurrency;
         int level = account.Level, experience = account.Experience;
         enemy.ResolveSuccessfulCombat(false);
+        Assert.Equal(1u, hunt.CurrentAmount);
 
         // Not boarded: half of each stack, rounded down.
         foreach (InventoryItem item in enemy.Cargo)
@@ -874,26 +880,19 @@ public class SeaMapTests : GameTest
         PlayerOfLevel5();
         SeaMap scene = MapScene(1);
         MapShip enemy = ChaseAnEnemy(scene);
-        float progress = 0f;
-        Action<float> onTimer = p => progress = p;
-        MissionMapEvents.OnUpdateCombatTimer += onTimer;
-        try
-        {
-            EngineHost.RunFor(1f);
-            Assert.InRange(progress, 0.3f, 0.9f);
+        CombatTimer timer = UnityEngine.Object.FindObjectOfType<CombatTimer>();
+        EngineHost.RunFor(1f);
+        Assert.InRange(timer.combatTimerBar.fillAmount, 0.3f, 0.9f);
+        Assert.Equal(Color.white, timer.combatIcons[0].color);
 
-            // The enemy gets away: the timer starts over and no fight begins.
-            enemy.transform.position += new Vector3(0f, 0f, 500f);
-            EngineHost.Frame();
-            Assert.Equal(0f, progress);
-            EngineHost.RunFor(1f);
-            Assert.False(scene.CombatPanel.activeSelf);
-            Assert.Null(PlayerData.CurrentEnemy);
-        }
-        finally
-        {
-            MissionMapEvents.OnUpdateCombatTimer -= onTimer;
-        }
+        // The enemy gets away: the timer starts over and no fight begins.
+        enemy.transform.position += new Vector3(0f, 0f, 500f);
+        EngineHost.Frame();
+        Assert.Equal(0f, timer.combatTimerBar.fillAmount);
+        Assert.Equal(0f, timer.combatIcons[0].color.a);
+        EngineHost.RunFor(1f);
+        Assert.False(scene.CombatPanel.activeSelf);
+        Assert.Null(PlayerData.CurrentEnemy);
     }
 
     [Fact]
@@ -926,5 +925,35 @@ public class SeaMapTests : GameTest
         Assert.False(treasure.isTargeted);
         treasure.SendMessage("OnTriggerEnter", scene.Player.GetComponentInChildren<SphereCollider>());
         Assert.False(GetField<GameObject>(scene.Treasure, "TreasurePanel").activeSelf);
+    }
+
+    [Fact]
+    public void DoubleResources_DoublesTheCargoOfTheShipsRolled()
+    {
+        GameObject go = new GameObject("PowerUpsManager");
+        go.SetActive(false);
+        PowerUpsManager powerUps = go.AddComponent<PowerUpsManager>();
+        PowerUpData data = new PowerUpData();
+        data.PowerUpType = PowerUpType.DoubleResources;
+        data.DurationHours = 1f;
+        SetField(powerUps, "powerUpData", new[] { data });
+        go.SetActive(true);
+        PlayerOfLevel5();
+
+        UnityEngine.Random.InitState(3);
+        MissionMap.EnemyShipData plain = MissionMapShipData.GenerateShip();
+        powerUps.AddPowerUp(PowerUpType.DoubleResources);
+        powerUps.ActivatePowerUp(PowerUpType.DoubleResources);
+        UnityEngine.Random.InitState(3);
+        MissionMap.EnemyShipData doubled = MissionMapShipData.GenerateShip();
+
+        Assert.Equal(plain.Cargo.Length, doubled.Cargo.Length);
+        for (int i = 0; i < plain.Cargo.Length; i++)
+        {
+            Assert.Equal(plain.Cargo[i].Type, doubled.Cargo[i].Type);
+            Assert.Equal(plain.Cargo[i].Amount * 2, doubled.Cargo[i].Amount);
+        }
+        // Gold is not a resource: it is not doubled.
+        Assert.Equal(plain.GoldReward.Amount, doubled.GoldReward.Amount);
     }
 }

@@ -101,6 +101,11 @@ namespace LocalServices
                 {
                     return;
                 }
+                catch (InvalidOperationException)
+                {
+                    // Stopped before the thread reached Accept.
+                    return;
+                }
 
                 // Each connection has its own thread: SmtpClient keeps its connection open after
                 // a send, so the next sender must not wait behind it.

@@ -96,6 +96,11 @@ namespace LocalServices
                 {
                     return;
                 }
+                catch (InvalidOperationException)
+                {
+                    // Stopped before the thread reached Accept.
+                    return;
+                }
 
                 using (client)
                 {
