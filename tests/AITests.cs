@@ -343,35 +343,95 @@ public class AITests : GameTest
 
     // ---- J8.6 ----
 
+    /// <summary>
+    /// The battle's guns and shells: the "Erie" hull with one US_A1 mount and a hull collider, the
+    /// US_A1 gun, cannonball shells and the SpawnManager that pools them.
+    /// </summary>
+    private static void BuildGunsAndShells()
+    {
+        GameObject assets = Inactive("Assets");
+        GameObject gun = new GameObject("US_A1");
+        gun.transform.SetParent(assets.transform, false);
+        gun.AddComponent<Gun>();
+        Database.Instance.GetGun("US_A1").Prefab = gun;
+        GameObject shell = new GameObject("Shell");
+        shell.transform.SetParent(assets.transform, false);
+        shell.AddComponent<Projectile>();
+        Database.Instance.GetProjectile(ProjectileType.Cannonball).Shell = shell;
+        GameObject hull = Database.Instance.GetShip("Erie").Prefab;
+        new GameObject("US_A1").transform.SetParent(hull.transform, false);
+        hull.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 30f);
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
+    }
+
+    private static EnemyHealth EnemyShip(string name, Vector3 at)
+    {
+        GameObject go = Inactive(name, at);
+        go.tag = "Enemy";
+        go.AddComponent<EnemyHealth>().StartHealth = 100f;
+        go.AddComponent<Enemy>().ShipType = ShipType.Erie;
+        go.SetActive(true);
+        return go.GetComponent<EnemyHealth>();
+    }
+
+    /// <summary>
+    /// A convoy ally as SetAI builds it, its tree's ShipAttack bound to the variables SetAI fills.
+    /// </summary>
+    private static BehaviorTree ConvoyAlly(string name, Vector3 at, string tag, GameObject target)
+    {
+        List<ExternalBehaviorTree> trees = new List<ExternalBehaviorTree>();
+        for (int i = 0; i < 5; i++)
+        {
+            ShipAttack attack = new ShipAttack();
+            attack.target = new SharedGameObject();
+            attack.target.Name = "Target";
+            attack.targetTag = new SharedString();
+            attack.targetTag.Name = "TargetTag";
+            trees.Add(Tree(attack));
+        }
+        GameObject go = Inactive(name, at);
+        go.AddComponent<NavMeshAgent>();
+        go.AddComponent<BehaviorEventListener>();
+        BehaviorTree bt = go.AddComponent<BehaviorTree>();
+        SetAI ai = go.AddComponent<SetAI>();
+        ai.AI = SetAI.AItype.ally_convoy;
+        ai.ship = ShipType.Erie;
+        ai.behaviortrees = trees;
+        ai.speedValues = new SetAI.SetSpeedValues();
+        ai.convoyVariables = new SetAI.SetConvoy();
+        ai.convoyVariables.followPlayer = false;
+        ai.convoyVariables.useTagsForAttack = tag != null;
+        ai.convoyVariables.costumTag = tag;
+        ai.convoyVariables.costumAttackTarget = target;
+        ai.patrolVariables = new SetAI.SetPatrol();
+        ai.protectorVariables = new SetAI.SetProtector();
+        go.SetActive(true);
+        return bt;
+    }
+
     [Fact]
     public void J8_6_FireAtTargetsFromTheTree()
     {
-        GameObject near = Target("Near", new Vector3(0f, 0f, 50f), "Enemy");
-        Target("Far", new Vector3(0f, 0f, 100f), "Enemy");
-        GameObject chosen = Target("Chosen", new Vector3(0f, 0f, 300f));
+        BuildGunsAndShells();
+        EnemyHealth near = EnemyShip("Near", new Vector3(0f, 0f, 100f));
+        EnemyHealth far = EnemyShip("Far", new Vector3(0f, 0f, 200f));
 
-        // By tag: the nearest tagged ship is fired at.
-        ShipAttack byTag = new ShipAttack();
-        byTag.useTags = true;
-        byTag.targetTag = "Enemy";
-        GameObject go = Inactive("Ally");
-        go.AddComponent<NavMeshAgent>();
-        BehaviorEventListener listener = go.AddComponent<BehaviorEventListener>();
-        BehaviorTree bt = go.AddComponent<BehaviorTree>();
-        bt.ExternalBehavior = Tree(byTag);
-        List<Transform> shots = new List<Transform>();
-        listener.OnShipAttack += t => shots.Add(t);
-        go.SetActive(true);
-        EngineHost.Frame();
-        Assert.Same(near.transform, shots.Last());
-        Assert.Same(near, bt.FindTask<ShipAttack>().returnedObject.Value);
+        // By tag: the tree fires the ally's guns at the nearest enemy; allied shells fly toward it.
+        BehaviorTree ally = ConvoyAlly("Ally", Vector3.zero, "Enemy", null);
+        EngineHost.Frames(2);
+        Assert.Same(near.gameObject, ally.FindTask<ShipAttack>().returnedObject.Value);
+        Projectile[] shells = Object.FindObjectsOfType<Projectile>();
+        Assert.NotEmpty(shells);
+        Assert.All(shells, p => Assert.Equal(LayerMask.NameToLayer("PlayerFire"), p.gameObject.layer));
+        Assert.All(shells, p => Assert.InRange(Vector3.Angle(Flat(p.transform.forward), Vector3.forward), 0f, 10f));
+        EngineHost.RunFor(10f);
+        Assert.True(near.CurrentHealth < 100f);
+        Assert.Equal(100f, far.CurrentHealth);
 
-        // By target: the given ship is fired at.
-        ShipAttack byTarget = new ShipAttack();
-        byTarget.target = chosen;
-        bt.ExternalBehavior = Tree(byTarget);
-        EngineHost.Frame();
-        Assert.Same(chosen.transform, shots.Last());
+        // By target: another ally fires at the ship it is given.
+        ConvoyAlly("Ally2", new Vector3(0f, 0f, 300f), null, far.gameObject);
+        EngineHost.RunFor(10f);
+        Assert.True(far.CurrentHealth < 100f);
     }
 
     // ---- J8.7 ----

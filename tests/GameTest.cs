@@ -14,7 +14,7 @@ public abstract class GameTest : IDisposable
 
     protected GameTest()
     {
-        DataPath = Path.Combine(Path.GetTempPath(), "game-tests", GetType().Name);
+        DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Environment.ProcessId.ToString(), GetType().Name);
         Directory.CreateDirectory(DataPath);
         EngineHost.Reset(DataPath);
     }

@@ -165,8 +165,9 @@ public class MultiplayerTests : GameTest
     }
 
     /// <summary>
-    /// A second player on another device: registers, asks for a match of the short code and joins
-    /// the real-time session with its own peer once the match is found.
+    /// A second player on another device: registers, saves the ship it sails to its account, asks
+    /// for a match of the short code and joins the real-time session with its own peer once the
+    /// match is found.
     /// </summary>
     private Peer SecondPlayer(string shortCode, string device = "other-device")
     {
@@ -182,6 +183,9 @@ public class MultiplayerTests : GameTest
             {
                 peer.UserId = r.UserId;
                 peer.Rt.UserId = r.UserId;
+                GameSparksDatabase.SaveValue("SelectedShip", (int)ShipType.Gearing);
+                GameSparksDatabase.SaveValue("Stats.Health", 300);
+                GameSparksDatabase.SaveValue("Stats.Speed", 18);
                 new MatchmakingRequest().SetMatchShortCode(shortCode).Send(null);
             });
         EngineHost.Frames(2);
@@ -395,6 +399,14 @@ public class MultiplayerTests : GameTest
         Assert.Equal(networkObject.ID, spawn.ReadInt().ToString());
         Assert.Equal(ship.transform.position, spawn.ReadVector3());
 
+        // The other player's ship is built as its owner saved it on the server.
+        NetworkPlayerShip remote = OtherPlayersShip(peer);
+        Assert.Equal(peer.UserId, remote.GetComponent<NetworkGameObject>().Owner.GlobalUserId);
+        Assert.Equal(new Vector3(50f, 0f, 50f), remote.transform.position);
+        Assert.Equal("Gearing", remote.ShipID);
+        Assert.Equal(18f, remote.Speed);
+        Assert.Equal(300f, remote.GetComponent<Health>().CurrentHealth);
+
         // A ping goes to the server every 5 seconds while playing.
         int pings = peer.Data(ReservedRPC.NetMessageType.SEND_TIMESTAMP).Count;
         EngineHost.RunFor(5.1f);
@@ -443,7 +455,7 @@ public class MultiplayerTests : GameTest
         Assert.Equal(id, fire.GetString(1));
 
         // The other player's ship follows what its owner sends.
-        GameObject remote = OtherPlayersShip();
+        NetworkPlayerShip remote = OtherPlayersShip(peer);
         peer.ToServer(ReservedRPC.NetMessageType.PLAYER_SYNC, RTData.Get().SetString(1, "100001").SetLong(2, 0L)
             .SetFloat(3, -1f).SetInt(4, 3).SetFloat(5, 80f).SetFloat(6, 90f).SetFloat(7, 45f));
         EngineHost.Frame();
@@ -478,20 +490,24 @@ public class MultiplayerTests : GameTest
     }
 
     /// <summary>
-    /// The other player's ship as NetworkGameObjects sets up a reported ship (its id and owner,
-    /// then NetworkAwake's hook-up of its network object). It is placed directly: the rest of
-    /// NetworkAwake reads the owner's ship stats from the server's match data, which the
-    /// stand-in server does not hold.
+    /// The second player announces its ship (network prefab 0); this game builds its copy.
     /// </summary>
-    private GameObject OtherPlayersShip()
+    private static NetworkPlayerShip OtherPlayersShip(Peer peer)
     {
-        GameObject remote = UnityEngine.Object.Instantiate(shipPrefab, new Vector3(50f, 0f, 50f), Quaternion.identity);
-        NetworkGameObject networkObject = remote.GetComponent<NetworkGameObject>();
-        networkObject.ID = "100001";
-        networkObject.Owner = handler.GetPlayer(handler.GetSelf().PeerId == "1" ? "2" : "1");
-        remote.GetComponent<NetworkPlayerShip>().TryToInitNetworkGameObject();
+        // The art of the hull it sails: the hull's info points at its mesh.
+        GameObject hull = WelbeVel.Singleton<Database>.Instance.GetShip(ShipType.Gearing.ToString()).Prefab;
+        GameObject mesh = new GameObject("Mesh");
+        mesh.transform.SetParent(hull.transform, false);
+        hull.AddComponent<ShipInfo>().MeshRenderer = mesh.AddComponent<MeshRenderer>();
+
+        NetworkWriter spawn = Message(MessageConstants.SPAWNOBJECT);
+        spawn.Write(0);
+        spawn.Write(100001);
+        spawn.Write(new Vector3(50f, 0f, 50f));
+        spawn.Write(Quaternion.identity);
+        peer.SendBytes(spawn);
         EngineHost.Frames(2);
-        return remote;
+        return UnityEngine.Object.FindObjectsOfType<NetworkPlayerShip>().Single(s => !s.IsMaster);
     }
 
     // ---- J10.4 ----
@@ -591,8 +607,7 @@ public class MultiplayerTests : GameTest
     [Fact]
     public void J10_5_SinkingTheOtherShipWinsTheMatch()
     {
-        EnterArena();
-        GameObject remote = OtherPlayersShip();
+        NetworkPlayerShip remote = OtherPlayersShip(EnterArena());
         bool failed = false, won = false;
         EventManager.Event onFail = () => failed = true;
         EventManager.Event onWin = () => won = true;
@@ -639,12 +654,12 @@ public class MultiplayerTests : GameTest
         EngineHost.Frames(6);
 
         // The other player's ship in the arena gets a bar of its own.
-        GameObject remote = OtherPlayersShip();
+        NetworkPlayerShip remote = OtherPlayersShip(peer);
         NetworkPlayerStatus status = hud.GetComponentsInChildren<NetworkPlayerStatus>().Single(s => s != hud.LocalStatus);
 
         remote.GetComponent<Health>().TakeDamage(75f, ProjectileType.Cannonball);
         EngineHost.RunFor(1f);
-        Assert.Equal(0.25f, status.HealthBar.fillAmount, 3);
+        Assert.Equal(0.75f, status.HealthBar.fillAmount, 3);
         Camera view = UnityEngine.Object.FindObjectOfType<GameCamera>().GetComponentInChildren<Camera>();
         Vector3 over = view.WorldToScreenPoint(remote.transform.position + status.verticaloffset);
         Assert.Equal(over.x, status.transform.position.x, 2);
@@ -655,7 +670,7 @@ public class MultiplayerTests : GameTest
         EngineHost.RunFor(1f);
         Assert.Equal(0.5f, hud.LocalStatus.HealthBar.fillAmount, 3);
 
-        UnityEngine.Object.Destroy(remote);
+        UnityEngine.Object.Destroy(remote.gameObject);
         EngineHost.Frames(2);
         Assert.True(status == null);
     }

@@ -145,6 +145,7 @@ namespace GameSparks.Api.Requests
     /// Runs a backend event. The backend knows the game's save events: SAVEDATA_UPDATE (PATH,
     /// VAL) stores a value for the player, SAVEDATA_QUERY (PATH) answers {"data":[{PATH:value}]}
     /// (an empty list when nothing is stored) and SAVEDATA_LOAD answers every stored value that way.
+    /// A dotted PATH ("Stats.Speed") names a field of a nested object, as a document store's $set does.
     /// </summary>
     public class LogEventRequest : GSTypedRequest<LogEventRequest, LogEventResponse>
     {
@@ -211,7 +212,7 @@ namespace GameSparks.Api.Requests
                         return Failed(GSBackend.Error(PathKey, "REQUIRED"));
                     if (!hasValue)
                         return Failed(GSBackend.Error(ValueKey, "REQUIRED"));
-                    account.Data[path.ToString()] = value is List<object> ? new List<object>((List<object>)value) : value;
+                    Store(account.Data, path.ToString().Split('.'), 0, value is List<object> ? new List<object>((List<object>)value) : value);
                     return new LogEventResponse(null, null);
 
                 case "SAVEDATA_QUERY":
@@ -219,7 +220,7 @@ namespace GameSparks.Api.Requests
                         return Failed(GSBackend.Error(PathKey, "REQUIRED"));
                     var found = new List<GSData>();
                     object stored;
-                    if (account.Data.TryGetValue(path.ToString(), out stored))
+                    if (Find(account.Data, path.ToString().Split('.'), out stored))
                         found.Add(new GSData().Add(path.ToString(), stored));
                     return new LogEventResponse(null, new GSData().Add("data", found));
 
@@ -237,6 +238,34 @@ namespace GameSparks.Api.Requests
         internal override LogEventResponse Failed(GSData errors)
         {
             return new LogEventResponse(errors, null);
+        }
+
+        /// <summary>Sets the field at the path; nested objects on the way are copied, so data handed out before stays as it was.</summary>
+        private static void Store(Dictionary<string, object> data, string[] path, int at, object value)
+        {
+            if (at == path.Length - 1)
+            {
+                data[path[at]] = value;
+                return;
+            }
+            object existing;
+            data.TryGetValue(path[at], out existing);
+            var inner = existing as Dictionary<string, object>;
+            inner = inner != null ? new Dictionary<string, object>(inner) : new Dictionary<string, object>();
+            data[path[at]] = inner;
+            Store(inner, path, at + 1, value);
+        }
+
+        private static bool Find(Dictionary<string, object> data, string[] path, out object value)
+        {
+            value = null;
+            for (int i = 0; i < path.Length; i++)
+            {
+                if (data == null || !data.TryGetValue(path[i], out value))
+                    return false;
+                data = value as Dictionary<string, object>;
+            }
+            return true;
         }
     }
 }
