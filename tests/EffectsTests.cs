@@ -5,6 +5,7 @@ using MissionMap;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using WelbeVel.Curvy;
+using WelbeVel.Effects.Impl;
 using WelbeVel.LightMap;
 using WelbeVel.Water;
 using Xunit;
@@ -687,5 +688,59 @@ public class EffectsTests : GameTest
         EngineHost.RunFor(2f);
         Assert.Equal(0f, controller.Speed, 2);
         Assert.Equal(controller.MaxSpeed * panel.DragForce.x, controller.Speed, 4);
+    }
+
+    // ---- J12.8 ----
+
+    /// <summary>An effect handler with its particle effect on a child, as its prefab holds it.</summary>
+    private static EffectHandler EffectWithParticles(string name)
+    {
+        GameObject go = Inactive(name);
+        GameObject particles = Child("Particles", go.transform);
+        particles.AddComponent<ParticleEffect>();
+        ParticleSystem.MainModule main = particles.GetComponent<ParticleSystem>().main;
+        main.playOnAwake = false;
+        EffectHandler handler = go.AddComponent<EffectHandler>();
+        typeof(EffectHandler).GetField("_effectGO", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(handler, particles);
+        go.SetActive(true);
+        return handler;
+    }
+
+    [Fact]
+    public void J12_8_PlayEffectsById()
+    {
+        EffectHandlerCollection effects = new GameObject("Effects").AddComponent<EffectHandlerCollection>();
+        effects.Instantiation(false);
+        EffectHandler explosion = EffectWithParticles("Explosion");
+        EffectHandler splash = EffectWithParticles("Splash");
+        explosion.Instantiation(1);
+        splash.Instantiation(2);
+        effects.Add(explosion.ID, explosion);
+        effects.Add(splash.ID, splash);
+        ParticleSystem fire = explosion.GetComponentInChildren<ParticleSystem>();
+        ParticleSystem water = splash.GetComponentInChildren<ParticleSystem>();
+        EngineHost.Frame();
+        Assert.False(fire.isPlaying);
+
+        effects.Play(1, new Vector3(5f, 0f, 9f));
+        EngineHost.Frame();
+        Assert.True(effects.IsPlaying(1));
+        Assert.True(fire.isPlaying);
+        Assert.False(effects.IsPlaying(2));
+        Assert.False(water.isPlaying);
+        Close(new Vector3(5f, 0f, 9f), fire.transform.position);
+
+        effects.PauseAll();
+        Assert.True(fire.isPaused);
+        Assert.False(effects.IsPlaying(1));
+
+        effects.PlayAll();
+        Assert.True(fire.isPlaying);
+        Assert.True(water.isPlaying);
+
+        effects.StopAll();
+        Assert.False(effects.IsPlaying(1));
+        Assert.False(fire.isEmitting);
+        Assert.False(water.isEmitting);
     }
 }
