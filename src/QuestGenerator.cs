@@ -232,8 +232,8 @@ public class QuestGenerator
     }
     /// <summary>
     /// Spends a power budget on ships from the highest index down, at most three per call. Budget
-    /// examples: combatLevel 10 gives round(3.5) = 4, and 6 gives round(2.5) = 2. When the budget
-    /// is below every cost, the list is empty.
+    /// examples: combatLevel 10 gives round(3.5) = 4, and 6 gives round(2.5) = 2. The least budget,
+    /// 1, buys the ship at index 0, so the list is never empty.
     /// </summary>
     public static List<ShipType> GetEnemies(int combatLevel, bool LowerTier)
     {

@@ -141,8 +141,8 @@ public class SetAI : MonoBehaviour
 		transform.name = AI.ToString () + " " + ship.ToString ();
 		switch (AI) {
 		case AItype.ally_convoy:
-			LoadScripts (false);
 			bt.ExternalBehavior = behaviortrees[0];
+			LoadScripts (false);
 			break;
 
 		case AItype.enemy_ambush:

@@ -155,6 +155,36 @@ public class AITests : GameTest
     }
 
     [Fact]
+    public void SetAI_ConvoyAllyFollowsThePlayer()
+    {
+        // The player ship puts itself in the trees' global "Player" (Player.SetupPlayerForAI).
+        GameObject player = Target("Player", new Vector3(0f, 0f, 300f), "Player");
+        GlobalVariables.Instance.SetVariable("Player", (SharedGameObject)player);
+        List<ExternalBehaviorTree> trees = new List<ExternalBehaviorTree>();
+        for (int i = 0; i < 5; i++)
+        {
+            trees.Add(Tree(new Follow()));
+        }
+
+        GameObject go = Inactive("ConvoyShip");
+        go.AddComponent<NavMeshAgent>();
+        BehaviorTree bt = go.AddComponent<BehaviorTree>();
+        SetAI ai = go.AddComponent<SetAI>();
+        ai.AI = SetAI.AItype.ally_convoy;
+        ai.behaviortrees = trees;
+        ai.speedValues = new SetAI.SetSpeedValues();
+        ai.convoyVariables = new SetAI.SetConvoy();
+        ai.patrolVariables = new SetAI.SetPatrol();
+        ai.protectorVariables = new SetAI.SetProtector();
+        go.SetActive(true);
+
+        Assert.Same(player, bt.FindTask<Follow>().target.Value);
+        EngineHost.RunFor(1f);
+        Assert.Equal(player.transform.position, go.GetComponent<NavMeshAgent>().destination);
+        Assert.InRange(go.transform.position.z, 4f, 6f);
+    }
+
+    [Fact]
     public void SetAI_WithoutTreesAddsNothing()
     {
         GameObject go = Inactive("Ship");

@@ -40,6 +40,7 @@ public class PlatformTests : GameTest
         EMailService.SmtpSsl = true;
         DailyRewardService.ConnectivityCheckUrl = "http://google.com";
         RemoteConfig.Initialized = false;
+        Firebase.RemoteConfig.FirebaseRemoteConfig.ClearServerForTest();
     }
 
     private void OnLog(string condition, string stackTrace, LogType type)
@@ -445,6 +446,30 @@ public class PlatformTests : GameTest
         Assert.True(ads.IsActive);
         ads.OnValidate(null, () => off++);
         Assert.Equal(2, off);
+    }
+
+    [Fact]
+    public void RemoteConfig_FetchedValuesAreCachedForTheNextRun()
+    {
+        Firebase.RemoteConfig.FirebaseRemoteConfig.SetServerValueForTest("houseads", "1");
+        Firebase.RemoteConfig.FirebaseRemoteConfig.SetServerValueForTest("fullscreen_offer_cooldown", "300");
+        Build<RemoteConfig>("RemoteConfig");
+        EngineHost.Frames(3);
+        Assert.True(RemoteConfig.Initialized);
+
+        // Next run: before its fetch completes, the keys answer the values cached in "RemoteConfigSavedData".
+        EngineHost.Restart();
+        RemoteConfig.Initialized = false;
+        Build<RemoteConfig>("RemoteConfig");
+        EngineHost.Frame();
+        RemoteConfigObject houseAds = new RemoteConfigObject { Key = "houseads" };
+        RemoteConfigObject offers = new RemoteConfigObject { Key = "fullscreen_offer_cooldown" };
+        houseAds.OnValidate();
+        offers.OnValidate();
+        Assert.False(RemoteConfig.Initialized);
+        Assert.True(houseAds.IsActive);
+        Assert.Equal(1L, houseAds.ConfigValue);
+        Assert.Equal(300L, offers.ConfigValue);
     }
 
     // ---------- J11.6 e-mail ----------

@@ -97,7 +97,8 @@ public class SeaMapTests : GameTest
         public MissionMapHiddenTreasureUI Treasure;
     }
 
-    // The hull art of the Erie, which the map ships show (Database keeps art in its Prefab field).
+    // The hull art of the Erie, which the map ships show (Database keeps art in its Prefab field),
+    // and the Minekaze's entry, the NPC ship a power of 2 or 3 rolls, with the same art.
     static void ShipArt()
     {
         GameObject hull = Prefab("Erie");
@@ -105,6 +106,10 @@ public class SeaMapTests : GameTest
         hull.AddComponent<ShipInfo>();
         hull.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 30f);
         Database.Instance.GetShip("Erie").Prefab = hull;
+        Database.Ship minekaze = new Database.Ship();
+        minekaze.ID = "Minekaze";
+        minekaze.Prefab = hull;
+        Database.Instance.Ships.Add(minekaze);
     }
 
     // An NPC map ship prefab: body, nav agent, mesh parent with its spawn tween, and its trigger.
@@ -509,7 +514,7 @@ public class SeaMapTests : GameTest
         Account account = Account.Instance;
         MissionMap.EnemyShipData enemy = MissionMapShipData.GenerateShip();
         Assert.InRange(enemy.Level, 2, 7);
-        Assert.Equal(ShipType.Erie, enemy.ShipType);
+        Assert.Equal(ShipType.Minekaze, enemy.ShipType);
         Assert.NotEmpty(enemy.Cargo);
         Assert.DoesNotContain(enemy.Cargo, x => x.Type == ItemType.None);
 
@@ -872,6 +877,39 @@ public class SeaMapTests : GameTest
         EngineHost.RunFor(1f);
         Assert.False(scene.Player.GetComponentInChildren<LineRenderer>().enabled);
         Assert.Equal(Vector3.zero, scene.Player.transform.position);
+    }
+
+    [Fact]
+    public void Route_ATapOnOpenWaterSailsThere()
+    {
+        SeaMap scene = MapScene();
+        Vector3 goal = new Vector3(150f, 0f, 200f);
+        Tap(scene, goal);
+        EngineHost.Frame();
+        LineRenderer path = scene.Player.GetComponentInChildren<LineRenderer>();
+        Assert.True(path.enabled);
+        Assert.True(Vector3.Distance(goal, path.GetPosition(0)) < 2f, "route ends at " + path.GetPosition(0));
+        EngineHost.RunFor(5f);
+        Assert.True(Vector3.Distance(scene.Player.transform.position, goal) < Vector3.Distance(Vector3.zero, goal) - 50f);
+    }
+
+    [Fact]
+    public void NpcShips_AreRolledForANewPlayer()
+    {
+        // A new player (level 0, shown as 1) meets ships of level 0 to 3; the weakest roll is still a ship.
+        Assert.Equal(0, Account.Instance.Level);
+        int weakest = 0;
+        for (int i = 0; i < 20; i++)
+        {
+            MissionMap.EnemyShipData enemy = MissionMapShipData.GenerateShip();
+            Assert.InRange(enemy.Level, 0, 3);
+            if (enemy.Level <= 1)
+            {
+                Assert.Equal(ShipType.Erie, enemy.ShipType);
+                weakest++;
+            }
+        }
+        Assert.True(weakest > 0);
     }
 
     [Fact]

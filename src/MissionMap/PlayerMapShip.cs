@@ -349,7 +349,7 @@ namespace MissionMap
 					//if location too far was clicked
 					if (closestIndex == -1 || Vector3.SqrMagnitude(camHit.point - mapLocations[closestIndex].transform.position) > SHIP_CLICK_DISTANCE)
 					{
-						if (!Physics.Raycast(camRay, out camHit, Mathf.Infinity, EnemyLayer))	//ray cast under mouse position
+						if (!Physics.Raycast(camRay, out RaycastHit enemyHit, Mathf.Infinity, EnemyLayer))	//ray cast under mouse position
 						{
 							if (NavMesh.SamplePosition(camHit.point, out NavMeshHit navHit, 1000f, Physics.AllLayers))
 							{

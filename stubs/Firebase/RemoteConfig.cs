@@ -1,4 +1,4 @@
-// Stand-in for Firebase.RemoteConfig (Firebase Remote Config SDK, static API): the service holds no values, so every key answers its default.
+// Stand-in for Firebase.RemoteConfig (Firebase Remote Config SDK, static API): the service holds only the values a test puts there, so other keys answer their default.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -8,8 +8,8 @@ using UnityEngine;
 namespace Firebase.RemoteConfig
 {
     /// <summary>
-    /// A fetch succeeds on the next engine frame with nothing from the service, so after
-    /// ActivateFetched GetValue still answers the defaults the code set. As with the real SDK, a
+    /// A fetch succeeds on the next engine frame with what the service holds (nothing unless a test
+    /// put values there), so after ActivateFetched GetValue answers those, else the defaults the code set. As with the real SDK, a
     /// ContinueWith on the fetch task then runs on a thread-pool thread.
     /// </summary>
     public static class FirebaseRemoteConfig
@@ -18,6 +18,7 @@ namespace Firebase.RemoteConfig
         private static readonly Dictionary<string, object> defaults = new Dictionary<string, object>();
         private static readonly Dictionary<string, object> fetched = new Dictionary<string, object>();
         private static readonly Dictionary<string, object> active = new Dictionary<string, object>();
+        private static readonly Dictionary<string, object> server = new Dictionary<string, object>();
         private static readonly List<TaskCompletionSource<bool>> fetching = new List<TaskCompletionSource<bool>>();
         private static ConfigInfo info = new ConfigInfo(LastFetchStatus.Pending);
 
@@ -74,10 +75,24 @@ namespace Firebase.RemoteConfig
                 done = fetching.ToArray();
                 fetching.Clear();
                 fetched.Clear();
+                foreach (var pair in server)
+                    fetched[pair.Key] = pair.Value;
                 info = new ConfigInfo(LastFetchStatus.Success);
             }
             foreach (TaskCompletionSource<bool> fetch in done)
                 fetch.SetResult(true);
+        }
+
+        /// <summary>Test-facing: the service holds value under key (kept across EngineHost.Restart); fetches bring it.</summary>
+        public static void SetServerValueForTest(string key, object value)
+        {
+            lock (gate) server[key] = value;
+        }
+
+        /// <summary>Test-facing: the service holds no values again.</summary>
+        public static void ClearServerForTest()
+        {
+            lock (gate) server.Clear();
         }
 
         public static bool ActivateFetched()

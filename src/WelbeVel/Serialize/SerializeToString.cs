@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -9,6 +11,7 @@ namespace WelbeVel.Serialize
     /// <summary>
     /// XML text form of save data, the format every profile value is stored in. Reading "" or text
     /// that does not parse gives default(T) (null for classes), so callers fall back with "??".
+    /// A dictionary (which XmlSerializer refuses) is stored as a list of key/value entries.
     /// </summary>
     public static class SerializeToString
     {
@@ -17,6 +20,17 @@ namespace WelbeVel.Serialize
             if (obj == null)
             {
                 return string.Empty;
+            }
+
+            IDictionary dictionary = obj as IDictionary;
+            if (dictionary != null)
+            {
+                List<DictionaryEntry> entries = new List<DictionaryEntry>();
+                foreach (DictionaryEntry entry in dictionary)
+                {
+                    entries.Add(entry);
+                }
+                return XmlSerializeToString(entries);
             }
 
             try
@@ -30,7 +44,7 @@ namespace WelbeVel.Serialize
             }
             catch (Exception e)
             {
-                // Types XmlSerializer can't write (e.g. dictionaries) are not stored.
+                // Types XmlSerializer can't write are not stored.
                 Debug.LogWarning("XmlSerializeToString: can't serialize " + typeof(T).Name + ": " + e.Message);
                 return string.Empty;
             }
@@ -41,6 +55,21 @@ namespace WelbeVel.Serialize
             if (string.IsNullOrEmpty(xml))
             {
                 return default(T);
+            }
+
+            if (typeof(IDictionary).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract)
+            {
+                List<DictionaryEntry> entries = XmlDeserializeFromString<List<DictionaryEntry>>(xml);
+                if (entries == null)
+                {
+                    return default(T);
+                }
+                IDictionary dictionary = (IDictionary)Activator.CreateInstance(typeof(T));
+                foreach (DictionaryEntry entry in entries)
+                {
+                    dictionary[entry.Key] = entry.Value;
+                }
+                return (T)dictionary;
             }
 
             try

@@ -141,9 +141,13 @@ namespace WelbeVel.Utility
             return result;
         }
 
+        /// <summary>
+        /// The power-th power of two counted from 1: 1, 2, 4, 8, ... (QuestGenerator.GetEnemies
+        /// passes index + 1, and its least budget of 1 must buy the ship at index 0).
+        /// </summary>
         public static int TwoToThePowerOf(int power)
         {
-            return 1 << power;
+            return 1 << (power - 1);
         }
 
         /// <summary>
