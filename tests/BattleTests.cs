@@ -8,6 +8,7 @@ using WelbeVel;
 using WelbeVel.Serialize;
 using WelbeVel.UI;
 using Xunit;
+using static Scene;
 
 public class BattleTests : GameTest
 {
@@ -42,13 +43,6 @@ public class BattleTests : GameTest
         }
         GameObject go = new GameObject(name);
         go.transform.SetParent(assets.transform, false);
-        return go;
-    }
-
-    private static GameObject Child(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
         return go;
     }
 
@@ -118,17 +112,6 @@ public class BattleTests : GameTest
         spawn.transform.position = at;
         spawn.AddComponent<PlayerSpawner>().PlayerPrefab = prefab;
         return spawn;
-    }
-
-    private static GameObject Inactive(string name, Transform parent = null)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        if (parent != null)
-        {
-            go.transform.SetParent(parent, false);
-        }
-        return go;
     }
 
     private static UIButton Button(string name, Transform parent)
@@ -867,16 +850,6 @@ public class BattleTests : GameTest
     }
 
     // ---- J7.11 ----
-
-    private static void SetField(object target, string name, object value)
-    {
-        System.Reflection.FieldInfo f = null;
-        for (Type t = target.GetType(); f == null && t != null; t = t.BaseType)
-        {
-            f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
-        }
-        f.SetValue(target, value);
-    }
 
     private static ObjectiveConditionData Condition(ConditionType type)
     {

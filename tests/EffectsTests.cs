@@ -9,6 +9,7 @@ using WelbeVel.Effects.Impl;
 using WelbeVel.LightMap;
 using WelbeVel.Water;
 using Xunit;
+using static Scene;
 
 public class EffectsTests : GameTest
 {
@@ -59,13 +60,6 @@ public class EffectsTests : GameTest
         return go;
     }
 
-    private static GameObject Child(string name, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     private static Camera MainCamera(Vector3 position, Quaternion rotation)
     {
         GameObject go = new GameObject("Main Camera");
@@ -73,19 +67,6 @@ public class EffectsTests : GameTest
         go.transform.position = position;
         go.transform.rotation = rotation;
         return go.AddComponent<Camera>();
-    }
-
-    /// <summary>A non-public field of a first-commit component, read as the Inspector would show it.</summary>
-    private static T Field<T>(object component, string name)
-    {
-        Type t = component.GetType();
-        FieldInfo f = null;
-        while (f == null && t != null)
-        {
-            f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            t = t.BaseType;
-        }
-        return (T)f.GetValue(component);
     }
 
     private static void Close(Vector3 expected, Vector3 actual, float tolerance = 0.001f)

@@ -8,6 +8,7 @@ using WelbeVel.Garage;
 using WelbeVel.Hub;
 using WelbeVel.UI;
 using Xunit;
+using static Scene;
 
 public class HubTests : GameTest
 {
@@ -86,11 +87,6 @@ public class HubTests : GameTest
         UIButton button = Child<UIButton>(parent, name);
         SetField(button, "_text", Child<Text>(button, "Text"));
         return button;
-    }
-
-    static void Click(UIButton button)
-    {
-        button.OnPointerClick(null);
     }
 
     // A building's data asset: name and save id are its serialized fields, loaded as the asset's

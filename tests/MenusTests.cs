@@ -14,6 +14,7 @@ using WelbeVel.Hud;
 using WelbeVel.InfoScreens.Impl;
 using WelbeVel.UI;
 using Xunit;
+using static Scene;
 
 public class MenusTests : GameTest
 {
@@ -65,19 +66,6 @@ public class MenusTests : GameTest
         GameObject go = Ui(name, parent);
         T existing = go.GetComponent<T>();
         return existing != null ? existing : go.AddComponent<T>();
-    }
-
-    /// <summary>A private [SerializeField], as the Inspector sets it.</summary>
-    static void Inspector(object component, string field, object value)
-    {
-        Type t = component.GetType();
-        FieldInfo f = null;
-        while (f == null && t != null)
-        {
-            f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            t = t.BaseType;
-        }
-        f.SetValue(component, value);
     }
 
     static Camera MainCamera(Vector3 position)
@@ -300,7 +288,7 @@ public class MenusTests : GameTest
         bannerRoot.SetActive(true);
         GameObject powerUps = new GameObject("PowerUpsManager");
         powerUps.SetActive(false);
-        Inspector(powerUps.AddComponent<PowerUpsManager>(), "powerUpData", new[] { new PowerUpData { PowerUpType = PowerUpType.DoubleDamage, DurationHours = 1 } });
+        SetField(powerUps.AddComponent<PowerUpsManager>(), "powerUpData", new[] { new PowerUpData { PowerUpType = PowerUpType.DoubleDamage, DurationHours = 1 } });
         powerUps.SetActive(true);
         GameObject badgeRoot = Ui("PowerUpBadge");
         HeaderNotification badge = badgeRoot.AddComponent<HeaderNotification>();
@@ -570,7 +558,7 @@ public class MenusTests : GameTest
     {
         GameObject ads = new GameObject("HouseAds");
         ads.SetActive(false);
-        Inspector(ads.AddComponent<vg_interstitial>(), "bundleId", "com.example.pirates");
+        SetField(ads.AddComponent<vg_interstitial>(), "bundleId", "com.example.pirates");
         ads.SetActive(true);
 
         GameObject root = Ui("MissionFinish");
@@ -794,7 +782,7 @@ public class MenusTests : GameTest
         go.SetActive(false);
         go.transform.position = position;
         WorldUIObject obj = go.AddComponent<WorldUIObject>();
-        Inspector(obj, "_UIPrefab", marker);
+        SetField(obj, "_UIPrefab", marker);
         go.SetActive(true);
         return obj;
     }

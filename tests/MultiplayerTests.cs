@@ -11,6 +11,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using WelbeVel.UI;
 using Xunit;
+using static Scene;
 
 public class MultiplayerTests : GameTest
 {
@@ -93,15 +94,6 @@ public class MultiplayerTests : GameTest
         }
         GameObject go = new GameObject(name);
         go.transform.SetParent(assets.transform, false);
-        return go;
-    }
-
-    private static GameObject Inactive(string name, Transform parent = null)
-    {
-        GameObject go = new GameObject(name);
-        go.SetActive(false);
-        if (parent != null)
-            go.transform.SetParent(parent, false);
         return go;
     }
 

@@ -18,6 +18,7 @@ using WelbeVel.SocialPlatforms;
 using WelbeVel.SocialPlatforms.UI;
 using WelbeVel.UI;
 using Xunit;
+using static Scene;
 
 public class PlatformTests : GameTest
 {
@@ -57,22 +58,6 @@ public class PlatformTests : GameTest
 
     // ---------- scene helpers ----------
 
-    private static void SetField(object target, string name, object value)
-    {
-        FieldInfo field = null;
-        for (Type type = target.GetType(); field == null && type != null; type = type.BaseType)
-            field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        field.SetValue(target, value);
-    }
-
-    private static T GetField<T>(object target, string name)
-    {
-        FieldInfo field = null;
-        for (Type type = target.GetType(); field == null && type != null; type = type.BaseType)
-            field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        return (T)field.GetValue(target);
-    }
-
     private static T Build<T>(string name, Action<T> setup = null) where T : Component
     {
         GameObject go = new GameObject(name, typeof(RectTransform));
@@ -82,13 +67,6 @@ public class PlatformTests : GameTest
             setup(component);
         go.SetActive(true);
         return component;
-    }
-
-    private static T Child<T>(string name, Transform parent) where T : Component
-    {
-        GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        return go.AddComponent<T>();
     }
 
     /// <summary>The ads object of the first scene: an AdMobHandler, preloading a rewarded video when asked.</summary>
@@ -210,7 +188,7 @@ public class PlatformTests : GameTest
     public void Banner_LoadsAtStartAndHeyzapRemoveBannerHidesIt()
     {
         AdMobHandler ads = AdsScene();
-        BannerView banner = GetField<BannerView>(ads, "_bannerAd");
+        BannerView banner = Field<BannerView>(ads, "_bannerAd");
         Assert.True(banner.IsLoaded);
         Assert.True(banner.IsShown);
 

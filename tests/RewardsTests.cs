@@ -916,13 +916,6 @@ public class RewardsTests : GameTest
         return go;
     }
 
-    private static GameObject Child(string name, Transform parent)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
-
     // The tutorial mission's player: the spawn point with the player prefab sailing the "Erie".
     private Player SpawnPlayer()
     {
@@ -931,16 +924,16 @@ public class RewardsTests : GameTest
         {
             GameObject g = Prefab(gun);
             g.AddComponent<Gun>();
-            Child("Muzzle", g.transform);
+            Scene.Child("Muzzle", g.transform);
             db.GetGun(gun).Prefab = g;
         }
         GameObject hull = Prefab("Erie");
         hull.AddComponent<ShipObject>().ShipData = db.GetShip("Erie").Data;
         hull.AddComponent<ShipInfo>();
-        Child("US_A1", hull.transform);
-        Child("US_A1 (1)", hull.transform);
-        Child("US_D", hull.transform);
-        Child("Flag", hull.transform).AddComponent<Cloth>();
+        Scene.Child("US_A1", hull.transform);
+        Scene.Child("US_A1 (1)", hull.transform);
+        Scene.Child("US_D", hull.transform);
+        Scene.Child("Flag", hull.transform).AddComponent<Cloth>();
         hull.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 30f);
         db.GetShip("Erie").Prefab = hull;
 
@@ -953,7 +946,7 @@ public class RewardsTests : GameTest
         prefab.AddComponent<PlayerHealth>();
         Player p = prefab.AddComponent<Player>();
         p.MainFire = new[] { AudioClip.Create("Fire1", 100, 1, 100, false) };
-        p.ShipObject = Child("Bank", prefab.transform).transform;
+        p.ShipObject = Scene.Child("Bank", prefab.transform).transform;
         p.BankCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
         p.Acceleration = 20f;
         p.RotationSpeed = 30f;
@@ -972,13 +965,13 @@ public class RewardsTests : GameTest
         gui.AddComponent<GUIInputController>();
         foreach (var name in new[] { "MissionObjectives", "Status", "Radar", "Targetting" })
         {
-            Child(name, gui.transform);
+            Scene.Child(name, gui.transform);
         }
-        var controls = Child("NewControls", gui.transform);
-        Child("Fire", controls.transform);
-        Child("Pauze", controls.transform);
-        Child("MissionTimeBG", Child("Targetting", controls.transform).transform);
-        Child("Repair", Child("Power-Ups", controls.transform).transform);
+        var controls = Scene.Child("NewControls", gui.transform);
+        Scene.Child("Fire", controls.transform);
+        Scene.Child("Pauze", controls.transform);
+        Scene.Child("MissionTimeBG", Scene.Child("Targetting", controls.transform).transform);
+        Scene.Child("Repair", Scene.Child("Power-Ups", controls.transform).transform);
         return gui;
     }
 
@@ -990,7 +983,7 @@ public class RewardsTests : GameTest
         pages.Pages = new GameObject[count];
         for (int i = 0; i < count; i++)
         {
-            pages.Pages[i] = Child("Page" + i, go.transform);
+            pages.Pages[i] = Scene.Child("Page" + i, go.transform);
         }
         return pages;
     }
@@ -1075,11 +1068,11 @@ public class RewardsTests : GameTest
         slot.transform.SetParent(assets.transform, false);
         var item = slot.AddComponent<TreasurySlotItem>();
         item.Button = slot.AddComponent<UIButton>();
-        item.TimerText = Child("Timer", slot.transform).AddComponent<Text>();
-        item.OpenButton = Child("Open", slot.transform).AddComponent<UIButton>();
-        item.GemUnlockButton = Child("Gems", slot.transform).AddComponent<UIButton>();
-        Child("Price", item.GemUnlockButton.transform).AddComponent<Text>();
-        item.AdButton = Child("Ad", slot.transform).AddComponent<UIButton>();
+        item.TimerText = Scene.Child("Timer", slot.transform).AddComponent<Text>();
+        item.OpenButton = Scene.Child("Open", slot.transform).AddComponent<UIButton>();
+        item.GemUnlockButton = Scene.Child("Gems", slot.transform).AddComponent<UIButton>();
+        Scene.Child("Price", item.GemUnlockButton.transform).AddComponent<Text>();
+        item.AdButton = Scene.Child("Ad", slot.transform).AddComponent<UIButton>();
         foreach (var b in new[] { item.OpenButton, item.GemUnlockButton, item.AdButton })
         {
             b.gameObject.SetActive(false);
@@ -1089,8 +1082,8 @@ public class RewardsTests : GameTest
 
     private static UIButton PanelButton(GameObject parent, string name)
     {
-        var b = Child(name, parent.transform).AddComponent<UIButton>();
-        Child("Label", b.transform).AddComponent<Text>();
+        var b = Scene.Child(name, parent.transform).AddComponent<UIButton>();
+        Scene.Child("Label", b.transform).AddComponent<Text>();
         b.gameObject.SetActive(false);
         return b;
     }
@@ -1113,12 +1106,12 @@ public class RewardsTests : GameTest
         var panel = go.AddComponent<ClaimTreasureUI>();
         panel.Data = data;
         panel.TreasurySlotPrefab = SlotPrefab().GetComponent<TreasurySlotItem>();
-        panel.SlotParent = Child("Slots", go.transform).transform;
-        panel.ClaimButton = Child("Claim", go.transform).AddComponent<UIButton>();
+        panel.SlotParent = Scene.Child("Slots", go.transform).transform;
+        panel.ClaimButton = Scene.Child("Claim", go.transform).AddComponent<UIButton>();
         panel.OpenButton = PanelButton(go, "Open");
         panel.GemUnlockButton = PanelButton(go, "Gems");
         panel.AdUnlockButton = PanelButton(go, "Ad");
-        panel.SlotsFull = Child("SlotsFull", go.transform);
+        panel.SlotsFull = Scene.Child("SlotsFull", go.transform);
         panel.TreasureMenu = "Treasure";
         go.SetActive(true);
         EngineHost.Frame();
@@ -1151,8 +1144,8 @@ public class RewardsTests : GameTest
         badgeGo.SetActive(false);
         var badge = badgeGo.AddComponent<TreasureNotificationUI>();
         badge.TreasuryItemsData = data;
-        badge.NotificationObject = Child("Dot", badgeGo.transform);
-        Child("Count", badge.NotificationObject.transform).AddComponent<Text>();
+        badge.NotificationObject = Scene.Child("Dot", badgeGo.transform);
+        Scene.Child("Count", badge.NotificationObject.transform).AddComponent<Text>();
         badgeGo.SetActive(true);
         Assert.False(badge.NotificationObject.activeSelf);
 
@@ -1238,11 +1231,11 @@ public class RewardsTests : GameTest
         var controls = new GameObject("Controls");
         controls.SetActive(false);
         var input = controls.AddComponent<InputManager>();
-        input.TouchControlsScreen = Child("TouchControls", controls.transform);
-        input.ThrottleControls = new[] { Child("Paddels", controls.transform) };
-        input.LootButton = Child("Loot", controls.transform).AddComponent<UIButton>();
+        input.TouchControlsScreen = Scene.Child("TouchControls", controls.transform);
+        input.ThrottleControls = new[] { Scene.Child("Paddels", controls.transform) };
+        input.LootButton = Scene.Child("Loot", controls.transform).AddComponent<UIButton>();
         input.LootScale = input.LootButton.transform;
-        input.Cooldown = Child("Cooldown", controls.transform).AddComponent<Image>();
+        input.Cooldown = Scene.Child("Cooldown", controls.transform).AddComponent<Image>();
         controls.SetActive(true);
         var tutorial = BuildPages<SteeringTutorial>(5);
         tutorial.Target = new GameObject("Target");
@@ -1283,38 +1276,38 @@ public class RewardsTests : GameTest
         var mat = new Material(Shader.Find("Standard"));
         GameObject chest = Prefab("Chest");
         var fx = chest.AddComponent<TreasureFX>();
-        fx.TreasureMesh = new Renderer[] { Child("Base", chest.transform).AddComponent<MeshRenderer>(), Child("Lid", chest.transform).AddComponent<MeshRenderer>() };
+        fx.TreasureMesh = new Renderer[] { Scene.Child("Base", chest.transform).AddComponent<MeshRenderer>(), Scene.Child("Lid", chest.transform).AddComponent<MeshRenderer>() };
         fx.GoldMesh = new Renderer[0];
         fx.SpriteRenderers = new SpriteRenderer[0];
-        fx.OpenGlow = Child("OpenGlow", chest.transform).AddComponent<MeshRenderer>();
-        fx.UnlockGlow = Child("UnlockGlow", chest.transform).AddComponent<MeshRenderer>();
+        fx.OpenGlow = Scene.Child("OpenGlow", chest.transform).AddComponent<MeshRenderer>();
+        fx.UnlockGlow = Scene.Child("UnlockGlow", chest.transform).AddComponent<MeshRenderer>();
         fx.FxMaterial = mat;
         fx.GlowMaterial = mat;
 
         var card = new GameObject("Card", typeof(RectTransform));
         card.transform.SetParent(assets.transform, false);
-        var face = Child("Face", card.transform);
+        var face = Scene.Child("Face", card.transform);
         var cardfx = face.AddComponent<Cardfx>();
         cardfx.CardImage = face.AddComponent<Image>();
         cardfx.CardImage.material = mat;
         cardfx.Animator = face.AddComponent<Animator>();
-        cardfx.TitleText = Child("Title", face.transform).AddComponent<Text>();
-        cardfx.AmountText = Child("Amount", face.transform).AddComponent<Text>();
+        cardfx.TitleText = Scene.Child("Title", face.transform).AddComponent<Text>();
+        cardfx.AmountText = Scene.Child("Amount", face.transform).AddComponent<Text>();
 
         var go = new GameObject("TreasureRoom");
         go.SetActive(false);
         var room = go.AddComponent<OpenTreasureAnimation>();
-        room.Camera = Child("Camera", go.transform).AddComponent<Camera>();
-        room.Canvas = Child("Canvas", go.transform);
-        room.TreasureSpawnPoint = Child("Spawn", go.transform).transform;
+        room.Camera = Scene.Child("Camera", go.transform).AddComponent<Camera>();
+        room.Canvas = Scene.Child("Canvas", go.transform);
+        room.TreasureSpawnPoint = Scene.Child("Spawn", go.transform).transform;
         room.DefaultChestPrefab = chest;
         room.DefaultCardPrefab = card;
-        room.CardSpawnParent = Child("Cards", room.Canvas.transform).transform;
-        room.CloseButton = Child("Close", room.Canvas.transform).AddComponent<UIButton>();
+        room.CardSpawnParent = Scene.Child("Cards", room.Canvas.transform).transform;
+        room.CloseButton = Scene.Child("Close", room.Canvas.transform).AddComponent<UIButton>();
         room.OpenCardsDirect = openCardsDirect;
         if (!openCardsDirect)
         {
-            room.OpenAllCardsButton = Child("OpenAll", room.Canvas.transform).AddComponent<UIButton>();
+            room.OpenAllCardsButton = Scene.Child("OpenAll", room.Canvas.transform).AddComponent<UIButton>();
         }
         go.SetActive(true);
         return room;

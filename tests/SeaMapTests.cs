@@ -36,15 +36,10 @@ public class SeaMapTests : GameTest
         return go;
     }
 
-    static T Child<T>(string name, Transform parent) where T : Component
-    {
-        return Child(name, parent).AddComponent<T>();
-    }
-
     static UIButton Button(string name, Transform parent)
     {
-        UIButton button = Child<UIButton>(name, parent);
-        SetField(button, "_text", Child<Text>("Text", button.transform));
+        UIButton button = Scene.Child<UIButton>(name, parent);
+        SetField(button, "_text", Scene.Child<Text>("Text", button.transform));
         return button;
     }
 
@@ -56,11 +51,6 @@ public class SeaMapTests : GameTest
         setup(component);
         go.SetActive(true);
         return component;
-    }
-
-    static void Click(UIButton button)
-    {
-        button.OnPointerClick(null);
     }
 
     static void SetField(object target, string name, object value)
@@ -117,7 +107,7 @@ public class SeaMapTests : GameTest
     {
         GameObject go = Prefab("MapShip");
         go.AddComponent<Rigidbody>();
-        Child<NavMeshAgent>("Agent", go.transform);
+        Scene.Child<NavMeshAgent>("Agent", go.transform);
         GameObject mesh = Child("Mesh", go.transform);
         DOTweenAnimation spawn = mesh.AddComponent<DOTweenAnimation>();
         spawn.duration = 0.5f;
@@ -174,10 +164,10 @@ public class SeaMapTests : GameTest
         GameObject player = new GameObject("PlayerMapShip");
         player.SetActive(false);
         player.AddComponent<Rigidbody>();
-        Child<NavMeshAgent>("Agent", player.transform);
+        Scene.Child<NavMeshAgent>("Agent", player.transform);
         GameObject mesh = Child("Mesh", player.transform);
-        Child<LineRenderer>("Path", player.transform).material = new Material(Shader.Find("Sprites/Default"));
-        SpriteRenderer target = Child<SpriteRenderer>("Target", player.transform);
+        Scene.Child<LineRenderer>("Path", player.transform).material = new Material(Shader.Find("Sprites/Default"));
+        SpriteRenderer target = Scene.Child<SpriteRenderer>("Target", player.transform);
         GameObject marker = Child("Marker", player.transform);
         GameObject trigger = Child("Trigger", player.transform);
         trigger.AddComponent<SphereCollider>().radius = 60f;
@@ -225,7 +215,7 @@ public class SeaMapTests : GameTest
         GameObject canvas = new GameObject("MapCanvas", typeof(RectTransform));
         canvas.SetActive(false);
 
-        RectTransform root = Child<RectTransform>("MenuRoot", canvas.transform);
+        RectTransform root = Scene.Child<RectTransform>("MenuRoot", canvas.transform);
         GameObject shopObject = Child("ShopMenu", root);
         shopObject.SetActive(false);
         WelbeVel.Hub.ShopMenuUI shop = shopObject.AddComponent<WelbeVel.Hub.ShopMenuUI>();
@@ -234,11 +224,11 @@ public class SeaMapTests : GameTest
         upgrade.SetActive(false);
         shop.HubMenuUpgrade = upgrade.AddComponent<WelbeVel.Hub.HubMenuUpgrade>();
         shopObject.AddComponent<DOTweenAnimation>();
-        RectTransform menuParent = Child<RectTransform>("Menus", shopObject.transform);
+        RectTransform menuParent = Scene.Child<RectTransform>("Menus", shopObject.transform);
 
         GameObject settlement = Prefab("SettlementUI");
         settlement.AddComponent<SettlementUI>();
-        Child<ActiveQuests>("Quests", settlement.transform);
+        Scene.Child<ActiveQuests>("Quests", settlement.transform);
         GameObject port = Prefab("PortUI");
         port.AddComponent<PortUI>().ButtonEnterPort = Button("EnterPort", port.transform);
 
@@ -249,43 +239,43 @@ public class SeaMapTests : GameTest
         GameObject combatInfo = Child("Info", combatObject.transform);
         GameObject loot = Prefab("Loot");
         LootUI lootUI = loot.AddComponent<LootUI>();
-        lootUI.Icon = Child<Image>("Icon", loot.transform);
-        lootUI.Amount = Child<Text>("Amount", loot.transform);
+        lootUI.Icon = Scene.Child<Image>("Icon", loot.transform);
+        lootUI.Amount = Scene.Child<Text>("Amount", loot.transform);
         lootUI.QuestRequirement = Child("Quest", loot.transform);
         EngageCombatUI combat = combatObject.AddComponent<EngageCombatUI>();
         scene.BattleButton = Button("Battle", panel.transform);
         scene.EscapeButton = Button("Escape", panel.transform);
         scene.WatchAdButton = Button("WatchAdToEscape", panel.transform);
         scene.UnlockLootButton = Button("UnlockLoot", panel.transform);
-        scene.ShipLevelText = Child<Text>("Level", panel.transform);
-        scene.BonusAmount = Child<Text>("Bonus", panel.transform);
+        scene.ShipLevelText = Scene.Child<Text>("Level", panel.transform);
+        scene.BonusAmount = Scene.Child<Text>("Bonus", panel.transform);
         SetField(combat, "BattleButton", scene.BattleButton);
         SetField(combat, "EscapeButton", scene.EscapeButton);
         SetField(combat, "WatchAdToEscapeButton", scene.WatchAdButton);
         SetField(combat, "UnlockLootButton", scene.UnlockLootButton);
         SetField(combat, "UnlockLootDisabled", Child("UnlockLootDisabled", panel.transform));
         SetField(combat, "UnlockLootGlow", new GameObject[0]);
-        SetField(combat, "ShipNameText", Child<Text>("Name", panel.transform));
+        SetField(combat, "ShipNameText", Scene.Child<Text>("Name", panel.transform));
         SetField(combat, "ShipLevelText", scene.ShipLevelText);
-        SetField(combat, "CrewCountText", Child<Text>("Crew", panel.transform));
+        SetField(combat, "CrewCountText", Scene.Child<Text>("Crew", panel.transform));
         SetField(combat, "BonusAmount", scene.BonusAmount);
-        SetField(combat, "FactionIcon", Child<Image>("Faction", panel.transform));
-        SetField(combat, "CrewSlider", Child<Image>("CrewSlider", panel.transform));
-        SetField(combat, "UnlockedLootIcon", Child<Image>("BonusIcon", panel.transform));
-        SetField(combat, "BonusGlow", Child<Image>("BonusGlow", panel.transform));
+        SetField(combat, "FactionIcon", Scene.Child<Image>("Faction", panel.transform));
+        SetField(combat, "CrewSlider", Scene.Child<Image>("CrewSlider", panel.transform));
+        SetField(combat, "UnlockedLootIcon", Scene.Child<Image>("BonusIcon", panel.transform));
+        SetField(combat, "BonusGlow", Scene.Child<Image>("BonusGlow", panel.transform));
         SetField(combat, "CrewGradient", new Gradient());
         SetField(combat, "EngageCombatPanel", panel);
         SetField(combat, "CombatInfo", combatInfo);
         SetField(combat, "LootPrefab", loot);
-        SetField(combat, "LootContentParent", Child<RectTransform>("Loot", panel.transform));
+        SetField(combat, "LootContentParent", Scene.Child<RectTransform>("Loot", panel.transform));
 
         // Main quest panel.
         GameObject questObject = Child("MainQuest", canvas.transform);
         StartMainQuestUI quest = questObject.AddComponent<StartMainQuestUI>();
         SetField(quest, "EscapeButton", Button("Escape", questObject.transform));
         SetField(quest, "BattleButton", Button("Battle", questObject.transform));
-        SetField(quest, "QuestNameText", Child<Text>("Name", questObject.transform));
-        SetField(quest, "QuestDescriptionText", Child<Text>("Description", questObject.transform));
+        SetField(quest, "QuestNameText", Scene.Child<Text>("Name", questObject.transform));
+        SetField(quest, "QuestDescriptionText", Scene.Child<Text>("Description", questObject.transform));
         SetField(quest, "MainQuestPanel", Child("Panel", questObject.transform));
         SetField(quest, "QuestInfo", Child("QuestInfo", questObject.transform));
         SetField(quest, "CombatInfo", Child("CombatInfo", questObject.transform));
@@ -295,19 +285,19 @@ public class SeaMapTests : GameTest
         GameObject info = Prefab("ShipInfoPanel");
         info.AddComponent<CanvasGroup>();
         MissionMapShipInfoUI infoUI = info.AddComponent<MissionMapShipInfoUI>();
-        infoUI.LevelText = Child<Text>("Level", info.transform);
-        infoUI.CrewBar = Child<Image>("CrewBar", info.transform);
-        infoUI.CargoText = Child<Text>("Cargo", info.transform);
-        infoUI.CargoQuestRequirement = Child<Image>("CargoQuest", info.transform);
-        infoUI.FactionImage = Child<Image>("Faction", info.transform);
-        infoUI.FactionQuestRequirement = Child<Image>("FactionQuest", info.transform);
+        infoUI.LevelText = Scene.Child<Text>("Level", info.transform);
+        infoUI.CrewBar = Scene.Child<Image>("CrewBar", info.transform);
+        infoUI.CargoText = Scene.Child<Text>("Cargo", info.transform);
+        infoUI.CargoQuestRequirement = Scene.Child<Image>("CargoQuest", info.transform);
+        infoUI.FactionImage = Scene.Child<Image>("Faction", info.transform);
+        infoUI.FactionQuestRequirement = Scene.Child<Image>("FactionQuest", info.transform);
         infoUI.CrewGradient = new Gradient();
         SetField(infoUI, "RotationGroups", new RectTransform[0]);
-        Child<MissionMapShipInfo>("ShipInfo", canvas.transform).ShipInfoPrefab = info;
+        Scene.Child<MissionMapShipInfo>("ShipInfo", canvas.transform).ShipInfoPrefab = info;
 
-        CombatTimer timer = Child<CombatTimer>("CombatTimer", canvas.transform);
-        timer.combatTimerBar = Child<Image>("Bar", timer.transform);
-        timer.combatIcons = new[] { Child<Image>("Swords", timer.transform) };
+        CombatTimer timer = Scene.Child<CombatTimer>("CombatTimer", canvas.transform);
+        timer.combatTimerBar = Scene.Child<Image>("Bar", timer.transform);
+        timer.combatIcons = new[] { Scene.Child<Image>("Swords", timer.transform) };
 
         GameObject treasureObject = Child("HiddenTreasure", canvas.transform);
         scene.Treasure = TreasureUI(treasureObject);
@@ -342,7 +332,7 @@ public class SeaMapTests : GameTest
         SetField(ui, "TreasurePanel", panel);
         SetField(ui, "TreasureInfo", Child("Info", go.transform));
         SetField(ui, "CombatInfo", Child("CombatInfo", go.transform));
-        SetField(ui, "TreasureDescription", Child<Text>("Description", go.transform));
+        SetField(ui, "TreasureDescription", Scene.Child<Text>("Description", go.transform));
         return ui;
     }
 
@@ -455,7 +445,7 @@ public class SeaMapTests : GameTest
         Assert.Equal((enemy.ShipData.Level + 1).ToString(), scene.ShipLevelText.text);
         Assert.Equal(scene.Player.transform.position, PlayerData.MapLocation);
 
-        Click(scene.BattleButton);
+        Scene.Click(scene.BattleButton);
         EngineHost.Frames(5);
         Assert.True(SceneManager.GetSceneByName("Essentials").isLoaded);
         Assert.True(SceneManager.GetSceneByName("MissionDestroy").isLoaded);
@@ -480,27 +470,27 @@ public class SeaMapTests : GameTest
         SeaMap scene = InCombat(out enemy);
 
         // A video closed early unlocks nothing.
-        Click(scene.UnlockLootButton);
+        Scene.Click(scene.UnlockLootButton);
         EngineHost.RunFor(1.5f);
         Assert.Null(PlayerData.BonusLoot);
         Assert.True(scene.UnlockLootButton.gameObject.activeSelf);
 
         // The next tap loads a video; the tap after it plays it to the end.
-        Click(scene.UnlockLootButton);
+        Scene.Click(scene.UnlockLootButton);
         EngineHost.Frames(2);
         GoogleMobileAds.Api.AdStandIn.CompleteNextVideo = true;
-        Click(scene.UnlockLootButton);
+        Scene.Click(scene.UnlockLootButton);
         EngineHost.RunFor(1.5f);
         Assert.NotNull(PlayerData.BonusLoot);
         Assert.Equal(PlayerData.BonusLoot.Amount.ToString(), scene.BonusAmount.text);
         Assert.False(scene.UnlockLootButton.gameObject.activeSelf);
 
         // Watching a video escapes for free: the panel closes and the map sails on.
-        Click(scene.WatchAdButton);
+        Scene.Click(scene.WatchAdButton);
         EngineHost.Frames(2);
         Assert.True(scene.CombatPanel.activeSelf);
         GoogleMobileAds.Api.AdStandIn.CompleteNextVideo = true;
-        Click(scene.WatchAdButton);
+        Scene.Click(scene.WatchAdButton);
         Assert.False(scene.CombatPanel.activeSelf);
         Vector3 position = enemy.transform.position;
         EngineHost.RunFor(1f);
@@ -582,7 +572,7 @@ public class SeaMapTests : GameTest
         SailTo(scene, Place("Port"));
         Assert.True(scene.Port.gameObject.activeInHierarchy);
         Time.timeScale = 0f;
-        Click(scene.Port.ButtonEnterPort);
+        Scene.Click(scene.Port.ButtonEnterPort);
         EngineHost.Frames(5);
         Assert.Equal(1f, Time.timeScale);
         Assert.True(SceneManager.GetSceneByName("Hub").isLoaded);
@@ -653,9 +643,9 @@ public class SeaMapTests : GameTest
         Assert.True(panel.activeSelf);
 
         // Declining closes the panel; accepting sails into the treasure mission.
-        Click(GetField<UIButton>(scene.Treasure, "EscapeButton"));
+        Scene.Click(GetField<UIButton>(scene.Treasure, "EscapeButton"));
         Assert.False(panel.activeSelf);
-        Click(GetField<UIButton>(scene.Treasure, "BattleButton"));
+        Scene.Click(GetField<UIButton>(scene.Treasure, "BattleButton"));
         EngineHost.Frames(5);
         Assert.True(SceneManager.GetSceneByName("TreasureMission2").isLoaded);
         Assert.True(SceneManager.GetSceneByName("MissionHiddenTreasure").isLoaded);
@@ -722,10 +712,10 @@ public class SeaMapTests : GameTest
         GameObject iconsObject = new GameObject("MapIcons", typeof(RectTransform));
         iconsObject.SetActive(false);
         MissionMapPlayerIcon icons = iconsObject.AddComponent<MissionMapPlayerIcon>();
-        icons.PlayerIcon = Child<RectTransform>("PlayerIcon", iconsObject.transform);
-        icons.PlayerArrow = Child<RectTransform>("PlayerArrow", icons.PlayerIcon);
-        icons.PortIcon = Child<RectTransform>("PortIcon", iconsObject.transform);
-        icons.PortArrow = Child<RectTransform>("PortArrow", icons.PortIcon);
+        icons.PlayerIcon = Scene.Child<RectTransform>("PlayerIcon", iconsObject.transform);
+        icons.PlayerArrow = Scene.Child<RectTransform>("PlayerArrow", icons.PlayerIcon);
+        icons.PortIcon = Scene.Child<RectTransform>("PortIcon", iconsObject.transform);
+        icons.PortArrow = Scene.Child<RectTransform>("PortArrow", icons.PortIcon);
         icons.IconOffScreen = Child("OffScreen", icons.PlayerIcon);
         icons.IconOnScreen = Child("OnScreen", icons.PlayerIcon);
         icons.screenScale = Vector2.one;
@@ -827,7 +817,7 @@ public class SeaMapTests : GameTest
         Assert.True(GetField<GameObject>(briefing, "MainQuestPanel").activeSelf);
         Assert.Equal(Database.Instance.MainQuestline.GetQuestTitle(MainQuestID.MainQuest1), GetField<Text>(briefing, "QuestNameText").text);
 
-        Click(GetField<UIButton>(briefing, "BattleButton"));
+        Scene.Click(GetField<UIButton>(briefing, "BattleButton"));
         EngineHost.Frames(5);
         Assert.True(PlayerData.CurrentEnemy.IsMainQuest);
         Assert.Equal(ShipType.Gearing, PlayerData.CurrentEnemy.ShipType);

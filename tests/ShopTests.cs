@@ -8,6 +8,7 @@ using WelbeVel.IAP;
 using WelbeVel.IAP.Products;
 using WelbeVel.UI;
 using Xunit;
+using static Scene;
 
 public class ShopTests : GameTest
 {
@@ -40,13 +41,6 @@ public class ShopTests : GameTest
         if (parent != null)
             go.transform.SetParent(parent, false);
         return go;
-    }
-
-    private static T Child<T>(string name, Transform parent) where T : Component
-    {
-        GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(parent, false);
-        return go.AddComponent<T>();
     }
 
     private static RectTransform Rect(string name, Transform parent)

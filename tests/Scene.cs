@@ -1,0 +1,68 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using WelbeVel.UI;
+
+/// <summary>
+/// Scene-building and Inspector helpers shared by the test files.
+/// </summary>
+static class Scene
+{
+    /// <summary>An inactive GameObject, parented (still inactive) when a parent is given.</summary>
+    public static GameObject Inactive(string name, Transform parent = null)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent, false);
+        }
+        return go;
+    }
+
+    /// <summary>A plain GameObject under the given parent.</summary>
+    public static GameObject Child(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    /// <summary>A component on a new UI child (with a RectTransform) under the given parent.</summary>
+    public static T Child<T>(string name, Transform parent) where T : Component
+    {
+        GameObject go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>A click on a UIButton.</summary>
+    public static void Click(UIButton button)
+    {
+        button.OnPointerClick(null);
+    }
+
+    /// <summary>Sets a (private) [SerializeField] as the Inspector would, looking through the base types.</summary>
+    public static void SetField(object target, string name, object value)
+    {
+        FieldInfo f = null;
+        for (Type t = target.GetType(); f == null && t != null; t = t.BaseType)
+        {
+            f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+        }
+        f.SetValue(target, value);
+    }
+
+    /// <summary>A non-public field of a component, read as the Inspector would show it, looking through the base types.</summary>
+    public static T Field<T>(object component, string name)
+    {
+        Type t = component.GetType();
+        FieldInfo f = null;
+        while (f == null && t != null)
+        {
+            f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            t = t.BaseType;
+        }
+        return (T)f.GetValue(component);
+    }
+}
