@@ -49,12 +49,6 @@ namespace BehaviorDesigner.Runtime
             }
         }
 
-        public bool StartWhenEnabled
-        {
-            get { return startWhenEnabled; }
-            set { startWhenEnabled = value; }
-        }
-
         public bool RestartWhenComplete
         {
             get { return restartWhenComplete; }
@@ -505,15 +499,6 @@ namespace BehaviorDesigner.Runtime
                 events[name] = handlers;
             }
             handlers.Add(handler);
-        }
-
-        public void UnregisterEvent(string name, System.Action handler)
-        {
-            List<System.Action> handlers;
-            if (events.TryGetValue(name, out handlers))
-            {
-                handlers.Remove(handler);
-            }
         }
 
         #endregion

@@ -25,11 +25,6 @@ namespace GameSparks.Core
             data = values != null ? new Dictionary<string, object>(values) : new Dictionary<string, object>();
         }
 
-        public IDictionary<string, object> BaseData
-        {
-            get { return data; }
-        }
-
         public string JSON
         {
             get { return JsonConvert.SerializeObject(ToPlain(this)); }

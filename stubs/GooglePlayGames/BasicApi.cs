@@ -69,11 +69,6 @@ namespace GooglePlayGames.BasicApi
 
         public ResponseStatus Status { get; internal set; }
 
-        public bool Valid
-        {
-            get { return Status == ResponseStatus.Success || Status == ResponseStatus.SuccessWithStale; }
-        }
-
         public ulong ApproximateCount { get; internal set; }
 
         public IScore PlayerScore { get; internal set; }

@@ -18,7 +18,6 @@ namespace LocalServices
     {
         private TcpListener listener;
         private Thread thread;
-        private int served;
 
         /// <summary>The clock the server reads; the machine's UTC clock unless a test sets it.</summary>
         public Func<DateTime> Clock = () => DateTime.UtcNow;
@@ -30,12 +29,6 @@ namespace LocalServices
 
         /// <summary>The port it listens on, once started.</summary>
         public int Port { get; private set; }
-
-        /// <summary>How many connections it has answered.</summary>
-        public int Served
-        {
-            get { return Interlocked.CompareExchange(ref served, 0, 0); }
-        }
 
         public bool IsRunning
         {
@@ -108,7 +101,6 @@ namespace LocalServices
                     {
                         byte[] line = Encoding.ASCII.GetBytes(Format(Clock().ToUniversalTime()));
                         client.GetStream().Write(line, 0, line.Length);
-                        Interlocked.Increment(ref served);
                     }
                     catch (Exception)
                     {

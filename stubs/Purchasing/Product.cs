@@ -100,10 +100,5 @@ namespace UnityEngine.Purchasing
         {
             return products.Find(p => p.definition.id == id);
         }
-
-        public Product WithStoreSpecificID(string id)
-        {
-            return products.Find(p => p.definition.storeSpecificId == id);
-        }
     }
 }

@@ -117,11 +117,6 @@ namespace BehaviorDesigner.Runtime.Tasks
             set { children = value ?? new List<Task>(); }
         }
 
-        public void AddChild(Task child, int index)
-        {
-            children.Insert(Mathf.Clamp(index, 0, children.Count), child);
-        }
-
         public virtual int CurrentChildIndex()
         {
             return 0;

@@ -30,19 +30,6 @@ namespace UnityEngine.AI
 
         public Vector3[] corners { get { return (Vector3[])m_Corners.Clone(); } }
 
-        public int GetCornersNonAlloc(Vector3[] results)
-        {
-            int n = Mathf.Min(results.Length, m_Corners.Length);
-            System.Array.Copy(m_Corners, results, n);
-            return n;
-        }
-
-        public void ClearCorners()
-        {
-            m_Corners = new Vector3[0];
-            status = NavMeshPathStatus.PathInvalid;
-        }
-
         internal void SetStraight(Vector3 from, Vector3 to)
         {
             m_Corners = new[] { from, to };

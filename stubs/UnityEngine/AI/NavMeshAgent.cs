@@ -11,11 +11,9 @@ namespace UnityEngine.AI
         public float stoppingDistance;
         public bool updatePosition = true;
         public bool updateRotation = true;
-        public bool autoBraking = true;
         public int avoidancePriority = 50;
         public float radius = 0.5f;
         public float height = 2f;
-        public float baseOffset;
 
         bool m_HasPath;
         Vector3 m_Destination;
@@ -41,10 +39,6 @@ namespace UnityEngine.AI
             get { return m_HasPath ? m_Destination : transform.position; }
             set { SetDestination(value); }
         }
-
-        public Vector3 nextPosition { get { return transform.position; } }
-
-        public Vector3 steeringTarget { get { return destination; } }
 
         /// <summary>Straight-line distance to the destination (0 without a path).</summary>
         public float remainingDistance
@@ -100,12 +94,6 @@ namespace UnityEngine.AI
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
         {
             return NavMesh.CalculatePath(transform.position, targetPosition, NavMesh.AllAreas, path);
-        }
-
-        public void ResetPath()
-        {
-            m_HasPath = false;
-            m_Velocity = Vector3.zero;
         }
 
         /// <summary>Moves the agent to the point at once and drops its path.</summary>

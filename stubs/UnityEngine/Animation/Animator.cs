@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
         readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
-        readonly Dictionary<string, int> m_Ints = new Dictionary<string, int>();
-        readonly HashSet<string> m_Triggers = new HashSet<string>();
         string m_State = string.Empty;
 
         public float speed = 1f;
@@ -19,16 +17,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { m_Floats[name] = value; }
         public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
 
-        public void SetInteger(string name, int value) { m_Ints[name] = value; }
-        public int GetInteger(string name) { int v; return m_Ints.TryGetValue(name, out v) ? v : 0; }
-
-        /// <summary>Sets the trigger; without state transitions it stays set until ResetTrigger.</summary>
-        public void SetTrigger(string name) { m_Triggers.Add(name); }
-        public void ResetTrigger(string name) { m_Triggers.Remove(name); }
-
-        /// <summary>Not Unity API: whether a trigger is set (lets a test see it).</summary>
-        public bool IsTriggerSet(string name) { return m_Triggers.Contains(name); }
-
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
 
         public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
@@ -37,8 +25,5 @@ namespace UnityEngine
         {
             m_State = stateName ?? string.Empty;
         }
-
-        /// <summary>Not Unity API: name of the state last given to Play.</summary>
-        public string currentStateName { get { return m_State; } }
     }
 }

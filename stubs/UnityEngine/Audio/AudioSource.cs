@@ -81,7 +81,6 @@ namespace UnityEngine
 
         public AudioClip clip;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         public bool ignoreListenerPause;
 
@@ -119,11 +118,6 @@ namespace UnityEngine
         {
             if (m_Playing)
                 m_Paused = true;
-        }
-
-        public void UnPause()
-        {
-            m_Paused = false;
         }
 
         public void PlayOneShot(AudioClip clip)

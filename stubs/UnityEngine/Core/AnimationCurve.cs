@@ -53,12 +53,6 @@ namespace UnityEngine
 
         public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
 
-        public int MoveKey(int index, Keyframe key)
-        {
-            m_Keys.RemoveAt(index);
-            return AddKey(key);
-        }
-
         /// <summary>The value at time: clamped to the first/last key outside them, linear between keys.</summary>
         public float Evaluate(float time)
         {
@@ -107,12 +101,6 @@ namespace UnityEngine
     {
         public GradientColorKey[] colorKeys = new GradientColorKey[] { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
         public GradientAlphaKey[] alphaKeys = new GradientAlphaKey[] { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
-        {
-            this.colorKeys = colorKeys ?? new GradientColorKey[0];
-            this.alphaKeys = alphaKeys ?? new GradientAlphaKey[0];
-        }
 
         /// <summary>The colour at time in [0,1], blending the colour keys and alpha keys linearly.</summary>
         public Color Evaluate(float time)

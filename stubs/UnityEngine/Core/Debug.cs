@@ -17,8 +17,6 @@ namespace UnityEngine
         /// <summary>Raised for every message logged (text, stack trace or empty, type), like Application.logMessageReceived.</summary>
         internal static event Action<string, string, LogType> LogReceived;
 
-        public static bool isDebugBuild { get { return true; } }
-
         static void Write(LogType type, string text, string stack)
         {
             string prefix = type == LogType.Log ? "" : (type == LogType.Warning ? "Warning: " : (type == LogType.Exception ? "Exception: " : "Error: "));
@@ -46,8 +44,6 @@ namespace UnityEngine
         public static void LogException(Exception exception) { Write(LogType.Exception, exception == null ? "Null" : exception.GetType().Name + ": " + exception.Message, exception == null ? null : exception.ToString()); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
 
-
-
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
@@ -67,9 +63,6 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawRay(Vector3 from, Vector3 direction) { }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawCube(Vector3 center, Vector3 size) { }
         public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawIcon(Vector3 center, string name) { }
     }
 }

@@ -70,9 +70,6 @@ namespace UnityEngine
 
         // ---- application messages ----
 
-        public static void SendApplicationPause(bool paused) { Engine.SendToAll("OnApplicationPause", paused, true); }
-        public static void SendApplicationFocus(bool focused) { Engine.SendToAll("OnApplicationFocus", focused, true); }
-
         // ---- reset and restart ----
 
         /// <summary>

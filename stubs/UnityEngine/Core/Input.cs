@@ -23,12 +23,9 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public float pressure { get; set; }
         public TouchType type { get; set; }
     }
 
@@ -61,8 +58,6 @@ namespace UnityEngine
         static Touch[] s_Touches = new Touch[0];
         static Vector3 s_Acceleration = new Vector3(0f, 0f, -1f);
 
-        public static bool multiTouchEnabled { get; set; }
-
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
@@ -75,7 +70,6 @@ namespace UnityEngine
 
         public static Vector3 acceleration { get { return s_Acceleration; } }
         public static int touchCount { get { return s_Touches.Length; } }
-        public static bool touchSupported { get { return true; } }
 
         public static Touch[] touches
         {

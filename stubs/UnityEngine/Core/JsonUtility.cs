@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.JsonUtility (JSON of serialized fields, handed on to Newtonsoft.Json).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
@@ -27,38 +26,6 @@ namespace UnityEngine
                 }
                 return s_Settings;
             }
-        }
-
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            Formatting f = prettyPrint ? Formatting.Indented : Formatting.None;
-            if (obj is Object)
-            {
-                // The fields of the object itself, not a reference to it.
-                JsonSerializer serializer = JsonSerializer.Create(Settings);
-                StringWriter sw = new StringWriter(System.Globalization.CultureInfo.InvariantCulture);
-                using (JsonTextWriter w = new JsonTextWriter(sw))
-                {
-                    w.Formatting = f;
-                    ObjectReferenceConverter.WriteFields(w, obj, serializer);
-                }
-                return sw.ToString();
-            }
-            return JsonConvert.SerializeObject(obj, f, Settings);
-        }
-
-        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-
-        public static object FromJson(string json, Type type)
-        {
-            if (string.IsNullOrEmpty(json)) return null;
-            if (type == null) throw new ArgumentNullException("type");
-            if (typeof(MonoBehaviour).IsAssignableFrom(type) || typeof(ScriptableObject).IsAssignableFrom(type))
-                throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            return JsonConvert.DeserializeObject(json, type, Settings);
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
@@ -101,8 +68,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Fields holding engine objects: a ScriptableObject is written and read inline; a string names a
-        /// resource path (Resources.Load); any other engine object is written as null.
+        /// Fields holding engine objects: a ScriptableObject is read inline; a string names a
+        /// resource path (Resources.Load).
         /// </summary>
         sealed class ObjectReferenceConverter : JsonConverter
         {
@@ -136,23 +103,11 @@ namespace UnityEngine
                 return null;
             }
 
+            public override bool CanWrite { get { return false; } }
+
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
             {
-                Object o = value as Object;
-                if (o == null || !(o is ScriptableObject)) { writer.WriteNull(); return; }
-                WriteFields(writer, value, serializer);
-            }
-
-            internal static void WriteFields(JsonWriter writer, object value, JsonSerializer serializer)
-            {
-                JsonObjectContract contract = (JsonObjectContract)serializer.ContractResolver.ResolveContract(value.GetType());
-                writer.WriteStartObject();
-                foreach (JsonProperty p in contract.Properties)
-                {
-                    writer.WritePropertyName(p.PropertyName);
-                    serializer.Serialize(writer, p.ValueProvider.GetValue(value), p.PropertyType);
-                }
-                writer.WriteEndObject();
+                throw new NotSupportedException();
             }
         }
     }

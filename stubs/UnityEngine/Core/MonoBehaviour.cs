@@ -9,8 +9,6 @@ namespace UnityEngine
         internal bool m_Started;
         internal bool m_StartQueued;
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null) throw new System.NullReferenceException("routine is null");
@@ -47,8 +45,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
         public bool IsInvoking() { return Scheduler.IsInvoking(this, null); }
         public bool IsInvoking(string methodName) { return Scheduler.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class UnityException : System.Exception

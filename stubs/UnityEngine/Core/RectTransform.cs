@@ -36,8 +36,6 @@ namespace UnityEngine
         }
 
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; hasChanged = true; } }
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
         public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 
         /// <summary>The rectangle in local space (size from the parent's size, the anchors and sizeDelta; origin at the pivot).</summary>

@@ -22,7 +22,5 @@ namespace UnityEngine
             Type t = Engine.FindType(className);
             return t == null ? null : CreateInstance(t);
         }
-
-        public void SetDirty() { }
     }
 }

@@ -20,12 +20,7 @@ namespace UnityEngine
         public static float unscaledTime { get { return s_UnscaledTime; } }
         public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
         public static float smoothDeltaTime { get { return s_SmoothDeltaTime; } }
-        public static float fixedTime { get { return s_FixedTime; } }
-        public static float fixedUnscaledDeltaTime { get { return s_FixedDeltaTime; } }
-        public static float timeSinceLevelLoad { get { return s_Time - SceneManagement.SceneManager.s_LevelLoadTime; } }
         public static float realtimeSinceStartup { get { return s_RealtimeSinceStartup; } }
-        public static int frameCount { get { return s_FrameCount; } }
-        public static bool inFixedTimeStep { get { return s_InFixedStep; } }
 
         public static float fixedDeltaTime
         {

@@ -38,11 +38,6 @@ namespace UnityEngine.Events
         {
             return m_Listeners.ToArray();
         }
-
-        public int GetListenerCount()
-        {
-            return m_Listeners.Count;
-        }
     }
 
     [Serializable]

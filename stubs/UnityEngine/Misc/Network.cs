@@ -11,7 +11,6 @@ namespace UnityEngine
         }
 
         public string guid { get { return m_Guid ?? string.Empty; } }
-        public string ipAddress { get { return "127.0.0.1"; } }
     }
 
     public static class Network
@@ -27,11 +26,6 @@ namespace UnityEngine
                     s_Guid = System.Guid.NewGuid().ToString("N");
                 return new NetworkPeer(s_Guid);
             }
-        }
-
-        public static void Disconnect()
-        {
-            Disconnect(200);
         }
 
         /// <summary>Closes the legacy connections; none is ever opened here (UNet's NetworkTransport is separate), so none remains.</summary>

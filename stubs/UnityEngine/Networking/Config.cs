@@ -55,11 +55,6 @@ namespace UnityEngine.Networking
             return (byte)(m_Channels.Count - 1);
         }
 
-        public QosType GetChannel(byte idx)
-        {
-            return m_Channels[idx];
-        }
-
         public int ChannelCount { get { return m_Channels.Count; } }
     }
 
@@ -103,12 +98,6 @@ namespace UnityEngine.Networking
         public static void SetAccessTokenForNetwork(NetworkID netId, NetworkAccessToken accessToken)
         {
             s_Tokens[netId] = accessToken;
-        }
-
-        public static NetworkAccessToken GetAccessTokenForNetwork(NetworkID netId)
-        {
-            NetworkAccessToken token;
-            return s_Tokens.TryGetValue(netId, out token) ? token : new NetworkAccessToken();
         }
 
         internal static void Reset()

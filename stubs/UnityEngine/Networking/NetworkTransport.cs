@@ -43,8 +43,6 @@ namespace UnityEngine.Networking
         static int s_NextPort = k_FirstEphemeralPort;
         static bool s_Initialized;
 
-        public static bool IsStarted { get { return s_Initialized; } }
-
         public static void Init()
         {
             s_Initialized = true;
@@ -102,15 +100,6 @@ namespace UnityEngine.Networking
                 if (h.port == port)
                     return true;
             return false;
-        }
-
-        public static bool RemoveHost(int hostId)
-        {
-            Host host;
-            if (!s_Hosts.TryGetValue(hostId, out host))
-                return false;
-            CloseHost(host);
-            return true;
         }
 
         /// <summary>Registers the host at the relay as the host of the network (match).</summary>

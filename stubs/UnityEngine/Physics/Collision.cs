@@ -51,7 +51,5 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
         public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
         public ContactPoint[] contacts { get { return m_Contacts; } }
-        public int contactCount { get { return m_Contacts.Length; } }
-        public ContactPoint GetContact(int index) { return m_Contacts[index]; }
     }
 }

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public Rigidbody connectedBody;
         public Vector3 anchor;
-        public Vector3 connectedAnchor;
     }
 
     public class ConfigurableJoint : Joint

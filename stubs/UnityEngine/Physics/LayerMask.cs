@@ -58,14 +58,6 @@ namespace UnityEngine
             }
         }
 
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer > 31)
-                return string.Empty;
-            lock (s_Lock)
-                return s_Names[layer] ?? string.Empty;
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

@@ -70,11 +70,6 @@ namespace UnityEngine
             m_Velocity += VelocityChange(force, m_Mass, mode);
         }
 
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(transform.rotation * force, mode);
-        }
-
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
             // Work in the principal frame of the inertia tensor: dw = R * (R^-1 * torque / I).
@@ -102,11 +97,6 @@ namespace UnityEngine
         public void MoveRotation(Quaternion rot)
         {
             transform.rotation = rot;
-        }
-
-        public void MovePosition(Vector3 pos)
-        {
-            transform.position = pos;
         }
 
         static Vector3 VelocityChange(Vector3 force, float mass, ForceMode mode)

@@ -33,9 +33,6 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
-
         /// <summary>The first enabled camera on an active object tagged "MainCamera", or null.</summary>
         public static Camera main
         {
@@ -74,8 +71,6 @@ namespace UnityEngine
             }
         }
 
-        public static int allCamerasCount { get { return allCameras.Length; } }
-
         float HalfHeight { get { return Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); } }
 
         /// <summary>Viewport (0..1 across the screen; z = distance along the view direction).</summary>
@@ -104,11 +99,6 @@ namespace UnityEngine
             float z = position.z;
             Vector3 local = new Vector3((position.x - 0.5f) * 2f * z * hh * aspect, (position.y - 0.5f) * 2f * z * hh, z);
             return t.position + t.rotation * local;
-        }
-
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            return ViewportToWorldPoint(ScreenToViewportPoint(position));
         }
 
         public Vector3 ScreenToViewportPoint(Vector3 position)

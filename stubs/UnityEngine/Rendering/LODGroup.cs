@@ -24,16 +24,6 @@ namespace UnityEngine
         public Vector3 localReferencePoint;
         public float size = 1f;
 
-        public int lodCount { get { return m_LODs.Length; } }
-
-        /// <summary>Index of the level forced by ForceLOD, -1 when none is.</summary>
-        public int forcedLOD { get { return m_ForcedLOD; } }
-
-        public LOD[] GetLODs()
-        {
-            return (LOD[])m_LODs.Clone();
-        }
-
         public void SetLODs(LOD[] lods)
         {
             m_LODs = lods != null ? (LOD[])lods.Clone() : new LOD[0];

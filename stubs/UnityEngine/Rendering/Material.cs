@@ -115,21 +115,7 @@ namespace UnityEngine
 
         public void SetTexture(string name, Texture value) { m_Textures[name] = value; }
 
-        public Vector2 GetTextureScale(string name)
-        {
-            Vector2 v;
-            return m_TextureScales.TryGetValue(name, out v) ? v : Vector2.one;
-        }
-
         public void SetTextureScale(string name, Vector2 value) { m_TextureScales[name] = value; }
-
-        public Vector2 GetTextureOffset(string name)
-        {
-            Vector2 v;
-            return m_TextureOffsets.TryGetValue(name, out v) ? v : Vector2.zero;
-        }
-
-        public void SetTextureOffset(string name, Vector2 value) { m_TextureOffsets[name] = value; }
 
         public Matrix4x4 GetMatrix(string name)
         {

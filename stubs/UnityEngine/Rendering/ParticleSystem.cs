@@ -18,14 +18,12 @@ namespace UnityEngine
             public bool loop { get { return m_System.m_Loop; } set { m_System.m_Loop = value; } }
             public float startLifetimeMultiplier { get { return m_System.m_StartLifetime; } set { m_System.m_StartLifetime = Mathf.Max(0f, value); } }
             public bool playOnAwake { get { return m_System.m_PlayOnAwake; } set { m_System.m_PlayOnAwake = value; } }
-            public bool useUnscaledTime { get { return m_System.m_UnscaledTime; } set { m_System.m_UnscaledTime = value; } }
         }
 
         float m_Duration = 5f;
         bool m_Loop = true;
         float m_StartLifetime = 5f;
         bool m_PlayOnAwake = true;
-        bool m_UnscaledTime;
 
         bool m_Awoken;
         bool m_Playing;     // started and not stopped (emitting or its particles still alive)
@@ -203,7 +201,7 @@ namespace UnityEngine
                     continue;
                 }
                 if (!ps.m_Paused && ps.AliveSelf)
-                    ps.Advance(ps.m_UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
+                    ps.Advance(Time.deltaTime);
             }
         }
     }

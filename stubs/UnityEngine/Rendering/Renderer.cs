@@ -96,8 +96,6 @@ namespace UnityEngine
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
     }
 
     public class LineRenderer : Renderer
@@ -106,7 +104,6 @@ namespace UnityEngine
 
         public float startWidth = 1f;
         public float endWidth = 1f;
-        public bool useWorldSpace = true;
 
         public int positionCount
         {

@@ -8,8 +8,6 @@ namespace UnityEngine.UI
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
 
-        public bool raycastTarget = true;
-
         public virtual Color color
         {
             get { return m_Color; }
@@ -26,43 +24,16 @@ namespace UnityEngine.UI
         {
             get { return transform as RectTransform; }
         }
-
-        public Canvas canvas
-        {
-            get { return GetComponentInParent<Canvas>(); }
-        }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable = true;
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple = 0,
-            Sliced = 1,
-            Tiled = 2,
-            Filled = 3
-        }
-
-        public enum FillMethod
-        {
-            Horizontal = 0,
-            Vertical = 1,
-            Radial90 = 2,
-            Radial180 = 3,
-            Radial360 = 4
-        }
-
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
-
-        public Type type = Type.Simple;
-        public FillMethod fillMethod = FillMethod.Radial360;
-        public bool preserveAspect;
 
         public Sprite sprite
         {
@@ -76,18 +47,11 @@ namespace UnityEngine.UI
             get { return m_FillAmount; }
             set { m_FillAmount = Mathf.Clamp01(value); }
         }
-
-        public Texture mainTexture
-        {
-            get { return m_Sprite != null ? m_Sprite.texture : null; }
-        }
     }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = string.Empty;
-
-        public int fontSize = 14;
 
         public Text()
         {
@@ -104,8 +68,6 @@ namespace UnityEngine.UI
     public class RawImage : MaskableGraphic
     {
         [SerializeField] Texture m_Texture;
-
-        public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
 
         public Texture texture
         {

@@ -100,7 +100,7 @@ namespace UnityEngine.UI
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || content == null)
+            if (!IsActive() || content == null)
                 return;
             m_Velocity = Vector2.zero;
             m_PointerStart = eventData.position;
@@ -111,7 +111,7 @@ namespace UnityEngine.UI
         /// <summary>Moves the content by the pointer's travel since the drag began, on the axes allowed.</summary>
         public virtual void OnDrag(PointerEventData eventData)
         {
-            if (!m_Dragging || eventData.button != PointerEventData.InputButton.Left || !IsActive() || content == null)
+            if (!m_Dragging || !IsActive() || content == null)
                 return;
             Vector2 target = m_ContentStart + (eventData.position - m_PointerStart);
             Vector2 current = content.anchoredPosition;
@@ -128,8 +128,6 @@ namespace UnityEngine.UI
         /// <summary>Ends the drag; content pulled past its ends goes back within them (no spring animation).</summary>
         public virtual void OnEndDrag(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left)
-                return;
             m_Dragging = false;
             if (content != null)
                 SetContent(WithinBounds(content.anchoredPosition));

@@ -5,11 +5,9 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour
     {
         [SerializeField] bool m_Interactable = true;
-
-        public Graphic targetGraphic;
 
         public bool interactable
         {
@@ -40,16 +38,13 @@ namespace UnityEngine.UI
         public virtual void Select()
         {
             EventSystem es = EventSystem.current;
-            if (es == null || es.alreadySelecting)
+            if (es == null)
                 return;
             es.SetSelectedGameObject(gameObject);
         }
-
-        public virtual void OnSelect(BaseEventData eventData) { }
-        public virtual void OnDeselect(BaseEventData eventData) { }
     }
 
-    public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
@@ -69,21 +64,14 @@ namespace UnityEngine.UI
             m_OnClick.Invoke();
         }
 
-        /// <summary>A left click on an active, interactable button invokes onClick.</summary>
+        /// <summary>A click on an active, interactable button invokes onClick.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
-                return;
-            Press();
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
         {
             Press();
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
@@ -106,14 +94,6 @@ namespace UnityEngine.UI
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
-                return;
-            if (IsActive() && IsInteractable())
-                isOn = !isOn;
-        }
-
-        public virtual void OnSubmit(BaseEventData eventData)
         {
             if (IsActive() && IsInteractable())
                 isOn = !isOn;
@@ -143,12 +123,6 @@ namespace UnityEngine.UI
             set { Set(value, true); }
         }
 
-        public float normalizedValue
-        {
-            get { return Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value); }
-            set { this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value); }
-        }
-
         void Set(float input, bool sendCallback)
         {
             float v = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
@@ -167,15 +141,11 @@ namespace UnityEngine.UI
         [Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
 
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string> { }
-
         [SerializeField] string m_Text = string.Empty;
 
         public int characterLimit;
         public Text textComponent;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
 
         /// <summary>The text (cut to characterLimit when set); a change invokes onValueChanged and shows in textComponent.</summary>
         public string text

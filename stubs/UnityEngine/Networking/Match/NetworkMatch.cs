@@ -56,7 +56,6 @@ namespace UnityEngine.Networking.Match
     {
         static NetworkMatch() { EngineHooks.Ensure(); }
 
-        public delegate void BasicResponseDelegate(bool success, string extendedInfo);
         public delegate void DataResponseDelegate<T>(bool success, string extendedInfo, T responseData);
 
         // The loopback relay: nothing is dialled, the transport finds hosts by network id.
@@ -179,20 +178,6 @@ namespace UnityEngine.Networking.Match
             e.members.Add(node);
             MatchInfo info = new MatchInfo(k_RelayAddress, k_RelayPort, requestDomain, e.networkId, NewToken(), node);
             return Answer(callback, true, string.Empty, info);
-        }
-
-        /// <summary>Closes the match.</summary>
-        public Coroutine DestroyMatch(NetworkID netId, int requestDomain, BasicResponseDelegate callback)
-        {
-            bool removed = s_Matches.RemoveAll(m => m.networkId == netId && m.domain == requestDomain) > 0;
-            return StartCoroutine(AnswerBasic(callback, removed, removed ? string.Empty : "Match not found"));
-        }
-
-        static IEnumerator AnswerBasic(BasicResponseDelegate callback, bool success, string info)
-        {
-            yield return null;
-            if (callback != null)
-                callback(success, info);
         }
     }
 }
