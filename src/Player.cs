@@ -435,6 +435,25 @@ public class Player : PlayerShip
 		}
 	}
 
+	private void OnCollisionEnter(Collision col)
+	{
+		// Hull against an enemy's hull: the ships lie alongside, so boarding can start.
+		EnemyHealth enemy = col.transform.root.GetComponent<EnemyHealth>();
+		if (enemy != null)
+		{
+			EventManager.BoardingTriggered(true, enemy);
+		}
+	}
+
+	private void OnCollisionExit(Collision col)
+	{
+		EnemyHealth enemy = col.transform.root.GetComponent<EnemyHealth>();
+		if (enemy != null)
+		{
+			EventManager.BoardingTriggered(false, enemy);
+		}
+	}
+
 	/// <summary>
 	/// The first hit with no cached camera only caches it, so that hit does not shake the camera.
 	/// </summary>

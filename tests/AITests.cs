@@ -255,9 +255,15 @@ public class AITests : GameTest
         GameObject fleeing = Target("Fleeing", new Vector3(-500f, 0f, 200f));
         FlankSides flank = new FlankSides();
         flank.Target = fleeing;
+        flank.MoveDistance = 250f * 250f;
         BehaviorTree flanker = Agent("Flanker", new Vector3(-500f, 0f, 0f), flank, 20f);
         EngineHost.Frame();
         Assert.Equal(new Vector3(-600f, 0f, 175f), flanker.GetComponent<NavMeshAgent>().destination);
+
+        // The target sinks within MoveDistance (squared): the flanker makes for its last flank point.
+        Object.Destroy(fleeing);
+        EngineHost.Frames(2);
+        Assert.Equal(new Vector3(-600f, 0f, 225f), flanker.GetComponent<NavMeshAgent>().destination);
 
         // A random attack point within 100 of the target, held for TimeToAttack (10 s), then Failure.
         GameObject other = Target("Other", new Vector3(500f, 0f, -500f));
@@ -359,14 +365,14 @@ public class AITests : GameTest
     [Fact]
     public void J8_5_TakeABroadsideFiringPosition()
     {
-        GameObject target = Target("Target", new Vector3(0f, 0f, 100f));
+        GameObject target = Target("Target", new Vector3(500f, 0f, 600f));
         SetFiringPosition firing = new SetFiringPosition();
         firing.Target = target;
-        BehaviorTree bt = Agent("Ship", new Vector3(-10f, 0f, 0f), firing, 10f);
+        BehaviorTree bt = Agent("Ship", new Vector3(490f, 0f, 500f), firing, 10f);
 
-        // Facing the target bow-on, the hull turns side-on to it.
+        // Facing the target bow-on, away from the world origin, the hull turns side-on to it.
         EngineHost.RunFor(6f);
-        Assert.Equal(90f, bt.transform.eulerAngles.y, 0);
+        Assert.Equal(270f, bt.transform.eulerAngles.y, 0);
         Assert.False(bt.GetComponent<NavMeshAgent>().updateRotation);
         Assert.Equal(10100f, (float)bt.FindTask<SetFiringPosition>().DistanceFromTarget.Value, 0);
     }

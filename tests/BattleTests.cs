@@ -58,7 +58,7 @@ public class BattleTests : GameTest
             return;
         }
         shipArtBuilt = true;
-        foreach (string gun in new[] { "US_A1", "US_A2", "US_D" })
+        foreach (string gun in db.Guns.Select(g => g.Name).Where(n => n.StartsWith("US_")))
         {
             GameObject g = Prefab(gun);
             g.AddComponent<Gun>();
@@ -262,7 +262,7 @@ public class BattleTests : GameTest
     [Fact]
     public void J7_2_SpawnAndSetUpThePlayerShip()
     {
-        Account.Instance.CurrentGunUpgradeId.Property = "IronCannons";
+        Account.Instance.CurrentGunUpgradeId.Property = "GoldenCannons";
         Transform registered = null;
         EventManager.GenericDelegate<Transform> onPlayer = t => registered = t;
         EventManager.OnRegisterPlayer += onPlayer;
@@ -281,7 +281,7 @@ public class BattleTests : GameTest
             Assert.Equal(2, slots.Length);
             PlayerFireable deck = slots.First(f => f.SlotType == SlotType.US_A1);
             Assert.Equal(2, deck.Guns.Count);
-            Assert.All(deck.Guns, g => Assert.StartsWith("US_A2", g.name));
+            Assert.All(deck.Guns, g => Assert.StartsWith("US_A3", g.name));
             Assert.Single(slots.First(f => f.SlotType == SlotType.US_D).Guns);
 
             // Hull and crew come from the upgrades of the saved ship.
@@ -754,13 +754,23 @@ public class BattleTests : GameTest
         MissionEvents.OnMissionComplete += onComplete;
         try
         {
-            // Grapeshot has thinned the enemy crew; alongside, the boarding window opens with both crews.
+            // Grapeshot has thinned the enemy crew; the hulls touch alongside (the engine's collision message),
+            // and the boarding window opens with both crews.
             enemy.Health.TakeDamage(45f, ProjectileType.Scatter);
-            EventManager.BoardingTriggered(true, enemy.Health);
+            Collider mine = player.GetComponentInChildren<BoxCollider>();
+            Collider theirs = enemy.GetComponentInChildren<BoxCollider>();
+            Collision alongside = new Collision(theirs, new[] { new ContactPoint(new Vector3(0f, 0f, 15f), Vector3.back, mine, theirs) }, Vector3.zero);
+            player.SendMessage("OnCollisionEnter", alongside);
             Assert.True(boarding.Window.gameObject.activeSelf);
             PlayerHealth crew = player.GetComponent<PlayerHealth>();
             Assert.Equal("Crew <color=green>" + crew.CurrentCrew + "</color>/" + crew.StartCrew, boarding.StatWindows[0].Crew.text);
             Assert.Equal("Crew <color=red>" + enemy.Health.CurrentCrew + "</color>/" + enemy.Health.StartCrew, boarding.StatWindows[1].Crew.text);
+
+            // The hulls part: the window fades out; alongside again, it is back.
+            player.SendMessage("OnCollisionExit", alongside);
+            EngineHost.RunFor(0.5f);
+            Assert.False(boarding.Window.gameObject.activeSelf);
+            player.SendMessage("OnCollisionEnter", alongside);
 
             // The crews fight it out; the larger crew wins and the enemy strikes its colours.
             float enemyCrew = enemy.Health.CurrentCrew;

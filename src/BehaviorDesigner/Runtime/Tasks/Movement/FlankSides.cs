@@ -265,6 +265,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
 
                 Vector3 Point1 = new Vector3(-100, 0, 25);
                 Vector3 Point2 = new Vector3(100, 0, 25);
+                // World flank points per side (0 left, 1 right), kept for SingleFlank once the target is gone.
+                destinationOffset = new List<Vector3> { Target.Value.transform.TransformPoint(Point1), Target.Value.transform.TransformPoint(Point2) };
                 // dot > 0 means this agent is behind the target.
                 Vector3 targetRight = Target.Value.transform.TransformDirection(Vector3.forward).normalized;
                 Vector3 directionToTarget = (targetPosition - transform.position).normalized;

@@ -67,11 +67,11 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
 
           // After the first call sets sideIsSet, this always falls to the -target.right branch.
           if (targetIsOnSide > 0 && sideIsSet == false) {
-           attackPos = (target.right - transform.root.position).normalized;
+           attackPos = target.right;
           }
 
           else {
-           attackPos = (-target.right - transform.root.position).normalized;
+           attackPos = -target.right;
           }
 
            sideIsSet = true;
