@@ -555,7 +555,7 @@ public class EffectsTests : GameTest
     {
         BuildShipArt();
         Texture pirate = new Texture2D(1, 1);
-        Database.Instance.Flags.Add(new Database.Flag { ID = "Pirate", Texture = pirate });
+        Database.Instance.GetFlag("Pirate").Texture = pirate;
 
         GameObject go = Inactive("EnemyShip");
         go.tag = "Enemy";

@@ -1055,6 +1055,7 @@ public class MenusTests : GameTest
         go.AddComponent<Image>();
         WelbeVel.UI.SK.ShipEquipmentSlot slot = go.AddComponent<WelbeVel.UI.SK.ShipEquipmentSlot>();
         slot.DragMenuID = "ShipYardKeys";
+        slot.maxWeight = 2; // SlotDrag lets a key in (or switch) only with room for one more
         go.SetActive(true);
         return slot;
     }
@@ -1070,6 +1071,7 @@ public class MenusTests : GameTest
         manager.SwitchBTN = Child<UIButton>("Switch", cards);
         manager.CombineBTN = Child<UIButton>("Combine", cards);
         manager.CombineBTN.onClick.AddListener(manager.EnableCombinationMenu);
+        manager.SwitchBTN.onClick.AddListener(manager.SwitchKeys);
         cards.SetActive(true);
         return manager;
     }
@@ -1128,6 +1130,13 @@ public class MenusTests : GameTest
         EngineHost.RunFor(0.6f);
         Assert.False(manager.LeftCard.gameObject.activeSelf);
         Assert.False(carronadeKey.Selected);
+
+        // Picked again, the two keys trade slots on the Switch button.
+        Tap(longGunKey);
+        Tap(carronadeKey);
+        Tap(manager.SwitchBTN);
+        Assert.Same(stern, longGunKey.CurSlot);
+        Assert.Same(bow, carronadeKey.CurSlot);
     }
 
     [Fact]

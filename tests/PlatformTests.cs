@@ -651,13 +651,20 @@ public class PlatformTests : GameTest
     [Fact]
     public void J11_10_TrackAchievementProgress()
     {
-        Achievement sink10 = new Achievement { Name = "Sink 10 ships", ProgressType = AchievementProgressType.Step, Goal = 10 };
-        sink10.Current = 7;
-        Assert.Equal(70, sink10.Progress);
-        Assert.False(sink10.Validate());
-        sink10.Current = 10;
-        Assert.True(sink10.Validate());
-        Assert.True(sink10.Completed);
+        new GameObject("PlayerStats").AddComponent(typeof(Account).Assembly.GetType("PlayerStatsUpdater"));
+        EngineHost.Frame();
+        GameObject enemy = new GameObject("Enemy");
+        for (int i = 0; i < 7; i++)
+            EventManager.EnemyKilled(enemy.transform);
+        Assert.Equal(7, SecurePlayerPrefs.GetInt("Achievement_sink_10_ships", 0));
+        Assert.Equal(0, SecurePlayerPrefs.GetInt("AchievementDone_sink_10_ships", 0));
+        for (int i = 0; i < 3; i++)
+            EventManager.EnemyKilled(enemy.transform);
+        Assert.Equal(1, SecurePlayerPrefs.GetInt("AchievementDone_sink_10_ships", 0));
+
+        // The account's level-up counts on its own collection.
+        Account.Instance.GainExperience(100);
+        Assert.Equal(1, SecurePlayerPrefs.GetInt("Achievement_reach_level_5", 0));
     }
 
     [Fact]

@@ -321,7 +321,7 @@ public class ShopTests : GameTest
     }
 
     [Fact]
-    public void J5_7_SpendGemsOnGoldShipAndStarterPack()
+    public void J5_7_SpendGemsOnGoldShipStarterAndChestPack()
     {
         Store();
         Account.Instance.IapCurrencyProperty.AddCurrency(995);
@@ -356,6 +356,17 @@ public class ShopTests : GameTest
         Assert.Equal(15000, Gold);
         Assert.Equal(new[] { 5000, 10000 }, fx.ToArray());
         Assert.True(starter.IAPProduct.IsPurchased);
+
+        // The chest pack opens its chest at once: its gold comes on top.
+        var loader = Inactive("TreasureSceneLoader").AddComponent<WelbeVel.MiniGames.Treasury.TreasureSceneLoaderUI>();
+        loader.Window = new GameObject("Window");
+        loader.LoadingFinish = new UnityEngine.Events.UnityEvent();
+        loader.gameObject.SetActive(true);
+        TreasurePack chest = PackScene<TreasurePack>("chest_pack");
+        Assert.Equal("100", chest.PriceText.text);
+        chest.Purchase();
+        Assert.Equal(150, Gems);
+        Assert.True(Gold > 15000);
     }
 
     [Fact]
