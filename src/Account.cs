@@ -618,11 +618,12 @@ public class Account : Singleton<Account>
     {
         int count = SpecialPowerAmounts.Property[item];
 
-        // With an aircraft-carrier ship, an airstrike is reported as used even when the count is
-        // zero. If a count remains, SpecialUsed fires twice, once here and once below.
+        // With an aircraft-carrier ship, an airstrike is reported as used without taking a charge,
+        // even when the count is zero.
         if (item == SpecialType.Airstrike && CurrentPlayerShipData.Ability == PlayerShipData.SpecialAbility.AircraftCarrier)
         {
             EventManager.SpecialUsed(item, amount);
+            return;
         }
 
         // A special is consumed only when both the requested amount and the stock are positive,
@@ -838,11 +839,12 @@ public class Account : Singleton<Account>
         }
 
         // Ammo is rebuilt the same way, under the names SaveAmmo writes ("Ammo_" keeps torpedo
-        // ammo apart from the Torpedo special).
+        // ammo apart from the Torpedo special); unlimited types load as the -1 SaveAmmo writes.
         AmmoAmounts.Property.Clear();
         for (int i = 0; i < Enum.GetValues(typeof(ProjectileType)).Length; i++)
         {
-            AmmoAmounts.Property.Add((ProjectileType)i, SecurePlayerPrefs.GetInt("Ammo_" + ((ProjectileType)i).ToString(), 0));
+            ProjectileData data = Database.Instance.GetProjectile((ProjectileType)i);
+            AmmoAmounts.Property.Add((ProjectileType)i, data != null && data.IsUnlimitedAmmo ? -1 : SecurePlayerPrefs.GetInt("Ammo_" + ((ProjectileType)i).ToString(), 0));
         }
     }
 

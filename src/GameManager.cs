@@ -164,7 +164,7 @@ public class GameManager : MonoBehaviour {
     {
         PlayerHealth playerHealth = player.GetComponent<PlayerHealth>();
 
-        playerHealth.RecoverHealth(playerHealth.StartHealth);
+        playerHealth.SetHealth(playerHealth.StartHealth);
         // Crew recovers a tenth of the starting crew, e.g. StartCrew 50 gives 5; health is
         // restored by the full start value.
         playerHealth.RecoverCrew(playerHealth.StartCrew / 10);

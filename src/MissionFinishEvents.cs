@@ -25,6 +25,8 @@ public class MissionFinishEvents : MonoBehaviour
 
         EventManager.OnMissionComplete += EventManager_OnMissionComplete;
         EventManager.OnMissionFail += EventManager_OnMissionFail;
+        EventManager.OnWaveClear += EventManager_OnWaveClear;
+        EventManager.OnWaveFailed += EventManager_OnWaveFailed;
 
         // Objects shown on completion start hidden each time this component is enabled.
         for (int i = 0; i < enableOnMissionComplete.Length; i++)
@@ -41,6 +43,8 @@ public class MissionFinishEvents : MonoBehaviour
         MissionEvents.OnMissionFail -= MissionEvents_OnMissionFail;
         EventManager.OnMissionComplete -= EventManager_OnMissionComplete;
         EventManager.OnMissionFail -= EventManager_OnMissionFail;
+        EventManager.OnWaveClear -= EventManager_OnWaveClear;
+        EventManager.OnWaveFailed -= EventManager_OnWaveFailed;
         MissionEvents.OnRegisterMissionData -= GetMissionData;
     }
 
@@ -74,7 +78,30 @@ public class MissionFinishEvents : MonoBehaviour
         EventManager.MissionFail();
     }
 
+    /// <summary>
+    /// The endless result animations end here: the wave-complete or end-of-endless menu opens.
+    /// </summary>
+    public void WaveClearAnimationFinished()
+    {
+        EventManager.WaveClearAnimationFinished();
+    }
+
+    public void WaveFailAnimationFinished()
+    {
+        EventManager.WaveFailAnimationFinished();
+    }
+
     #region Class Methods
+    private void EventManager_OnWaveClear(int wave)
+    {
+        MissionEvents_OnMissionComplete();
+    }
+
+    private void EventManager_OnWaveFailed(int wave)
+    {
+        MissionEvents_OnMissionFail();
+    }
+
     private void MissionEvents_OnMissionComplete()
     {
         for (int i = 0; i < enableOnMissionComplete.Length; i++)

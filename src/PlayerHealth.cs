@@ -21,6 +21,27 @@ public class PlayerHealth : Health
         }
     }
 
+    void OnEnable()
+    {
+        EventManager.OnSpecialUsed += EventManager_OnSpecialUsed;
+    }
+
+    void OnDisable()
+    {
+        EventManager.OnSpecialUsed -= EventManager_OnSpecialUsed;
+    }
+
+    /// <summary>
+    /// The Repair power restores the hull to StartHealth, as the emergency repair does.
+    /// </summary>
+    void EventManager_OnSpecialUsed(SpecialType item, int amount)
+    {
+        if (item == SpecialType.Repair)
+        {
+            RecoverHealth(StartHealth);
+        }
+    }
+
     /// <summary>
     /// Fills the stats from the start values, then sets the hull and crew to the given values
     /// (a damaged ship keeps its damage between battles).
@@ -57,7 +78,7 @@ public class PlayerHealth : Health
     protected override void OnCrewChanged()
     {
         base.OnCrewChanged();
-        EventManager.PlayerCrewChanged(CurrentCrew, StartCrew);
+        EventManager.PlayerCrewChanged(CurrentCrew / StartCrew, StartCrew);
     }
 
     protected override void Death()

@@ -484,6 +484,8 @@ public class BattleTests : GameTest
         AmmoTypes ammo = BuildAmmoBar();
         AmmoTypes.Ammo fireball = ammo.AmmoSlots[1];
         Assert.Equal("2", fireball.Label.text);
+        // A new profile's cannonballs are unlimited: no count shows.
+        Assert.False(ammo.AmmoSlots[0].AmountObject.activeSelf);
 
         // The fire button: one shell per barrel of the three guns (the scatter gun has no scatter shot and
         // falls back to cannonballs), and the volley is heard.
@@ -517,6 +519,7 @@ public class BattleTests : GameTest
     {
         Account.Instance.SpecialPowerAmounts.Property[SpecialType.Airstrike] = 2;
         Account.Instance.SpecialPowerAmounts.Property[SpecialType.Torpedo] = 1;
+        Account.Instance.SpecialPowerAmounts.Property[SpecialType.Repair] = 1;
         GameObject torpedo = Prefab("Torpedo");
         torpedo.AddComponent<Projectile>().Type = ProjectileType.Torpedo;
         Database.Instance.Projectiles.Add(new ProjectileData { Type = ProjectileType.Torpedo, Shell = torpedo });
@@ -539,7 +542,7 @@ public class BattleTests : GameTest
 
         GameObject hud = Inactive("Specials");
         SpecialPowers powers = hud.AddComponent<SpecialPowers>();
-        foreach (SpecialType t in new[] { SpecialType.Airstrike, SpecialType.Torpedo })
+        foreach (SpecialType t in new[] { SpecialType.Airstrike, SpecialType.Torpedo, SpecialType.Repair })
         {
             SpecialPowers.Power p = new SpecialPowers.Power();
             p.Type = t;
@@ -569,11 +572,28 @@ public class BattleTests : GameTest
         EngineHost.RunFor(4f);
         Assert.Equal(flying.GetComponent<BombDrop>().Amount, UnityEngine.Object.FindObjectsOfType<MoveInDirection>().Length);
 
+        // On an aircraft carrier the strike is free (1 s cooldown): the charge stays.
+        Account.Instance.CurrentPlayerShipData.Ability = PlayerShipData.SpecialAbility.AircraftCarrier;
+        spawner.SetActive(false);
+        spawner.SetActive(true);
+        EngineHost.RunFor(1.5f);
+        int strikes = UnityEngine.Object.FindObjectsOfType<BombDrop>().Length;
+        powers.Specials[0].Button.OnPointerClick(null);
+        Assert.Equal(1, Account.Instance.SpecialPowerAmounts.Property[SpecialType.Airstrike]);
+        Assert.Equal(strikes + 1, UnityEngine.Object.FindObjectsOfType<BombDrop>().Length);
+
         // Torpedo: launched from the ship at the locked target.
         EventManager.TargetChanged(enemy.transform);
         powers.Specials[1].Button.OnPointerClick(null);
         Assert.Equal(0, Account.Instance.SpecialPowerAmounts.Property[SpecialType.Torpedo]);
         Assert.Equal(1, UnityEngine.Object.FindObjectsOfType<Projectile>().Count(p => p.Type == ProjectileType.Torpedo));
+
+        // Repair: a charge goes and the hull is whole again.
+        PlayerHealth hull = player.GetComponent<PlayerHealth>();
+        hull.TakeDamage(hull.StartHealth / 2f, ProjectileType.Cannonball);
+        powers.Specials[2].Button.OnPointerClick(null);
+        Assert.Equal(0, Account.Instance.SpecialPowerAmounts.Property[SpecialType.Repair]);
+        Assert.Equal(hull.StartHealth, hull.CurrentHealth);
     }
 
     [Fact]
@@ -1393,14 +1413,31 @@ public class BattleTests : GameTest
     public void J7_16_PlayEndlessWaves()
     {
         new GameObject("GameStats").AddComponent<GameStats>();
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
+        new GameObject("GameManager").AddComponent<GameManager>().EnemyDestroyedEffect = Prefab("Explosion");
+        GameObject ads = Inactive("Ads");
+        SetField(ads.AddComponent<AdMobHandler>(), "shouldPreloadRewardedVideo", true);
+        ads.SetActive(true);
         GameObject menus = Inactive("Menus");
         WelbeVel.UI.MenuManager menuManager = menus.AddComponent<WelbeVel.UI.MenuManager>();
-        WelbeVel.UI.MenuInfo waveComplete = new WelbeVel.UI.MenuInfo();
-        waveComplete.Name = "WaveComplete";
-        waveComplete.MenuRect = new GameObject("WaveComplete", typeof(RectTransform)).GetComponent<RectTransform>();
-        waveComplete.MenuRect.SetParent(menus.transform, false);
-        menuManager.Menus = new[] { waveComplete };
+        menuManager.Menus = new[] { "WaveComplete", "EmergencyRepair", "EndofEndless" }.Select(n =>
+        {
+            WelbeVel.UI.MenuInfo m = new WelbeVel.UI.MenuInfo();
+            m.Name = n;
+            m.MenuRect = new GameObject(n, typeof(RectTransform)).GetComponent<RectTransform>();
+            m.MenuRect.SetParent(menus.transform, false);
+            return m;
+        }).ToArray();
+        EmergencyRepair repair = menuManager.Menus[1].MenuRect.gameObject.AddComponent<EmergencyRepair>();
         menus.SetActive(true);
+
+        // The endless result animation scenes: the clear or fail animation plays when the wave ends.
+        GameObject results = Inactive("EndlessAnimations");
+        MissionFinishEvents finish = results.AddComponent<MissionFinishEvents>();
+        finish.enableOnMissionComplete = new[] { Child("ClearAnimation", results.transform) };
+        finish.enableOnMissionFail = new[] { Child("FailAnimation", results.transform) };
+        finish.disableOnMissionComplete = finish.disableOnMissionFail = new GameObject[0];
+        results.SetActive(true);
 
         GameObject enemy = Prefab("EndlessEnemy");
         enemy.tag = "Enemy";
@@ -1448,8 +1485,9 @@ public class BattleTests : GameTest
             Assert.Equal(1, cleared);
             Assert.Equal(75 + 25, endless.CurrentWaveStats.WaveRewardsSoft);
 
-            // The clear animation ends (its animation event): the wave-complete menu opens; "next wave" starts wave 2.
-            EventManager.WaveClearAnimationFinished();
+            // The clear animation plays; its end (an animation event) opens the wave-complete menu; "next wave" starts wave 2.
+            Assert.True(finish.enableOnMissionComplete[0].activeSelf);
+            finish.WaveClearAnimationFinished();
             Assert.Equal("WaveComplete", menuManager.CurrentMenu.Name);
             endless.LoadNextWave();
             EngineHost.Frames(2);
@@ -1458,6 +1496,23 @@ public class BattleTests : GameTest
             Assert.Equal(3, second.Length);
             // Each wave makes the enemies 15 % stronger.
             Assert.All(second, a => Assert.Equal(115f, a.GetComponent<Health>().StartHealth, 3));
+
+            // Sunk once: a watched video repairs the ship and the wave starts again.
+            PlayerHealth hull = UnityEngine.Object.FindObjectOfType<PlayerHealth>();
+            hull.Damage(hull.StartHealth);
+            Assert.Equal("EmergencyRepair", menuManager.CurrentMenu.Name);
+            GoogleMobileAds.Api.AdStandIn.CompleteNextVideo = true;
+            repair.WatchAd();
+            EngineHost.Frames(2);
+            Assert.True(hull.IsAlive());
+            Assert.Equal(hull.StartHealth, hull.CurrentHealth);
+            Assert.Equal(3, UnityEngine.Object.FindObjectsOfType<EndlessAI>().Length);
+
+            // Sunk again, the run ends: the fail animation plays, then the end-of-endless menu opens.
+            hull.Damage(hull.StartHealth);
+            Assert.True(finish.enableOnMissionFail[0].activeSelf);
+            finish.WaveFailAnimationFinished();
+            Assert.Equal("EndofEndless", menuManager.CurrentMenu.Name);
         }
         finally
         {

@@ -853,9 +853,11 @@ public class MenusTests : GameTest
         Assert.Equal("0 <size=16>KN</size>", status.SpeedText.text);
 
         account.GainExperience(100);
-        EventManager.RegisterPlayer(new GameObject("PlayerShip").transform);
+        PlayerHealth ship = new GameObject("PlayerShip").AddComponent<PlayerHealth>();
+        ship.StartCrew = 20;
+        EventManager.RegisterPlayer(ship.transform);
+        ship.TakeDamage(10, ProjectileType.Scatter);
         EventManager.PlayerHealthChanged(0.6f);
-        EventManager.PlayerCrewChanged(0.5f, 20);
         EventManager.PlayerSpeedChanged(-0.5f);
         EngineHost.RunFor(0.6f);
         Assert.Equal("2", status.Level.text);
