@@ -136,8 +136,8 @@ public class InventoryTransferSimple : MonoBehaviour
 		System.Collections.Generic.List<InventoryItem> items = new System.Collections.Generic.List<InventoryItem>(source.GetItems);
 		
 		int count = items.Count;
-		int max = source.MaxWeight;
-		int maxSlots = source.GetMaxSlotsCount();
+		bool success;
+		int amountBack;
 		for(int i = 0; i < count; i++)
 		{
 			InventoryItem item = items[i];
@@ -153,9 +153,7 @@ public class InventoryTransferSimple : MonoBehaviour
 			{
 				source.DeductAmount(item, spaceLeft);
 
-				// Adds straight to the destination's item list with the source's weight and slot
-				// limits, without the destination's ReceiveItem.
-				InventoryBehaviour.AddInventoryItem(destination.GetItems, item.Type, spaceLeft, max, true, maxSlots);
+				destination.ReceiveItem(item.Type, spaceLeft, out success, out amountBack);
 
 				destination.RedrawSlots();
 

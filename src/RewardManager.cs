@@ -277,10 +277,10 @@ public class RewardManager
 
         if (stats == null)
         {
-            return new InventoryItem(type, 0);
+            return new InventoryItem(type, type == ItemType.None ? price : 0);
         }
-        // Unknown types yield 0, but known ones yield at least 1 even when the price is below the
-        // base price.
+        // None (gold) yields the price itself and other unknown types 0, but known ones yield at
+        // least 1 even when the price is below the base price.
         var amount = Mathf.Max(1, price / stats.BasePrice);
 
         return new InventoryItem(type, amount);

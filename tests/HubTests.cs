@@ -330,20 +330,23 @@ public class HubTests : GameTest
     {
         Account account = Account.Instance;
         account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Lumber, 15));
+        account.HardCurrencyProperty.AddCurrency(200);
         List<int> upgraded = new List<int>();
         EventManager.GenericDoubleDelegate<BuildingType, int> onUpgraded = (type, level) => upgraded.Add(level);
         HubEvents.OnBuildingUpgraded += onUpgraded;
         try
         {
             Hub hub = HubScene(2);
+            hub.Data.ShopUpgrades[0].UpgradeItems.Add(new InventoryItem(ItemType.None, 2));
             Assert.Equal("Smithy_Level0(Clone)", Model(hub.Building));
             Click(hub.WorldButton.Button);
             EngineHost.Frame();
             UIButton torpedo = Rows(hub.PowersPage.Content)[1].BuyButton;
             Assert.False(torpedo.gameObject.activeSelf);
 
-            // The upgrade page asks for 10 lumber; the player delivers them from the warehouse.
+            // The upgrade page asks for 10 lumber and 160 gold; the player delivers the lumber from the warehouse.
             Click(hub.Page.UpgradeBtn);
+            Assert.Equal("160", hub.Upgrade.UpgradeBtn.Texts[0].text);
             HubResourceItem lumber = hub.Upgrade.ResourceHolder.GetComponentInChildren<HubResourceItem>();
             Assert.Equal("<color=red>0</color>/10", lumber.AmountText.text);
             Assert.False(hub.Upgrade.UpgradeBtn.Button.Interactable);
@@ -354,8 +357,10 @@ public class HubTests : GameTest
             Assert.Equal(10f, hub.Data.GetUpgradeItemAmount(ItemType.Lumber));
             Assert.True(hub.Upgrade.UpgradeBtn.Button.Interactable);
 
-            // The build runs on the clock, shown on the button.
+            // The build runs on the clock (stamped in seconds since 2000, so no wrap at New Year), shown on the button.
             Click(hub.Upgrade.UpgradeBtn.Button);
+            Assert.Equal(40, account.HardCurrencyProperty.Property);
+            Assert.InRange(hub.Data.SaveData.EndTime - (int)(DateTime.UtcNow - new DateTime(2000, 1, 1)).TotalSeconds, 1, 2);
             Assert.Equal(1, hub.Data.SaveData.LevelBuffer);
             Assert.Equal(0, hub.Data.GetLevel());
             Assert.True(hub.Upgrade.SkipBuildTimeBtn.gameObject.activeSelf);
@@ -968,25 +973,24 @@ public class HubTests : GameTest
     {
         Account account = Account.Instance;
         account.HardCurrencyProperty.Property = 100;
-        account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Lumber, 20));
+        account.AddInventoryItem(InventoryType.HubInventory, new InventoryItem(ItemType.Lumber, 7));
         HubMenus();
         MarketSellPage page = MarketPage<MarketSellPage>(Market(1.2f));
 
-        // 4 lumber sold at 10 x 0.5 = 5 each.
-        for (int i = 0; i < 4; i++)
+        // 9 lumber asked of the 7 owned: the 7 are sold at 10 x 0.5 = 5 each.
+        for (int i = 0; i < 9; i++)
         {
             Press(page.MarketCurrentItem.AddButton);
         }
-        Assert.Equal("20", page.BuyButton.Text.text);
         Click(page.BuyButton);
 
-        Assert.Equal(120, account.HardCurrencyProperty.Property);
-        Assert.Equal(16, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+        Assert.Equal(135, account.HardCurrencyProperty.Property);
+        Assert.Equal(0, account.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
         Assert.Equal("0", page.BuyButton.Text.text);
 
         EngineHost.Restart();
-        Assert.Equal(120, Account.Instance.HardCurrencyProperty.Property);
-        Assert.Equal(16, Account.Instance.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
+        Assert.Equal(135, Account.Instance.HardCurrencyProperty.Property);
+        Assert.Equal(0, Account.Instance.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
     }
 
     #endregion
@@ -1080,13 +1084,15 @@ public class HubTests : GameTest
         });
         Assert.Equal("1", GetField<Text>(badge, "TreasureQuestsText").text);
 
-        // After a restart the taken quest is still held and the slot still waits.
+        // Reopened 1.5 h after the save (stamped in seconds since 2000, so also across New Year),
+        // the taken quest is still held and the slot waits 1.5 h less.
         EngineHost.Restart();
+        SecurePlayerPrefs.SetInt("TotalSecondsSinceLastSave", (int)(DateTime.UtcNow - new DateTime(2000, 1, 1)).TotalSeconds - 5400);
         QuestManager.Initialise();
         Assert.Equal(2, QuestManager.TotalQuestsCount);
         QuestObjectiveUI[] again = GetField<QuestObjectiveUI[]>(DailyQuests(), "QuestSlots");
         Assert.False(again[taken].questDisplay.activeSelf);
-        Assert.StartsWith("23:59", Timer(again[taken]).text);
+        Assert.StartsWith("22:29", Timer(again[taken]).text);
         Assert.Equal(5, again.Count(row => row.questDisplay.activeSelf));
     }
 
@@ -1235,9 +1241,17 @@ public class HubTests : GameTest
             w.Transfer.ConvertItemToCurrency(stone, stone.CurrentAmount);
             Assert.Equal(gold + (10 - moved) * 10, account.HardCurrencyProperty.Property);
 
+            // 30 stone aboard, two stacks of the hold, all unloaded at once into the warehouse.
+            bool taken;
+            int left, stock = account.GetItemCount(InventoryType.HubInventory, ItemType.Stone);
+            w.Hold.ReceiveItem(ItemType.Stone, 30 - moved, out taken, out left);
+            Build<InventoryTransferSimple>("TransferAll", t => { t.Left = w.Stock; t.Right = w.Hold; }).TransferAll();
+            Assert.Equal(stock + 30, account.GetItemCount(InventoryType.HubInventory, ItemType.Stone));
+
             EngineHost.Restart();
             Assert.Equal(4, Account.Instance.GetItemCount(InventoryType.HubInventory, ItemType.Lumber));
-            Assert.Equal(moved, Account.Instance.GetItemCount(InventoryType.ShipInventory, ItemType.Stone));
+            Assert.Equal(stock + 30, Account.Instance.GetItemCount(InventoryType.HubInventory, ItemType.Stone));
+            Assert.Equal(0, Account.Instance.GetItemCount(InventoryType.ShipInventory, ItemType.Stone));
             Assert.Equal(0, Account.Instance.GetItemCount(InventoryType.ShipInventory, ItemType.Lumber));
         }
         finally

@@ -682,6 +682,17 @@ public class SeaMapTests : GameTest
         // One more ship sets sail every 3 to 6 seconds.
         EngineHost.RunFor(6.1f);
         Assert.InRange(sailing.Count, 11, 12);
+
+        // A ship ends its path and goes back to the pool; sent out again later, it ends that path too.
+        MapShip done = sailing[0].GetComponent<MapShip>();
+        for (int trip = 0; trip < 2; trip++)
+        {
+            for (int s = 0; s < 30 && !done.gameObject.activeSelf; s++)
+                EngineHost.RunFor(1f);
+            done.transform.position = done.GetComponentInChildren<NavMeshAgent>().destination;
+            EngineHost.RunFor(1f);
+            Assert.DoesNotContain(done.gameObject, sailing);
+        }
     }
 
     static Touch Finger(int id, Vector2 position, Vector2 delta)

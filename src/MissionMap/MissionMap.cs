@@ -361,7 +361,7 @@ namespace MissionMap
             shipsInRange = new List<Transform>();
             for (int i = 0; i < npcSpawnedShips.Count; i++)
             {
-                TriggerObject ship = npcSpawnedShips[i].GetComponentInChildren<TriggerObject>();
+                TriggerObject ship = npcSpawnedShips[i].GetComponentInChildren<TriggerObject>(true);
                 if (!ship.IsEmpty)
                 {
                     shipsInRange.Add(npcSpawnedShips[i].transform);
@@ -376,7 +376,7 @@ namespace MissionMap
             {
                 if (npcSpawnedShips[i] != null)
                 {
-                    TriggerObject ship = npcSpawnedShips[i].GetComponentInChildren<TriggerObject>();
+                    TriggerObject ship = npcSpawnedShips[i].GetComponentInChildren<TriggerObject>(true);
                     if (!ship.IsEmpty)
                     {
                         shipsInRange.Add(npcSpawnedShips[i].transform);

@@ -93,7 +93,7 @@ namespace WelbeVel.Hub
             int length = QuestSlots.Length;
 
             //save the time when the quest were last played and find the time that has passed
-            int secondPassed = DateTime.Now.Second + DateTime.Now.Minute * 60 + DateTime.Now.Hour * 3600 + DateTime.Now.DayOfYear * 86400 - lastSaveTime;
+            int secondPassed = (int)(DateTime.UtcNow - new DateTime(2000, 1, 1)).TotalSeconds - lastSaveTime;
             string time = SecurePlayerPrefs.GetString("AllDailyQuestTimers", string.Empty);
 
             // Slots are stored in order, separated by '%'. A missing or unreadable entry counts as
@@ -133,7 +133,7 @@ namespace WelbeVel.Hub
                 (int)(QuestSlots[5].waitTimeForNextQuest);
 
             //save the total time
-            int currentTimeTotal = DateTime.Now.Second + DateTime.Now.Minute * 60 + DateTime.Now.Hour * 3600 + DateTime.Now.DayOfYear * 86400;
+            int currentTimeTotal = (int)(DateTime.UtcNow - new DateTime(2000, 1, 1)).TotalSeconds;
 
 
             SecurePlayerPrefs.SetInt("TotalSecondsSinceLastSave", currentTimeTotal);

@@ -106,12 +106,12 @@ namespace WelbeVel.Hub
 		}
 
 		/// <summary>
-		/// Pays out before stock is removed, with no check against the account; the amounts were
-		/// already clamped to owned stock by CalcAllAmounts.
+		/// Pays out before stock is removed; CalcAllAmounts first clamps the amounts to owned stock.
 		/// </summary>
 		protected override void OnClickBuy()
 		{
 			_lockUpdateList = true;
+			CalcAllAmounts();
 			Account.Instance.HardCurrencyProperty.AddCurrency(_totalCost, BuyButton.transform.position);
 			for (int i = 0; i < _inventoryItems.Length; i++)
 			{

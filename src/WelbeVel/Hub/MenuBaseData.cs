@@ -54,8 +54,7 @@ namespace WelbeVel.Hub {
     public int GetBuildSecondsLeft () {
       if (SaveData == null) Load();
 
-      DateTime currentTime = DateTime.Now;
-      var secondsTotal = (currentTime.Second + (currentTime.Minute * 60) + (currentTime.Hour * 3600) + (currentTime.DayOfYear * 24 * 3600));
+      var secondsTotal = (int)(DateTime.UtcNow - new DateTime(2000, 1, 1)).TotalSeconds;
 
       int timeLeft = SaveData.EndTime - secondsTotal; // EndTime is when the build completes
 
@@ -96,8 +95,7 @@ namespace WelbeVel.Hub {
     public virtual void UpgradeShop () {
       SaveData.LevelBuffer = Mathf.Clamp(SaveData.Level+1, 0, ShopUpgrades.Length-1);
 
-      DateTime currentTime = DateTime.Now;
-      SaveData.StartTime = (currentTime.Second + (currentTime.Minute * 60) + (currentTime.Hour * 3600) + (currentTime.DayOfYear * 24 * 3600));
+      SaveData.StartTime = (int)(DateTime.UtcNow - new DateTime(2000, 1, 1)).TotalSeconds;
 
       SaveData.EndTime = BuildTimeInSeconds[SaveData.LevelBuffer] + SaveData.StartTime;
 
