@@ -4,7 +4,7 @@ namespace WelbeVel.Hub {
 
   /// <summary>
   /// A building's saved state: its level, the level being built (LevelBuffer), the build's start
-  /// and end in seconds of the year (DayOfYear*86400 + time of day), and the goods already
+  /// and end in seconds since 1 Jan 2000 (UTC), and the goods already
   /// delivered for the next upgrade. Stored as XML under the menu's SaveId.
   /// </summary>
   [Serializable]
