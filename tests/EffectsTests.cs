@@ -507,8 +507,8 @@ public class EffectsTests : GameTest
     public void J12_5_ShowShipVisualEffects()
     {
         Texture british = new Texture2D(1, 1);
-        Database.Instance.GetFlag("British").Texture = british;
-        Account.Instance.CurrentShipSaveData.FlagId = "British";
+        Database.Instance.GetFlag("UnitedKingdom").Texture = british;
+        Account.Instance.CurrentShipSaveData.FlagId = "UnitedKingdom";
         Player player = SpawnPlayer(Vector3.zero);
         // The player hides the flag for three frames after the spawn to settle its cloth.
         EngineHost.Frames(3);

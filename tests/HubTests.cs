@@ -670,16 +670,16 @@ public class HubTests : GameTest
         FlagListItem british = rows.GetChild(1).GetComponent<FlagListItem>();
         FlagListItem defaultFlag = rows.GetChild(0).GetComponent<FlagListItem>();
 
-        // The ship flies the default flag; national flags cost 0.5 x 200, the Jolly Roger needs tier 3.
+        // The ship flies the default flag; national flags cost 0.5 x 200, the Pirate flag needs tier 3.
         Assert.True(defaultFlag.Select);
         Assert.Equal("100", british.BuyButton.Text.text);
-        Assert.Equal(I2.Loc.ScriptLocalization.Get("General/Tier") + " 3", rows.GetChild(3).GetComponent<FlagListItem>().LevelRequiredButton.Text.text);
+        Assert.Equal(I2.Loc.ScriptLocalization.Get("General/Tier") + " 3", rows.GetChild(6).GetComponent<FlagListItem>().LevelRequiredButton.Text.text);
 
         Click(british.BuyButton);
         Assert.Equal(400, account.HardCurrencyProperty.Property);
-        Assert.Equal("British", erie.ShipSaveStats.FlagId);
+        Assert.Equal("UnitedKingdom", erie.ShipSaveStats.FlagId);
         Assert.True(british.Select);
-        Assert.Equal("British", LastAction("bought_flags_flags_customization"));
+        Assert.Equal("UnitedKingdom", LastAction("bought_flags_flags_customization"));
 
         Click(defaultFlag.SelectButton);
         Assert.Equal("Default", erie.ShipSaveStats.FlagId);
@@ -695,14 +695,14 @@ public class HubTests : GameTest
         customize.MenuData = atelier;
         Assert.True(customize.NextButton.gameObject.activeSelf);
         Click(customize.NextButton);
-        Assert.Equal("British", erie.ShipSaveStats.FlagId);
+        Assert.Equal("UnitedKingdom", erie.ShipSaveStats.FlagId);
         Assert.True(customize.EquipButton.gameObject.activeSelf);
         Click(customize.EquipButton);
         Assert.False(customize.EquipButton.gameObject.activeSelf);
-        Assert.Equal("British", LastAction("set_flags_flags_customization"));
+        Assert.Equal("UnitedKingdom", LastAction("set_flags_flags_customization"));
 
         EngineHost.Restart();
-        Assert.Equal("British", Database.Instance.GetShipData("Erie").GetShipStats().FlagId);
+        Assert.Equal("UnitedKingdom", Database.Instance.GetShipData("Erie").GetShipStats().FlagId);
         Assert.Equal(400, Account.Instance.HardCurrencyProperty.Property);
         Shipyard();
         FlagsPage again = FlagsShop(Atelier());
@@ -716,7 +716,7 @@ public class HubTests : GameTest
         GarageMenu garage = Shipyard();
         GaragePlayer erie = garage.GetItem("Erie");
         ShopData atelier = Atelier();
-        SecurePlayerPrefs.SetString("FlagUnlocks", WelbeVel.Serialize.SerializeToString.XmlSerializeToString(new List<string> { "Spanish" }));
+        SecurePlayerPrefs.SetString("FlagUnlocks", WelbeVel.Serialize.SerializeToString.XmlSerializeToString(new List<string> { "Spain" }));
         FlagsPage page = FlagsShop(atelier);
         Click(page.Content.GetChild(0).GetComponent<FlagListItem>().SelectButton);
 
@@ -729,7 +729,7 @@ public class HubTests : GameTest
         });
         customize.MenuData = atelier;
         Click(customize.NextButton);
-        Assert.Equal("Spanish", erie.ShipSaveStats.FlagId);
+        Assert.Equal("Spain", erie.ShipSaveStats.FlagId);
         customize.gameObject.SetActive(false);
         Assert.Equal("Default", erie.ShipSaveStats.FlagId);
     }

@@ -128,19 +128,20 @@ public class ShopTests : GameTest
         Account.Instance.HardCurrencyProperty.AddCurrency(50);
         FlagShop shop = FlagShopScene(2);
 
-        // National page 1: British, Spanish; page 2: Default (always owned).
-        Assert.Equal("1 / 2", shop.TextPageCount.text);
+        // National page 1: UnitedKingdom, Spain; page 3: France, Default (always owned).
+        Assert.Equal("1 / 3", shop.TextPageCount.text);
         Assert.False(Owned(shop, 1));
         shop.Purchase(1);
 
         Assert.Equal(30, Gold);
         Assert.True(Owned(shop, 1));
-        Assert.Equal("Spanish", SecurePlayerPrefs.GetString("CurrentFlag", "Default"));
+        Assert.Equal("Spain", SecurePlayerPrefs.GetString("CurrentFlag", "Default"));
 
         // Equipping an owned flag is free.
         shop.Next();
-        Assert.Equal("2 / 2", shop.TextPageCount.text);
-        shop.Purchase(0);
+        shop.Next();
+        Assert.Equal("3 / 3", shop.TextPageCount.text);
+        shop.Purchase(1);
         Assert.Equal(30, Gold);
         Assert.Equal("Default", SecurePlayerPrefs.GetString("CurrentFlag", string.Empty));
 
@@ -953,14 +954,14 @@ public class ShopTests : GameTest
         Account.Instance.HardCurrencyProperty.AddCurrency(20);
         FlagShop shop = FlagShopScene(2);
 
-        // The won flag (British or Spanish) shows as owned; the other is bought.
+        // The won flag (with this seed UnitedKingdom or Spain) shows as owned; the other is bought.
         Assert.True(Owned(shop, 0) ^ Owned(shop, 1));
         shop.Purchase(Owned(shop, 0) ? 1 : 0);
         Assert.Equal(0, Gold);
 
         var saved = WelbeVel.Serialize.SerializeToString.XmlDeserializeFromString<List<string>>(SecurePlayerPrefs.GetString("FlagUnlocks", string.Empty));
-        Assert.Contains("British", saved);
-        Assert.Contains("Spanish", saved);
+        Assert.Contains("UnitedKingdom", saved);
+        Assert.Contains("Spain", saved);
     }
 
     [Fact]
