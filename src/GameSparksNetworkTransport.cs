@@ -123,7 +123,7 @@ public class GameSparksNetworkTransport : ITransport
 
     public void CreateQuickGame(uint minOpponents, uint maxOpponents, uint variant)
     {
-        if (!_gameSparkReady && string.IsNullOrEmpty(_globalUserId))
+        if (!_gameSparkReady || string.IsNullOrEmpty(_globalUserId))
         {
             Log("Not initialised yet");
             return;

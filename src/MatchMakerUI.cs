@@ -76,7 +76,9 @@ public class MatchMakerUI : NetworkMenuHandler
     /// </summary>
     protected override bool Login()
     {
-        // Always reports success, so login needs nothing beyond this.
+        // Signs in, then saves the current ship and its stats, which the arena builds this
+        // player's ship from.
+        NetworkGameHandler.Instance.Authorize(true, s => Save());
         return true;
     }
 
@@ -117,13 +119,20 @@ public class MatchMakerUI : NetworkMenuHandler
 
     public void Save()
     {
-        // Stores a fixed value of 2 under "SavedShip"; Query reads that same key back.
-        GameSparksDatabase.SaveValue("SavedShip", 2);
+        // The current ship under "SelectedShip" and its stats under "Stats", as the single-player
+        // ship computes them; Query reads the ship back.
+        Account account = Account.Instance;
+        float crewBonus = RewardManager.GetCrewBonus(account.CurrentShipSaveData.CurrentCrew / account.GetShipUpgradeStats(UpgradeSlotType.Crew));
+        GameSparksDatabase.SaveValue("SelectedShip", (int)(ShipType)System.Enum.Parse(typeof(ShipType), account.CurrentShipId.Property));
+        GameSparksDatabase.SaveValue("Stats.Health", account.GetShipUpgradeStats(UpgradeSlotType.Hull));
+        GameSparksDatabase.SaveValue("Stats.Speed", 35f + account.GetShipUpgradeStats(UpgradeSlotType.Speed) / 10f + crewBonus * Database.Instance.GlobalStats.CrewSpeedBonus);
+        GameSparksDatabase.SaveValue("Stats.Damage", account.GetShipUpgradeStats(UpgradeSlotType.Damage));
+        GameSparksDatabase.SaveValue("Stats.ReloadSpeed", 0.5f - crewBonus * Database.Instance.GlobalStats.CrewReloadBonus);
     }
 
     public void Query()
     {
-        GameSparksDatabase.LoadIntValue("SavedShip", (value) => { Debug.Log("Saved ship is: " + value); });
+        GameSparksDatabase.LoadIntValue("SelectedShip", (value) => { Debug.Log("Saved ship is: " + value); });
     }
 
     public void Query(string path)

@@ -48,7 +48,8 @@ public class NetworkArena : MonoBehaviour
 
     void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+            Instance = null;
         EventManager.OnEnemyKilled -= OnEnemyDestroyed;
         NetworkEvents.OnMatchStarted -= OnNetworkMatchStarted;
     }

@@ -156,13 +156,22 @@ public class MultiplayerTests : GameTest
         get { return menuManager.CurrentMenu != null ? menuManager.CurrentMenu.Name : null; }
     }
 
+    /// <summary>The profile's current ship and its save record, as the shipyard's select sets them.</summary>
+    private static void Sail(string shipId)
+    {
+        Account.Instance.CurrentShipId.Property = shipId;
+        Account.Instance.CurrentPlayerShipData = Database.Instance.GetShipData(shipId);
+        Account.Instance.CurrentShipSaveData = Account.Instance.CurrentPlayerShipData.GetShipStats();
+    }
+
     /// <summary>
-    /// A second player on another device: registers, saves the ship it sails to its account, asks
-    /// for a match of the short code and joins the real-time session with its own peer once the
-    /// match is found.
+    /// A second player on another device, sailing Gearing: registers, its game's menu saves its
+    /// ship to its account, asks for a match of the short code and joins the real-time session
+    /// with its own peer once the match is found. This device sails Erie.
     /// </summary>
     private Peer SecondPlayer(string shortCode, string device = "other-device")
     {
+        Sail("Gearing");
         var peer = new Peer();
         peer.Rt = new GameObject("SecondPlayer").AddComponent<GameSparksRTUnity>();
         MatchFoundMessage.Listener += m =>
@@ -175,12 +184,11 @@ public class MultiplayerTests : GameTest
             {
                 peer.UserId = r.UserId;
                 peer.Rt.UserId = r.UserId;
-                GameSparksDatabase.SaveValue("SelectedShip", (int)ShipType.Gearing);
-                GameSparksDatabase.SaveValue("Stats.Health", 300);
-                GameSparksDatabase.SaveValue("Stats.Speed", 18);
+                peer.Rt.gameObject.AddComponent<MatchMakerUI>().Save();
                 new MatchmakingRequest().SetMatchShortCode(shortCode).Send(null);
             });
         EngineHost.Frames(2);
+        Sail("Erie");
         return peer;
     }
 
@@ -199,6 +207,20 @@ public class MultiplayerTests : GameTest
     /// </summary>
     private NetworkArena BuildArena()
     {
+        // The hulls' art: info, mesh and a deck-gun mount; the deck gun and its shell.
+        foreach (string id in new[] { "Erie", "Gearing" })
+        {
+            GameObject hull = Database.Instance.GetShip(id).Prefab;
+            hull.AddComponent<ShipInfo>().MeshRenderer = Child("Mesh", hull.transform).AddComponent<MeshRenderer>();
+            Child("US_A1", hull.transform);
+        }
+        GameObject gun = Prefab("DeckCannon");
+        gun.AddComponent<Gun>();
+        Database.Instance.GetGun("DeckCannon").Prefab = gun;
+        GameObject shell = Prefab("Cannonball");
+        shell.AddComponent<Projectile>().Type = ProjectileType.Cannonball;
+        Database.Instance.GetProjectile(ProjectileType.Cannonball).Shell = shell;
+
         GameObject cam = Inactive("GameCamera");
         cam.tag = "GameCamera";
         cam.AddComponent<GameCamera>().YawCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
@@ -283,6 +305,34 @@ public class MultiplayerTests : GameTest
         Assert.True(NetworkGameHandler.IsConnected);
         Assert.Equal(first.GlobalUserId, again.GlobalUserId);
         Assert.Equal(first.DisplayName, again.DisplayName);
+    }
+
+    [Fact]
+    public void J10_1_NoSearchWhenSigningInIsRefused()
+    {
+        // Another account already holds this device's user name, so the device's sign-in is refused.
+        BuildMenu();
+        new RegistrationRequest().SetUserName(handler.DeviceID).SetPassword("another").Send(null);
+        EngineHost.Frame();
+        EngineHost.Restart();
+        NetworkGameHandler.OnStateChanged = null;
+        BuildMenu();
+        var logs = new List<string>();
+        Application.LogCallback log = (text, stack, type) => logs.Add(text);
+        Application.logMessageReceived += log;
+        try
+        {
+            menu.StartMatchMaking();
+            EngineHost.Frames(8);
+        }
+        finally
+        {
+            Application.logMessageReceived -= log;
+        }
+
+        // The transport does not ask the server for a match for nobody.
+        Assert.Contains("Network GameSparks: Not initialised yet", logs);
+        Assert.DoesNotContain(logs, m => m.Contains("MatchMaking failed"));
     }
 
     [Fact]
@@ -371,7 +421,12 @@ public class MultiplayerTests : GameTest
     [Fact]
     public void J10_2_EnterTheArenaAndSpawn()
     {
-        Peer peer = EnterArena();
+        Peer peer = MatchUp();
+        BuildArena();
+        // A second copy of the arena removes itself; the first stays the arena.
+        new GameObject("NetworkArena").AddComponent<NetworkArena>();
+        peer.ToServer(ReservedRPC.NetMessageType.START_READY, RTData.Get().SetInt(1, 1));
+        EngineHost.Frames(6);
 
         Assert.Equal(new[] { NetworkGameHandler.GameState.SettingUp, NetworkGameHandler.GameState.LoadingGame, NetworkGameHandler.GameState.Playing }, states);
         Assert.True(SceneManager.GetSceneByName("NetworkGame").isLoaded);
@@ -383,6 +438,8 @@ public class MultiplayerTests : GameTest
         NetworkGameObject networkObject = ship.GetComponent<NetworkGameObject>();
         Assert.True(networkObject.IsOwner());
         Assert.Equal(handler.GetSelf(), networkObject.Owner);
+        Assert.Equal("Erie", ship.ShipID);
+        Assert.Equal(350f, ship.GetComponent<Health>().CurrentHealth);
 
         // The other player got the acknowledgement and the ship's spawn, at the ship's place.
         Assert.NotEmpty(peer.Messages((byte)ReservedRPC.NetMessageType.START_ACK));
@@ -391,13 +448,12 @@ public class MultiplayerTests : GameTest
         Assert.Equal(networkObject.ID, spawn.ReadInt().ToString());
         Assert.Equal(ship.transform.position, spawn.ReadVector3());
 
-        // The other player's ship is built as its owner saved it on the server.
+        // The other player's ship is built as its owner's game saved it on the server.
         NetworkPlayerShip remote = OtherPlayersShip(peer);
         Assert.Equal(peer.UserId, remote.GetComponent<NetworkGameObject>().Owner.GlobalUserId);
         Assert.Equal(new Vector3(50f, 0f, 50f), remote.transform.position);
         Assert.Equal("Gearing", remote.ShipID);
-        Assert.Equal(18f, remote.Speed);
-        Assert.Equal(300f, remote.GetComponent<Health>().CurrentHealth);
+        Assert.Equal(550f, remote.GetComponent<Health>().CurrentHealth);
 
         // A ping goes to the server every 5 seconds while playing.
         int pings = peer.Data(ReservedRPC.NetMessageType.SEND_TIMESTAMP).Count;
@@ -440,11 +496,12 @@ public class MultiplayerTests : GameTest
         Assert.Equal(ship.Rigidbody.position.x, sync.GetFloat(5).Value, 3);
         Assert.Equal(ship.Rigidbody.position.z, sync.GetFloat(6).Value, 3);
 
-        // A broadside goes through the server, which echoes it to both players.
+        // A broadside goes through the server, which echoes it to both players: this ship's guns fire.
         input.PressFire();
         EngineHost.Frames(2);
         RTData fire = peer.Data(ReservedRPC.NetMessageType.PLAYER_FIRE).Single();
         Assert.Equal(id, fire.GetString(1));
+        Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Projectile>());
 
         // The other player's ship follows what its owner sends.
         NetworkPlayerShip remote = OtherPlayersShip(peer);
@@ -455,6 +512,11 @@ public class MultiplayerTests : GameTest
         Assert.Equal(80f, body.position.x, 0);
         Assert.Equal(90f, body.position.z, 0);
         Assert.Equal(45f, body.rotation.eulerAngles.y, 0);
+        // The other player's broadside, echoed by the server, fires its ship's guns here.
+        int shells = UnityEngine.Object.FindObjectsOfType<Projectile>().Length;
+        peer.ToServer(ReservedRPC.NetMessageType.PLAYER_FIRE, RTData.Get().SetString(1, "100001").SetInt(2, (int)SlotType.US_A1));
+        EngineHost.Frames(2);
+        Assert.True(UnityEngine.Object.FindObjectsOfType<Projectile>().Length > shells);
 
         // The other player's hit arrives as an RPC on this ship.
         Health health = ship.GetComponent<Health>();
@@ -486,12 +548,6 @@ public class MultiplayerTests : GameTest
     /// </summary>
     private static NetworkPlayerShip OtherPlayersShip(Peer peer)
     {
-        // The art of the hull it sails: the hull's info points at its mesh.
-        GameObject hull = WelbeVel.Singleton<Database>.Instance.GetShip(ShipType.Gearing.ToString()).Prefab;
-        GameObject mesh = new GameObject("Mesh");
-        mesh.transform.SetParent(hull.transform, false);
-        hull.AddComponent<ShipInfo>().MeshRenderer = mesh.AddComponent<MeshRenderer>();
-
         NetworkWriter spawn = Message(MessageConstants.SPAWNOBJECT);
         spawn.Write(0);
         spawn.Write(100001);
@@ -649,7 +705,7 @@ public class MultiplayerTests : GameTest
         NetworkPlayerShip remote = OtherPlayersShip(peer);
         NetworkPlayerStatus status = hud.GetComponentsInChildren<NetworkPlayerStatus>().Single(s => s != hud.LocalStatus);
 
-        remote.GetComponent<Health>().TakeDamage(75f, ProjectileType.Cannonball);
+        remote.GetComponent<Health>().TakeDamage(137.5f, ProjectileType.Cannonball);
         EngineHost.RunFor(1f);
         Assert.Equal(0.75f, status.HealthBar.fillAmount, 3);
         Camera view = UnityEngine.Object.FindObjectOfType<GameCamera>().GetComponentInChildren<Camera>();
@@ -658,7 +714,7 @@ public class MultiplayerTests : GameTest
         Assert.Equal(over.y, status.transform.position.y, 2);
 
         // This player's own bar is the fixed one, and follows the other player's hits.
-        HitByOtherPlayer(peer, LocalShip().GetNetworkID, 50f);
+        HitByOtherPlayer(peer, LocalShip().GetNetworkID, 175f);
         EngineHost.RunFor(1f);
         Assert.Equal(0.5f, hud.LocalStatus.HealthBar.fillAmount, 3);
 

@@ -160,6 +160,7 @@ namespace DaldeRio.Networking {
             networkObject.ID = id.ToString();
             networkObject.Owner = self;
             Instance.AddSpawned(id, prefabIdx, networkObject);
+            networkObject.OnNetworkAwake();
 
             if (NetworkGameHandler.Instance != null)
                 NetworkGameHandler.SendMessageToAll(true, GetSpawnMessage(prefab, id, obj.transform.position, obj.transform.rotation));
