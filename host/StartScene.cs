@@ -1,11 +1,13 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using WelbeVel.UI;
 
 namespace Host
 {
     /// <summary>
-    /// The first scene as Unity would load it: the StartMenu with the objects its Inspector fields name.
+    /// The first scene as Unity would load it, under its name: the StartMenu with the objects its
+    /// Inspector fields name.
     /// Every object is built inactive and switched on at the end, so Awake runs once the scene is whole.
     /// </summary>
     public static class StartScene
@@ -15,6 +17,7 @@ namespace Host
 
         public static StartMenu Load()
         {
+            SceneManager.LoadScene("StartMenu");
             GameObject root = new GameObject("StartMenu");
             root.SetActive(false);
             StartMenu menu = root.AddComponent<StartMenu>();

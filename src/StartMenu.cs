@@ -218,6 +218,13 @@ public class StartMenu : MonoBehaviour
     void RestartGame()
 	{
         ResetPlayerPrefs();
+
+        // The wipe clears the skip flag too, so "don't play the tutorial" is set again on the new
+        // profile.
+        if (!playTutorial)
+        {
+            TutorialUI.SkipAllTutorials();
+        }
 	}
 
     //Call with the reset button
@@ -280,6 +287,9 @@ public class StartMenu : MonoBehaviour
 
         // Stored inverted: any purchase or purchased currency writes 0, which means ads are off.
         SecurePlayerPrefs.SetInt("CanShowAd", (canShowAd ? 0 : 1));
+
+        // Read again, so the next Save writes the kept amounts and not the re-applied rewards.
+        Account.Instance.Load();
 
         QuestManager.Initialise();
     }

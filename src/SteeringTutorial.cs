@@ -57,6 +57,8 @@ public class SteeringTutorial : UIPageSequence
         if(IsMovingScreen)
         {
             ScreenTimer += Time.deltaTime;
+            // Cleared each frame; OnTilt sets it again while either axis moves.
+            IsMovingScreen = false;
 
             // Three seconds of input are needed in total, since the timer is never reset when
             // input stops.
@@ -89,8 +91,9 @@ public class SteeringTutorial : UIPageSequence
 
     void OnTilt(float v)
     {
-        // Any nonzero input on either axis counts as moving, and the next zero value clears it.
-        IsMovingScreen = Mathf.Abs(v) > 0;
+        // Any nonzero input on either axis counts as moving for this frame, so the other axis's
+        // zero does not clear it.
+        IsMovingScreen |= Mathf.Abs(v) > 0;
     }
 
 

@@ -6,7 +6,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts on a clean engine (no objects, empty PlayerPrefs in a temp folder) and leaves one behind.
+/// Each test starts on a clean engine (no objects, empty PlayerPrefs in a temp folder) with empty
+/// service stores, and leaves the same behind.
 /// </summary>
 public abstract class GameTest : IDisposable
 {
@@ -16,11 +17,24 @@ public abstract class GameTest : IDisposable
     {
         DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Environment.ProcessId.ToString(), GetType().Name);
         Directory.CreateDirectory(DataPath);
-        EngineHost.Reset(DataPath);
+        Reset();
     }
 
     public virtual void Dispose()
     {
+        Reset();
+    }
+
+    /// <summary>
+    /// A clean engine, and services whose stores (what was sold, saved or served) outlive an engine
+    /// reset as a server's do, emptied.
+    /// </summary>
+    void Reset()
+    {
         EngineHost.Reset(DataPath);
+        UnityEngine.Purchasing.StandInStore.ClearServer();
+        GooglePlayGames.PlayGamesPlatform.ClearServerForTest();
+        GameSparks.Core.GameSparksStandIn.ClearServer();
+        Firebase.RemoteConfig.FirebaseRemoteConfig.ClearServerForTest();
     }
 }

@@ -22,8 +22,6 @@ public class ProfileTests : GameTest
         QuestManager.ClearMainQuest();
         PlayerData.CurrentEnemy = null;
         WelbeVel.Cloud.CloudDatabase.OnDataLoaded -= cloudLoaded;
-        GooglePlayGames.PlayGamesPlatform.ClearServerForTest();
-        GameSparks.Core.GameSparksStandIn.ClearServer();
         base.Dispose();
     }
 
@@ -510,6 +508,27 @@ public class ProfileTests : GameTest
         Assert.Equal(1, loads);
         Assert.Equal(300, WelbeVel.Cloud.CloudDatabase.GetInt("Gold", 7));
         Assert.Equal("Jolly", WelbeVel.Cloud.CloudDatabase.GetString("Flag", string.Empty));
+    }
+
+    [Fact]
+    public void J2_9_NotSignedInEachLoadAbortsOnce()
+    {
+        int loads = 0;
+        cloudLoaded = () => loads++;
+        WelbeVel.Cloud.CloudDatabase.OnDataLoaded += cloudLoaded;
+        GameObject go = Scene.Inactive("CloudDatabase");
+        go.AddComponent<WelbeVel.Cloud.CloudDatabase>().Saving = Scene.Child("Saving", go.transform);
+        go.SetActive(true);
+        // Not signed in: the start's load and this one each report once and stop.
+        WelbeVel.Cloud.CloudDatabase.Load();
+        EngineHost.Frames(3);
+        Assert.Equal(2, loads);
+        Assert.False(go.transform.GetChild(0).gameObject.activeSelf);
+
+        // The device id comes later: one retry, however many loads waited for it.
+        new GameObject("HouseAds").AddComponent<vg_interstitial>();
+        EngineHost.Frames(3);
+        Assert.Equal(3, loads);
     }
 
     [Fact]

@@ -1237,6 +1237,7 @@ public class RewardsTests : GameTest
         input.LootScale = input.LootButton.transform;
         input.Cooldown = Scene.Child("Cooldown", controls.transform).AddComponent<Image>();
         controls.SetActive(true);
+        var touch = Scene.Child("TouchScreen", hud.transform.Find("NewControls")).AddComponent<TouchPanel>();
         var tutorial = BuildPages<SteeringTutorial>(5);
         tutorial.Target = new GameObject("Target");
         tutorial.gameObject.SetActive(true);
@@ -1254,8 +1255,11 @@ public class RewardsTests : GameTest
         Assert.True(player.CurrentSpeed > 0f);
         Assert.Equal(1, Page(tutorial));
 
-        // Three seconds of steering on the touch screen: the radar and the target come.
-        EventManager.UpdateXAcceleration(0.5f);
+        // A sideways drag on the touch screen steers; three seconds of it bring the radar and
+        // the target.
+        var drag = new UnityEngine.EventSystems.PointerEventData(null);
+        drag.delta = new Vector2(40f, 0f);
+        touch.OnDrag(drag);
         EngineHost.RunFor(3.5f, 0.1f);
         Assert.Equal(3, Page(tutorial));
         Assert.True(tutorial.Target.activeSelf);

@@ -22,7 +22,6 @@ public class StartTests : GameTest
         QuestManager.ClearMainQuest();
         PlayerData.CurrentEnemy = null;
         TutorialUI.HideAllTutorials = false;
-        StandInStore.ClearServer();
         base.Dispose();
     }
 
@@ -42,26 +41,43 @@ public class StartTests : GameTest
         EngineHost.RunFor(1f);
         Account.Instance.CurrentStoryQuestIndex = storyQuestIndex;
         Account.Instance.Save();
+        return Reopen();
+    }
 
+    /// <summary>
+    /// The engine restarted and the start loaded again.
+    /// </summary>
+    static StartMenu Reopen()
+    {
         EngineHost.Restart();
         QuestManager.ClearStoryQuest();
         PlayerData.CurrentEnemy = null;
-        menu = Host.StartScene.Load();
+        StartMenu menu = Host.StartScene.Load();
         EngineHost.Frame();
         return menu;
     }
 
     /// <summary>
-    /// The store answers paid for the ship, and the player buys it.
+    /// A tutorial overlay as the loaded scene holds it; its panel shows unless tutorials are off.
     /// </summary>
-    static void BuyShip()
+    static GameObject TutorialOverlay()
+    {
+        TutorialUI tutorial = Scene.Inactive("Tutorial").AddComponent<TutorialUI>();
+        tutorial.Panel = Scene.Child("Panel", tutorial.transform);
+        tutorial.gameObject.SetActive(true);
+        return tutorial.Panel;
+    }
+
+    /// <summary>
+    /// The store answers paid for the product, and the player buys it.
+    /// </summary>
+    static void Buy(string id)
     {
         IAPManager store = IAPManager.Instance;
         EngineHost.Frame();
-        StandInStore.SetPaid("ship_nicholas_offer");
-        store.BuyProduct("ship_nicholas_offer");
+        StandInStore.SetPaid(id);
+        store.BuyProduct(id);
         EngineHost.Frames(3);
-        Assert.True(store.GetProduct("ship_nicholas_offer").IsPurchased);
     }
 
     [Fact]
@@ -99,7 +115,7 @@ public class StartTests : GameTest
     public void J1_1_ContinueTurnsAdsOffForAPayer()
     {
         StartMenu menu = StartWithSavedGame(1);
-        BuyShip();
+        Buy("ship_nicholas_offer");
         SecurePlayerPrefs.SetInt("CanShowAd", 1);
         Assert.True(Account.Instance.CanShowAd);
 
@@ -136,29 +152,44 @@ public class StartTests : GameTest
 
         menu.DontPlayTutorial();
         EngineHost.RunFor(1.5f);
-        Assert.Equal(1, PlayerPrefs.GetInt("SkipAllTutorials", 0));
+        Assert.False(TutorialOverlay().activeSelf);
         Assert.Equal(0, Account.Instance.CurrentStoryQuestIndex);
         Assert.Equal(0, Account.Instance.HardCurrencyProperty.Property);
         Assert.True(IsLoaded("StoryMission1"));
+
+        // A later wipe with the tutorial plays it again.
+        menu = Reopen();
+        menu.NewGameButton();
+        menu.PlayTutorial();
+        EngineHost.RunFor(1.5f);
+        Assert.True(TutorialOverlay().activeSelf);
     }
 
     [Fact]
     public void J1_3_WipeProgressButKeepPurchases()
     {
         StartMenu menu = StartWithSavedGame(2);
-        EngineHost.Frame();
         Account.Instance.GainExperience(150);
         Assert.Equal(1, Account.Instance.Level);
-        BuyShip();
-        Assert.Equal(2000, Account.Instance.HardCurrencyProperty.Property);
+        // Bought in the hub; the next start wipes.
+        menu.ContinueButton();
+        EngineHost.RunFor(1f);
+        Buy("starter_pack");
+        Buy("gold_small");
+        Buy("gems_small");
+        menu = Reopen();
 
         menu.DoRestart();
         EngineHost.RunFor(1.5f);
         Assert.Equal(0, Account.Instance.Level);
         Assert.Equal(0, Account.Instance.CurrentStoryQuestIndex);
-        Assert.True(IAPManager.Instance.GetProduct("ship_nicholas_offer").IsPurchased);
-        // The ship's bonus gold is granted again on the wiped profile, and ads stay off.
-        Assert.Equal(2000, Account.Instance.HardCurrencyProperty.Property);
+        Assert.True(IAPManager.Instance.GetProduct("starter_pack").IsPurchased);
+        // Exactly the bought gold (pack and bag) and gems stay, the re-applied pack is not
+        // counted as bought again (its ammo tally stays wiped), and ads stay off.
+        Assert.Equal(15000, Account.Instance.HardCurrencyProperty.Property);
+        Assert.Equal(100, Account.Instance.IapCurrencyProperty.Property);
+        Assert.Equal(15000, SecurePlayerPrefs.GetInt("PurchasedCurrency", 0));
+        Assert.Equal(0, SecurePlayerPrefs.GetInt("PurchedIAPAmmoChain", 0));
         Assert.False(Account.Instance.CanShowAd);
     }
 

@@ -338,16 +338,11 @@ namespace WelbeVel.Cloud
             {
                 Debug.Log("vg_interstitial UniqueIdentfier has not been set yet!");
 
-                // Adds a new handler every time this branch runs and never removes it, and the
-                // load below still runs with the empty identifier.
-                vg_interstitial.OnUniqueIdentifierSet += () =>
-                {
-                    Load();
-                };
+                // Removed first, so the retry is subscribed once however often this branch runs.
+                vg_interstitial.OnUniqueIdentifierSet -= RetryLoad;
+                vg_interstitial.OnUniqueIdentifierSet += RetryLoad;
             }
 
-            // Despite the log, the cloud load below still runs; OnDataLoaded fires now and again
-            // when the load completes.
             if (!UnityEngine.Social.localUser.authenticated)
             {
                 Debug.Log("Social user not authenticated, aborting Cloud load");
@@ -356,6 +351,14 @@ namespace WelbeVel.Cloud
                 {
                     OnDataLoaded();
                 }
+
+                if (Singleton<CloudDatabase>.Instance.Saving != null)
+                {
+                    Singleton<CloudDatabase>.Instance.Saving.SetActive(false);
+                }
+
+                CloudDatabase.loading = false;
+                return;
             }
 
             Debug.Log("Database Load called");
@@ -387,6 +390,11 @@ namespace WelbeVel.Cloud
                 CloudDatabase.loading = false;
                 Debug.Log("=================== On Cloud Data Loaded: " + (cloudSaveInfo != null) + " and localUsers authenticated: " + authed + "  ====================");
             });
+        }
+
+        static void RetryLoad()
+        {
+            Load();
         }
 
         /// <summary>

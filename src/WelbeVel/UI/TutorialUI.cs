@@ -5,8 +5,8 @@ namespace WelbeVel.UI
 {
     /// <summary>
     /// A tutorial hint overlay. All overlays can be hidden for a while (HideAllTutorials, e.g.
-    /// while the guided tutorial runs) or skipped for good (SkipAllTutorials, saved in
-    /// PlayerPrefs).
+    /// while the guided tutorial runs) or skipped for good (SkipAllTutorials, saved in the
+    /// profile, which a wipe clears).
     /// </summary>
     public class TutorialUI : MonoBehaviour
     {
@@ -32,7 +32,7 @@ namespace WelbeVel.UI
 
         private static bool TutorialsSkipped
         {
-            get { return PlayerPrefs.GetInt(SkipKey, 0) == 1; }
+            get { return SecurePlayerPrefs.GetInt(SkipKey, 0) == 1; }
         }
 
         /// <summary>
@@ -40,8 +40,8 @@ namespace WelbeVel.UI
         /// </summary>
         public static void SkipAllTutorials()
         {
-            PlayerPrefs.SetInt(SkipKey, 1);
-            PlayerPrefs.Save();
+            SecurePlayerPrefs.SetInt(SkipKey, 1);
+            SecurePlayerPrefs.Save();
             UpdateAll();
         }
 
