@@ -20,7 +20,6 @@ public class BattleTests : GameTest
 
     public override void Dispose()
     {
-        PlayerData.CurrentEnemy = null;
         PlayerData.CurrentTreasureID = TreasureID.Treasure_1;
         PlayerData.SetHealthModifiers(string.Empty);
         base.Dispose();

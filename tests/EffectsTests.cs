@@ -22,7 +22,6 @@ public class EffectsTests : GameTest
             EngineHost.BeforeFrame -= beforeFrame;
             beforeFrame = null;
         }
-        PlayerData.CurrentEnemy = null;
         base.Dispose();
     }
 

@@ -26,12 +26,13 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// A clean engine, and services whose stores (what was sold, saved or served) outlive an engine
-    /// reset as a server's do, emptied.
+    /// A clean engine, no enemy carried over from another test's battle, and services whose stores
+    /// (what was sold, saved or served) outlive an engine reset as a server's do, emptied.
     /// </summary>
     void Reset()
     {
         EngineHost.Reset(DataPath);
+        PlayerData.CurrentEnemy = null;
         UnityEngine.Purchasing.StandInStore.ClearServer();
         GooglePlayGames.PlayGamesPlatform.ClearServerForTest();
         GameSparks.Core.GameSparksStandIn.ClearServer();

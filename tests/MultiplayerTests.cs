@@ -17,17 +17,11 @@ public class MultiplayerTests : GameTest
 {
     private readonly List<NetworkGameHandler.GameState> states = new List<NetworkGameHandler.GameState>();
 
-    public MultiplayerTests()
-    {
-        GameSparksStandIn.ClearServer();
-    }
-
     public override void Dispose()
     {
         base.Dispose();
         NetworkGameHandler.OnStateChanged = null;
         NetworkGameHandler.OnMessageReceived = null;
-        GameSparksStandIn.ClearServer();
     }
 
     // ---- scene-building helpers ----

@@ -26,7 +26,6 @@ public class PlatformTests : GameTest
 
     public PlatformTests()
     {
-        PlayGamesPlatform.ClearServerForTest();
         Application.logMessageReceived += OnLog;
     }
 
@@ -34,14 +33,12 @@ public class PlatformTests : GameTest
     {
         Application.logMessageReceived -= OnLog;
         base.Dispose();
-        PlayGamesPlatform.ClearServerForTest();
         SocialManager.OnAuthenticated = null;
         EMailService.SmtpHost = "smtp.gmail.com";
         EMailService.SmtpPort = 587;
         EMailService.SmtpSsl = true;
         DailyRewardService.ConnectivityCheckUrl = "http://google.com";
         RemoteConfig.Initialized = false;
-        Firebase.RemoteConfig.FirebaseRemoteConfig.ClearServerForTest();
     }
 
     private void OnLog(string condition, string stackTrace, LogType type)

@@ -20,7 +20,6 @@ public class ProfileTests : GameTest
     {
         QuestManager.ClearStoryQuest();
         QuestManager.ClearMainQuest();
-        PlayerData.CurrentEnemy = null;
         WelbeVel.Cloud.CloudDatabase.OnDataLoaded -= cloudLoaded;
         base.Dispose();
     }

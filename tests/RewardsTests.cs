@@ -23,7 +23,6 @@ public class RewardsTests : GameTest
         // Each daily-reward controller listens to the time checks for good.
         typeof(WelbeVel.TimeTools.TimeEvents).GetField("OnCheckResult", System.Reflection.BindingFlags.NonPublic
             | System.Reflection.BindingFlags.Static).SetValue(null, null);
-        PlayerData.CurrentEnemy = null;
         ClearQuests();
         base.Dispose();
         DailyRewardModel.OnRewardClaimed = null;

@@ -369,7 +369,6 @@ public class SeaMapTests : GameTest
         EngineHost.Reset(DataPath);
         PlayerData.LocationSet.Property = false;
         PlayerData.MapRotation = Vector3.zero;
-        PlayerData.CurrentEnemy = null;
         PlayerData.BonusLoot = null;
         PlayerData.CurrentTreasureID = default(TreasureID);
         GoogleMobileAds.Api.AdStandIn.CompleteNextVideo = false;

@@ -21,7 +21,6 @@ public class ShopTests : GameTest
         foreach (var menu in UnityEngine.Object.FindObjectsOfType<WelbeVel.Garage.GarageMenu>())
             UnityEngine.Object.DestroyImmediate(menu.gameObject);
         base.Dispose();
-        StandInStore.ClearServer();
     }
 
     // ---------- scene helpers ----------

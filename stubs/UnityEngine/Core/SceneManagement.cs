@@ -21,7 +21,6 @@ namespace UnityEngine.SceneManagement
         public int buildIndex { get { return SceneManager.BuildIndexOf(m_Handle); } }
         public bool isLoaded { get { return SceneManager.IsLoadedHandle(m_Handle); } }
         public string path { get { return IsValid() ? "Assets/Scenes/" + name + ".unity" : ""; } }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
 
         public bool IsValid() { return m_Handle != 0 && SceneManager.NameOf(m_Handle) != null; }
 
@@ -67,7 +66,6 @@ namespace UnityEngine.SceneManagement
         static readonly List<PendingOp> s_Pending = new List<PendingOp>();
         static int s_NextHandle;
         static int s_Active;
-        internal static float s_LevelLoadTime;
 
         static SceneManager() { ResetState(); }
 
@@ -77,7 +75,6 @@ namespace UnityEngine.SceneManagement
             s_BuildIndex.Clear();
             s_Pending.Clear();
             s_NextHandle = 0;
-            s_LevelLoadTime = 0f;
             SceneInfo first = NewScene(FirstSceneName);
             first.Loaded = true;
             s_Active = first.Handle;
@@ -138,13 +135,6 @@ namespace UnityEngine.SceneManagement
             return s != null && s.Loaded;
         }
 
-        public static int sceneCount
-        {
-            get { int n = 0; foreach (SceneInfo s in s_Scenes) if (s.Loaded) n++; return n; }
-        }
-
-        public static int sceneCountInBuildSettings { get { return s_BuildIndex.Count; } }
-
         public static Scene GetActiveScene() { return new Scene(s_Active); }
 
         public static bool SetActiveScene(Scene scene)
@@ -160,20 +150,6 @@ namespace UnityEngine.SceneManagement
         {
             SceneInfo s = FindLoaded(name);
             return new Scene(s == null ? 0 : s.Handle);
-        }
-
-        public static Scene GetSceneByBuildIndex(int buildIndex)
-        {
-            foreach (SceneInfo s in s_Scenes) if (s.Loaded && s.BuildIndex == buildIndex) return new Scene(s.Handle);
-            return new Scene(0);
-        }
-
-        public static Scene GetSceneAt(int index)
-        {
-            int n = 0;
-            foreach (SceneInfo s in s_Scenes)
-                if (s.Loaded) { if (n == index) return new Scene(s.Handle); n++; }
-            throw new ArgumentException("Invalid scene index " + index);
         }
 
         static string NameForIndex(int buildIndex)
@@ -264,8 +240,7 @@ namespace UnityEngine.SceneManagement
             scene.Loaded = true;
             if (mode == LoadSceneMode.Single)
             {
-                    s_Active = scene.Handle;
-                s_LevelLoadTime = Time.s_Time;
+                s_Active = scene.Handle;
             }
         }
 
