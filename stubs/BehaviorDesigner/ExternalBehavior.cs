@@ -14,11 +14,6 @@ namespace BehaviorDesigner.Runtime
         public Task RootTask;
         public List<SharedVariable> Variables = new List<SharedVariable>();
 
-        public SharedVariable GetVariable(string name)
-        {
-            return Behavior.FindByName(Variables, name);
-        }
-
         /// <summary>Adds the variable under name, or replaces the one of that name.</summary>
         public void SetVariable(string name, SharedVariable item)
         {

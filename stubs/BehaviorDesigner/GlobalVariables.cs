@@ -27,11 +27,6 @@ namespace BehaviorDesigner.Runtime
 
         readonly List<SharedVariable> variables = new List<SharedVariable>();
 
-        public List<SharedVariable> Variables
-        {
-            get { return variables; }
-        }
-
         public SharedVariable GetVariable(string name)
         {
             return Behavior.FindByName(variables, name);
@@ -62,19 +57,6 @@ namespace BehaviorDesigner.Runtime
             else
             {
                 variables.Add(item);
-            }
-        }
-
-        public void SetVariableValue(string name, object value)
-        {
-            SharedVariable existing = GetVariable(name);
-            if (existing != null)
-            {
-                existing.SetValue(value is SharedVariable ? ((SharedVariable)value).GetValue() : value);
-            }
-            else
-            {
-                Debug.LogError("Error: No global variable exists with name " + name);
             }
         }
     }

@@ -102,15 +102,6 @@ namespace DG.Tweening
             }
         }
 
-        /// <summary>Sends the tween to its end and runs OnComplete. Null-safe.</summary>
-        public static void Complete(this Tween t)
-        {
-            if (t != null)
-            {
-                t.DoComplete();
-            }
-        }
-
         /// <summary>True while the tween is alive and playing (its delay included).</summary>
         public static bool IsPlaying(this Tween t)
         {

@@ -24,11 +24,6 @@ namespace DG.Tweening
             tweens.Remove(t);
         }
 
-        internal static int Count
-        {
-            get { return tweens.Count; }
-        }
-
         /// <summary>Advances every live tween: scaled time, or unscaled time after SetUpdate(true).</summary>
         static void Update()
         {

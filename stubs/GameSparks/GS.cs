@@ -23,11 +23,6 @@ namespace GameSparks.Core
 
         public static bool Available { get; private set; }
 
-        public static bool Authenticated
-        {
-            get { return SessionUserId != null; }
-        }
-
         internal static string SessionUserId;
 
         internal static void SetAvailable(bool available)

@@ -35,11 +35,6 @@ namespace GameSparks.Core
             return JSON;
         }
 
-        public bool ContainsKey(string name)
-        {
-            return data.ContainsKey(name);
-        }
-
         public object GetObject(string name)
         {
             object value;

@@ -22,19 +22,6 @@ namespace GameSparks.Api.Responses
 
         /// <summary>What the event's cloud code handed back, or null.</summary>
         public GSData ScriptData { get; private set; }
-
-        public virtual string JSONString
-        {
-            get
-            {
-                var json = new GSData();
-                if (Errors != null)
-                    json.Add("error", Errors);
-                if (ScriptData != null)
-                    json.Add("scriptData", ScriptData);
-                return json.JSON;
-            }
-        }
     }
 
     public class AuthenticationResponse : GSTypedResponse

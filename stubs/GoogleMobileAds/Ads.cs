@@ -96,10 +96,6 @@ namespace GoogleMobileAds.Api
         public double Amount { get; set; }
     }
 
-    public class CustomNativeEventArgs : EventArgs
-    {
-    }
-
     public class AdSize
     {
         public static readonly AdSize Banner = new AdSize(320, 50);
@@ -209,7 +205,6 @@ namespace GoogleMobileAds.Api
     {
         private bool loaded;
         private bool loading;
-        private bool destroyed;
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -225,14 +220,12 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            if (destroyed || loading || loaded)
+            if (loading || loaded)
                 return;
             loading = true;
             AdStandIn.NextFrame(() =>
             {
                 loading = false;
-                if (destroyed)
-                    return;
                 loaded = true;
                 if (OnAdLoaded != null)
                     OnAdLoaded(this, EventArgs.Empty);
@@ -246,19 +239,13 @@ namespace GoogleMobileAds.Api
 
         public void Show()
         {
-            if (!loaded || destroyed)
+            if (!loaded)
                 return;
             loaded = false;
             if (OnAdOpening != null)
                 OnAdOpening(this, EventArgs.Empty);
             if (OnAdClosed != null)
                 OnAdClosed(this, EventArgs.Empty);
-        }
-
-        public void Destroy()
-        {
-            destroyed = true;
-            loaded = false;
         }
     }
 

@@ -283,11 +283,6 @@ namespace GooglePlayGames
             get { return platform.SignedIn != null ? platform.SignedIn.Name : string.Empty; }
         }
 
-        public string id
-        {
-            get { return platform.SignedIn != null ? platform.SignedIn.Id : string.Empty; }
-        }
-
         public void Authenticate(Action<bool> callback)
         {
             platform.Authenticate(callback);
@@ -336,6 +331,5 @@ namespace GooglePlayGames
 
     public class PlayGamesLeaderboard : ILeaderboard
     {
-        public string id { get; set; }
     }
 }

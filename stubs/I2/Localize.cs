@@ -14,18 +14,6 @@ namespace I2.Loc
         public string mTerm = string.Empty;
         public UnityEvent LocalizeEvent = new UnityEvent();
 
-        public string Term
-        {
-            get { return mTerm; }
-            set { SetTerm(value); }
-        }
-
-        public void SetTerm(string primary)
-        {
-            mTerm = primary;
-            OnLocalize();
-        }
-
         public void OnLocalize(bool Force = false)
         {
             Text text = GetComponent<Text>();

@@ -39,11 +39,6 @@ namespace LocalServices
 
         public int Port { get; private set; }
 
-        public bool IsRunning
-        {
-            get { return listener != null; }
-        }
-
         /// <summary>The messages received so far, in order.</summary>
         public List<Message> Messages
         {

@@ -30,11 +30,6 @@ namespace LocalServices
         /// <summary>The port it listens on, once started.</summary>
         public int Port { get; private set; }
 
-        public bool IsRunning
-        {
-            get { return listener != null; }
-        }
-
         /// <summary>Starts listening on 127.0.0.1 (port 0 picks a free port).</summary>
         public void Start(int port = 0)
         {

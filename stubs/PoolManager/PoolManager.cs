@@ -33,16 +33,6 @@ namespace PathologicalGames
             }
         }
 
-        public bool ContainsKey(string poolName)
-        {
-            return pools.ContainsKey(poolName);
-        }
-
-        public int Count
-        {
-            get { return pools.Count; }
-        }
-
         internal void Clear()
         {
             pools.Clear();
@@ -64,15 +54,6 @@ namespace PathologicalGames
         public SpawnPool(string poolName)
         {
             this.poolName = poolName;
-        }
-
-        public int Count
-        {
-            get
-            {
-                spawned.RemoveAll(t => t == null);
-                return spawned.Count;
-            }
         }
 
         public Transform Spawn(GameObject prefab)

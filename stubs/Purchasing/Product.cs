@@ -91,11 +91,6 @@ namespace UnityEngine.Purchasing
             this.products = products;
         }
 
-        public Product[] all
-        {
-            get { return products.ToArray(); }
-        }
-
         public Product WithID(string id)
         {
             return products.Find(p => p.definition.id == id);

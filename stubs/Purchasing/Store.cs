@@ -123,11 +123,6 @@ namespace UnityEngine.Purchasing
 
         public HashSet<ProductDefinition> products { get; private set; }
 
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            return AddProduct(id, type, null);
-        }
-
         /// <summary>The stand-in store takes the first store-specific id given.</summary>
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {

@@ -18,11 +18,6 @@ namespace UnityStandardAssets.CrossPlatformInput
             {
                 m_Value = value;
             }
-
-            public float GetValue
-            {
-                get { return m_Value; }
-            }
         }
     }
 }

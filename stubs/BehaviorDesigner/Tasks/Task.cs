@@ -84,11 +84,6 @@ namespace BehaviorDesigner.Runtime.Tasks
         {
             return Owner.StartCoroutine(routine);
         }
-
-        protected void StopAllCoroutines()
-        {
-            Owner.StopAllCoroutines();
-        }
     }
 
     public abstract class Action : Task

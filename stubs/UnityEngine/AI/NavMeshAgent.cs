@@ -7,13 +7,10 @@ namespace UnityEngine.AI
 
         public float speed = 3.5f;
         public float angularSpeed = 120f;
-        public float acceleration = 8f;
         public float stoppingDistance;
         public bool updatePosition = true;
         public bool updateRotation = true;
         public int avoidancePriority = 50;
-        public float radius = 0.5f;
-        public float height = 2f;
 
         bool m_HasPath;
         Vector3 m_Destination;
@@ -68,17 +65,6 @@ namespace UnityEngine.AI
             }
         }
 
-        public NavMeshPath path
-        {
-            get
-            {
-                NavMeshPath p = new NavMeshPath();
-                if (m_HasPath)
-                    p.SetStraight(transform.position, m_Destination);
-                return p;
-            }
-        }
-
         public bool SetDestination(Vector3 target)
         {
             if (!isOnNavMesh)
@@ -89,11 +75,6 @@ namespace UnityEngine.AI
             m_Destination = target;
             m_HasPath = true;
             return true;
-        }
-
-        public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
-        {
-            return NavMesh.CalculatePath(transform.position, targetPosition, NavMesh.AllAreas, path);
         }
 
         /// <summary>Moves the agent to the point at once and drops its path.</summary>

@@ -6,20 +6,13 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
-        readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         string m_State = string.Empty;
 
         public float speed = 1f;
 
         public void SetBool(string name, bool value) { m_Bools[name] = value; }
-        public bool GetBool(string name) { bool v; return m_Bools.TryGetValue(name, out v) && v; }
-
-        public void SetFloat(string name, float value) { m_Floats[name] = value; }
-        public float GetFloat(string name) { float v; return m_Floats.TryGetValue(name, out v) ? v : 0f; }
 
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-
-        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {

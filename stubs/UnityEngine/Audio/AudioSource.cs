@@ -49,21 +49,12 @@ namespace UnityEngine
     {
         static AudioListener() { EngineHooks.Ensure(); }
 
-        static float s_Volume = 1f;
-
         /// <summary>Pauses every audio source while true (their time stands still).</summary>
         public static bool pause { get; set; }
-
-        public static float volume
-        {
-            get { return s_Volume; }
-            set { s_Volume = Mathf.Clamp01(value); }
-        }
 
         internal static void ResetState()
         {
             pause = false;
-            s_Volume = 1f;
         }
     }
 
@@ -87,9 +78,6 @@ namespace UnityEngine
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         public float pitch { get { return m_Pitch; } set { m_Pitch = Mathf.Clamp(value, -3f, 3f); } }
 
-        /// <summary>Seconds into the clip.</summary>
-        public float time { get { return m_Time; } set { m_Time = Mathf.Max(0f, value); } }
-
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
 
         /// <summary>How many PlayOneShot sounds are still sounding (not Unity API; lets a test hear them).</summary>
@@ -112,17 +100,6 @@ namespace UnityEngine
             m_Paused = false;
             m_Time = 0f;
             m_OneShots.Clear();
-        }
-
-        public void Pause()
-        {
-            if (m_Playing)
-                m_Paused = true;
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-            PlayOneShot(clip, 1f);
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale)

@@ -31,27 +31,9 @@ namespace UnityEngine
 
         void Sort() { m_Keys.Sort((a, b) => a.time.CompareTo(b.time)); }
 
-        public Keyframe[] keys
-        {
-            get { return m_Keys.ToArray(); }
-            set { m_Keys = new List<Keyframe>(value ?? new Keyframe[0]); Sort(); }
-        }
-
         public int length { get { return m_Keys.Count; } }
 
         public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-        public int AddKey(Keyframe key)
-        {
-            foreach (Keyframe k in m_Keys) if (k.time == key.time) return -1;
-            m_Keys.Add(key);
-            Sort();
-            return m_Keys.FindIndex(k => k.time == key.time);
-        }
-
-        public void RemoveKey(int index) { m_Keys.RemoveAt(index); }
 
         /// <summary>The value at time: clamped to the first/last key outside them, linear between keys.</summary>
         public float Evaluate(float time)

@@ -39,7 +39,6 @@ namespace UnityEngine
         static string s_PersistentDataPath;
 
         internal static string s_LastOpenedUrl;
-        internal static bool s_QuitRequested;
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
@@ -72,17 +71,6 @@ namespace UnityEngine
         internal static void SetPersistentDataPath(string path) { s_PersistentDataPath = path; }
 
         public static void OpenURL(string url) { s_LastOpenedUrl = url; }
-
-        /// <summary>Records the request; the host decides to stop (EngineHost.QuitRequested). Sends OnApplicationQuit and saves PlayerPrefs as Unity does.</summary>
-        public static void Quit()
-        {
-            if (s_QuitRequested) return;
-            s_QuitRequested = true;
-            Engine.SendToAll("OnApplicationQuit", null, false);
-            PlayerPrefs.Save();
-        }
-
-        public static void Quit(int exitCode) { Quit(); }
     }
 
     public static class Screen

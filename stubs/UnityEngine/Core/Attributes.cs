@@ -6,7 +6,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -100,5 +99,4 @@ namespace UnityEngine
     {
         readonly string m_Url;
         public HelpURLAttribute(string url) { m_Url = url; }
-        public string URL { get { return m_Url; } }
     }}

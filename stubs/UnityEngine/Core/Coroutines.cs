@@ -101,23 +101,11 @@ namespace UnityEngine
         public AsyncOperation() { }
 
         public bool isDone { get { return m_IsDone; } }
-        public float progress { get { return m_Progress; } }
-        public int priority { get; set; }
 
         public bool allowSceneActivation
         {
             get { return m_AllowSceneActivation; }
             set { m_AllowSceneActivation = value; }
-        }
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (m_IsDone) value(this);
-                else m_Completed += value;
-            }
-            remove { m_Completed -= value; }
         }
 
         internal void SetProgress(float p) { m_Progress = p; }

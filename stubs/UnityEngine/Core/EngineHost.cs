@@ -30,9 +30,6 @@ namespace UnityEngine
         /// <summary>The last URL given to Application.OpenURL (null if none since the last Reset/Restart).</summary>
         public static string LastOpenedUrl { get { return Application.s_LastOpenedUrl; } }
 
-        /// <summary>True once the game called Application.Quit (since the last Reset/Restart).</summary>
-        public static bool QuitRequested { get { return Application.s_QuitRequested; } }
-
         // ---- frames ----
 
         /// <summary>Runs one frame of dt seconds (unscaled): Start, FixedUpdate, Update, coroutines and invokes, LateUpdate, end of frame, destroys.</summary>
@@ -62,11 +59,6 @@ namespace UnityEngine
 
         /// <summary>The touches Input reports from now on, until the next call (no argument: no touches).</summary>
         public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
-
-        public static void SetAcceleration(Vector3 acceleration) { Input.SetAcceleration(acceleration); }
-
-        /// <summary>The value Input.GetAxis(name) reports from now on.</summary>
-        public static void SetAxis(string name, float value) { Input.SetAxis(name, value); }
 
         // ---- application messages ----
 
@@ -106,11 +98,8 @@ namespace UnityEngine
         /// </summary>
         public static void Restart()
         {
-            if (!Application.s_QuitRequested)
-            {
-                Engine.SendToAll("OnApplicationQuit", null, false);
-                PlayerPrefs.Save();
-            }
+            Engine.SendToAll("OnApplicationQuit", null, false);
+            PlayerPrefs.Save();
             Engine.DestroyAll();
             ClearEngine();
             PlayerPrefs.Reload();
@@ -126,7 +115,6 @@ namespace UnityEngine
             Random.ResetState();
             Resources.ClearCache();
             Application.s_LastOpenedUrl = null;
-            Application.s_QuitRequested = false;
         }
 
         // ---- raising ----

@@ -68,8 +68,6 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) { return m_Tag == tag; }
 
-        public SceneManagement.Scene scene { get { return new SceneManagement.Scene(transform.root.gameObject.m_Scene); } }
-
         public bool activeSelf { get { return m_ActiveSelf; } }
 
         public bool activeInHierarchy
@@ -117,13 +115,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components)
-                if (!c.m_Destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> result = new List<T>();
@@ -136,14 +127,6 @@ namespace UnityEngine
             results.Clear();
             foreach (Component c in m_Components)
                 if (!c.m_Destroyed && c is T) results.Add((T)(object)c);
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> result = new List<Component>();
-            foreach (Component c in m_Components)
-                if (!c.m_Destroyed && type.IsInstanceOfType(c)) result.Add(c);
-            return result.ToArray();
         }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
@@ -160,8 +143,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -184,8 +165,6 @@ namespace UnityEngine
             GetComponentsInChildren(includeInactive, result);
             return result.ToArray();
         }
-
-        public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
 
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
         {
@@ -218,23 +197,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponentInParent(Type type)
-        {
-            Transform t = m_Transform;
-            while (t != null)
-            {
-                GameObject g = t.gameObject;
-                if (g.activeInHierarchy)
-                {
-                    Component found = g.GetComponent(type);
-                    if (found != null) return found;
-                }
-                t = t.m_Parent;
-            }
-            return null;
-        }
-
-
         // ---- messages ----
 
         public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
@@ -253,8 +215,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
-
-
 
         // ---- finding ----
 

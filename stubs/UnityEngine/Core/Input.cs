@@ -12,21 +12,12 @@ namespace UnityEngine
         Canceled = 4
     }
 
-    public enum TouchType
-    {
-        Direct = 0,
-        Indirect = 1,
-        Stylus = 2
-    }
-
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
         public TouchPhase phase { get; set; }
-        public TouchType type { get; set; }
     }
 
     public enum KeyCode
@@ -59,8 +50,6 @@ namespace UnityEngine
         static Vector3 s_Acceleration = new Vector3(0f, 0f, -1f);
 
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_Down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
 
         public static float GetAxis(string axisName)
         {
@@ -86,8 +75,6 @@ namespace UnityEngine
 
         internal static void QueueKey(KeyCode key) { s_Queued.Add(key); }
         internal static void SetTouches(Touch[] touches) { s_Touches = touches == null ? new Touch[0] : (Touch[])touches.Clone(); }
-        internal static void SetAcceleration(Vector3 a) { s_Acceleration = a; }
-        internal static void SetAxis(string name, float value) { s_Axes[name] = value; }
 
         /// <summary>A key pressed through EngineHost is down (and held) during the next frame and up in the frame after.</summary>
         internal static void BeginFrame()

@@ -31,7 +31,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { Scheduler.Stop(this, routine); }
         public void StopCoroutine(Coroutine routine) { Scheduler.Stop(this, routine); }
         public void StopCoroutine(string methodName) { Scheduler.Stop(this, methodName); }
-        public void StopAllCoroutines() { Scheduler.StopAll(this); }
 
         public void Invoke(string methodName, float time) { Scheduler.AddInvoke(this, methodName, time, -1f); }
 
@@ -41,10 +40,7 @@ namespace UnityEngine
             Scheduler.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke() { Scheduler.CancelInvoke(this, null); }
         public void CancelInvoke(string methodName) { Scheduler.CancelInvoke(this, methodName); }
-        public bool IsInvoking() { return Scheduler.IsInvoking(this, null); }
-        public bool IsInvoking(string methodName) { return Scheduler.IsInvoking(this, methodName); }
     }
 
     public class UnityException : System.Exception

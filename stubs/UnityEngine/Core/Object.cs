@@ -169,19 +169,6 @@ namespace UnityEngine
                 result.Add(o as T);
             return result.ToArray();
         }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (Object o in Engine.EnumerateFindable(type))
-                return o;
-            return null;
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            List<Object> result = new List<Object>(Engine.EnumerateFindable(type));
-            return result.ToArray();
-        }
     }
 
     [Flags]

@@ -7,11 +7,6 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception
-    {
-        public PlayerPrefsException(string error) : base(error) { }
-    }
-
     public class PlayerPrefs
     {
         const string FileName = "PlayerPrefs.json";
@@ -53,7 +48,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { EnsureLoaded(); s_Values[key] = value; }
-        public static void SetFloat(string key, float value) { EnsureLoaded(); s_Values[key] = value; }
         public static void SetString(string key, string value) { EnsureLoaded(); s_Values[key] = value ?? ""; }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
@@ -65,17 +59,6 @@ namespace UnityEngine
             return s_Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
         }
 
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            EnsureLoaded();
-            object v;
-            return s_Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-        }
-
-        public static string GetString(string key) { return GetString(key, ""); }
-
         public static string GetString(string key, string defaultValue)
         {
             EnsureLoaded();
@@ -85,7 +68,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { EnsureLoaded(); return s_Values.ContainsKey(key); }
         public static void DeleteKey(string key) { EnsureLoaded(); s_Values.Remove(key); }
-        public static void DeleteAll() { EnsureLoaded(); s_Values.Clear(); }
 
         /// <summary>Writes every value to the file.</summary>
         public static void Save()

@@ -36,7 +36,6 @@ namespace UnityEngine
         }
 
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; hasChanged = true; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
 
         /// <summary>The rectangle in local space (size from the parent's size, the anchors and sizeDelta; origin at the pivot).</summary>
         public Rect rect
@@ -48,25 +47,6 @@ namespace UnityEngine
                 float h = pr.height * (m_AnchorMax.y - m_AnchorMin.y) + m_SizeDelta.y;
                 return new Rect(-m_Pivot.x * w, -m_Pivot.y * h, w, h);
             }
-        }
-
-        /// <summary>The four corners of the rectangle in world space (bottom-left, top-left, top-right, bottom-right).</summary>
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            if (fourCornersArray == null || fourCornersArray.Length < 4) { Debug.LogError("Calling GetWorldCorners with an array that is null or has less than 4 elements."); return; }
-            GetLocalCorners(fourCornersArray);
-            Matrix4x4 m = localToWorldMatrix;
-            for (int i = 0; i < 4; i++) fourCornersArray[i] = m.MultiplyPoint3x4(fourCornersArray[i]);
-        }
-
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            if (fourCornersArray == null || fourCornersArray.Length < 4) { Debug.LogError("Calling GetLocalCorners with an array that is null or has less than 4 elements."); return; }
-            Rect r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
         }
 
         internal void CopyRectFrom(RectTransform o)

@@ -27,7 +27,6 @@ namespace UnityEngine
         }
 
         public string text { get { return m_Text; } }
-        public byte[] bytes { get { return m_Bytes; } }
         public override string ToString() { return m_Text; }
     }
 

@@ -20,17 +20,8 @@ namespace UnityEngine.SceneManagement
         public string name { get { return SceneManager.NameOf(m_Handle); } }
         public int buildIndex { get { return SceneManager.BuildIndexOf(m_Handle); } }
         public bool isLoaded { get { return SceneManager.IsLoadedHandle(m_Handle); } }
-        public string path { get { return IsValid() ? "Assets/Scenes/" + name + ".unity" : ""; } }
 
         public bool IsValid() { return m_Handle != 0 && SceneManager.NameOf(m_Handle) != null; }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> result = new List<GameObject>();
-            foreach (Transform t in Engine.Roots())
-                if (t.gameObject != null && !t.gameObject.m_Destroyed && t.gameObject.m_Scene == m_Handle) result.Add(t.gameObject);
-            return result.ToArray();
-        }
 
         public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
@@ -162,17 +153,12 @@ namespace UnityEngine.SceneManagement
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(int sceneBuildIndex) { LoadScene(NameForIndex(sceneBuildIndex), LoadSceneMode.Single); }
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { LoadScene(NameForIndex(sceneBuildIndex), mode); }
 
         /// <summary>Loads at once (Unity finishes it at the start of the next frame; no objects are created here either way).</summary>
         public static void LoadScene(string sceneName, LoadSceneMode mode)
         {
             DoLoad(sceneName, mode);
         }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return LoadSceneAsync(NameForIndex(sceneBuildIndex), LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return LoadSceneAsync(NameForIndex(sceneBuildIndex), mode); }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
@@ -188,9 +174,6 @@ namespace UnityEngine.SceneManagement
             }
             return Enqueue(sceneName, LoadSceneMode.Additive, true);
         }
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(NameForIndex(sceneBuildIndex)); }
-        public static AsyncOperation UnloadSceneAsync(Scene scene) { return UnloadSceneAsync(scene.name); }
 
         static AsyncOperation Enqueue(string name, LoadSceneMode mode, bool unload)
         {

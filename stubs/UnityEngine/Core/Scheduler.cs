@@ -244,13 +244,6 @@ namespace UnityEngine
             s_Invokes.RemoveAll(e => e.Cancelled);
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-        {
-            foreach (InvokeEntry e in s_Invokes)
-                if (!e.Cancelled && ReferenceEquals(e.Owner, owner) && (methodName == null || e.Method == methodName)) return true;
-            return false;
-        }
-
         static void RunInvokes()
         {
             InvokeEntry[] due = s_Invokes.ToArray();

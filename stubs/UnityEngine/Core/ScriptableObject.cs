@@ -16,11 +16,5 @@ namespace UnityEngine
             Engine.OnScriptableObjectCreated(so);
             return so;
         }
-
-        public static ScriptableObject CreateInstance(string className)
-        {
-            Type t = Engine.FindType(className);
-            return t == null ? null : CreateInstance(t);
-        }
     }
 }

@@ -10,8 +10,6 @@ namespace UnityEngine
             m_ClassName = className;
         }
 
-        public string className { get { return m_ClassName; } }
-
         public void CallStatic(string methodName, params object[] args)
         {
         }

@@ -39,20 +39,14 @@ namespace UnityEngine
             }
         }
 
-        public string url { get { return m_Url; } }
-
         /// <summary>The request completes at once (from disk, or failing).</summary>
         public bool isDone { get { return true; } }
-
-        public float progress { get { return 1f; } }
 
         public override bool keepWaiting { get { return !isDone; } }
 
         public string error { get { return m_Error; } }
 
         public byte[] bytes { get { return m_Bytes ?? new byte[0]; } }
-
-        public string text { get { return m_Bytes != null ? System.Text.Encoding.UTF8.GetString(m_Bytes) : string.Empty; } }
 
         /// <summary>A texture sized from the PNG header of the data (1x1 when it is not a PNG); null on error.</summary>
         public Texture2D texture

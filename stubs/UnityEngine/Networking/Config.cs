@@ -44,8 +44,6 @@ namespace UnityEngine.Networking
     {
         readonly List<QosType> m_Channels = new List<QosType>();
 
-        public ushort PacketSize = 1440;
-
         /// <summary>Adds a channel and returns its id (0, 1, ...).</summary>
         public byte AddChannel(QosType value)
         {
@@ -109,37 +107,16 @@ namespace UnityEngine.Networking
     /// <summary>UNet's HLAPI writer; the game only creates one (its own DaldeRio writer does the writing).</summary>
     public class NetworkWriter
     {
-        readonly System.IO.MemoryStream m_Buffer;
-
         public NetworkWriter()
         {
-            m_Buffer = new System.IO.MemoryStream();
         }
-
-        public short Position { get { return (short)m_Buffer.Position; } }
-
-        public byte[] ToArray() { return m_Buffer.ToArray(); }
     }
 
     /// <summary>UNet's HLAPI reader over a buffer; the game only creates one.</summary>
     public class NetworkReader
     {
-        readonly byte[] m_Buffer;
-        uint m_Position;
-
         public NetworkReader(byte[] buffer)
         {
-            m_Buffer = buffer ?? new byte[0];
-        }
-
-        public uint Position { get { return m_Position; } }
-        public int Length { get { return m_Buffer.Length; } }
-
-        public byte ReadByte()
-        {
-            if (m_Position >= m_Buffer.Length)
-                throw new System.IndexOutOfRangeException("NetworkReader:ReadByte out of range");
-            return m_Buffer[m_Position++];
         }
     }
 }

@@ -16,11 +16,6 @@ namespace UnityEngine.Networking.Types
         Invalid = ulong.MaxValue
     }
 
-    public enum AppID : ulong
-    {
-        Invalid = ulong.MaxValue
-    }
-
     public class NetworkAccessToken
     {
         const int NETWORK_ACCESS_TOKEN_SIZE = 64;
@@ -52,16 +47,6 @@ namespace UnityEngine.Networking.Types
         public string GetByteString()
         {
             return System.Convert.ToBase64String(array);
-        }
-
-        public bool IsValid()
-        {
-            if (array == null || array.Length != NETWORK_ACCESS_TOKEN_SIZE)
-                return false;
-            foreach (byte b in array)
-                if (b != 0)
-                    return true;
-            return false;
         }
 
         public override string ToString()

@@ -13,11 +13,6 @@ namespace UnityEngine
 
         public bool isTrigger;
 
-        public Rigidbody attachedRigidbody
-        {
-            get { return GetComponentInParent<Rigidbody>(); }
-        }
-
         /// <summary>World-space axis-aligned bounds of the collider.</summary>
         public virtual Bounds bounds
         {

@@ -20,10 +20,7 @@ namespace UnityEngine
         }
 
         public Vector3 point { get { return m_Point; } }
-        public Vector3 normal { get { return m_Normal; } }
         public Collider thisCollider { get { return m_ThisCollider; } }
-        public Collider otherCollider { get { return m_OtherCollider; } }
-        public float separation { get { return m_Separation; } }
     }
 
     public class Collision
@@ -45,11 +42,7 @@ namespace UnityEngine
             m_RelativeVelocity = relativeVelocity;
         }
 
-        public Collider collider { get { return m_Collider; } }
         public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-        public GameObject gameObject { get { return m_Collider != null ? m_Collider.gameObject : null; } }
-        public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-        public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
         public ContactPoint[] contacts { get { return m_Contacts; } }
     }
 }

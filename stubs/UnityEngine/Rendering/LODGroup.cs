@@ -20,7 +20,6 @@ namespace UnityEngine
         LOD[] m_LODs = new LOD[0];
         int m_ForcedLOD = -1;
 
-        public bool enabled = true;
         public Vector3 localReferencePoint;
         public float size = 1f;
 

@@ -55,12 +55,6 @@ namespace UnityEngine
             foreach (var p in source.m_Matrices) m_Matrices[p.Key] = p.Value;
         }
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
         public Texture mainTexture
         {
             get { return GetTexture("_MainTex"); }

@@ -39,7 +39,6 @@ namespace UnityEngine
 
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
         public bool isPaused { get { return m_Paused; } }
-        public bool isStopped { get { return !m_Playing && !m_Paused && !AliveSelf; } }
         public bool isEmitting { get { return m_Emitting && !m_Paused; } }
 
         bool AliveSelf { get { return m_Emitting || m_Remaining > 0f; } }
@@ -103,19 +102,6 @@ namespace UnityEngine
             }
         }
 
-        public void Clear() { Clear(true); }
-
-        /// <summary>Removes the particles out now (emission goes on if playing).</summary>
-        public void Clear(bool withChildren)
-        {
-            foreach (ParticleSystem ps in Systems(withChildren))
-            {
-                ps.m_Remaining = 0f;
-                if (!ps.m_Emitting)
-                    ps.m_Playing = false;
-            }
-        }
-
         public bool IsAlive() { return IsAlive(true); }
 
         /// <summary>True while emitting or while particles it emitted still live.</summary>
@@ -128,10 +114,6 @@ namespace UnityEngine
             }
             return false;
         }
-
-        public void Simulate(float t) { Simulate(t, true, true); }
-
-        public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
 
         /// <summary>Advances by t seconds (from the start when restart) and leaves the system paused, as Unity does.</summary>
         public void Simulate(float t, bool withChildren, bool restart)

@@ -15,12 +15,6 @@ namespace UnityEngine
 
         public int lightmapIndex = -1;
         public Vector4 lightmapScaleOffset = new Vector4(1f, 1f, 0f, 0f);
-        public int sortingOrder;
-
-        public bool isVisible
-        {
-            get { return m_Enabled && gameObject.activeInHierarchy; }
-        }
 
         /// <summary>World bounds: the renderer holds no mesh, so a point at its transform.</summary>
         public Bounds bounds
@@ -55,16 +49,6 @@ namespace UnityEngine
                 return m_Materials.Length > 0 ? m_Materials[0] : null;
             }
             set { sharedMaterial = value; m_Instanced = true; }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                Instantiate();
-                return (Material[])m_Materials.Clone();
-            }
-            set { sharedMaterials = value; m_Instanced = true; }
         }
 
         void Instantiate()

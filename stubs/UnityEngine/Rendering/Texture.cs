@@ -7,7 +7,6 @@ namespace UnityEngine
         protected int m_Height = 1;
 
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
-        public virtual int height { get { return m_Height; } set { m_Height = value; } }
     }
 
     public class Texture2D : Texture
@@ -40,7 +39,5 @@ namespace UnityEngine
         }
 
         public Texture2D texture { get { return m_Texture; } }
-        public Rect rect { get { return m_Rect; } }
-        public Vector2 pivot { get { return m_Pivot; } }
     }
 }

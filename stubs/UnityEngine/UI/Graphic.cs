@@ -19,11 +19,6 @@ namespace UnityEngine.UI
             get { return m_Material; }
             set { m_Material = value; }
         }
-
-        public RectTransform rectTransform
-        {
-            get { return transform as RectTransform; }
-        }
     }
 
     public abstract class MaskableGraphic : Graphic

@@ -143,11 +143,6 @@ namespace UnityEngine.UI
             return p;
         }
 
-        public void StopMovement()
-        {
-            m_Velocity = Vector2.zero;
-        }
-
         /// <summary>After a drag the content glides on with its velocity, slowing by decelerationRate.</summary>
         protected virtual void LateUpdate()
         {
