@@ -27,23 +27,7 @@ public class BattleTests : GameTest
 
     // ---- scene-building helpers ----
 
-    private GameObject assets;
     private bool shipArtBuilt;
-
-    /// <summary>
-    /// A prefab: an object kept under an inactive holder, so it never wakes; its clones do.
-    /// </summary>
-    private GameObject Prefab(string name)
-    {
-        if (assets == null)
-        {
-            assets = new GameObject("Assets");
-            assets.SetActive(false);
-        }
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(assets.transform, false);
-        return go;
-    }
 
     /// <summary>
     /// The ship and gun art the Database's entries point at: the "Erie" hull with two US_A1 mounts,

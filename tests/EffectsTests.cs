@@ -27,26 +27,6 @@ public class EffectsTests : GameTest
 
     // ---- scene-building helpers -------------------------------------------------------------
 
-    private GameObject assets;
-
-    /// <summary>A prefab: an object kept under an inactive holder, so it never wakes; its clones do.</summary>
-    private GameObject Prefab(string name)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(Assets(), false);
-        return go;
-    }
-
-    private Transform Assets()
-    {
-        if (assets == null)
-        {
-            assets = new GameObject("Assets");
-            assets.SetActive(false);
-        }
-        return assets.transform;
-    }
-
     private static GameObject Inactive(string name, Transform parent = null)
     {
         GameObject go = new GameObject(name);

@@ -47,31 +47,17 @@ public class HubTests : GameTest
         return component;
     }
 
-    static GameObject s_prefabs;
-
     // A prefab: a whole object kept under an inactive root, so it never wakes itself and its
     // clones wake where they are put, as Unity's prefab assets do.
     static T Prefab<T>(string name, Action<T> setup) where T : Component
     {
-        GameObject go = PrefabObject(name);
+        GameObject go = Scene.Prefab(name, true);
         T component = go.AddComponent<T>();
         if (setup != null)
         {
             setup(component);
         }
         return component;
-    }
-
-    static GameObject PrefabObject(string name)
-    {
-        if (s_prefabs == null)
-        {
-            s_prefabs = new GameObject("Prefabs");
-            s_prefabs.SetActive(false);
-        }
-        GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(s_prefabs.transform, false);
-        return go;
     }
 
     static T Child<T>(Component parent, string name) where T : Component
@@ -264,8 +250,8 @@ public class HubTests : GameTest
             b.CameraSetting.DurationOffset = 0.5f;
             b.CameraSetting.DurationDistance = 0.5f;
         });
-        GameObject level0 = PrefabObject("Smithy_Level0");
-        GameObject level1 = PrefabObject("Smithy_Level1");
+        GameObject level0 = Scene.Prefab("Smithy_Level0", true);
+        GameObject level1 = Scene.Prefab("Smithy_Level1", true);
         hub.Building = Build<Building>("Blacksmith", b =>
         {
             b.buildingType = BuildingType.BlackSmith;
@@ -452,7 +438,7 @@ public class HubTests : GameTest
         {
             b.buildingType = BuildingType.WareHouse;
             b.menuData = data;
-            SetField(b, "buildings", new[] { PrefabObject("Store0"), PrefabObject("Store1") });
+            SetField(b, "buildings", new[] { Scene.Prefab("Store0", true), Scene.Prefab("Store1", true) });
         });
 
         // The upgrade button starts an instant build: level 1 of 0..4 holds a quarter of the way
@@ -1025,12 +1011,12 @@ public class HubTests : GameTest
 
     static UnityEngine.UI.Button AcceptButton(QuestObjectiveUI row)
     {
-        return GetField<UnityEngine.UI.Button>(row, "acceptQuestButton");
+        return Field<UnityEngine.UI.Button>(row, "acceptQuestButton");
     }
 
     static Text Timer(QuestObjectiveUI row)
     {
-        return GetField<Text>(row, "timer");
+        return Field<Text>(row, "timer");
     }
 
     [Fact]
@@ -1047,10 +1033,10 @@ public class HubTests : GameTest
         // delivery).
         UnityEngine.Random.InitState(4);
         DailyQuestPage page = DailyQuests();
-        QuestObjectiveUI[] rows = GetField<QuestObjectiveUI[]>(page, "QuestSlots");
+        QuestObjectiveUI[] rows = Field<QuestObjectiveUI[]>(page, "QuestSlots");
         Assert.All(rows, row => Assert.True(row.questDisplay.activeSelf));
-        int taken = Array.FindIndex(rows, row => !GetField<Text>(row, "questObjectiveText").text.StartsWith("Deliver"));
-        string offer = GetField<Text>(rows[taken], "questObjectiveText").text;
+        int taken = Array.FindIndex(rows, row => !Field<Text>(row, "questObjectiveText").text.StartsWith("Deliver"));
+        string offer = Field<Text>(rows[taken], "questObjectiveText").text;
         AcceptButton(rows[taken]).onClick.Invoke();
         Assert.Equal(2, QuestManager.TotalQuestsCount);
         Assert.Contains(QuestManager.Quests.Cast<Quest>(), q => q.Description == offer);
@@ -1071,10 +1057,10 @@ public class HubTests : GameTest
             q.LocationID = LocationID.Hub;
             SetField(q, "QuestSlots", new[] { QuestRow(q, "Row0"), QuestRow(q, "Row1") });
         });
-        QuestObjectiveUI[] hubRows = GetField<QuestObjectiveUI[]>(hubQuests, "QuestSlots");
+        QuestObjectiveUI[] hubRows = Field<QuestObjectiveUI[]>(hubQuests, "QuestSlots");
         Assert.True(hubRows[0].gameObject.activeSelf);
         Assert.False(hubRows[1].gameObject.activeSelf);
-        Assert.Equal(offer, GetField<Text>(hubRows[0], "questObjectiveText").text);
+        Assert.Equal(offer, Field<Text>(hubRows[0], "questObjectiveText").text);
 
         // The map's badge counts the treasure maps in hand.
         ActiveTreasureQuestsCount badge = Build<ActiveTreasureQuestsCount>("MapBadge", b =>
@@ -1082,7 +1068,7 @@ public class HubTests : GameTest
             SetField(b, "TreasureQuestsText", Child<Text>(b, "Count"));
             SetField(b, "NotificationObject", Child<RectTransform>(b, "Notification").gameObject);
         });
-        Assert.Equal("1", GetField<Text>(badge, "TreasureQuestsText").text);
+        Assert.Equal("1", Field<Text>(badge, "TreasureQuestsText").text);
 
         // Reopened 1.5 h after the save (stamped in seconds since 2000, so also across New Year),
         // the taken quest is still held and the slot waits 1.5 h less.
@@ -1090,7 +1076,7 @@ public class HubTests : GameTest
         SecurePlayerPrefs.SetInt("TotalSecondsSinceLastSave", (int)(DateTime.UtcNow - new DateTime(2000, 1, 1)).TotalSeconds - 5400);
         QuestManager.Initialise();
         Assert.Equal(2, QuestManager.TotalQuestsCount);
-        QuestObjectiveUI[] again = GetField<QuestObjectiveUI[]>(DailyQuests(), "QuestSlots");
+        QuestObjectiveUI[] again = Field<QuestObjectiveUI[]>(DailyQuests(), "QuestSlots");
         Assert.False(again[taken].questDisplay.activeSelf);
         Assert.StartsWith("22:29", Timer(again[taken]).text);
         Assert.Equal(5, again.Count(row => row.questDisplay.activeSelf));
@@ -1105,7 +1091,7 @@ public class HubTests : GameTest
         {
             QuestManager.CreateQuest(QuestType.Collect, ItemType.Stone, 5, 100, ItemType.None, 50, InventoryType.HubInventory);
         }
-        QuestObjectiveUI[] rows = GetField<QuestObjectiveUI[]>(DailyQuests(), "QuestSlots");
+        QuestObjectiveUI[] rows = Field<QuestObjectiveUI[]>(DailyQuests(), "QuestSlots");
         AcceptButton(rows[0]).onClick.Invoke();
         Assert.Equal(QuestManager.QUESTS_MAX, QuestManager.TotalQuestsCount);
         Assert.True(rows[0].questDisplay.activeSelf);
@@ -1116,7 +1102,7 @@ public class HubTests : GameTest
             SetField(b, "TreasureQuestsText", Child<Text>(b, "Count"));
             SetField(b, "NotificationObject", Child<RectTransform>(b, "Notification").gameObject);
         });
-        Assert.False(GetField<GameObject>(badge, "NotificationObject").activeSelf);
+        Assert.False(Field<GameObject>(badge, "NotificationObject").activeSelf);
     }
 
     #endregion
@@ -1303,9 +1289,9 @@ public class HubTests : GameTest
     [Fact]
     public void J4_13_TownPedestriansWalkTheHub()
     {
-        GameObject body = PrefabObject("Sailor");
+        GameObject body = Scene.Prefab("Sailor", true);
         body.AddComponent<Animator>();
-        GameObject drunkBody = PrefabObject("Drunk");
+        GameObject drunkBody = Scene.Prefab("Drunk", true);
         drunkBody.AddComponent<Animator>();
         Pedestrian prefab = Prefab<Pedestrian>("Pedestrian", p =>
         {
@@ -1378,8 +1364,8 @@ public class HubTests : GameTest
             SetField(h, "GoldLocation", h.transform);
             SetField(h, "canvasGroup", h.gameObject.AddComponent<CanvasGroup>());
         });
-        Text cost = GetField<Text>(ui, "shipRepairCostText");
-        UIButton repair = GetField<UIButton>(ui, "repairShipButton");
+        Text cost = Field<Text>(ui, "shipRepairCostText");
+        UIButton repair = Field<UIButton>(ui, "repairShipButton");
 
         // 20 % of 1000 gold is 200 (under the hull cap), a quarter of it missing: 50.
         Assert.Equal("50", cost.text);
@@ -1397,14 +1383,4 @@ public class HubTests : GameTest
     }
 
     #endregion
-
-    static void SetField(object target, string name, object value)
-    {
-        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
-    }
-
-    static T GetField<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
-    }
 }

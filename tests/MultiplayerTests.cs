@@ -26,7 +26,6 @@ public class MultiplayerTests : GameTest
 
     // ---- scene-building helpers ----
 
-    private GameObject assets;
     private PiratesNetworkGameHandler handler;
     private MatchMakerUI menu;
     private MenuManager menuManager;
@@ -77,23 +76,6 @@ public class MultiplayerTests : GameTest
             byte[] bytes = message.ToArray();
             Rt.SendBytes(1, GameSparksRT.DeliveryIntent.RELIABLE, new ArraySegment<byte>(bytes));
         }
-    }
-
-    private GameObject Prefab(string name)
-    {
-        if (assets == null)
-        {
-            assets = new GameObject("Assets");
-            assets.SetActive(false);
-        }
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(assets.transform, false);
-        return go;
-    }
-
-    private static void SetField(object target, string name, object value)
-    {
-        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
     }
 
     /// <summary>

@@ -14,6 +14,7 @@ using DG.Tweening;
 using UnityEngine.Events;
 using WelbeVel.Utility;
 using Xunit;
+using static Scene;
 
 public class RewardsTests : GameTest
 {
@@ -320,12 +321,6 @@ public class RewardsTests : GameTest
     }
 
     #endregion
-
-    private static void SetField(object target, string name, object value)
-    {
-        target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic
-            | System.Reflection.BindingFlags.Public).SetValue(target, value);
-    }
 
     private static T Child<T>(GameObject parent, string name) where T : Component
     {
@@ -900,21 +895,6 @@ public class RewardsTests : GameTest
 
     #region J6.12 tutorial missions
 
-    private GameObject assets;
-
-    // A prefab: kept under an inactive holder, so it never wakes; its clones do.
-    private GameObject Prefab(string name)
-    {
-        if (assets == null)
-        {
-            assets = new GameObject("Assets");
-            assets.SetActive(false);
-        }
-        var go = new GameObject(name);
-        go.transform.SetParent(assets.transform, false);
-        return go;
-    }
-
     // The tutorial mission's player: the spawn point with the player prefab sailing the "Erie".
     private Player SpawnPlayer()
     {
@@ -1064,7 +1044,7 @@ public class RewardsTests : GameTest
     {
         Prefab("Slots");
         var slot = new GameObject("TreasureSlot", typeof(RectTransform));
-        slot.transform.SetParent(assets.transform, false);
+        slot.transform.SetParent(Assets(), false);
         var item = slot.AddComponent<TreasurySlotItem>();
         item.Button = slot.AddComponent<UIButton>();
         item.TimerText = Scene.Child("Timer", slot.transform).AddComponent<Text>();
@@ -1288,7 +1268,7 @@ public class RewardsTests : GameTest
         fx.GlowMaterial = mat;
 
         var card = new GameObject("Card", typeof(RectTransform));
-        card.transform.SetParent(assets.transform, false);
+        card.transform.SetParent(Assets(), false);
         var face = Scene.Child("Face", card.transform);
         var cardfx = face.AddComponent<Cardfx>();
         cardfx.CardImage = face.AddComponent<Image>();

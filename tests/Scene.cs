@@ -8,6 +8,27 @@ using WelbeVel.UI;
 /// </summary>
 static class Scene
 {
+    static GameObject s_Assets;
+
+    /// <summary>The inactive holder prefabs are kept under, so they never wake; their clones do.</summary>
+    public static Transform Assets()
+    {
+        if (s_Assets == null)
+        {
+            s_Assets = new GameObject("Assets");
+            s_Assets.SetActive(false);
+        }
+        return s_Assets.transform;
+    }
+
+    /// <summary>A prefab: an object (a UI one with a RectTransform when asked) kept under the inactive holder.</summary>
+    public static GameObject Prefab(string name, bool rect = false)
+    {
+        GameObject go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        go.transform.SetParent(Assets(), false);
+        return go;
+    }
+
     /// <summary>An inactive GameObject, parented (still inactive) when a parent is given.</summary>
     public static GameObject Inactive(string name, Transform parent = null)
     {

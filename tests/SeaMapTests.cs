@@ -10,24 +10,11 @@ using UnityEngine.UI;
 using WelbeVel;
 using WelbeVel.UI;
 using Xunit;
+using static Scene;
 
 public class SeaMapTests : GameTest
 {
     #region Scene building
-
-    static GameObject s_prefabs;
-
-    static GameObject Prefab(string name)
-    {
-        if (s_prefabs == null)
-        {
-            s_prefabs = new GameObject("Prefabs");
-            s_prefabs.SetActive(false);
-        }
-        GameObject go = new GameObject(name, typeof(RectTransform));
-        go.transform.SetParent(s_prefabs.transform, false);
-        return go;
-    }
 
     static GameObject Child(string name, Transform parent)
     {
@@ -51,11 +38,6 @@ public class SeaMapTests : GameTest
         setup(component);
         go.SetActive(true);
         return component;
-    }
-
-    static void SetField(object target, string name, object value)
-    {
-        target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
     }
 
     static T GetField<T>(object target, string name)
@@ -91,7 +73,7 @@ public class SeaMapTests : GameTest
     // and the Minekaze's entry, the NPC ship a power of 2 or 3 rolls, with the same art.
     static void ShipArt()
     {
-        GameObject hull = Prefab("Erie");
+        GameObject hull = Prefab("Erie", true);
         hull.AddComponent<ShipObject>().ShipData = Database.Instance.GetShip("Erie").Data;
         hull.AddComponent<ShipInfo>();
         hull.AddComponent<BoxCollider>().size = new Vector3(10f, 10f, 30f);
@@ -105,7 +87,7 @@ public class SeaMapTests : GameTest
     // An NPC map ship prefab: body, nav agent, mesh parent with its spawn tween, and its trigger.
     static GameObject NpcShipPrefab()
     {
-        GameObject go = Prefab("MapShip");
+        GameObject go = Prefab("MapShip", true);
         go.AddComponent<Rigidbody>();
         Scene.Child<NavMeshAgent>("Agent", go.transform);
         GameObject mesh = Child("Mesh", go.transform);
@@ -226,10 +208,10 @@ public class SeaMapTests : GameTest
         shopObject.AddComponent<DOTweenAnimation>();
         RectTransform menuParent = Scene.Child<RectTransform>("Menus", shopObject.transform);
 
-        GameObject settlement = Prefab("SettlementUI");
+        GameObject settlement = Prefab("SettlementUI", true);
         settlement.AddComponent<SettlementUI>();
         Scene.Child<ActiveQuests>("Quests", settlement.transform);
-        GameObject port = Prefab("PortUI");
+        GameObject port = Prefab("PortUI", true);
         port.AddComponent<PortUI>().ButtonEnterPort = Button("EnterPort", port.transform);
 
         // Engage combat panel.
@@ -237,7 +219,7 @@ public class SeaMapTests : GameTest
         GameObject panel = Child("Panel", combatObject.transform);
         panel.SetActive(false);
         GameObject combatInfo = Child("Info", combatObject.transform);
-        GameObject loot = Prefab("Loot");
+        GameObject loot = Prefab("Loot", true);
         LootUI lootUI = loot.AddComponent<LootUI>();
         lootUI.Icon = Scene.Child<Image>("Icon", loot.transform);
         lootUI.Amount = Scene.Child<Text>("Amount", loot.transform);
@@ -282,7 +264,7 @@ public class SeaMapTests : GameTest
         quest.ShipImage = Child("ShipImage", questObject.transform);
 
         // The floating ship info panels.
-        GameObject info = Prefab("ShipInfoPanel");
+        GameObject info = Prefab("ShipInfoPanel", true);
         info.AddComponent<CanvasGroup>();
         MissionMapShipInfoUI infoUI = info.AddComponent<MissionMapShipInfoUI>();
         infoUI.LevelText = Scene.Child<Text>("Level", info.transform);
@@ -588,7 +570,7 @@ public class SeaMapTests : GameTest
         // The player comes back to the map from the port, not from the wreck.
         PlayerData.LocationSet.Property = false;
 
-        GameObject pile = Prefab("DeathPile");
+        GameObject pile = Prefab("DeathPile", true);
         pile.AddComponent<DeathPile>();
         MapLocation location = pile.AddComponent<MapLocation>();
         location.LocationType = LocationType.DroppedLoot;
@@ -609,7 +591,7 @@ public class SeaMapTests : GameTest
     MapTreasure TreasureOnTheMap(TreasureID id, Vector3 at, out SeaMap scene)
     {
         Account.Instance.ActiveTreasureMaps.Property.Add(id);
-        GameObject prefab = Prefab("Treasure");
+        GameObject prefab = Prefab("Treasure", true);
         MapTreasure art = prefab.AddComponent<MapTreasure>();
         art.LocationType = LocationType.Treasure;
         SetField(art, "fadeRenderers", Array.CreateInstance(typeof(MapTreasure).GetNestedType("RendererGroup", BindingFlags.NonPublic), 0));

@@ -61,22 +61,6 @@ public class ShopTests : GameTest
         return manager;
     }
 
-    private static void SetField(object target, string name, object value)
-    {
-        Type t = target.GetType();
-        while (t != null)
-        {
-            var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-            t = t.BaseType;
-        }
-        throw new ArgumentException(name);
-    }
-
     private static void Tap(Component button)
     {
         button.GetComponent<UIButton>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));

@@ -65,11 +65,8 @@ namespace GameSparks.Core
     /// </summary>
     internal static class GSLoop
     {
-        private static readonly List<Action> pending = new List<Action>();
-
         static GSLoop()
         {
-            EngineHost.BeforeFrame += Run;
             EngineHost.OnReset += Reset;
         }
 
@@ -79,31 +76,11 @@ namespace GameSparks.Core
 
         internal static void Post(Action action)
         {
-            pending.Add(action);
-        }
-
-        private static void Run()
-        {
-            if (pending.Count == 0)
-                return;
-            Action[] batch = pending.ToArray();
-            pending.Clear();
-            foreach (Action action in batch)
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
+            EngineHooks.NextFrame(action);
         }
 
         private static void Reset()
         {
-            pending.Clear();
             GS.ResetConnection();
             GSBackend.ResetSessions();
             GameSparksRTUnity.ResetSessions();

@@ -16,14 +16,10 @@ namespace GoogleMobileAds.Api
         /// </summary>
         public static bool CompleteNextVideo;
 
-        private static readonly List<Action> pending = new List<Action>();
-
         static AdStandIn()
         {
-            EngineHost.BeforeFrame += Run;
             EngineHost.OnReset += () =>
             {
-                pending.Clear();
                 CompleteNextVideo = false;
                 RewardBasedVideoAd.ResetInstance();
             };
@@ -35,26 +31,7 @@ namespace GoogleMobileAds.Api
 
         internal static void NextFrame(Action action)
         {
-            pending.Add(action);
-        }
-
-        private static void Run()
-        {
-            if (pending.Count == 0)
-                return;
-            Action[] batch = pending.ToArray();
-            pending.Clear();
-            foreach (Action action in batch)
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
+            EngineHooks.NextFrame(action);
         }
     }
 

@@ -31,7 +31,6 @@ namespace GooglePlayGames
         private static PlayGamesPlatform instance;
         private static readonly Dictionary<string, PlayerRecord> players = new Dictionary<string, PlayerRecord>();
         private static readonly Dictionary<string, Dictionary<string, long>> leaderboards = new Dictionary<string, Dictionary<string, long>>();
-        private static readonly List<Action> pending = new List<Action>();
 
         private readonly PlayGamesLocalUser localUserObject;
         private readonly SavedGameClient savedGameClient;
@@ -40,10 +39,8 @@ namespace GooglePlayGames
 
         static PlayGamesPlatform()
         {
-            EngineHost.BeforeFrame += Run;
             EngineHost.OnReset += () =>
             {
-                pending.Clear();
                 if (instance != null && Social.Active == instance)
                     Social.Active = null;
                 instance = null;
@@ -106,26 +103,7 @@ namespace GooglePlayGames
 
         internal static void NextFrame(Action action)
         {
-            pending.Add(action);
-        }
-
-        private static void Run()
-        {
-            if (pending.Count == 0)
-                return;
-            Action[] batch = pending.ToArray();
-            pending.Clear();
-            foreach (Action action in batch)
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
+            EngineHooks.NextFrame(action);
         }
 
         private void SignIn()

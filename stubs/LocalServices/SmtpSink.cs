@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -14,7 +13,7 @@ namespace LocalServices
     /// QUIT) and keeps each message. It offers neither STARTTLS nor AUTH, so the sender must
     /// not ask for SSL (EMailService.SmtpSsl = false); credentials are then not sent.
     /// </summary>
-    public class SmtpSink : IDisposable
+    public class SmtpSink : LoopbackServer
     {
         public class Message
         {
@@ -29,15 +28,6 @@ namespace LocalServices
 
         private readonly List<Message> messages = new List<Message>();
         private readonly List<TcpClient> open = new List<TcpClient>();
-        private TcpListener listener;
-        private Thread thread;
-
-        public string Host
-        {
-            get { return "127.0.0.1"; }
-        }
-
-        public int Port { get; private set; }
 
         /// <summary>The messages received so far, in order.</summary>
         public List<Message> Messages
@@ -45,27 +35,9 @@ namespace LocalServices
             get { lock (messages) return new List<Message>(messages); }
         }
 
-        /// <summary>Starts listening on 127.0.0.1 (port 0 picks a free port).</summary>
-        public void Start(int port = 0)
+        public override void Stop()
         {
-            if (listener != null)
-                return;
-            listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            TcpListener running = listener;
-            thread = new Thread(() => Serve(running)) { IsBackground = true, Name = "SmtpSink" };
-            thread.Start();
-        }
-
-        public void Stop()
-        {
-            if (listener == null)
-                return;
-            listener.Stop();
-            listener = null;
-            thread.Join(1000);
-            thread = null;
+            base.Stop();
             lock (open)
             {
                 foreach (TcpClient client in open)
@@ -74,39 +46,11 @@ namespace LocalServices
             }
         }
 
-        public void Dispose()
+        protected override void Answer(TcpClient client)
         {
-            Stop();
-        }
-
-        private void Serve(TcpListener running)
-        {
-            while (true)
-            {
-                TcpClient client;
-                try
-                {
-                    client = running.AcceptTcpClient();
-                }
-                catch (SocketException)
-                {
-                    return;
-                }
-                catch (ObjectDisposedException)
-                {
-                    return;
-                }
-                catch (InvalidOperationException)
-                {
-                    // Stopped before the thread reached Accept.
-                    return;
-                }
-
-                // Each connection has its own thread: SmtpClient keeps its connection open after
-                // a send, so the next sender must not wait behind it.
-                TcpClient accepted = client;
-                new Thread(() => Session(accepted)) { IsBackground = true, Name = "SmtpSink session" }.Start();
-            }
+            // Each connection has its own thread: SmtpClient keeps its connection open after a
+            // send, so the next sender must not wait behind it.
+            new Thread(() => Session(client)) { IsBackground = true, Name = "SmtpSink session" }.Start();
         }
 
         private void Session(TcpClient client)

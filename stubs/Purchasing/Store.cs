@@ -203,14 +203,11 @@ namespace UnityEngine.Purchasing
         private static readonly HashSet<string> owned = new HashSet<string>();
         private static readonly Dictionary<string, string> unconfirmed = new Dictionary<string, string>();
         private static readonly Dictionary<string, ProductMetadata> listings = new Dictionary<string, ProductMetadata>();
-        private static readonly List<Action> pending = new List<Action>();
 
         static StandInStore()
         {
-            EngineHost.BeforeFrame += Run;
             EngineHost.OnReset += () =>
             {
-                pending.Clear();
                 paid.Clear();
                 AnswerPaid = false;
             };
@@ -239,7 +236,7 @@ namespace UnityEngine.Purchasing
         internal static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var definitions = new List<ProductDefinition>(builder.products);
-            pending.Add(() =>
+            EngineHooks.NextFrame(() =>
             {
                 if (definitions.Count == 0)
                 {
@@ -272,17 +269,17 @@ namespace UnityEngine.Purchasing
         {
             if (product == null || !product.availableToPurchase)
             {
-                pending.Add(() => controller.Listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable));
+                EngineHooks.NextFrame(() => controller.Listener.OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable));
                 return;
             }
             if (controller.Purchasing)
             {
-                pending.Add(() => controller.Listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
+                EngineHooks.NextFrame(() => controller.Listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
                 return;
             }
 
             controller.Purchasing = true;
-            pending.Add(() =>
+            EngineHooks.NextFrame(() =>
             {
                 controller.Purchasing = false;
                 if (!AnswerPaid && !paid.Contains(product.definition.id))
@@ -310,25 +307,6 @@ namespace UnityEngine.Purchasing
             product.transactionID = transactionId ?? Guid.NewGuid().ToString("N");
             product.receipt = "{\"Store\":\"StandInStore\",\"TransactionID\":\"" + product.transactionID
                 + "\",\"Payload\":\"" + product.definition.storeSpecificId + "\"}";
-        }
-
-        private static void Run()
-        {
-            if (pending.Count == 0)
-                return;
-            Action[] batch = pending.ToArray();
-            pending.Clear();
-            foreach (Action action in batch)
-            {
-                try
-                {
-                    action();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
         }
     }
 }
