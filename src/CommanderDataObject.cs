@@ -28,17 +28,7 @@ public class CommanderDataObject : ScriptableObject
     /// </summary>
     public float GetAverageBoosts()
     {
-        if (Boost == null || Boost.Length == 0)
-        {
-            return 0f;
-        }
-
-        float total = 0f;
-        for (int i = 0; i < Boost.Length; i++)
-        {
-            total += Boost[i].Value;
-        }
-        return total / Boost.Length;
+        return global::Boost.Average(Boost);
     }
 
     /// <summary>
