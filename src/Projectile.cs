@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using DaldeRio.Networking;
 using UnityEngine;
 
 /// <summary>
@@ -122,6 +123,12 @@ public class Projectile : MonoBehaviour
                 hit[i].lastAttacker = shooter;
             }
             hit[i].TakeDamage(damage, Type);
+            NetworkGameObject networkShip = hit[i].GetComponent<NetworkGameObject>();
+            if (networkShip != null)
+            {
+                // The hit ship's owner takes the same damage on its side.
+                EventManager.NetworkPlayerReceivedDamage(networkShip, Type, damage);
+            }
         }
 
         Action<Vector3> callback = onHit;
@@ -175,7 +182,8 @@ public class Projectile : MonoBehaviour
 
     /// <summary>
     /// The shooter itself and ships of its side: enemies spare enemies, the player and allies
-    /// spare each other. Props belong to no side.
+    /// spare each other. Props belong to no side. Online, the other player's ship is hostile to
+    /// our own ship's shells, and the copies of its shells here hit no player's ship.
     /// </summary>
     protected virtual bool IsFriendly(Transform target)
     {
@@ -186,6 +194,12 @@ public class Projectile : MonoBehaviour
         if (target == shooter)
         {
             return true;
+        }
+        NetworkGameObject shooterObject = shooter.GetComponent<NetworkGameObject>();
+        if (shooterObject != null && target.GetComponent<NetworkGameObject>() != null)
+        {
+            // Online ships: only the shooter's owner decides what its shells hit.
+            return !shooterObject.IsOwner();
         }
         int shooterSide = SideOf(shooter);
         return shooterSide != 0 && shooterSide == SideOf(target);

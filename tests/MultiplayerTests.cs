@@ -188,6 +188,7 @@ public class MultiplayerTests : GameTest
         {
             GameObject hull = Database.Instance.GetShip(id).Prefab;
             hull.AddComponent<ShipInfo>().MeshRenderer = Child("Mesh", hull.transform).AddComponent<MeshRenderer>();
+            hull.AddComponent<BoxCollider>().size = new Vector3(10f, 30f, 30f);
             Child("US_A1", hull.transform);
         }
         GameObject gun = Prefab("DeckCannon");
@@ -494,9 +495,41 @@ public class MultiplayerTests : GameTest
         EngineHost.Frames(2);
         Assert.True(UnityEngine.Object.FindObjectsOfType<Projectile>().Length > shells);
 
-        // The other player's hit arrives as an RPC on this ship.
+        // The crosshair on the other player's ship and a broadside: its copy here takes the shells'
+        // damage, and each hit goes to its owner as an RPC with the same damage. Its shells' copies
+        // here hit no one: its owner's game decides them.
         Health health = ship.GetComponent<Health>();
+        Health remoteHealth = remote.GetComponent<Health>();
         float before = health.CurrentHealth;
+        int rpcs = peer.Messages(MessageConstants.OBJECTRPC).Count;
+        EventManager.TargetChanged(remote.transform);
+        input.PressFire();
+        EngineHost.RunFor(1f);
+        List<NetworkReader> hits = peer.Messages(MessageConstants.OBJECTRPC).Skip(rpcs).ToList();
+        Assert.NotEmpty(hits);
+        float sent = 0f;
+        foreach (NetworkReader hit in hits)
+        {
+            Assert.Equal("100001", hit.ReadString());
+            Assert.Equal("NetworkPlayerTakeDamage", hit.ReadString());
+            Assert.Equal(2, hit.ReadByte());
+            hit.ReadByte();
+            Assert.Equal((int)ProjectileType.Cannonball, hit.ReadInt());
+            hit.ReadByte();
+            sent += hit.ReadFloat();
+        }
+        Assert.True(sent > 0f);
+        Assert.Equal(550f - sent, remoteHealth.CurrentHealth, 3);
+        Assert.Equal(before, health.CurrentHealth);
+
+        // Its broadside at this ship: the shells' copies here do no damage, its owner's game sends the hit.
+        EventManager.TargetChanged(ship.transform);
+        peer.ToServer(ReservedRPC.NetMessageType.PLAYER_FIRE, RTData.Get().SetString(1, "100001").SetInt(2, (int)SlotType.US_A1));
+        EngineHost.RunFor(1f);
+        Assert.Equal(before, health.CurrentHealth);
+        Assert.Equal(rpcs + hits.Count, peer.Messages(MessageConstants.OBJECTRPC).Count);
+
+        // The other player's hit arrives as an RPC on this ship.
         HitByOtherPlayer(peer, id, 12f);
         Assert.Equal(before - 12f, health.CurrentHealth);
     }
