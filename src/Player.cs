@@ -437,9 +437,9 @@ public class Player : PlayerShip
 
 	private void OnCollisionEnter(Collision col)
 	{
-		// Hull against an enemy's hull: the ships lie alongside, so boarding can start.
+		// Hull against a live enemy's hull: the ships lie alongside, so boarding can start.
 		EnemyHealth enemy = col.transform.root.GetComponent<EnemyHealth>();
-		if (enemy != null)
+		if (enemy != null && enemy.IsAlive())
 		{
 			EventManager.BoardingTriggered(true, enemy);
 		}

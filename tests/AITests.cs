@@ -370,9 +370,10 @@ public class AITests : GameTest
         firing.Target = target;
         BehaviorTree bt = Agent("Ship", new Vector3(490f, 0f, 500f), firing, 10f);
 
-        // Facing the target bow-on, away from the world origin, the hull turns side-on to it.
+        // Nearly side-on already, on the target's right-hand side: the hull turns the short way and stays there.
+        bt.transform.rotation = Quaternion.Euler(0f, 80f, 0f);
         EngineHost.RunFor(6f);
-        Assert.Equal(270f, bt.transform.eulerAngles.y, 0);
+        Assert.Equal(90f, bt.transform.eulerAngles.y, 0);
         Assert.False(bt.GetComponent<NavMeshAgent>().updateRotation);
         Assert.Equal(10100f, (float)bt.FindTask<SetFiringPosition>().DistanceFromTarget.Value, 0);
     }

@@ -301,6 +301,10 @@ public class BattleTests : GameTest
     public void J7_3_SailSteerAndChooseControls()
     {
         Account account = Account.Instance;
+        GameObject cam = Inactive("GameCamera");
+        GameCamera gameCamera = cam.AddComponent<GameCamera>();
+        gameCamera.YawCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        cam.SetActive(true);
         Player player = SpawnPlayer(Vector3.zero);
         GameObject touchScreen;
         InputManager input = BuildControls(out touchScreen);
@@ -323,6 +327,18 @@ public class BattleTests : GameTest
         input.ToggleBrake(true);
         EngineHost.RunFor(0.5f);
         Assert.True(player.CurrentSpeed < speed);
+
+        // The player picks the gyro in the options and tilts the phone to the right: the view swings right round the ship.
+        ControlPicker picker = new GameObject("ControlPicker").AddComponent<ControlPicker>();
+        picker.buttonText = picker.gameObject.AddComponent<Text>();
+        EngineHost.Frame();
+        for (int i = 0; i < 3 && account.RotateControls != ControlType.Gyro; i++)
+            picker.SwitchControls();
+        Assert.Equal(ControlType.Gyro, account.RotateControls);
+        float yaw = gameCamera.yaw;
+        EngineHost.SetAcceleration(new Vector3(0.5f, -0.5f, -0.7f));
+        EngineHost.RunFor(0.5f);
+        Assert.True(gameCamera.yaw > yaw + 10f);
 
         // The player picks tilt steering in the options: the touch screen goes, and the choice outlives a restart.
         GameObject panel = Inactive("ControlsMenu");
@@ -744,8 +760,10 @@ public class BattleTests : GameTest
     {
         // Fixed dice for the crew duel.
         UnityEngine.Random.InitState(9);
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
         GameObject gm = Inactive("GameManager");
         GameManager manager = gm.AddComponent<GameManager>();
+        manager.EnemyDestroyedEffect = Prefab("Explosion");
         gm.SetActive(true);
         Boarding boarding = BuildBoardingPanel();
         Player player = SpawnPlayer(Vector3.zero);
@@ -763,6 +781,13 @@ public class BattleTests : GameTest
             Collider mine = player.GetComponentInChildren<BoxCollider>();
             Collider theirs = enemy.GetComponentInChildren<BoxCollider>();
             Collision alongside = new Collision(theirs, new[] { new ContactPoint(new Vector3(0f, 0f, 15f), Vector3.back, mine, theirs) }, Vector3.zero);
+            // A sunk ship's hull alongside offers no boarding.
+            Enemy wreck = SpawnEnemy(new Vector3(20f, 0f, 0f));
+            wreck.Health.Damage(1000f);
+            Collider wreckHull = wreck.GetComponentInChildren<BoxCollider>();
+            player.SendMessage("OnCollisionEnter", new Collision(wreckHull, new[] { new ContactPoint(new Vector3(10f, 0f, 0f), Vector3.left, mine, wreckHull) }, Vector3.zero));
+            Assert.False(boarding.Window.gameObject.activeSelf);
+
             player.SendMessage("OnCollisionEnter", alongside);
             Assert.True(boarding.Window.gameObject.activeSelf);
             PlayerHealth crew = player.GetComponent<PlayerHealth>();

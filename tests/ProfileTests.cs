@@ -88,6 +88,20 @@ public class ProfileTests : GameTest
     }
 
     [Fact]
+    public void J2_1_PausingOrLeavingTheAppSaves()
+    {
+        Account account = Account.Instance;
+        EngineHost.Frame();
+        account.CurrentStoryQuestIndex = 2;
+        EngineHost.SendApplicationPause(true);
+        Assert.Equal(2, SecurePlayerPrefs.GetInt("CurrentStoryQuestIndex", 0));
+
+        account.CurrentStoryQuestIndex = 3;
+        EngineHost.SendApplicationFocus(false);
+        Assert.Equal(3, SecurePlayerPrefs.GetInt("CurrentStoryQuestIndex", 0));
+    }
+
+    [Fact]
     public void J2_2_EarnAndSpendGoldAndGems()
     {
         Account account = Account.Instance;

@@ -664,16 +664,22 @@ public class SeaMapTests : GameTest
         EngineHost.RunFor(6.1f);
         Assert.InRange(sailing.Count, 11, 12);
 
-        // A ship ends its path and goes back to the pool; sent out again later, it ends that path too.
+        // A ship sails to the end of its path and goes back to the pool; sent out again, it sails
+        // that path to its end too.
         MapShip done = sailing[0].GetComponent<MapShip>();
-        for (int trip = 0; trip < 2; trip++)
+        int trips = 0;
+        Action<Transform> onComplete = ship => trips += ship == done.transform ? 1 : 0;
+        MissionMapEvents.OnShipPathComplete += onComplete;
+        try
         {
-            for (int s = 0; s < 30 && !done.gameObject.activeSelf; s++)
-                EngineHost.RunFor(1f);
-            done.transform.position = done.GetComponentInChildren<NavMeshAgent>().destination;
-            EngineHost.RunFor(1f);
-            Assert.DoesNotContain(done.gameObject, sailing);
+            for (int s = 0; s < 600 && trips < 2; s++)
+                EngineHost.Frames(10, 0.1f);
         }
+        finally
+        {
+            MissionMapEvents.OnShipPathComplete -= onComplete;
+        }
+        Assert.Equal(2, trips);
     }
 
     static Touch Finger(int id, Vector2 position, Vector2 delta)

@@ -86,6 +86,17 @@ namespace UnityEngine.AI
             return true;
         }
 
+        /// <summary>A disabled agent leaves the navigation system: it comes back un-stopped and without a path.</summary>
+        internal override void OnEnabledStateChanged()
+        {
+            if (!m_EnabledState)
+            {
+                m_HasPath = false;
+                m_IsStopped = false;
+                m_Velocity = Vector3.zero;
+            }
+        }
+
         public void Stop() { isStopped = true; }
 
         public void Resume() { isStopped = false; }

@@ -47,5 +47,8 @@ namespace UnityEngine
         }
 
         public bool isActiveAndEnabled { get { return m_Enabled && !m_Destroyed && m_GameObject != null && m_GameObject.activeInHierarchy; } }
+
+        /// <summary>Engine-side behaviours (no script messages) hear here that they were enabled or disabled.</summary>
+        internal virtual void OnEnabledStateChanged() { }
     }
 }

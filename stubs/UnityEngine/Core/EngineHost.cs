@@ -60,7 +60,12 @@ namespace UnityEngine
         /// <summary>The touches Input reports from now on, until the next call (no argument: no touches).</summary>
         public static void SetTouches(params Touch[] touches) { Input.SetTouches(touches); }
 
+        public static void SetAcceleration(Vector3 acceleration) { Input.SetAcceleration(acceleration); }
+
         // ---- application messages ----
+
+        public static void SendApplicationPause(bool paused) { Engine.SendToAll("OnApplicationPause", paused, true); }
+        public static void SendApplicationFocus(bool focused) { Engine.SendToAll("OnApplicationFocus", focused, true); }
 
         // ---- reset and restart ----
 

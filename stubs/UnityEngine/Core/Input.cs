@@ -75,6 +75,7 @@ namespace UnityEngine
 
         internal static void QueueKey(KeyCode key) { s_Queued.Add(key); }
         internal static void SetTouches(Touch[] touches) { s_Touches = touches == null ? new Touch[0] : (Touch[])touches.Clone(); }
+        internal static void SetAcceleration(Vector3 a) { s_Acceleration = a; }
 
         /// <summary>A key pressed through EngineHost is down (and held) during the next frame and up in the frame after.</summary>
         internal static void BeginFrame()

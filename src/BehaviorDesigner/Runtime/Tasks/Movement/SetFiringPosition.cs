@@ -31,12 +31,14 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
         }
 
         /// <summary>
-        /// Each tick, this recomputes which side the target lies on and slerps the root rotation
-        /// toward it, while the nav agent's own rotation is switched off.
+        /// The side is chosen on the first tick; each tick slerps the root rotation toward it,
+        /// while the nav agent's own rotation is switched off.
         /// </summary>
         public override TaskStatus OnUpdate() {
      
-            targetIsOnSide = Dot();
+            if (sideIsSet == false) {
+                targetIsOnSide = Dot();
+            }
 
             if (changeToAttackPosition == true) {
                NewAttackRotation();
@@ -65,8 +67,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
 
             Vector3 attackPos;   
 
-          // After the first call sets sideIsSet, this always falls to the -target.right branch.
-          if (targetIsOnSide > 0 && sideIsSet == false) {
+          // The side chosen on the first call is kept: targetIsOnSide is only taken while sideIsSet is false.
+          if (targetIsOnSide > 0) {
            attackPos = target.right;
           }
 
