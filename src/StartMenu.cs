@@ -278,17 +278,20 @@ public class StartMenu : MonoBehaviour
             }
 		}
 
+        // Saved before the kept amounts are written, so the re-applied rewards are in the prefs.
+        Account.Instance.Save();
+
         SecurePlayerPrefs.SetInt("PurchasedCurrency", tempCurrency);
         SecurePlayerPrefs.SetInt("HardCurrency", tempCurrency);
 
         // After a reset the IAP currency never starts below 5.
-        SecurePlayerPrefs.SetInt("PurchasedIAPCurrency", Mathf.Max(tempIAPCurrency, 5));
+        SecurePlayerPrefs.SetInt("PurchasedIAPCurrency", tempIAPCurrency);
         SecurePlayerPrefs.SetInt("IAPCurrency", Mathf.Max(tempIAPCurrency, 5));
 
         // Stored inverted: any purchase or purchased currency writes 0, which means ads are off.
         SecurePlayerPrefs.SetInt("CanShowAd", (canShowAd ? 0 : 1));
 
-        // Read again, so the next Save writes the kept amounts and not the re-applied rewards.
+        // Read again, so the account holds the kept amounts over the re-applied rewards.
         Account.Instance.Load();
 
         QuestManager.Initialise();

@@ -373,6 +373,28 @@ public class HubTests : GameTest
             Assert.Equal("2", hub.Page.MenuLevelNumber.text);
             Assert.True(torpedo.gameObject.activeSelf);
 
+            // Back in town the player opens a building whose upgrade asks no gold, and builds it for free.
+            ShopData ropewalk = BuildingData<ShopData>("Ropewalk", BuildingType.Atelier, 2, hub.Data.ShopUpgrades[0].MenuTabs[0]);
+            ropewalk.ShopPrefab = hub.Data.ShopPrefab;
+            HubMenuButton ropewalkButton = Build<HubMenuButton>("RopewalkButton", b =>
+            {
+                b.MenuId = "Shop";
+                b.HubMenu = "Hub";
+                b.MenuData = ropewalk;
+                b.Button = Button(b, "Button");
+                b.LevelSlider = Child<Image>(b, "LevelBar");
+                b.CameraSetting = new CameraSetting();
+            });
+            EngineHost.PressKey(KeyCode.Escape);
+            EngineHost.RunFor(1f);
+            Click(ropewalkButton.Button);
+            EngineHost.Frame();
+            Click(hub.Page.UpgradeBtn);
+            Assert.Equal("0", hub.Upgrade.UpgradeBtn.Texts[0].text);
+            Click(hub.Upgrade.UpgradeBtn.Button);
+            Assert.Equal(1, ropewalk.SaveData.LevelBuffer);
+            Assert.Equal(40, account.HardCurrencyProperty.Property);
+
             EngineHost.Restart();
             Hub again = HubScene(2);
             Assert.Equal(1, again.Data.GetLevel());

@@ -348,9 +348,14 @@ public class ShopTests : GameTest
         loader.gameObject.SetActive(true);
         TreasurePack chest = PackScene<TreasurePack>("chest_pack");
         Assert.Equal("100", chest.PriceText.text);
+        // A chest won since the store started waits in the player's slots, and stays there.
+        var slots = ScriptableObject.CreateInstance<WelbeVel.MiniGames.Treasury.TreasuryItemsData>();
+        slots.TreasureSaveData.Add(new WelbeVel.MiniGames.Treasury.TreasuryItemsData.TreasureInfo());
+        slots.Save();
         chest.Purchase();
         Assert.Equal(150, Gems);
         Assert.True(Gold > 15000);
+        Assert.Single(slots.Load());
     }
 
     [Fact]

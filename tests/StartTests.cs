@@ -184,11 +184,13 @@ public class StartTests : GameTest
         Assert.Equal(0, Account.Instance.Level);
         Assert.Equal(0, Account.Instance.CurrentStoryQuestIndex);
         Assert.True(IAPManager.Instance.GetProduct("starter_pack").IsPurchased);
-        // Exactly the bought gold (pack and bag) and gems stay, the re-applied pack is not
-        // counted as bought again (its ammo tally stays wiped), and ads stay off.
+        // Exactly the bought gold (pack and bag) and gems stay, the re-applied pack gives its
+        // ammo but is not counted as bought again (its ammo tally stays wiped), and ads stay off.
         Assert.Equal(15000, Account.Instance.HardCurrencyProperty.Property);
         Assert.Equal(100, Account.Instance.IapCurrencyProperty.Property);
         Assert.Equal(15000, SecurePlayerPrefs.GetInt("PurchasedCurrency", 0));
+        foreach (var ammo in ((BattleShip.IAP.StarterPackProduct)IAPManager.Instance.GetProduct("starter_pack")).Ammo)
+            Assert.Equal(ammo.Amount, Account.Instance.AmmoAmounts.Property[ammo.Type]);
         Assert.Equal(0, SecurePlayerPrefs.GetInt("PurchedIAPAmmoChain", 0));
         Assert.False(Account.Instance.CanShowAd);
     }
@@ -203,6 +205,12 @@ public class StartTests : GameTest
         EngineHost.RunFor(1.5f);
         Assert.Equal(5, Account.Instance.IapCurrencyProperty.Property);
         Assert.Equal(5, SecurePlayerPrefs.GetInt("IAPCurrency", 0));
+        Assert.True(Account.Instance.CanShowAd);
+
+        // The five free gems are not counted as bought: a second wipe leaves ads on too.
+        menu = Reopen();
+        menu.DoRestart();
+        EngineHost.RunFor(1.5f);
         Assert.True(Account.Instance.CanShowAd);
     }
 

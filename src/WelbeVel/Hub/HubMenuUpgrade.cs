@@ -115,6 +115,7 @@ namespace WelbeVel.Hub {
 
     public virtual void SetMenuData (MenuBaseData menuBaseData) {
 
+      _upgradePrice = 0;
       _menuData = menuBaseData;
 
       var shopUpgrade = _menuData.GetCurrentShopUpgrade();
