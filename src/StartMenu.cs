@@ -284,7 +284,7 @@ public class StartMenu : MonoBehaviour
         SecurePlayerPrefs.SetInt("PurchasedCurrency", tempCurrency);
         SecurePlayerPrefs.SetInt("HardCurrency", tempCurrency);
 
-        // After a reset the IAP currency never starts below 5.
+        // After a reset the IAP currency never starts below 5; the tally keeps only what was bought.
         SecurePlayerPrefs.SetInt("PurchasedIAPCurrency", tempIAPCurrency);
         SecurePlayerPrefs.SetInt("IAPCurrency", Mathf.Max(tempIAPCurrency, 5));
 
