@@ -131,19 +131,11 @@ public class AITests : GameTest
             trees.Add(Tree(follow));
         }
 
-        GameObject go = Inactive("ConvoyShip");
-        go.AddComponent<NavMeshAgent>();
-        BehaviorTree bt = go.AddComponent<BehaviorTree>();
-        SetAI ai = go.AddComponent<SetAI>();
-        ai.AI = SetAI.AItype.ally_convoy;
-        ai.behaviortrees = trees;
-        ai.speedValues = new SetAI.SetSpeedValues();
-        ai.convoyVariables = new SetAI.SetConvoy();
-        ai.convoyVariables.followPlayer = false;
-        ai.convoyVariables.wayPoint = wayPoint;
-        ai.patrolVariables = new SetAI.SetPatrol();
-        ai.protectorVariables = new SetAI.SetProtector();
-        go.SetActive(true);
+        SetAI.SetConvoy convoy = new SetAI.SetConvoy();
+        convoy.followPlayer = false;
+        convoy.wayPoint = wayPoint;
+        BehaviorTree bt = ConvoyShip(trees, convoy);
+        GameObject go = bt.gameObject;
 
         Assert.NotNull(go.GetComponent<AllyShip>());
         Assert.NotNull(go.GetComponent<AllyHealth>());
@@ -152,6 +144,23 @@ public class AITests : GameTest
         EngineHost.RunFor(1f);
         Assert.Equal(wayPoint.transform.position, go.GetComponent<NavMeshAgent>().destination);
         Assert.InRange(go.transform.position.z, 4f, 6f);
+    }
+
+    /// <summary>A ship whose SetAI makes it a convoy ally with the given trees and convoy settings.</summary>
+    private static BehaviorTree ConvoyShip(List<ExternalBehaviorTree> trees, SetAI.SetConvoy convoy)
+    {
+        GameObject go = Inactive("ConvoyShip");
+        go.AddComponent<NavMeshAgent>();
+        BehaviorTree bt = go.AddComponent<BehaviorTree>();
+        SetAI ai = go.AddComponent<SetAI>();
+        ai.AI = SetAI.AItype.ally_convoy;
+        ai.behaviortrees = trees;
+        ai.speedValues = new SetAI.SetSpeedValues();
+        ai.convoyVariables = convoy;
+        ai.patrolVariables = new SetAI.SetPatrol();
+        ai.protectorVariables = new SetAI.SetProtector();
+        go.SetActive(true);
+        return bt;
     }
 
     [Fact]
@@ -166,17 +175,8 @@ public class AITests : GameTest
             trees.Add(Tree(new Follow()));
         }
 
-        GameObject go = Inactive("ConvoyShip");
-        go.AddComponent<NavMeshAgent>();
-        BehaviorTree bt = go.AddComponent<BehaviorTree>();
-        SetAI ai = go.AddComponent<SetAI>();
-        ai.AI = SetAI.AItype.ally_convoy;
-        ai.behaviortrees = trees;
-        ai.speedValues = new SetAI.SetSpeedValues();
-        ai.convoyVariables = new SetAI.SetConvoy();
-        ai.patrolVariables = new SetAI.SetPatrol();
-        ai.protectorVariables = new SetAI.SetProtector();
-        go.SetActive(true);
+        BehaviorTree bt = ConvoyShip(trees, new SetAI.SetConvoy());
+        GameObject go = bt.gameObject;
 
         Assert.Same(player, bt.FindTask<Follow>().target.Value);
         EngineHost.RunFor(1f);

@@ -80,21 +80,7 @@ public class BattleTests : GameTest
         GameObject cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
-        GameObject prefab = Prefab("Player");
-        prefab.tag = "Player";
-        prefab.AddComponent<Rigidbody>();
-        prefab.AddComponent<PlayerHealth>();
-        Player p = prefab.AddComponent<Player>();
-        p.MainFire = new[] { AudioClip.Create("Fire1", 100, 1, 100, false), AudioClip.Create("Fire2", 100, 1, 100, false) };
-        p.ShipObject = Child("Bank", prefab.transform).transform;
-        p.BankCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        p.Acceleration = 20f;
-        p.RotationSpeed = 30f;
-
-        GameObject spawn = Inactive("PlayerSpawner");
-        spawn.transform.position = at;
-        spawn.AddComponent<PlayerSpawner>().PlayerPrefab = prefab;
-        return spawn;
+        return PlayerSpawner(at);
     }
 
     private static UIButton Button(string name, Transform parent)

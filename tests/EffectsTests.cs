@@ -463,20 +463,7 @@ public class EffectsTests : GameTest
     {
         BuildShipArt();
         MainCamera(new Vector3(0f, 30f, -30f), Quaternion.Euler(45f, 0f, 0f));
-        GameObject prefab = Prefab("Player");
-        prefab.tag = "Player";
-        prefab.AddComponent<Rigidbody>();
-        prefab.AddComponent<PlayerHealth>();
-        Player p = prefab.AddComponent<Player>();
-        p.MainFire = new[] { AudioClip.Create("Fire", 100, 1, 100, false) };
-        p.ShipObject = Child("Bank", prefab.transform).transform;
-        p.BankCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
-        p.Acceleration = 20f;
-        p.RotationSpeed = 30f;
-
-        GameObject spawn = Inactive("PlayerSpawner");
-        spawn.transform.position = at;
-        spawn.AddComponent<PlayerSpawner>().PlayerPrefab = prefab;
+        GameObject spawn = PlayerSpawner(at);
         spawn.SetActive(true);
         EngineHost.Frames(2);
         return UnityEngine.Object.FindObjectOfType<Player>();

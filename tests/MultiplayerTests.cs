@@ -381,11 +381,7 @@ public class MultiplayerTests : GameTest
         Assert.Equal(1, game.GetSelfIndex());
 
         // What the other device sends reaches this one: its barrel appears here.
-        NetworkWriter spawn = Message(MessageConstants.SPAWNOBJECT);
-        spawn.Write(0);
-        spawn.Write(100001);
-        spawn.Write(new Vector3(5f, 0f, 6f));
-        spawn.Write(Quaternion.identity);
+        NetworkWriter spawn = SpawnMessage(0, new Vector3(5f, 0f, 6f));
         transport.SendMessageToAll(true, spawn.ToArray());
         EngineHost.Frames(2);
         SyncTransform barrel = UnityEngine.Object.FindObjectsOfType<SyncTransform>().Single(b => b.ID == "100001");
@@ -557,11 +553,7 @@ public class MultiplayerTests : GameTest
     /// </summary>
     private static NetworkPlayerShip OtherPlayersShip(Peer peer)
     {
-        NetworkWriter spawn = Message(MessageConstants.SPAWNOBJECT);
-        spawn.Write(0);
-        spawn.Write(100001);
-        spawn.Write(new Vector3(50f, 0f, 50f));
-        spawn.Write(Quaternion.identity);
+        NetworkWriter spawn = SpawnMessage(0, new Vector3(50f, 0f, 50f));
         peer.SendBytes(spawn);
         EngineHost.Frames(2);
         return UnityEngine.Object.FindObjectsOfType<NetworkPlayerShip>().Single(s => !s.IsMaster);
@@ -585,11 +577,7 @@ public class MultiplayerTests : GameTest
         Assert.Equal(shipId, resent.ReadInt().ToString());
 
         // The other player spawns a barrel (100), moves it (25) and destroys it (101).
-        NetworkWriter spawn = Message(MessageConstants.SPAWNOBJECT);
-        spawn.Write(1);
-        spawn.Write(100001);
-        spawn.Write(new Vector3(30f, 0f, 40f));
-        spawn.Write(Quaternion.identity);
+        NetworkWriter spawn = SpawnMessage(1, new Vector3(30f, 0f, 40f));
         peer.SendBytes(spawn);
         EngineHost.Frames(2);
         SyncTransform barrel = UnityEngine.Object.FindObjectsOfType<SyncTransform>().Single(s => s.ID == "100001");
@@ -616,6 +604,17 @@ public class MultiplayerTests : GameTest
         NetworkWriter message = new NetworkWriter();
         message.Write(type);
         return message;
+    }
+
+    /// <summary>The other player's object 100001 of the given network prefab, spawned at a place.</summary>
+    private static NetworkWriter SpawnMessage(int prefab, Vector3 at)
+    {
+        NetworkWriter spawn = Message(MessageConstants.SPAWNOBJECT);
+        spawn.Write(prefab);
+        spawn.Write(100001);
+        spawn.Write(at);
+        spawn.Write(Quaternion.identity);
+        return spawn;
     }
 
     // ---- J10.5 ----
@@ -761,11 +760,7 @@ public class MultiplayerTests : GameTest
     public void J10_7_TheOtherPlayerLeavingTakesTheirObjects()
     {
         Peer peer = EnterArena();
-        NetworkWriter spawn = Message(MessageConstants.SPAWNOBJECT);
-        spawn.Write(1);
-        spawn.Write(100001);
-        spawn.Write(new Vector3(30f, 0f, 40f));
-        spawn.Write(Quaternion.identity);
+        NetworkWriter spawn = SpawnMessage(1, new Vector3(30f, 0f, 40f));
         peer.SendBytes(spawn);
         EngineHost.Frames(2);
         SyncTransform barrel = UnityEngine.Object.FindObjectsOfType<SyncTransform>().Single(s => s.ID == "100001");

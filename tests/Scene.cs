@@ -49,6 +49,29 @@ static class Scene
         return go;
     }
 
+    /// <summary>
+    /// A battle scene's player spawn point at the given place, not yet woken, with the player
+    /// prefab (hull, crew, two fire sounds, banking ship object) it spawns.
+    /// </summary>
+    public static GameObject PlayerSpawner(Vector3 at)
+    {
+        GameObject prefab = Prefab("Player");
+        prefab.tag = "Player";
+        prefab.AddComponent<Rigidbody>();
+        prefab.AddComponent<PlayerHealth>();
+        Player p = prefab.AddComponent<Player>();
+        p.MainFire = new[] { AudioClip.Create("Fire1", 100, 1, 100, false), AudioClip.Create("Fire2", 100, 1, 100, false) };
+        p.ShipObject = Child("Bank", prefab.transform).transform;
+        p.BankCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+        p.Acceleration = 20f;
+        p.RotationSpeed = 30f;
+
+        GameObject spawn = Inactive("PlayerSpawner");
+        spawn.transform.position = at;
+        spawn.AddComponent<PlayerSpawner>().PlayerPrefab = prefab;
+        return spawn;
+    }
+
     /// <summary>A component on a new UI child (with a RectTransform) under the given parent.</summary>
     public static T Child<T>(string name, Transform parent) where T : Component
     {
