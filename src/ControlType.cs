@@ -1,4 +1,4 @@
 /// <summary>
 /// Input mode: device tilt or touch.
 /// </summary>
-public enum ControlType {Tilt,Touch,Gyro}
+public enum ControlType {Tilt,Touch}

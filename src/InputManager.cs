@@ -216,7 +216,7 @@ public class InputManager : MonoBehaviour
         }
 
         // GYRO INPUT
-        else if (rotateControlInput == ControlType.Gyro)
+        else if (rotateControlInput == ControlType.Tilt)
         {
             // get input
             Vector3 heading = Vector3.zero;
@@ -309,8 +309,7 @@ public class InputManager : MonoBehaviour
     /// <param name="control"></param>
     void SetControlType(int control)
     {
-        // The int is cast straight to ControlType. Gyro and other values leave the touch screen as
-        // it was.
+        // The int is cast straight to ControlType. Other values leave the touch screen as it was.
         rotateControlInput = (ControlType)control;
 
         switch (rotateControlInput)

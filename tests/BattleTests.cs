@@ -314,19 +314,8 @@ public class BattleTests : GameTest
         EngineHost.RunFor(0.5f);
         Assert.True(player.CurrentSpeed < speed);
 
-        // The player picks the gyro in the options and tilts the phone to the right: the view swings right round the ship.
-        ControlPicker picker = new GameObject("ControlPicker").AddComponent<ControlPicker>();
-        picker.buttonText = picker.gameObject.AddComponent<Text>();
-        EngineHost.Frame();
-        for (int i = 0; i < 3 && account.RotateControls != ControlType.Gyro; i++)
-            picker.SwitchControls();
-        Assert.Equal(ControlType.Gyro, account.RotateControls);
-        float yaw = gameCamera.yaw;
-        EngineHost.SetAcceleration(new Vector3(0.5f, -0.5f, -0.7f));
-        EngineHost.RunFor(0.5f);
-        Assert.True(gameCamera.yaw > yaw + 10f);
-
-        // The player picks tilt steering in the options: the touch screen goes, and the choice outlives a restart.
+        // The player picks tilt steering in the options: the touch screen goes, and tilting the
+        // phone right, then left, swings the view right, then left round the ship.
         GameObject panel = Inactive("ControlsMenu");
         ControlsUI controls = panel.AddComponent<ControlsUI>();
         controls.TiltButton = Button("Tilt", panel.transform);
@@ -335,6 +324,24 @@ public class BattleTests : GameTest
         controls.TiltButton.OnPointerClick(null);
         Assert.Equal(ControlType.Tilt, account.RotateControls);
         Assert.False(touchScreen.activeSelf);
+        float yaw = gameCamera.yaw;
+        EngineHost.SetAcceleration(new Vector3(0.5f, -0.5f, -0.7f));
+        EngineHost.RunFor(0.5f);
+        Assert.True(gameCamera.yaw > yaw + 10f);
+        yaw = gameCamera.yaw;
+        EngineHost.SetAcceleration(new Vector3(-0.5f, -0.5f, -0.7f));
+        EngineHost.RunFor(0.5f);
+        Assert.True(gameCamera.yaw < yaw - 10f);
+
+        // The options' control button cycles through the two modes, and the choice outlives a restart.
+        ControlPicker picker = new GameObject("ControlPicker").AddComponent<ControlPicker>();
+        picker.buttonText = picker.gameObject.AddComponent<Text>();
+        EngineHost.Frame();
+        Assert.Equal("Tilt", picker.buttonText.text);
+        picker.SwitchControls();
+        Assert.Equal("Touch", picker.buttonText.text);
+        picker.SwitchControls();
+        Assert.Equal("Tilt", picker.buttonText.text);
 
         EngineHost.Restart();
         Assert.Equal(ControlType.Tilt, Account.Instance.RotateControls);

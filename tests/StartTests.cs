@@ -177,6 +177,7 @@ public class StartTests : GameTest
         Buy("starter_pack");
         Buy("gold_small");
         Buy("gems_small");
+        Buy("ship_nicholas_offer");
         menu = Reopen();
 
         menu.DoRestart();
@@ -184,11 +185,12 @@ public class StartTests : GameTest
         Assert.Equal(0, Account.Instance.Level);
         Assert.Equal(0, Account.Instance.CurrentStoryQuestIndex);
         Assert.True(IAPManager.Instance.GetProduct("starter_pack").IsPurchased);
-        // Exactly the bought gold (pack and bag) and gems stay, the re-applied pack gives its
-        // ammo but is not counted as bought again (its ammo tally stays wiped), and ads stay off.
-        Assert.Equal(15000, Account.Instance.HardCurrencyProperty.Property);
+        // Exactly the bought gold (pack, bag and the ship offer's bonus, once) and gems stay, the
+        // re-applied pack gives its ammo but is not counted as bought again (its ammo tally stays
+        // wiped), and ads stay off.
+        Assert.Equal(17000, Account.Instance.HardCurrencyProperty.Property);
         Assert.Equal(100, Account.Instance.IapCurrencyProperty.Property);
-        Assert.Equal(15000, SecurePlayerPrefs.GetInt("PurchasedCurrency", 0));
+        Assert.Equal(17000, SecurePlayerPrefs.GetInt("PurchasedCurrency", 0));
         foreach (var ammo in ((BattleShip.IAP.StarterPackProduct)IAPManager.Instance.GetProduct("starter_pack")).Ammo)
             Assert.Equal(ammo.Amount, Account.Instance.AmmoAmounts.Property[ammo.Type]);
         Assert.Equal(0, SecurePlayerPrefs.GetInt("PurchedIAPAmmoChain", 0));

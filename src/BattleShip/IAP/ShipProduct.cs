@@ -69,11 +69,15 @@ namespace BattleShip.IAP
             if (AdditionalGold > 0)
             {
                 Account.Instance.HardCurrencyProperty.AddCurrency(AdditionalGold);
+                if (LoadInScenes.Instance.GetCurrentScene() != "StartMenu")
+                    SecurePlayerPrefs.SetInt("PurchasedCurrency", SecurePlayerPrefs.GetInt("PurchasedCurrency", 0) + AdditionalGold);
             }
 
             if(AdditionalGems > 0)
             {
                 Account.Instance.IapCurrencyProperty.AddCurrency(AdditionalGems);
+                if (LoadInScenes.Instance.GetCurrentScene() != "StartMenu")
+                    SecurePlayerPrefs.SetInt("PurchasedIAPCurrency", SecurePlayerPrefs.GetInt("PurchasedIAPCurrency", 0) + AdditionalGems);
             }
 
             EventManager.SaveIAPPurchase();
