@@ -40,11 +40,6 @@ public class SeaMapTests : GameTest
         return component;
     }
 
-    static T GetField<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-    }
-
     static int Layer(string name)
     {
         return LayerMask.NameToLayer(name);
@@ -299,8 +294,8 @@ public class SeaMapTests : GameTest
         scene.Combat = combat;
         scene.CombatPanel = panel;
         scene.MenuRoot = root;
-        scene.Settlement = GetField<SettlementUI>(ui, "settlementUI");
-        scene.Port = GetField<PortUI>(ui, "portUI");
+        scene.Settlement = Field<SettlementUI>(ui, "settlementUI");
+        scene.Port = Field<PortUI>(ui, "portUI");
         return ui;
     }
 
@@ -620,13 +615,13 @@ public class SeaMapTests : GameTest
         Assert.Equal(new Vector3(0f, 0f, 80f), treasure.transform.position);
         SailTo(scene, treasure.gameObject);
         Assert.Equal(TreasureID.Treasure_2, PlayerData.CurrentTreasureID);
-        GameObject panel = GetField<GameObject>(scene.Treasure, "TreasurePanel");
+        GameObject panel = Field<GameObject>(scene.Treasure, "TreasurePanel");
         Assert.True(panel.activeSelf);
 
         // Declining closes the panel; accepting sails into the treasure mission.
-        Scene.Click(GetField<UIButton>(scene.Treasure, "EscapeButton"));
+        Scene.Click(Field<UIButton>(scene.Treasure, "EscapeButton"));
         Assert.False(panel.activeSelf);
-        Scene.Click(GetField<UIButton>(scene.Treasure, "BattleButton"));
+        Scene.Click(Field<UIButton>(scene.Treasure, "BattleButton"));
         EngineHost.Frames(5);
         Assert.True(SceneManager.GetSceneByName("TreasureMission2").isLoaded);
         Assert.True(SceneManager.GetSceneByName("MissionHiddenTreasure").isLoaded);
@@ -638,7 +633,7 @@ public class SeaMapTests : GameTest
     {
         PlayerOfLevel5();
         SeaMap scene = MapScene(15);
-        System.Collections.Generic.List<GameObject> sailing = GetField<System.Collections.Generic.List<GameObject>>(scene.Map, "npcSpawnedShips");
+        System.Collections.Generic.List<GameObject> sailing = Field<System.Collections.Generic.List<GameObject>>(scene.Map, "npcSpawnedShips");
         Assert.Equal(10, sailing.Count);
         Assert.Equal(10, UnityEngine.Object.FindObjectsOfType<MapShip>().Length);
 
@@ -812,10 +807,10 @@ public class SeaMapTests : GameTest
 
         SailTo(scene, marker);
         StartMainQuestUI briefing = UnityEngine.Object.FindObjectOfType<StartMainQuestUI>();
-        Assert.True(GetField<GameObject>(briefing, "MainQuestPanel").activeSelf);
-        Assert.Equal(Database.Instance.MainQuestline.GetQuestTitle(MainQuestID.MainQuest1), GetField<Text>(briefing, "QuestNameText").text);
+        Assert.True(Field<GameObject>(briefing, "MainQuestPanel").activeSelf);
+        Assert.Equal(Database.Instance.MainQuestline.GetQuestTitle(MainQuestID.MainQuest1), Field<Text>(briefing, "QuestNameText").text);
 
-        Scene.Click(GetField<UIButton>(briefing, "BattleButton"));
+        Scene.Click(Field<UIButton>(briefing, "BattleButton"));
         EngineHost.Frames(5);
         Assert.True(PlayerData.CurrentEnemy.IsMainQuest);
         Assert.Equal(ShipType.Gearing, PlayerData.CurrentEnemy.ShipType);
@@ -950,7 +945,7 @@ public class SeaMapTests : GameTest
         Tap(scene, treasure.transform.position);
         Assert.False(treasure.isTargeted);
         treasure.SendMessage("OnTriggerEnter", scene.Player.GetComponentInChildren<SphereCollider>());
-        Assert.False(GetField<GameObject>(scene.Treasure, "TreasurePanel").activeSelf);
+        Assert.False(Field<GameObject>(scene.Treasure, "TreasurePanel").activeSelf);
     }
 
     [Fact]
