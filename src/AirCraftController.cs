@@ -70,7 +70,7 @@ public class AirCraftController : MonoBehaviour {
 				
 				//turn the aircraft towards the direction we want it to face
 		if(!headingUp){
-				Quaternion rot = Quaternion.FromToRotation (transform.forward,heading);
+				Quaternion rot = Quaternion.FromToRotation (transform.forward,heading) * transform.rotation;
 				transform.rotation = Quaternion.Slerp (rot,transform.rotation,0.1f);
 				}
 			
