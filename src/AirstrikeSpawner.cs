@@ -137,7 +137,7 @@ public class AirstrikeSpawner : MonoBehaviour
 
             // Ranks by distance along the camera's forward axis, not straight-line distance, so an
             // enemy level with the player can beat a nearer one off to the side.
-            var projectionDist = Vector3.Dot(player.position - item.transform.position, Camera.main.transform.rotation * Vector3.forward);
+            var projectionDist = Mathf.Abs(Vector3.Dot(player.position - item.transform.position, Camera.main.transform.rotation * Vector3.forward));
 
             if (projectionDist < distance)
             {
