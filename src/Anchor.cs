@@ -83,6 +83,11 @@ public class Anchor : MonoBehaviour
 	{
 		Vector3 pos = anchor.transform.position;
 
+		foreach (Transform oldPart in RopeTransforms)
+			Destroy(oldPart.gameObject);
+		RopeParts.Clear();
+		RopeTransforms.Clear();
+
 		for (int i = 0; i < RopePartAmount; i++)
 		{
             GameObject ropePoint;
@@ -170,14 +175,17 @@ public class Anchor : MonoBehaviour
 
 	private void ExtendRope()
 	{
+	    testbool = false;
+	    if (RopeParts.Count == 0)
+	        return;
 	    float distance = MaxRopeSize - StartRopeSize;
 		for (int i = 0; i < RopePartAmount; i++)
 		{
-            // ConfigurableJoint.anchor is in local space, and world positions are written into it
+            // ConfigurableJoint.anchor is in local space, so world positions are converted into it
             // here.
-            RopeParts[i].anchor = new Vector3(RopeTransforms[i].position.x,
+            RopeParts[i].anchor = RopeTransforms[i].InverseTransformPoint(new Vector3(RopeTransforms[i].position.x,
                 RopeTransforms[i].position.y - MaxRopeSize,
-                RopeTransforms[i].position.z);
+                RopeTransforms[i].position.z));
 		}
 
 	    testbool = false;
