@@ -21,7 +21,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Basic.UnityBehaviour
         {
             base.OnStart();
             //set lastTarget & set target
-            GameObject newTarget = GameObject.FindGameObjectWithTag("Player").transform.root.gameObject;
+            GameObject player = GameObject.FindGameObjectWithTag("Player");
+            GameObject newTarget = player != null ? player.transform.root.gameObject : null;
             lastTarget = newTarget;
             Target.Value = newTarget;
             FollowTarget.Value = newTarget;
@@ -32,7 +33,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Basic.UnityBehaviour
             //if the target is null, do things for object follow
             if (Target.Value == null)
             {
-                Target.Value = GameObject.FindGameObjectWithTag("Player").transform.root.gameObject;
+                GameObject player = GameObject.FindGameObjectWithTag("Player");
+                if (player != null) Target.Value = player.transform.root.gameObject;
             }
 
             //if target is not equal to last target or not null
