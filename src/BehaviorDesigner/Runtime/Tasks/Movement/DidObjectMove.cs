@@ -58,10 +58,14 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
             
             //used distance as SqrMagnitude to remove large computation times.
             backupDistance = Vector3.SqrMagnitude(TargetObject.Value.transform.position - lastTargetLocation);
-            // Changes with a squared distance of 0.5 or less leave distance at its previous value.
+            // Changes with a squared distance of 0.5 or less count as no movement.
             if (backupDistance > 0.5f || backupDistance < (-0.5f))
             {
                 distance = backupDistance;
+            }
+            else
+            {
+                distance = 0f;
             }
 
             // The bounds are exclusive on both ends.
