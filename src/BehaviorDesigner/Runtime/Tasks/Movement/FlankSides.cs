@@ -38,6 +38,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
         private bool targetIsNotOnSide;
         private bool attackSideRunning;
         private bool forceStop;
+        private int timerRun;
         public override void OnAwake()
         {
             base.OnAwake();
@@ -61,8 +62,12 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
             targetIsNotMoving = false;
             forceStop = false;
             
-            // The timeout runs even when there is no target.
-            StartCoroutine(Timer());
+            // When UseTimer is set, the timeout runs even when there is no target.
+            if (UseTimer.Value)
+            {
+                timerRun++;
+                StartCoroutine(Timer());
+            }
             if (Target.Value != null)
             {
                 SetDestinationPoints();
@@ -169,9 +174,11 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
         }
 
         IEnumerator Timer(){
+            int run = timerRun;
 
             yield return new WaitForSeconds(TimerTime.Value);
-            forceStop = true;
+            if (run == timerRun)
+                forceStop = true;
         }
 
         IEnumerator TargetTravelDistance() {
@@ -247,7 +254,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
                 t = Time.time + 3f;
             }
             
-            if (t > Time.time) {
+            if (t > Time.time && followTargetSide < destinationOffset.Count) {
                  destination = destinationOffset[followTargetSide];
                  SetDestination(destination);
                 isMoving = true;
