@@ -39,14 +39,13 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
             if (target != null && target.Value != null)
             {
                 Vector3 targetPosition = target.Value.transform.position;
-                // After a move, lastTargetPosition holds the point behind the target, so this
-                // distance includes TargetDistance; when TargetDistance is at least moveDistance
-                // the destination is refreshed on every update.
+                // lastTargetPosition holds the target's position when the destination was last set,
+                // so this distance is how far the target has moved since then.
                 float dist = (targetPosition - lastTargetPosition).magnitude;
                 if (dist >= moveDistance.Value)
                 {
                     SetDestination(TargetBehindPosition());
-                    lastTargetPosition = TargetBehindPosition();
+                    lastTargetPosition = targetPosition;
                     hasMoved = true;
                 }
                 else if (hasMoved)
@@ -57,7 +56,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
                     {
                         Stop();
                         hasMoved = false;
-                        lastTargetPosition = TargetBehindPosition();
+                        lastTargetPosition = targetPosition;
                     }
                 }
             }
