@@ -23,6 +23,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
         private Vector3 lastTargetPosition;
         private bool hasMoved;
         private bool timeUp;
+        private int timerRun;
 
         // Start following the target and start the timer.
         public override void OnStart()
@@ -38,6 +39,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
             }
             hasMoved = false;
             timeUp = false;
+            timerRun++;
             StartCoroutine(Timer());
         }
 
@@ -85,8 +87,12 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
 
         private IEnumerator Timer()
         {
+            int run = timerRun;
             yield return new WaitForSeconds(TimeToFollow.Value);
-            timeUp = true;
+            if (run == timerRun)
+            {
+                timeUp = true;
+            }
         }
 
         // Reset the public variables
