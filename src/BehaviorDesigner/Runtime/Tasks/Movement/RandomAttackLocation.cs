@@ -30,6 +30,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
         bool isMoving;
         bool attackSideRunning;
         bool attackIsOver;
+        int timerRun;
 
         public override void OnAwake() {
             base.OnAwake();
@@ -45,8 +46,10 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
         public override void OnStart() {
             base.OnStart();
             attackIsOver = false;
+            timerRun++;
             StartCoroutine(AttackTimer());
             if (Target.Value != null) {
+                targetPosition = Target.Value.transform.position;
                 SetDestinationPoints(false);
 
             }
@@ -105,7 +108,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
 
             Vector3 right = Target.Value.transform.TransformDirection(Vector3.right);
             Vector3 forward = Target.Value.transform.TransformDirection(Vector3.forward);
-            Vector3 toOther = targetPosition - transform.position;
+            Vector3 toOther = transform.position - targetPosition;
 
             float DotRight = Vector3.Dot(right, toOther);
             float DotForward = Vector3.Dot(forward, toOther);
@@ -212,8 +215,10 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
         }
 
         IEnumerator AttackTimer () {
+            int run = timerRun;
             yield return new WaitForSeconds(TimeToAttack.Value);
-            attackIsOver = true;
+            if (run == timerRun)
+                attackIsOver = true;
         }
 
         public override void OnReset() {
