@@ -64,8 +64,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
             {
                 returnedObject.Value = null;
 
-                // The list is only refilled when it is empty. Objects found earlier stay in it,
-                // and later arrivals are not picked up.
+                // The list is only refilled when it is empty. Objects found earlier stay in it
+                // until destroyed, and later arrivals are not picked up.
                 if (objects.Count == 0) {
                     FindShipsWithTags();
                 }
@@ -118,6 +118,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
 
             lastDistance = 0;
             objectdistance = new List<float>();
+            objects.RemoveAll(o => o == null);
 
             for (int i = 0; i < objects.Count; i++) {
                 objectdistance.Add(Vector3.SqrMagnitude(transform.position - objects[i].transform.position));
