@@ -55,6 +55,20 @@ namespace BehaviorDesigner.Runtime.Tasks
 
         }
 
+        // Unregister for events when the tree completes or is destroyed.
+        public override void OnBehaviorComplete()
+        {
+            base.OnBehaviorComplete();
+            OnDisable();
+        }
+
+        // Register again when the tree restarts.
+        public override void OnBehaviorRestart()
+        {
+            OnDisable();
+            OnEnable();
+        }
+
         // Unregister for events.
         public void OnDisable()
         {
@@ -66,7 +80,7 @@ namespace BehaviorDesigner.Runtime.Tasks
         public override TaskStatus OnUpdate()
         {
            // forcedStop wins over a received event. After a no-ship event the task fails until a
-           // countdown reset clears the stop.
+           // new event or a countdown reset clears the stop.
            if(!forcedStop)
             {
                 return eventReceived.Value ? TaskStatus.Success : TaskStatus.Failure;
@@ -101,8 +115,7 @@ namespace BehaviorDesigner.Runtime.Tasks
 
         private void EventManager_OnNoShipInFiringRange()
         {
-            // forcedStop is cleared only by OnEventReset, which runs only after a countdown from a
-            // received event.
+            // forcedStop is cleared by a new received event or by OnEventReset after a countdown.
             forcedStop = true;
         }
 
@@ -117,6 +130,7 @@ namespace BehaviorDesigner.Runtime.Tasks
         private void OnEventRecieved()
         {
             eventReceived.Value = true;
+            forcedStop = false;
             StartCoroutine(EventCountDown());
         }
 
