@@ -10,7 +10,7 @@ namespace BehaviorDesigner.Runtime
 {
     /// <summary>
     /// Runs its own copy of ExternalBehavior's tree. Start (and OnEnable after that) starts the tree:
-    /// every task gets OnAwake once, then each Update ticks the tree from the root, following the
+    /// every task gets OnAwake once (OnBehaviorRestart when a stopped tree starts again), then each Update ticks the tree from the root, following the
     /// TaskStatus each task returns. OnDisable stops it (OnEnd on running tasks, then
     /// OnBehaviorComplete on all).
     /// Task fields of a SharedVariable kind are bound to the tree variable named by the field's
@@ -117,6 +117,13 @@ namespace BehaviorDesigner.Runtime
                 for (int i = 0; i < tasks.Count; i++)
                 {
                     tasks[i].OnAwake();
+                }
+            }
+            else
+            {
+                for (int i = 0; i < tasks.Count; i++)
+                {
+                    tasks[i].OnBehaviorRestart();
                 }
             }
             running = true;

@@ -75,6 +75,11 @@ namespace BehaviorDesigner.Runtime.Tasks
         {
         }
 
+        /// <summary>Called on every task when a stopped tree starts again.</summary>
+        public virtual void OnBehaviorRestart()
+        {
+        }
+
         protected T GetComponent<T>() where T : Component
         {
             return gameObject.GetComponent<T>();

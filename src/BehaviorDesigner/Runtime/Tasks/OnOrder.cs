@@ -47,6 +47,19 @@ namespace BehaviorDesigner.Runtime.Tasks
             EventManager.OnOrderTakeCommand += OnOrderTakeCommand;
         }
 
+        // Unregister when the tree ends or is destroyed.
+        public override void OnBehaviorComplete()
+        {
+            OnDisable();
+        }
+
+        // Register again when the tree restarts.
+        public override void OnBehaviorRestart()
+        {
+            OnDisable();
+            OnEnable();
+        }
+
         // Unregister for events.
         public void OnDisable()
         {
