@@ -194,7 +194,8 @@ public class Boarding : MonoBehaviour
         ecrew = curEnemy.CurrentCrew;
 
         // Started by name, so StopCoroutine("PlayRisk") can stop it. Calling this again while a
-        // fight is running starts a second loop.
+        // fight is running replaces the running loop.
+        StopCoroutine("PlayRisk");
         StartCoroutine("PlayRisk");
     }
     #endregion
