@@ -56,6 +56,7 @@ public class Building : MonoBehaviour
     protected virtual void OnDisable()
     {
         HubEvents.OnBuildingUpdated -= UpgradeBuilding;
+        timerRunning = false;
     }
 
     /// <summary>
