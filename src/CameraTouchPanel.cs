@@ -41,7 +41,7 @@ public class CameraTouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     protected virtual void Update()
     {
         // Exponential decay: at 60 fps with drag 50, about 83% of the force is removed each frame.
-        // Past drag/dt ≥ 1 the sign flips.
-        _dragForce -= DragForce*Time.smoothDeltaTime*drag;
+        // The removed fraction is capped at 1 so the sign never flips.
+        _dragForce -= DragForce*Mathf.Min(Time.smoothDeltaTime*drag, 1f);
     }
 }
