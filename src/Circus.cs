@@ -24,6 +24,7 @@ public class Circus : MonoBehaviour
 		if (LastFeedTime + TimeBetweenFeeding <= Time.time) 
 		{
 			FeedAnimals();
+			LastFeedTime = (int)Time.time;
 		}
 		
 		PlayWithAnimals();
