@@ -52,6 +52,7 @@ public abstract class CommanderBase : MonoBehaviour
     /// <summary>
     /// class that contains commanders stats datas.
     /// </summary>
+    [System.Serializable]
     public class CommanderText
     {
         /// <summary>
