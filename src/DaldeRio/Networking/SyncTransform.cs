@@ -301,8 +301,8 @@ namespace DaldeRio.Networking {
 
         void SyncPosition(NetworkWriter writer) {
             reliable = false;
-            writer.Write(curPos);
-            lastPos = curPos;
+            writer.Write(_transform.localPosition);
+            lastPos = _transform.localPosition;
         }
 
         /// <summary>
@@ -378,12 +378,12 @@ namespace DaldeRio.Networking {
             // Marks the target as the last known position, which ExtraPolation in subclasses
             // reads.
             lastPos = targetSyncPosition;
-            // Lerps world position toward a target that was received as a local position.
-            _transform.position = Vector3.Lerp(_transform.position, targetSyncPosition, interpolationFraction);
+            // Lerps local position toward a target that was received as a local position.
+            _transform.localPosition = Vector3.Lerp(_transform.localPosition, targetSyncPosition, interpolationFraction);
         }
 
         public virtual void InterpolateRotation() {
-            transform.rotation = Quaternion.Lerp(_transform.rotation, targetSyncQuaternion, interpolationFraction);
+            _transform.localRotation = Quaternion.Lerp(_transform.localRotation, targetSyncQuaternion, interpolationFraction);
         }
 
         /// <summary>
