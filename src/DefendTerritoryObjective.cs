@@ -171,6 +171,10 @@ public class DefendTerritoryObjective : MonoBehaviour
         MissionEvents.OnObjectiveComplete += OnObjectiveComplete;
 
         currentWeight = 0.0f;
+        for (int i = 0; i < spawnedEnemyData.Count; i++)
+        {
+            currentWeight += spawnedEnemyData[i].EnemyWeight;
+        }
         EventManager.OnEnemyKilled += OnEnemyKilled;
 
         for (int i = 0; i < spawnLocations.Length; i++)
