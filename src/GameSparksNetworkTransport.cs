@@ -251,7 +251,12 @@ public class GameSparksNetworkTransport : ITransport
     private void OnReady(bool onReady)
     {
         Log("I'm Ready and Connected: " + onReady);
-        _connectedPlayers.Add(_selfPlayer.PeerId, _selfPlayer);
+        if (!onReady)
+        {
+            _listener.OnRoomConnected(false);
+            return;
+        }
+        _connectedPlayers[_selfPlayer.PeerId] = _selfPlayer;
         foreach (var peerId in GameSparksRTUnity.Instance.ActivePeers)
         {
             OnPlayerConnected(peerId);
