@@ -61,6 +61,7 @@ public class InventorySlot : MonoBehaviour {
             // still refreshes the fill bar in case MaxAmount changed.
             if (Type == i_item.Type && CurrentAmount == v_amount)
             {
+                curItem = i_item;
                 SetCapacity();
                 return;//slot isn't changed
             }
@@ -122,9 +123,8 @@ public class InventorySlot : MonoBehaviour {
     public void ReceiveAmount(int amount, out bool success, out int amountLeft)
     {
         var v_receive = MaxAmount - CurrentAmount;
-        // An amount that exactly fills the slot goes to the else branch, so it reports failure
-        // with 0 left over.
-        if (amount < v_receive)
+        // An amount that exactly fills the slot is accepted in full and reports success.
+        if (amount <= v_receive)
         {
             CurrentAmount += amount;
             success = true;
@@ -147,6 +147,8 @@ public class InventorySlot : MonoBehaviour {
         CurrentAmount = Mathf.Max(CurrentAmount - amount, 0);
         CurrentSlotAmount = CurrentAmount;
         empty = CurrentAmount == 0;
+        if (curItem != null)
+            curItem.Amount = CurrentAmount;
         SetCapacity();
     }
 
@@ -163,6 +165,7 @@ public class InventorySlot : MonoBehaviour {
         AmountText.text = null;
         CurrentAmount = 0;
         Type = ItemType.None;
+        curItem = null;
     }
 
     /// <summary>
