@@ -227,6 +227,8 @@ public class InventoryTransfer : MonoBehaviour
             {
                 // Hard currency goes to the account balance and never takes ship space.
                 AddCurrency((int)item.Amount);
+                WarehouseInventory.DeductAmount(item, (int)item.Amount);
+                WarehouseInventory.RedrawSlots();
                 continue;
             }
 
@@ -394,7 +396,7 @@ public class InventoryTransfer : MonoBehaviour
                 int amountBack;
                 DestinationInventory.ReceiveItem(item.Type, spaceLeft, out success, out amountBack);
 
-                DestinationInventory.RedrawSlots();
+                SourceInventory.RedrawSlots();
                 DestinationInventory.RedrawSlots();
 
                 WarehouseInventory.SetAccountData();
