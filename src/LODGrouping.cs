@@ -44,13 +44,13 @@ public class LODGrouping : MonoBehaviour
             }
             if(Islands != null)
             {
+                Renderer[] rend = new Renderer[Islands.Length];
                 for (int k = 0; k < Islands.Length; k++)
                 {
-                    Renderer[] rend = new Renderer[1];
                     Debug.Log( Islands[k].GetComponent<Renderer>());
-                    rend[0] = Islands[k].GetComponent<Renderer>();
-                    // Each pass overwrites lods[i], so only the last child's renderer ends up in
-                    // the slot.
+                    rend[k] = Islands[k].GetComponent<Renderer>();
+                    // Each pass sets lods[i] from the shared list, so the slot ends up holding
+                    // every child's renderer.
                     lods[i] = new LOD(1f / (i + 1), rend);
 
                 } 
