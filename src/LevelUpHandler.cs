@@ -120,6 +120,8 @@ public class LevelUpHandler : MonoBehaviour
     private void DeactiveDisplay()
     {
 		frame.SetActive(false);
+		Container.alpha = 1;
+		GemReward.gameObject.SetActive(false);
 		// Cleared so the next eligible level up can grant its reward again.
 		shownReward = false;
 		
