@@ -135,10 +135,10 @@ public class LoadInScenes : Singleton<LoadInScenes>
 
     private void UnloadMissionScenes(int mission, int campaign)
     {
-        // Unlike the other unload helpers, these two are not checked with isLoaded, and the
-        // parameters are not used: the environment comes from lastCampaign.
-        SceneManager.UnloadSceneAsync("MissionDestroy");
-        SceneManager.UnloadSceneAsync("Campaign" + lastCampaign);
+        // Both are checked with isLoaded; the parameters are not used: the environment comes from
+        // lastCampaign.
+        if (SceneManager.GetSceneByName("MissionDestroy").isLoaded) SceneManager.UnloadSceneAsync("MissionDestroy");
+        if (lastCampaign >= 0 && SceneManager.GetSceneByName(campaignNames[lastCampaign]).isLoaded) SceneManager.UnloadSceneAsync(campaignNames[lastCampaign]);
     }
 
     private void UnloadEndless()
