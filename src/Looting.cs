@@ -213,7 +213,7 @@ public class Looting : MonoBehaviour
                 MenuManager.Instance.CloseCurrentMenu();
             }
 
-            if (MenuManager.Instance.CurrentMenu.Name == "Loot")
+            if (MenuManager.Instance.CurrentMenu != null && MenuManager.Instance.CurrentMenu.Name == "Loot")
             {
                 MenuManager.Instance.CloseCurrentMenu();
             }
