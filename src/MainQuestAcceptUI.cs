@@ -84,6 +84,7 @@ public class MainQuestAcceptUI : MonoBehaviour
             OnQuestAccept.Invoke();
         }
         QuestManager.CheckStoryQuest();
+        EscapeHandler.Instance.UnRegister(7);
         windowTween.ToggleHeader();
         ClosePanel.SetActive(false);
     }
