@@ -225,6 +225,7 @@ public class Mission : MonoBehaviour {
     /// to notify mission class that the player failed an objective
     /// </summary>
     private void OnObjectiveFail() {
+        if (CurrentObjectiveIndex >= Objectives.Count) return;
         //unhook method
         Objectives[CurrentObjectiveIndex].ObjectiveSuccess -= OnObjectiveSuccess;
         // The index is left unchanged on failure, so CurrentMissionObjective still returns the
