@@ -236,11 +236,14 @@ public class MissionFinishUI : MonoBehaviour
 			}
 			else
 			{
-				// Set animated Cash reward
-				Reward.CashText.text = "+" + curData.GoldReward.Amount.ToString();
-				// Stores the gold reward in the gold field although the text shown is the cash
-				// text.
-				Reward.CurrentGoldCount = curData.GoldReward.Amount;
+				if (curData.GoldReward != null)
+				{
+					// Set animated Cash reward
+					Reward.CashText.text = "+" + curData.GoldReward.Amount.ToString();
+					// Stores the gold reward in the gold field although the text shown is the cash
+					// text.
+					Reward.CurrentGoldCount = curData.GoldReward.Amount;
+				}
 			}
 			
 			// Check loot
@@ -394,10 +397,12 @@ public class MissionFinishUI : MonoBehaviour
 	protected virtual void RewardVideoComplete()
 	{
 		var account = Singleton<Account>.Instance;
-		// Adds the gold reward a second time, so the screen shows it doubled; uses curData without
-		// a null check, so it assumes a mission battle.
-		Singleton<Account>.Instance.HardCurrency += (int)curData.GoldReward.Amount;
-		Reward.CashText.text = (curData.GoldReward.Amount * 2).ToString();
+		// Adds the gold reward a second time, so the screen shows it doubled.
+		if (curData != null && curData.GoldReward != null)
+		{
+			Singleton<Account>.Instance.HardCurrency += (int)curData.GoldReward.Amount;
+			Reward.CashText.text = (curData.GoldReward.Amount * 2).ToString();
+		}
 		
 		CurrentCurrency.CashText.text = account.HardCurrency.ToString();
 		CurrentCurrency.CurrentCashCount = account.HardCurrency;
