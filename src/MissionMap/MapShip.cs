@@ -90,6 +90,7 @@ namespace MissionMap
         {
             // Stops a pending despawn so the ship is not pooled while it is being scaled.
             StopCoroutine("DelayPathComplete");
+            pathCoroutineStarted = false;
             MeshParent.DOScale(2.5f, 0.5f);
         }
 
