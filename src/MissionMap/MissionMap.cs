@@ -203,7 +203,7 @@ namespace MissionMap
         {
             yield return new WaitForSeconds(UnityEngine.Random.Range(3f, 6.0f));
             StartCoroutine(SpawnShip());
-            StartCoroutine(ShipSpawnDelay());
+            StartCoroutine("ShipSpawnDelay");
         }
 
         private IEnumerator SpawnShip()
@@ -405,9 +405,10 @@ namespace MissionMap
                     npcDespawnedShips.Add(npcSpawnedShips[i]);
                     npcSpawnedShips.RemoveAt(i);
 
-                    // Each finished path triggers an immediate replacement, on top of the timed
-                    // spawns. The refresh after it drops the removed ship from shipsInRange.
-                    StartCoroutine(SpawnShip());
+                    // Each finished path triggers an immediate replacement while spawning is on,
+                    // on top of the timed spawns. The refresh after it drops the removed ship from shipsInRange.
+                    if (!stopSpawning)
+                        StartCoroutine(SpawnShip());
                     OnShipTriggerEmpty();
 
                     // break is needed because RemoveAt(i) shifts the list.
