@@ -146,11 +146,12 @@ namespace MissionMap
                 dragFactor = Vector3.zero;
                 curPosX = _transform.position.x;
                 curPosZ = _transform.position.z;
-                targetPos.y = _transform.position.y;
                 // In Player mode the camera holds still until it is more than CameraLimits from
                 // the offset target. It is then pulled back onto that boundary on the axis that
                 // went over.
+                float baseY = targetPos.y;
                 targetPos = Vector3.Lerp(targetPos, _transform.position, DecaySpeed * scaledDeltaTime);
+                targetPos.y = baseY;
                 if (Mathf.Abs(dirX = curPosX - (Target.position.x + lerpedOffset.x)) > CameraLimits.x)
                 {
                     targetPos.x = Target.position.x + lerpedOffset.x + CameraLimits.x * Mathf.Sign(dirX);
