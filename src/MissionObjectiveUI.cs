@@ -58,9 +58,9 @@ public class MissionObjectiveUI : MonoBehaviour
         {
             text = defaultText;
         }
-        // Assumes at least one objective has been built; before the first objective begins,
-        // objectives is empty and this index throws.
-        Objective objective = objectives[0];
+        // Before the first objective begins, or when it has no conditions, objectives is empty
+        // and the shared objective text field is written directly.
+        Objective objective = objectives.Count > 0 ? objectives[0] : new Objective { text = ObjectiveText };
         // Text of zero or one character hides the objective box rather than showing a near-empty
         // panel.
         ObjectiveTextPrefab.SetActive((!string.IsNullOrEmpty(text)) && (text.Length > 1));
