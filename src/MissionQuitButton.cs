@@ -96,10 +96,8 @@ public class MissionQuitButton : MonoBehaviour
         }
         else
         {
-            // Once complete, this ends the mission immediately, so re-enabling the button or
-            // registering a player also finishes the mission.
-            MenuManager.Instance.CloseAllMenus();
-            MissionEvents.MissionComplete();
+            // Once complete, the button stays visible and waits for the player to press it.
+            gameObject.SetActive(true);
         }
     }
 
@@ -156,7 +154,7 @@ public class MissionQuitButton : MonoBehaviour
 
     /// <summary>
     /// The object is activated first so OnEnable runs before the label and effects are set;
-    /// OnEnable then sees the complete state and ends the mission.
+    /// OnEnable then sees the complete state and keeps the button visible.
     /// </summary>
     protected virtual void EventManager_OnPreMissionComplete()
     {
