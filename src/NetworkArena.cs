@@ -109,7 +109,7 @@ public class NetworkArena : MonoBehaviour
             res = transform.position + sampleDir.normalized * Random.Range(10, 500);
             // Height is flattened to 0 (the water plane) before the navmesh is checked.
             res = new Vector3(res.x, 0, res.z);
-            found = SamplePosition(res);
+            found = SamplePosition(res, out res);
         }
 
         return res;
@@ -138,6 +138,14 @@ public class NetworkArena : MonoBehaviour
         UnityEngine.AI.NavMeshHit hit;
         // An unlimited search distance accepts any point if there is any navmesh at all.
         return UnityEngine.AI.NavMesh.SamplePosition(position, out hit, float.MaxValue, UnityEngine.AI.NavMesh.AllAreas);
+    }
+
+    private bool SamplePosition(Vector3 position, out Vector3 snapped)
+    {
+        UnityEngine.AI.NavMeshHit hit;
+        var found = UnityEngine.AI.NavMesh.SamplePosition(position, out hit, float.MaxValue, UnityEngine.AI.NavMesh.AllAreas);
+        snapped = found ? hit.position : position;
+        return found;
     }
 
     public void Reload()
