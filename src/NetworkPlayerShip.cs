@@ -368,9 +368,8 @@ public class NetworkPlayerShip : PlayerController, INetworkShipController
             }
             else
             {
-                // XOR clears the bit only while it is set; turning off a sail that is already off
-                // sets it instead.
-                _curSailState = (byte)(_curSailState ^ FIRST_SAIL);
+                // Clearing the bit leaves a sail that is already off still off.
+                _curSailState = (byte)(_curSailState & ~FIRST_SAIL);
             }
         }
         if (sailType == SECOND_SAIL_TYPE)
@@ -381,7 +380,7 @@ public class NetworkPlayerShip : PlayerController, INetworkShipController
             }
             else
             {
-                _curSailState = (byte)(_curSailState ^ SECOND_SAIL);
+                _curSailState = (byte)(_curSailState & ~SECOND_SAIL);
             }
         }
 
