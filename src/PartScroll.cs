@@ -125,9 +125,7 @@ public class PartScroll : PooledScrollRect<ItemContainer, MenuPart<ItemContainer
 
   public void SelectItem(int index, ItemContainer item = null)
   {
-    // maxSize is calculated only once, so the scroll limit stays fixed if the element count
-    // changes later.
-    if (maxSize == -1)
+    // maxSize is recalculated on each selection, so the scroll limit follows the element count.
     {
       // Farthest scroll offset: e.g. 20 elements, 5 visible, size 100 gives 1500.
       maxSize = (int)Mathf.Clamp(((_totalNumElements - numElementsVisibleInScrollArea) * ElementSize), 0, Mathf.Infinity);
