@@ -80,8 +80,9 @@ public class PowerUpItem : MonoBehaviour
 
         if (curPowerUp.Amount > 0)
         {
-            // Adds a listener on every refresh, so repeated refreshes register OnClick several
-            // times.
+            // Removes any earlier listener first, so repeated refreshes register OnClick only
+            // once.
+            Button.onClick.RemoveListener(OnClick);
             Button.onClick.AddListener(OnClick);
             // An active power-up cannot be reactivated until it ends.
             Button.Interactable = !curPowerUp.Active;
