@@ -173,7 +173,7 @@ public class QuestManager {
                 break;
             default:
                 // When the hub holds fewer than the quest needs, the rest comes from the ship. For
-                // example, with Amount 10 and 6 in the hub, 6 are removed from the reward
+                // example, with Amount 10 and 6 in the hub, 6 are removed from the hub
                 // inventory and 4 from the ship.
                 if(quest.QuestType == QuestType.Collect)
                 {
@@ -181,12 +181,12 @@ public class QuestManager {
                     if (amountInInventory < quest.Amount)
                     {
                         int amountToRemove = (int)quest.Amount - amountInInventory;
-                        account.RemoveInventoryItem(quest.RewardInventory, new InventoryItem(quest.ItemType, amountInInventory));
+                        account.RemoveInventoryItem(InventoryType.HubInventory, new InventoryItem(quest.ItemType, amountInInventory));
                         account.RemoveInventoryItem(InventoryType.ShipInventory, new InventoryItem(quest.ItemType, amountToRemove));
                     }
                     else
                     {
-                        account.RemoveInventoryItem(quest.RewardInventory, new InventoryItem(quest.ItemType, quest.Amount));
+                        account.RemoveInventoryItem(InventoryType.HubInventory, new InventoryItem(quest.ItemType, quest.Amount));
                     }
                 }
                 else
