@@ -182,7 +182,7 @@ public class ShipDeath : Death
         if ((SinkOnSide == 1 && sideBank < -sinkWhenReachedRotation && sideBank < 0) || (SinkOnSide == 2 && sideBank > sinkWhenReachedRotation))
         {
             rotate = false;
-            shipYside = Time.deltaTime * SinkSpeed * (shipRoot.ShipSize / 20);
+            shipYside = Time.deltaTime * SinkSpeed * ((shipRoot.ShipSize == 0 ? 100 : shipRoot.ShipSize) / 20f);
             if (SinkForwardsOrBackwards == 1)
             {
                 sinkSide = -0.3f;
