@@ -27,6 +27,7 @@ public class ShipStatsInventory : ShipStatsBaseUI
         if (_CurrentGaragePlayer != null)
         {
             _CurrentGaragePlayer.OnShipStatsChanged -= UpdateSlider;
+            _CurrentGaragePlayer = null;
         }
     }
 
