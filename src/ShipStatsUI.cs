@@ -56,9 +56,13 @@ public class ShipStatsUI : ShipStatsBaseUI
     {
         base.OnDisable();
 
+        if (GarageMenu != null)
+            GarageMenu.OnItemChanged -= OnItemChanged;
+
         if (_garagePlayer != null)
         {
             _garagePlayer.OnShipStatsChanged -= UpdateSlider;
+            _garagePlayer = null;
         }
     }
 
