@@ -65,6 +65,8 @@ public class Spin3DObject : MonoBehaviour
 
         for (int i = 0; i < spinObjects.Length; i++)
         {
+            GameObject chestPrefab = null;
+            bool chestPrefabWasActive = true;
             if (spinObjects[i].Object != null)
             {
                 spinObjects[i].Object.SetActive(true);
@@ -81,11 +83,17 @@ public class Spin3DObject : MonoBehaviour
                 {                    
                     TreasureChestProduct chestProduct = (TreasureChestProduct)spinObjects[i].Product;
                     spinObjects[i].Object = Database.Instance.GetTresureChest(chestProduct.ChestName).Prefab;
-                    // This deactivates the chest prefab asset itself, so the clone is created
-                    // inactive.
+                    // This temporarily deactivates the chest prefab asset, so the clone is created
+                    // inactive; its state is restored after instantiation.
+                    chestPrefab = spinObjects[i].Object;
+                    chestPrefabWasActive = chestPrefab.activeSelf;
                     spinObjects[i].Object.SetActive(false);
                 }
                 GameObject tempSpin = Instantiate(spinObjects[i].Object, rotationPivot.position, Quaternion.identity, rotationPivot);
+                if (chestPrefab != null)
+                {
+                    chestPrefab.SetActive(chestPrefabWasActive);
+                }
                 spinObjects[i].Object = tempSpin;
                 ChangeLayers(tempSpin, "UI_FX");
 
@@ -132,6 +140,7 @@ public class Spin3DObject : MonoBehaviour
 			// These run per object, so the last object's DoSpin decides the starting mode.
 			tweenComplete = !spinObjects[i].DoSpin;
 			doSpin = spinObjects[i].DoSpin;
+        }
 
             // A product requested before Start finished is shown here once objects exist.
             if (ShowStartProduct)
@@ -140,7 +149,6 @@ public class Spin3DObject : MonoBehaviour
                 ShowStartProduct = false;
             }
 
-        }
     }
 
     // Sales Screen calls this and passes in the ship prodoct Id to spawn
