@@ -57,7 +57,7 @@ public class StoryMission : Mission
             }
         }
 
-        if (objCondData != null)
+        if (objCondData != null && this.DynamicDestructibles != null)
         {
             // The required count equals every spawned destructible, so all of them must be
             // destroyed.
