@@ -71,10 +71,9 @@ public class TriggerObject : MonoBehaviour
                 }
             }
 
-            if (OnTransformExitEvent != null)
+            if (OnTransformExitEvent != null && collisions[i].Transform != null)
             {
-                // Throws if the tracked Transform has been destroyed, because .root is read even
-                // when the null check above has failed.
+                // Skipped if the tracked Transform has been destroyed, because .root cannot be read.
                 OnTransformExitEvent(collisions[i].Transform.root);
             }
         }
@@ -154,7 +153,7 @@ public class TriggerObject : MonoBehaviour
         // Removes only the first entry that matches.
         for (int i = 0; i < collisions.Count; i++)
         {
-            if (col.transform == collisions[i].Transform.transform)
+            if (col.transform == collisions[i].Transform)
             {
                 collisions.RemoveAt(i);
                 break;
@@ -219,7 +218,7 @@ public class TriggerObject : MonoBehaviour
         {
             // Dead, destroyed or deactivated colliders never raise OnTriggerExit, so they are
             // cleared here. Otherwise IsEmpty would stay false for good.
-            if(collisions[i].Transform == null || (collisions[i].Health != null && !collisions[i].Health.IsAlive() || !collisions[i].Transform.gameObject.activeSelf))
+            if(collisions[i].Transform == null || (collisions[i].Health != null && !collisions[i].Health.IsAlive() || !collisions[i].Transform.gameObject.activeInHierarchy))
             {
                 collisions.RemoveAt(i);
                 if (OnTriggerExitEvent != null)
