@@ -207,6 +207,7 @@ public class UnityNetworkTransport : MonoBehaviour, ITransport
         if (IsServer)
         {
             NetworkTransport.DisconnectNetworkHost(m_HostId, out error);
+            NetworkTransport.RemoveHost(m_HostId);
         }
         else
         {
@@ -330,6 +331,8 @@ public class UnityNetworkTransport : MonoBehaviour, ITransport
             }
         }
 
+        do
+        {
         recNetworkEvent = NetworkTransport.ReceiveFromHost(m_HostId, out connectionId, out channelId, m_ReceiveBuffer, m_ReceiveBuffer.Length, out receivedSize, out error);
 
         if ((NetworkError)error != NetworkError.Ok)
@@ -387,6 +390,7 @@ public class UnityNetworkTransport : MonoBehaviour, ITransport
 
                 break;
         }
+        } while (recNetworkEvent != NetworkEventType.Nothing && m_HostId != -1);
     }
 
     public static bool IsServer

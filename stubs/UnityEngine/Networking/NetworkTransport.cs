@@ -131,6 +131,16 @@ namespace UnityEngine.Networking
             error = (byte)NetworkError.Ok;
         }
 
+        /// <summary>Closes the host and frees its port; false when there is no such host.</summary>
+        public static bool RemoveHost(int hostId)
+        {
+            Host host;
+            if (!s_Hosts.TryGetValue(hostId, out host))
+                return false;
+            CloseHost(host);
+            return true;
+        }
+
         static void CloseHost(Host host)
         {
             foreach (int connectionId in new List<int>(host.connections.Keys))
