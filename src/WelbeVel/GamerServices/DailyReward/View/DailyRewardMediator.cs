@@ -45,8 +45,8 @@ namespace WelbeVel.GamerServices.DailyReward.View
             view.SetRewards(Rewards);
             
 			service.LoadSave = new PlayerPrefsLoadSave();
-            // Also added again in OnEnable, which runs after Awake, so the view may get UpdateView
-            // twice for each claim.
+            // OnEnable, which runs after Awake, removes this handler before adding it again, so the
+            // view gets UpdateView once for each claim.
             DailyRewardModel.OnRewardClaimed += view.UpdateView;
 
             // The model loads claim flags before the controller loads the day and checks for a
@@ -62,6 +62,7 @@ namespace WelbeVel.GamerServices.DailyReward.View
             {
                 controller.OnRewarded += controller_OnRewarded;
                 controller.OnRewardedResult += controller_OnRewardedResult;
+                DailyRewardModel.OnRewardClaimed -= view.UpdateView;
                 DailyRewardModel.OnRewardClaimed += view.UpdateView;
             }
         }
