@@ -196,8 +196,8 @@ namespace WelbeVel.Garage {
 
 			List<GaragePlayer> list = new List<GaragePlayer> ();
 
-			// i counts all database ships, but _shipIds and list hold shop ships only, so i
-			// matches the item index only while every ship before it is a shop item.
+			// i counts all database ships; _shipIds and list hold shop ships only, so an item's
+			// index is list.Count - 1 right after it is added.
 			for(int i = 0; i < Database.Instance.Ships.Count; i++) {
 				Database.Ship ship = Database.Instance.Ships[i];
 
@@ -238,12 +238,12 @@ namespace WelbeVel.Garage {
                 // such ship ends up current.
                 if (Account.Instance.CurrentShipId.Property == string.Empty && player.PlayerShipData.UnlockType == UnlockType.Unlocked)
                 {
-					SelectItem(i, player);
+					SelectItem(list.Count - 1, player);
 				}
 
                 if (Account.Instance.CurrentShipId.Property == ship.ID)
                 {
-					SelectItem(i, player);
+					SelectItem(list.Count - 1, player);
 				}
 			}
 
@@ -439,7 +439,6 @@ namespace WelbeVel.Garage {
             // Transfer only runs when the cargo needs more slots than the new ship has.
             if (InventoryBehaviour.GetSlotCountNeeded(shipInventory,cargoStats) > calcInventorySpace)
             {
-                List<InventoryItem> hubInventory = new List<InventoryItem>(Account.Instance.HubInventory.Property);
                 List<InventoryItem> discardedShipInventory = new List<InventoryItem>();
                 int slotCount = shipInventory.Count;
                 int stackSize = Account.Instance.WarehouseStackSize.Property;
@@ -470,7 +469,7 @@ namespace WelbeVel.Garage {
                     InventoryItem itemValues = shipInventory[i];
                     bool addedInventoryItem;
                     int leftOver; 
-                    InventoryBehaviour.AddInventoryItem(hubInventory, itemValues.Type, (int) itemValues.Amount,stackSize, false,0, out addedInventoryItem,out leftOver);
+                    InventoryBehaviour.AddInventoryItem(Account.Instance.HubInventory.Property, itemValues.Type, (int) itemValues.Amount,stackSize, false,0, out addedInventoryItem,out leftOver);
                     // Removes only the amount the warehouse accepted, for example 10 offered with
                     // 3 left over removes 7.
                     InventoryBehaviour.DeductInventoryItem(Account.Instance.ShipInventory.Property, itemValues.Type, (int) (itemValues.Amount - leftOver), true);
