@@ -53,8 +53,7 @@ namespace WelbeVel.Grid
         /// <returns></returns>
         public Vector2 GetLocalMidPoint()
         {
-            // Returns local (x, y) where y is the grid's depth, yet it is used as z only in name;
-            // TransformPoint treats it as local y.
+            // Returns local (x, y) where y is the grid's depth, which maps to local z.
             return Size * Scale / 2;
         }
 
@@ -64,8 +63,10 @@ namespace WelbeVel.Grid
         /// <returns></returns>
         public Vector2 GetWorldMidPoint()
         {
-            // The result is cut back to a Vector2, so the world z is lost.
-            return transform.TransformPoint(GetLocalMidPoint()); //The 2D vector will auto convert to a 3D when set as a value to a 3D vector
+            // The result is returned as the world (x, z) of the mid point.
+            Vector2 localMid = GetLocalMidPoint();
+            Vector3 worldMid = transform.TransformPoint(new Vector3(localMid.x, 0, localMid.y));
+            return new Vector2(worldMid.x, worldMid.z);
         }
 
         /// <summary>
