@@ -91,8 +91,8 @@ namespace WelbeVel.Hub
         /// </summary>
         private void OnLanguageChanged()
         {
-            // Throws if LevelRequiredButton is unassigned, because only its Text is checked.
-            if (LevelRequiredButton.Text != null)
+            // Skipped while the button is unassigned or no commander is set yet.
+            if (LevelRequiredButton != null && LevelRequiredButton.Text != null && _commanderDataObject != null)
                 LevelRequiredButton.Text.text =
                     I2.Loc.ScriptLocalization.Get("General/Tier") + " " + (_commanderDataObject.ShopLvlRequired + 1);
 
@@ -105,6 +105,11 @@ namespace WelbeVel.Hub
         protected void OnEnable()
         {
             Account.Instance.CurrentCommandorIndex.OnChanged += OnChanged;
+            if (_menuData != null)
+            {
+                _menuData.OnDataChange -= OnChanged;
+                _menuData.OnDataChange += OnChanged;
+            }
             // Refreshes right away so the panel is current when shown, not only after the next
             // change.
             OnChanged();
@@ -208,7 +213,7 @@ namespace WelbeVel.Hub
             // level show the tier button.
             if (menuData.GetLevel() < _commanderDataObject.ShopLvlRequired && _commanderDataObject.Locked)
             {
-                if (LevelRequiredButton.Text != null)
+                if (LevelRequiredButton != null && LevelRequiredButton.Text != null)
                     LevelRequiredButton.Text.text = I2.Loc.ScriptLocalization.Get("General/Tier") + " " +
                                                     (_commanderDataObject.ShopLvlRequired + 1);
 
@@ -267,6 +272,9 @@ namespace WelbeVel.Hub
 
                 return;
             }
+
+            if (_commanderDataObject == null || _menuData == null)
+                return;
 
             UpdateUI(_commanderIndex, _menuData);
         }
