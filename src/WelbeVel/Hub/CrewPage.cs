@@ -89,7 +89,9 @@ namespace WelbeVel.Hub {
                 if(_menuData != null) {
                     _menuData.OnDataChange -= UpdateMenu;
                 }
-                menuData.OnDataChange += UpdateMenu;
+                if(isActiveAndEnabled) {
+                    menuData.OnDataChange += UpdateMenu;
+                }
             }
             _menuData = menuData;
 
@@ -98,6 +100,7 @@ namespace WelbeVel.Hub {
         }
 
         protected void UpdateMenu() {
+            if(_menuData == null) { return; }
             // The ship is looked up from the current ship id each time, so switching ships is
             // picked up on the next redraw.
             _garagePlayer = ((GarageMenu)ItemSelect<GaragePlayer>.GetInstance("Shop")).GetItem(Account.Instance.CurrentShipId.Property);
