@@ -25,6 +25,7 @@ namespace WelbeVel.Hub {
         protected int index;
         protected int equippedItem;
         protected string item = string.Empty;
+        private string _equippedFlagId;
         protected override BuySelectListItem ListItemPrefab {
             get {
                 return ListItem;
@@ -79,9 +80,10 @@ namespace WelbeVel.Hub {
             }
 
 
-            // This can be -1 if the ship's flag is not unlocked; OnDisable then skips restoring
-            // it.
+            // This can be -1 if the ship's flag is not unlocked; OnDisable then restores the
+            // stored flag id.
             equippedItem = GetIndex();
+            _equippedFlagId = GarageMenu.CurrentItem.ShipSaveStats.FlagId;
             index = equippedItem;
 
             // Only "Default" unlocked means there is nothing to cycle through.
@@ -113,6 +115,8 @@ namespace WelbeVel.Hub {
                 // Browsing sets the flag only for preview; on close the equipped flag is put back.
                 SetID(_unLockedItem[equippedItem]);
 
+            } else if(GarageMenu != null && GarageMenu.CurrentItem != null && index != equippedItem) {
+                SetID(_equippedFlagId);
             }
 
         }
