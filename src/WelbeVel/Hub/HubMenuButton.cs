@@ -122,9 +122,9 @@ namespace WelbeVel.Hub
 
             // Level and LevelBuffer differ while a build is running; the bar then animates toward
             // the buffered level.
-            if (MenuData.SaveData.Level != MenuData.SaveData.LevelBuffer)
+            if (LevelSlider != null && MenuData.SaveData.Level != MenuData.SaveData.LevelBuffer)
             {
-                // LevelSlider is not null-checked in this branch.
+                // LevelSlider is null-checked in the condition of this branch.
                 LevelSlider.fillAmount += 0.25f * MenuData.GetBuildSecondsLeft01();
 
                 var secondsleft = MenuData.GetBuildSecondsLeft();
