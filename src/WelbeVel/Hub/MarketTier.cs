@@ -35,8 +35,8 @@ namespace WelbeVel.Hub
                 {
                     if (item != null)
                     {
-                        // This destroys the item component, not its GameObject.
-                        Destroy(item);
+                        // This destroys the item's whole GameObject, not just its component.
+                        Destroy(item.gameObject);
                     }
                 }
             }
