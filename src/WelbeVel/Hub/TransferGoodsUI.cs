@@ -201,9 +201,8 @@ namespace WelbeVel.Hub
                 _onDeliver(inventoryItem);
             }
 
-            // The cancel callback still runs after a delivery, because closing goes through
-            // OnClickClose.
-            OnClickClose();
+            // The window closes directly, so the cancel callback does not run after a delivery.
+            CloseWindow();
         }
 
         protected void CloseWindow()
