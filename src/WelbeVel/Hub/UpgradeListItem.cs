@@ -36,7 +36,10 @@ namespace WelbeVel.Hub
             base.OnLanguageChanged();
 
             // This needs SetName to have run first, because the key is built from itemName.
-            NameText.text = I2.Loc.ScriptLocalization.Get("Hub/" + itemName);
+            if (NameText != null)
+            {
+                NameText.text = I2.Loc.ScriptLocalization.Get("Hub/" + itemName);
+            }
             // A null boost leaves the effect text unchanged, since SetItemDescription returns
             // early.
             SetItemDescription(boost);
