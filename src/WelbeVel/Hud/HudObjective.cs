@@ -50,6 +50,8 @@ namespace WelbeVel.Hud {
 		        return;
 	        }
 
+            _objectiveIcons.RemoveAll(icon => icon == null);
+
             // Sorted farthest first, and sibling order then draws nearer icons on top.
             _objectiveIcons = _objectiveIcons.OrderByDescending(icon => Vector3.SqrMagnitude(Camera.main.transform.position - icon.transform.position)).ToList();
 
