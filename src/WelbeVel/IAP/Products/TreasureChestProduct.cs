@@ -23,9 +23,12 @@ namespace WelbeVel.IAP.Products
             curInfo = TreasuryItemsData.GetNewFixed(ChestIndex, false);
             curRewards = TreasuryItemsData.OpenTreasure(curInfo);
 
-            // Unlike the other chest products, there is no null check on the scene loader here.
-            TreasureSceneLoaderUI.Instance.LoadingFinish.AddListener(OnTreasureSceneLoadingFinish);
-            TreasureSceneLoaderUI.Instance.LoadScene();
+            // The scene loader may be missing in some scenes.
+            if (TreasureSceneLoaderUI.Instance != null)
+            {
+                TreasureSceneLoaderUI.Instance.LoadingFinish.AddListener(OnTreasureSceneLoadingFinish);
+                TreasureSceneLoaderUI.Instance.LoadScene();
+            }
         }
 
         protected void OnTreasureSceneLoadingFinish()
