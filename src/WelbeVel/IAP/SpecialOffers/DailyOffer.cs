@@ -59,6 +59,9 @@ namespace WelbeVel.IAP.SpecialOffers
 			if (!dataLoaded) {
 				Load();
 			}
+			else {
+				InitializeSpecialOffer();
+			}
 		}
 
 		public override void Update () {
@@ -73,6 +76,10 @@ namespace WelbeVel.IAP.SpecialOffers
 				currentProductIndex = -1;
 				return;
             }
+
+			if (state == null) {
+				return;
+			}
 
 			// A saved index outside Offers means the list changed, so a new search starts.
 			if (currentProductIndex < 0 || currentProductIndex >= Offers.Count) {
@@ -151,7 +158,7 @@ namespace WelbeVel.IAP.SpecialOffers
 					offerData.CurrentIndex = products.Count == 0 ? 0 : (offerData.CurrentIndex + 1) % products.Count;
 					var i = products.Count == 0 ? -1: products[offerData.CurrentIndex].Index;
 					// If the new product index is the same as the current one, jump ahead
-					if (offerData.CurrentProduct == i) {
+					if (offerData.CurrentProduct == i && products.Count > 0) {
 						offerData.CurrentIndex = (offerData.CurrentIndex + 2) % products.Count;
 						offerData.CurrentProduct = products.Count == 0 ? -1 : products[offerData.CurrentIndex].Index;
 					}
@@ -420,6 +427,7 @@ namespace WelbeVel.IAP.SpecialOffers
 				
 				data.Add(offerData);
 			}
+			offersData = data;
 			Save();
 
 			return data;
