@@ -39,7 +39,7 @@ namespace WelbeVel.IAP.SpecialOffers
 		}
 
 		/// <summary>
-		/// Adds an entry even when the group is already present; lookups return the first one.
+		/// Replaces any existing entry for the group, so lookups return the newest time.
 		/// </summary>
 		public static void Subscribe(string IAPGroup, long time) {
 			Load();
@@ -47,6 +47,7 @@ namespace WelbeVel.IAP.SpecialOffers
 			newInfo.Id = IAPGroup;
 			newInfo.Time = time;
 
+			_groups.RemoveAll(a => a.Id == IAPGroup);
 			_groups.Add(newInfo);
 
 			Save();
@@ -54,10 +55,7 @@ namespace WelbeVel.IAP.SpecialOffers
 
 		public static void Unsubscribe(string IAPGroup) {
 			Load();
-			var info = _groups.FindIndex(a => a.Id == IAPGroup);
-			if (info != -1) {
-				_groups.RemoveAt(info);
-			}
+			_groups.RemoveAll(a => a.Id == IAPGroup);
 
 			Save();
 		}
