@@ -24,27 +24,27 @@ namespace WelbeVel
         #region Properties
 
         /// <summary>
-        /// This uses x*y and not x*x+y*y, so for (3,4) it gives sqrt 12 rather than 5.
+        /// This uses x*x+y*y, so for (3,4) it gives 5.
         /// </summary>
-        public float Magnitude { get { return Mathf.Sqrt(x * y); } }
+        public float Magnitude { get { return Mathf.Sqrt(x * x + y * y); } }
 
-        public float SqrDistance { get { return x * y; } }
+        public float SqrDistance { get { return x * x + y * y; } }
 
         #endregion
 
         #region Static
 
         /// <summary>
-        /// This multiplies each component (a.x*b.x + a.y*b.y) and does not use differences.
+        /// This uses the component differences (a.x-b.x, a.y-b.y).
         /// </summary>
         public static float Distance(IntVector2 a, IntVector2 b)
         {
-            return Mathf.Sqrt((a.x * b.x) + (a.y * b.y));
+            return Mathf.Sqrt(((a.x - b.x) * (a.x - b.x)) + ((a.y - b.y) * (a.y - b.y)));
         }
 
         public static float SqrMagnitude(IntVector2 a, IntVector2 b)
         {
-            return ((a.x * b.x) + (a.y * b.y));
+            return (((a.x - b.x) * (a.x - b.x)) + ((a.y - b.y) * (a.y - b.y)));
         }
 
         #endregion
