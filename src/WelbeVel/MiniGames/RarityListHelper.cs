@@ -115,9 +115,9 @@ namespace WelbeVel.MiniGames
 				}
 			}
 
-			// If no item fits the range, the fallback is the last list index, which may itself be
-			// outside the range or the types.
-			return list.Count - 1;
+			// If no item fits the range, -1 is returned; otherwise the fallback is the last
+			// index that fits the range and the types.
+			return itemsInRangeIndexes.Count > 0 ? itemsInRangeIndexes[itemsInRangeIndexes.Count - 1] : -1;
 		}
 
 		/// <summary>
