@@ -28,6 +28,7 @@ namespace WelbeVel.MiniGames.Treasury
         public Camera Camera;
 
         protected bool _faceCamera;
+        private bool _facingApplied;
 
         [Header("Animator")]
         public Animator Animator;
@@ -73,8 +74,9 @@ namespace WelbeVel.MiniGames.Treasury
                 // at or below -0.6 hides them.
                 bool camFront = Vector3.Dot(Camera.transform.forward, transform.forward) > -0.6f;
                 // Objects are toggled only when the facing state changes, not every frame.
-                if (_faceCamera != camFront)
+                if (!_facingApplied || _faceCamera != camFront)
                 {
+                    _facingApplied = true;
                     _faceCamera = camFront;
                     if (TitleText != null) TitleText.gameObject.SetActive(camFront);
                     if (AmountText != null) AmountText.gameObject.SetActive(camFront);
