@@ -76,9 +76,9 @@ namespace WelbeVel.MiniGames.Treasury
 		{
 			// The glow starts fully transparent. The same material instance is shared by both glow
 			// renderers, so they always fade together.
-			Color glowColor = glowMaterial.GetColor("_Color");
+			Color glowColor = glowMaterial.GetColor("_Glow");
 			glowColor.a = 0f;
-			glowMaterial.SetColor("_Color", glowColor);
+			glowMaterial.SetColor("_Glow", glowColor);
 			OpenGlow.material = glowMaterial;
 			UnlockGlow.material = glowMaterial;
 
@@ -128,6 +128,9 @@ namespace WelbeVel.MiniGames.Treasury
 
 		public void OpenTreasure()
 		{
+			_openTreasure = true;
+			OpenChestAnimation();
+			OpenGlow.gameObject.SetActive(true);
 			// The gold meshes appear resyncFXTimer (.5 s) after the open call, on scaled time.
 			StartCoroutine(Timer(resyncFXTimer, SetObjectsActive));
 		}
