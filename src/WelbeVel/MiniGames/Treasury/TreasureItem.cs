@@ -25,6 +25,7 @@ namespace WelbeVel.MiniGames.Treasury
         [SerializeField, Header("Treasure Info")]
         protected int _rarity;
         public int Rarity => _rarity;
+        [SerializeField]
         protected int _Weight;
         public int Weight => _Weight;
 
