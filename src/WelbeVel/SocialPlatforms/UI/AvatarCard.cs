@@ -29,8 +29,15 @@ namespace WelbeVel.SocialPlatforms.UI
             PlayerLevel.text = Account.Instance.Level.ToString();
         }
 
+        void OnDestroy()
+        {
+            SocialManager.OnAuthenticated -= OnAuthenticated;
+        }
+
         protected virtual void OnAvatarImageLoaded(Texture2D texture)
         {
+            if (this == null)
+                return;
             if (texture != null)
             {
                 Avatar.texture = texture;
