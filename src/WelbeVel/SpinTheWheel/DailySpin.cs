@@ -204,7 +204,8 @@ namespace WelbeVel.SpinTheWheel {
 
             if (active)
             {
-                WaveFx.TweenScale(.2f, 1f);
+                if (WaveFx != null)
+                    WaveFx.TweenScale(.2f, 1f);
             }
             else
             if (WaveFx != null)
