@@ -146,7 +146,7 @@ namespace WelbeVel.Tutorial
                 ships[i].gameObject.SetActive(false);
             }
 
-            if (locations == null)
+            if (locations == null || Array.Exists(locations, x => !x))
                 locations = FindObjectsOfType<MapLocation>();
             for (int i = 0; i < locations.Length; i++)
             {
@@ -214,7 +214,7 @@ namespace WelbeVel.Tutorial
 
         public void HideSettlements()
         {
-            if (locations == null)
+            if (locations == null || Array.Exists(locations, x => !x))
                 locations = FindObjectsOfType<MapLocation>();
             for (int i = 0; i < locations.Length; i++)
             {
