@@ -175,11 +175,12 @@ namespace WelbeVel.UI
         public void AddAmount( int value)
         {
             // The upper bound is MaxStackSize - TotalOwend, so owned units count against the
-            // stack; OnCostChange still receives the requested delta, not the clamped one.
+            // stack; OnCostChange receives the applied delta after clamping.
+            int previous = Amount;
             Amount = Mathf.Clamp((Amount + value), 0, MaxStackSize - TotalOwend);
             if (OnCostChange != null)
             {
-                OnCostChange( value, this);
+                OnCostChange( Amount - previous, this);
             }
         }
 
