@@ -282,17 +282,24 @@ namespace WelbeVel.UI.SK
         /// <param name="p_keyToEnable"></param>
         public virtual void EnableKey(KeyDrag<T> p_keyToEnable){
             p_keyToEnable.ChangeKeyEnabled(true);
-            // The item always comes from the scroll list at ItemIndex, so this path needs
-            // SlotScroll to be set and ItemIndex to be in range.
-            T t_itemData = SlotScroll._scrollItemList[ItemIndex];
-            p_keyToEnable.item = t_itemData;
-            p_keyToEnable.SetItemImageSprite(t_itemData);
-            AttachedKeys.Add(p_keyToEnable);
+            // In a scroll, the item comes from the scroll list at ItemIndex, so ItemIndex has to
+            // be in range. Outside a scroll, the key keeps its own item.
+            if(SlotScroll != null){
+                T t_itemData = SlotScroll._scrollItemList[ItemIndex];
+                p_keyToEnable.item = t_itemData;
+                p_keyToEnable.SetItemImageSprite(t_itemData);
+            }
+            bool t_isNew = !AttachedKeys.Contains(p_keyToEnable);
+            if(t_isNew){
+                AttachedKeys.Add(p_keyToEnable);
+            }
             p_keyToEnable.CurSlot = this;
             // CurIndex has to match the key's position in AttachedKeys. Every add, remove and
             // reorder keeps the two in step.
-            p_keyToEnable.CurIndex = AttachedKeys.Count - 1;
-            SetCurrentWeight(p_keyToEnable.Getweight());
+            p_keyToEnable.CurIndex = AttachedKeys.IndexOf(p_keyToEnable);
+            if(t_isNew){
+                SetCurrentWeight(p_keyToEnable.Getweight());
+            }
             p_keyToEnable.SetKeyPositionOnSlot();
             RefreshKeySiblingsAsLast();
             // Enabling the stored disabled key clears it, so a later DisableKey can store a new
@@ -312,9 +319,10 @@ namespace WelbeVel.UI.SK
             // the keys that remain.
             AttachedKeys.Remove(p_keyToDisable);
             SetCurrentWeight(-p_keyToDisable.Getweight());
-            // Disabling also removes the scroll item at ItemIndex, so a SlotScroll is required
-            // here.
-            SlotScroll.RemoveItem(ItemIndex);
+            // In a scroll, disabling also removes the scroll item at ItemIndex.
+            if(SlotScroll != null){
+                SlotScroll.RemoveItem(ItemIndex);
+            }
             // Only one disabled key is stored at a time. SetScrollItem re-enables that stored key
             // when the slot is empty.
             if(DisabledKey == null){
@@ -359,7 +367,7 @@ namespace WelbeVel.UI.SK
             // Scroll slots get their item through SetScrollItem instead, so the item is assigned
             // here only for slots outside a scroll.
             if(SlotScroll == null){  
-                SetItemForKey(p_keyToInstantiate, p_item);
+                SetItemForKey(AttachedKeys[AttachedKeys.Count - 1], p_item);
             }
         }
 
