@@ -173,6 +173,11 @@ namespace WelbeVel.UI.SK
                     if (keyWeight >=
                         enteringKeyWeight)
                     {
+                        // The entering key's slot must also fit the heavier key after the swap.
+                        if (p_enteringKey.CurSlot.GetCurrentweight() - enteringKeyWeight + keyWeight >
+                            p_enteringKey.CurSlot.GetMaxweight())
+                            continue;
+
                         p_occupyingKey = key;
                         p_enteringKey.KeyToSwitchWith = p_occupyingKey;
                         var slotInteractions = CheckItemSlotProperties(p_enteringKey, p_occupyingKey);
