@@ -311,7 +311,7 @@ namespace WelbeVel.UI
 
             if (p_propertiesCheck)
             {
-                if (!p_otherKey.CheckKeyProperties() || !CurSlot.CheckSlotProperties(this))
+                if (!p_otherKey.CheckKeyProperties() || !CurSlot.CheckSlotProperties(p_otherKey))
                 {
                     return false;
                 }
@@ -323,12 +323,12 @@ namespace WelbeVel.UI
                 return true;
             }
 
-            if (p_propertiesCheck && !thisAdvSlot.CheckType(this))
+            if (p_propertiesCheck && !thisAdvSlot.CheckType(p_otherKey))
             {
                 return false;
             }
 
-            if (p_propertiesCheck && thisAdvSlot.CheckWeight(Weight))
+            if (p_propertiesCheck && thisAdvSlot.CheckWeight((p_otherKey as UIKeyAdvanced) != null ? ((UIKeyAdvanced)p_otherKey).Weight : 0f))
             {
                 return true;
             }
