@@ -42,7 +42,7 @@ namespace WelbeVel.UI
 
         public virtual void SetKeyItem(KeyItem p_keyItem)
         {
-            itemImage = keyItem.image;
+            keyItem = p_keyItem;
             itemImage.sprite = keyItem.image.sprite;
             RefreshImage();
         }
