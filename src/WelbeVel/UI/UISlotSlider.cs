@@ -17,6 +17,8 @@ namespace WelbeVel.UI
 
     protected UIKeySlider equipedKey;
 
+    private UIKeySlider keyPrefab;
+
     protected LayoutElement layoutElement;
 
     private Action<UISlotSlider> onSelected;
@@ -53,8 +55,8 @@ namespace WelbeVel.UI
     }
 
     /// <summary>
-    /// Rebinds a pooled slot to another list entry without creating a key; equipedKey must already
-    /// exist.
+    /// Rebinds a pooled slot to another list entry; a key is created only if InitialSetup did not
+    /// create one.
     /// </summary>
     public void Setup(int p_placement, List<KeyItem> p_scrollListData, float p_elementSize)
     {
@@ -74,6 +76,7 @@ namespace WelbeVel.UI
 
     protected void SetKey(int p_placement, List<KeyItem> p_scrollListData, UIKeySlider p_key, ScrollRect p_holder)
     {
+      keyPrefab = p_key;
       KeyItem keyItem = p_scrollListData[p_placement];
 
       if (keyItem != null)
@@ -98,6 +101,11 @@ namespace WelbeVel.UI
 
       if (keyItem != null)
       {
+        if (equipedKey == null)
+        {
+          equipedKey = Instantiate(keyPrefab);
+          equipedKey.transform.SetParent(transform, false);
+        }
         equipedKey.keyItem = p_scrollListData[p_placement];
       }
       else
