@@ -33,10 +33,15 @@ public class WhirlPool : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // Assumes the entering collider's root carries Player and Health; a later entry replaces
-        // the stored ship.
+        // Ignores colliders whose root has no Player and assumes a Player root also carries Health;
+        // a later entry replaces the stored ship.
+        Player enteringPlayer = other.transform.root.GetComponent<Player>();
+        if (enteringPlayer == null)
+        {
+            return;
+        }
         shipTransform = other.transform.root.transform;
-        player = shipTransform.GetComponent<Player>();
+        player = enteringPlayer;
         rigid = player.Rigidbody;
         health = shipTransform.GetComponent<Health>();
         maxDragForce = player.Speed * 0.5f;
@@ -45,6 +50,10 @@ public class WhirlPool : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
+        if (other.transform.root.GetComponent<Player>() == null)
+        {
+            return;
+        }
         shipTransform = null;
         player.SetPullForce(0, transform.position);
         pullShip = false;
