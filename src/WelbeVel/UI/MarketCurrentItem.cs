@@ -153,10 +153,11 @@ namespace WelbeVel.UI {
     }
 
     public void AddAmount (int value) {
+      int previous = Amount;
       Amount = Mathf.Clamp(Amount + value, 0, _maxAmount-_ownedAmount);
 
       if (OnChange != null) {
-        OnChange(value, ItemType);
+        OnChange(Amount - previous, ItemType);
       }
     }
 
