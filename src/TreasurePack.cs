@@ -50,8 +50,11 @@ public class TreasurePack : IAPButtonDefault
             curRewards = product.TreasuryItemsData.OpenTreasure(curInfo);
 
             // Listener must be added before LoadScene so a quick finish is not missed.
-            TreasureSceneLoaderUI.Instance.LoadingFinish.AddListener(OnTreasureSceneLoadingFinish);
-            TreasureSceneLoaderUI.Instance.LoadScene();
+            if (TreasureSceneLoaderUI.Instance != null)
+            {
+                TreasureSceneLoaderUI.Instance.LoadingFinish.AddListener(OnTreasureSceneLoadingFinish);
+                TreasureSceneLoaderUI.Instance.LoadScene();
+            }
 
             // Chest index 0 is Normal and 1 is Epic; any other index is logged as Legendary.
             string chestType = product.ChestIndex == 0 ? "Normal" : (product.ChestIndex == 1 ? "Epic" : "Legendary");
