@@ -343,8 +343,11 @@ public class IAPPurchaceInfo : MonoBehaviour
 				curRewards = TreasuryItemsData.OpenTreasure(curInfo);
 				// The listener removes itself in OnTreasureSceneLoadingFinish, so it fires once
 				// per purchase.
-				TreasureSceneLoaderUI.Instance.LoadingFinish.AddListener(OnTreasureSceneLoadingFinish);
-				TreasureSceneLoaderUI.Instance.LoadScene();
+				if (TreasureSceneLoaderUI.Instance != null)
+				{
+					TreasureSceneLoaderUI.Instance.LoadingFinish.AddListener(OnTreasureSceneLoadingFinish);
+					TreasureSceneLoaderUI.Instance.LoadScene();
+				}
 
 				string name = "";
 				// Any index other than 0 or 1 is logged as Legendary.
