@@ -76,8 +76,11 @@ public class SpecialRewards : MonoBehaviour
             rewards[i].DebugContent();
         }
 
-        TreasureSceneLoaderUI.Instance.LoadingFinish.AddListener(OnTreasureSceneLoadingFinish);
-        TreasureSceneLoaderUI.Instance.LoadScene(); //Load Treasure Scene
+        if (TreasureSceneLoaderUI.Instance != null)
+        {
+            TreasureSceneLoaderUI.Instance.LoadingFinish.AddListener(OnTreasureSceneLoadingFinish);
+            TreasureSceneLoaderUI.Instance.LoadScene(); //Load Treasure Scene
+        }
         gameObject.SetActive(false);
     }
 
