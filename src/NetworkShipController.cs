@@ -291,7 +291,7 @@ public class NetworkShipController : CharacterShip, INetworkShipController
             if (active)
                 _curSailState = (byte)(_curSailState | FIRST_SAIL);
             else
-                _curSailState = (byte)(_curSailState ^ FIRST_SAIL);
+                _curSailState = (byte)(_curSailState & ~FIRST_SAIL);
         }
 
         if (sailType == SECOND_SAIL_TYPE)
@@ -299,7 +299,7 @@ public class NetworkShipController : CharacterShip, INetworkShipController
             if (active)
                 _curSailState = (byte)(_curSailState | SECOND_SAIL);
             else
-                _curSailState = (byte)(_curSailState ^ SECOND_SAIL);
+                _curSailState = (byte)(_curSailState & ~SECOND_SAIL);
         }
 
         // The new sail state is applied locally at once; peers get it with the next periodic sync.
