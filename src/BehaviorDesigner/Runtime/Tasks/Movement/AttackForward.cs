@@ -17,6 +17,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
         public SharedFloat StopRunningAfter;
 
         public bool stopRunning=false;
+        private int timerRun;
         public bool speedModifier = false;
 		
 		private Vector3 destination;
@@ -40,6 +41,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
             // Target.Value must be set before this task starts.
             SetDestinationPoints();
 
+            timerRun++;
             StartCoroutine(Timer());
         }
 		
@@ -105,12 +107,14 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
 		
         IEnumerator Timer()
         {
+                int run = timerRun;
 
                 // StopRunningAfter is read once when the timer starts. Later changes don't affect
                 // a run already in progress.
                 yield return new WaitForSeconds(StopRunningAfter.Value);
                 
-                stopRunning = true;
+                if (run == timerRun)
+                    stopRunning = true;
         }
     }
 }
