@@ -155,7 +155,7 @@ public class InventoryTransferSimple : MonoBehaviour
 
 				destination.ReceiveItem(item.Type, spaceLeft, out success, out amountBack);
 
-				destination.RedrawSlots();
+				source.RedrawSlots();
 
 				destination.RedrawSlots();
 			}
