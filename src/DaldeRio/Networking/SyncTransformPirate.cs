@@ -36,7 +36,7 @@ namespace DaldeRio.Networking
         public override void InterpolatePosition()
         {
             lastPos = targetSyncPosition;
-            _transform.position = Vector3.Lerp(_transform.position, targetSyncPosition, interpolationFraction);
+            _transform.localPosition = Vector3.Lerp(_transform.localPosition, targetSyncPosition, interpolationFraction);
         }
 
         /// <summary>
