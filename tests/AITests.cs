@@ -464,6 +464,10 @@ public class AITests : GameTest
         EngineHost.RunFor(10f);
         Assert.True(near.CurrentHealth < 100f);
         Assert.Equal(100f, far.CurrentHealth);
+        // Once the nearest is gone, the tree turns to the next.
+        Object.Destroy(near.gameObject);
+        EngineHost.Frames(2);
+        Assert.Same(far.gameObject, ally.FindTask<ShipAttack>().returnedObject.Value);
 
         // By target: another ally fires at the ship it is given.
         ConvoyAlly("Ally2", new Vector3(0f, 0f, 300f), null, far.gameObject);
@@ -664,6 +668,15 @@ public class AITests : GameTest
             detection.OnTriggerExit(player.GetComponent<BoxCollider>());
             EngineHost.Frame();
             Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+
+            // A stopped tree hears nothing; started again, it hears the player come back.
+            bt.enabled = false;
+            EventManager.ShipInFiringRange(bt.transform.root, 5f);
+            Assert.Equal(40f, heard.storedValue2.Value, 3);
+            bt.enabled = true;
+            detection.OnTriggerEnter(player.GetComponent<BoxCollider>());
+            EngineHost.Frame();
+            Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
         }
         finally
         {

@@ -531,6 +531,7 @@ public class BattleTests : GameTest
         Player player = SpawnPlayer(Vector3.zero);
         player.gameObject.AddComponent<SpecialFireable>().Type = SpecialType.Torpedo;
         Enemy enemy = SpawnEnemy(new Vector3(0f, 0f, 30f));
+        SpawnEnemy(new Vector3(0f, 0f, 45f));
 
         GameObject hud = Inactive("Specials");
         SpecialPowers powers = hud.AddComponent<SpecialPowers>();
@@ -552,7 +553,7 @@ public class BattleTests : GameTest
         Assert.Equal(1, Account.Instance.SpecialPowerAmounts.Property[SpecialType.Airstrike]);
         Assert.Equal("1", powers.Specials[0].Label.text);
         BehaviorDesigner.Runtime.BehaviorTree flying = UnityEngine.Object.FindObjectsOfType<BehaviorDesigner.Runtime.BehaviorTree>().Single();
-        Assert.Equal(enemy.transform, ((BehaviorDesigner.Runtime.SharedTransform)flying.GetVariable("Target")).Value);
+        Assert.Same(enemy.transform, ((BehaviorDesigner.Runtime.SharedTransform)flying.GetVariable("Target")).Value);
 
         // Within the 3 s cooldown a second strike is refused and its charge refunded.
         powers.Specials[0].Button.OnPointerClick(null);
@@ -795,8 +796,15 @@ public class BattleTests : GameTest
 
             // The crews fight it out; the larger crew wins and the enemy strikes its colours.
             float enemyCrew = enemy.Health.CurrentCrew;
+            int outcomes = 0;
+            EventManager.GenericDelegate<bool> onOutcome = won => outcomes++;
+            EventManager.OnBoardingComplete += onOutcome;
+            // A double tap on Fight runs one fight.
+            boarding.InitiateCombat();
             boarding.InitiateCombat();
             EngineHost.RunFor(10f);
+            EventManager.OnBoardingComplete -= onOutcome;
+            Assert.Equal(1, outcomes);
             Assert.True(enemy.Health.CurrentCrew < enemyCrew);
             Assert.True(EventManager.IsBoardingComplete());
             Assert.True(boarding.EndScreen.gameObject.activeSelf);
@@ -873,6 +881,10 @@ public class BattleTests : GameTest
         Assert.Equal("TreasureChest", menuManager.CurrentMenu.Name);
         Assert.Equal(0, SecurePlayerPrefs.GetInt("ChestCounter", 1));
         Assert.False(looting.Window.activeSelf);
+        // Closing the loot under the chest menu closes that menu and play goes on.
+        looting.CloseLoot();
+        Assert.Null(menuManager.CurrentMenu);
+        Assert.Equal(1f, Time.timeScale);
 
         // The mission ends with the cargo still aboard the wreck: it is dropped as a pile to recover on the sea map.
         int piles = Account.Instance.DeathInventoryPileCount;
@@ -961,6 +973,13 @@ public class BattleTests : GameTest
             Assert.Equal(2, objectivesDone);
             Assert.Equal(1, missionsDone);
             Assert.False(mission.IsActive);
+
+            // The ship sunk after the mission is won does not fail it.
+            int failed = 0;
+            MissionEvents.Event onFail = () => failed++;
+            MissionEvents.OnMissionFail += onFail;
+            try { EventManager.PlayerKilled(); } finally { MissionEvents.OnMissionFail -= onFail; }
+            Assert.Equal(0, failed);
         }
         finally
         {
@@ -1171,6 +1190,18 @@ public class BattleTests : GameTest
                 EngineHost.Frame();
             }
             Assert.Equal(1, done);
+
+            // A story mission whose objective names its own targets (no ambush group) starts too.
+            GameObject plainGo = Inactive("PlainStoryMission");
+            StoryMission plain = plainGo.AddComponent<StoryMission>();
+            ObjectiveConditionData sink = Condition(ConditionType.DestroyTargets);
+            sink.Destructibles = new[] { SpawnEnemy(new Vector3(0f, 0f, 600f)).gameObject.AddComponent<MissionDestructibles>() };
+            sink.RequiredTargets = 1;
+            SetField(plain, "Objectives", new List<MissionObjective> { Objective("Sink it", sink) });
+            SetField(plain, "GlobalConditions", new List<ObjectiveConditionData>());
+            plainGo.SetActive(true);
+            EngineHost.Frames(2);
+            Assert.True(plain.IsActive);
         }
         finally
         {
@@ -1620,6 +1651,10 @@ public class BattleTests : GameTest
         float before = health.CurrentHealth;
         float distance = Vector3.Distance(player.transform.position, pool.transform.position);
         pool.SendMessage("OnTriggerEnter", player.GetComponentInChildren<BoxCollider>());
+        // Flotsam drifting in and out of the vortex does not let the ship go.
+        BoxCollider flotsam = new GameObject("Flotsam").AddComponent<BoxCollider>();
+        pool.SendMessage("OnTriggerEnter", flotsam);
+        pool.SendMessage("OnTriggerExit", flotsam);
         EngineHost.RunFor(1f);
 
         // Drawn toward the centre, and ground down by at most the strongest pull times DamagePerSecond in a second.

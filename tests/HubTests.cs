@@ -740,6 +740,13 @@ public class HubTests : GameTest
         Assert.Equal("Spain", erie.ShipSaveStats.FlagId);
         customize.gameObject.SetActive(false);
         Assert.Equal("Default", erie.ShipSaveStats.FlagId);
+
+        // A ship that never picked a flag (empty id, as a new ship) gets its empty flag back too.
+        erie.ShipSaveStats.FlagId = string.Empty;
+        customize.gameObject.SetActive(true);
+        Click(customize.NextButton);
+        customize.gameObject.SetActive(false);
+        Assert.Equal(string.Empty, erie.ShipSaveStats.FlagId);
     }
 
     #endregion
@@ -862,6 +869,14 @@ public class HubTests : GameTest
         Assert.False(crew.RecruitButton.Interactable);
         crew.CrewAmmountSlider.value = 1f;
         Assert.Equal("500", crew.RecruitButton.Text.text);
+
+        // The first mates page closed and opened again still follows the tavern: at tier 2 Morgan is for sale.
+        morgan.transform.root.gameObject.SetActive(false);
+        morgan.transform.root.gameObject.SetActive(true);
+        tavern.SaveData.Level = 1;
+        tavern.SaveData.LevelBuffer = 1;
+        tavern.Save();
+        Assert.True(morgan.HardCurrencyButton.gameObject.activeSelf);
     }
 
     #endregion

@@ -884,14 +884,17 @@ public class MenusTests : GameTest
         return slot;
     }
 
-    static UIKeyAdvanced Key(string name, GameObject parent, Vector3 position)
+    /// <summary>A key of kind T; an item key shows its own image.</summary>
+    static T Key<T>(string name, GameObject parent, Vector3 position) where T : UIKeyAdvanced
     {
         GameObject go = Ui(name, parent);
         go.SetActive(false);
         go.transform.position = position;
         ((RectTransform)go.transform).sizeDelta = new Vector2(60, 60);
         go.AddComponent<Image>().color = Color.white;
-        UIKeyAdvanced key = go.AddComponent<UIKeyAdvanced>();
+        T key = go.AddComponent<T>();
+        if (key is UIKeyItem item)
+            item.spriteSnatcher = go;
         key.RegistrationID = "Cannons";
         key.acceptedSlots = new List<UISlotBasic>();
         key.rejectedSlots = new List<UISlotBasic>();
@@ -926,8 +929,8 @@ public class MenusTests : GameTest
         GameObject panel = Ui("Armoury");
         UISlotAdvanced bow = Slot("Bow", panel, new Vector3(100, 0, 0), "WelbeVel.UI.UIKeyAdvanced");
         UISlotAdvanced stern = Slot("Stern", panel, new Vector3(300, 0, 0), "WelbeVel.UI.UIKeyAdvanced");
-        UIKeyAdvanced cannon = Key("Cannon", panel, new Vector3(0, -200, 0));
-        UIKeyAdvanced mortar = Key("Mortar", panel, new Vector3(100, -200, 0));
+        UIKeyAdvanced cannon = Key<UIKeyAdvanced>("Cannon", panel, new Vector3(0, -200, 0));
+        UIKeyAdvanced mortar = Key<UIKeyAdvanced>("Mortar", panel, new Vector3(100, -200, 0));
         panel.SetActive(true);
         EngineHost.Frame();
 
@@ -961,7 +964,7 @@ public class MenusTests : GameTest
     {
         GameObject panel = Ui("Armoury");
         UISlotAdvanced sails = Slot("Sails", panel, new Vector3(100, 0, 0), "WelbeVel.UI.UIKeyItem");
-        UIKeyAdvanced cannon = Key("Cannon", panel, new Vector3(0, -200, 0));
+        UIKeyAdvanced cannon = Key<UIKeyAdvanced>("Cannon", panel, new Vector3(0, -200, 0));
         int rejected = 0;
         cannon.onPlacementRejected.AddListener(() => rejected++);
         panel.SetActive(true);
@@ -978,6 +981,21 @@ public class MenusTests : GameTest
         Assert.Empty(sails.AttachedKeys);
         Assert.Equal(1, rejected);
         Assert.Equal(new Vector3(0, -200, 0), cannon.transform.position);
+
+        // A switch may not carry a sail into the cannon-only slot either.
+        UISlotAdvanced rigging = Slot("Rigging", panel, new Vector3(300, 0, 0), "WelbeVel.UI.UIKeyItem");
+        rigging.AllowedKeys.Add("WelbeVel.UI.UIKeyAdvanced");
+        UISlotAdvanced bow = Slot("Bow", panel, new Vector3(500, 0, 0), "WelbeVel.UI.UIKeyAdvanced");
+        UIKeyItem sail = Key<UIKeyItem>("Sail", panel, new Vector3(300, -200, 0));
+        EngineHost.Frame();
+        Drag(sail, rigging);
+        Drag(cannon, bow);
+        Assert.Same(rigging, sail.CurSlot);
+        Assert.Same(bow, cannon.CurSlot);
+        Tap(cannon);
+        Tap(rigging);
+        Assert.Same(rigging, sail.CurSlot);
+        Assert.Same(bow, cannon.CurSlot);
     }
 
     [Fact]
@@ -993,7 +1011,7 @@ public class MenusTests : GameTest
         listSlot.RegistrationID = "Cannons";
         listSlot.AllowedKeys = new List<string> { "WelbeVel.UI.UIKeyAdvanced" };
         slotObject.SetActive(true);
-        UIKeyAdvanced cannon = Key("Cannon", panel, new Vector3(0, -200, 0));
+        UIKeyAdvanced cannon = Key<UIKeyAdvanced>("Cannon", panel, new Vector3(0, -200, 0));
         panel.SetActive(true);
         EngineHost.Frame();
 

@@ -1293,6 +1293,8 @@ public class RewardsTests : GameTest
         var room = BuildTreasureRoom();
         var panel = BuildClaimPanel(data);
         Assert.False(room.Canvas.activeSelf);
+        // The cards come in showing their backs to the camera.
+        room.DefaultCardPrefab.transform.GetChild(0).localEulerAngles = new Vector3(0f, 180f, 0f);
 
         // The chest just won is unlocked with gems and opened at once.
         Account.Instance.IapCurrencyProperty.HardSetProperty = 5;
@@ -1306,6 +1308,7 @@ public class RewardsTests : GameTest
         Assert.Single(cards);
         Assert.True(cards[0].IsOpen);
         Assert.Equal("TreasureChest/Gold", cards[0].TitleText.text);
+        Assert.False(cards[0].TitleText.gameObject.activeSelf);
         Assert.True(room.CloseButton.gameObject.activeSelf);
 
         room.CloseButton.OnPointerClick(null);

@@ -675,6 +675,16 @@ public class SeaMapTests : GameTest
             MissionMapEvents.OnShipPathComplete -= onComplete;
         }
         Assert.Equal(2, trips);
+
+        // Stopping the traffic (as the tutorial does): ships that end their path are not replaced and
+        // no more set sail.
+        scene.Map.StopSpawning();
+        foreach (GameObject ended in sailing.GetRange(0, 3).ToArray())
+            MissionMapEvents.ShipPathComplete(ended.transform);
+        foreach (MapShip ship in UnityEngine.Object.FindObjectsOfType<MapShip>())
+            ship.gameObject.SetActive(false);
+        EngineHost.RunFor(7f);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<MapShip>());
     }
 
     static Touch Finger(int id, Vector2 position, Vector2 delta)

@@ -263,6 +263,18 @@ public class ShopTests : GameTest
         Assert.False(Account.Instance.CanShowAd);
         // A consumable is never owned: it can be bought again.
         Assert.False(pack.IAPProduct.IsPurchased);
+
+        // A chest bought with real money where no treasure scene loader is present: its gold is saved.
+        WelbeVel.MiniGames.Treasury.TreasureSceneLoaderUI.Instance = null;
+        int gold = Gold;
+        StandInStore.SetPaid("chest_pack");
+        IAPManager.Instance.BuyProduct("chest_pack");
+        EngineHost.Frame();
+        Assert.True(Gold > gold);
+        gold = Gold;
+        EngineHost.Restart();
+        Store();
+        Assert.Equal(gold, Gold);
     }
 
     [Fact]
