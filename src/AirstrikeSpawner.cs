@@ -94,8 +94,8 @@ public class AirstrikeSpawner : MonoBehaviour
             var tree = go.GetComponent<BehaviorTree>();
             // The prefab's behavior tree must expose a SharedTransform variable named "Target", or
             // this line gets null.
-            var valu = tree.GetVariable("Target") as SharedTransform;
-            valu.Value = currentTarget;
+            var targetVariable = tree.GetVariable("Target") as SharedTransform;
+            targetVariable.Value = currentTarget;
         }
     }
 

@@ -28,11 +28,11 @@ public class AllyFireable : Fireable
         }
 
         // The scene difficulty can only raise the stored difficulty here, never lower it.
-        DifficultyType derp = (DifficultyType)Singleton<LoadInScenes>.Instance.Difficulty;
+        DifficultyType sceneDifficulty = (DifficultyType)Singleton<LoadInScenes>.Instance.Difficulty;
 
-        if (derp > difficulty)
+        if (sceneDifficulty > difficulty)
         {
-            difficulty = derp;
+            difficulty = sceneDifficulty;
         }
 
         // Only Hard and Veteran listen for player registration. OnDisable unsubscribes against the

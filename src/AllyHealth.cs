@@ -23,14 +23,14 @@ public class AllyHealth : Health
 
     void SinkShip()
     {
-        var derp = GetComponent<AllyShip>();
+        var allyShip = GetComponent<AllyShip>();
         // Only ships carrying AllyShip sink; otherwise the object is left as it is.
-        if (derp == null) return;
+        if (allyShip == null) return;
         GetComponent<AllyShip>().enabled = false;
-        var derps = GetComponents<EnemyFireable>();
-        for (int i = 0; i < derps.Length; i++)
+        var fireables = GetComponents<EnemyFireable>();
+        for (int i = 0; i < fireables.Length; i++)
         {
-            derps[i].enabled = false;
+            fireables[i].enabled = false;
         }
         // Movement and guns are turned off first so the ship stops acting while it sinks. The
         // object is destroyed only from the completion callback.

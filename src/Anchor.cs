@@ -9,7 +9,7 @@ public class Anchor : MonoBehaviour
 	private GameObject anchor;
 	private LineRenderer lr;
 	private ShipDataObject shipData;
-	private bool testbool;
+	private bool extendRopeRequested;
 	private bool ropeIsCreated;
 	private bool anchorIsStuck;
 	private Vector3 anchorStayPostion;
@@ -61,10 +61,10 @@ public class Anchor : MonoBehaviour
         // once per press.
         if (Input.GetKeyDown(KeyCode.P))
         {
-            testbool = true;
+            extendRopeRequested = true;
         }
 
-        if(testbool)
+        if(extendRopeRequested)
         {
             ExtendRope();
         }
@@ -175,7 +175,7 @@ public class Anchor : MonoBehaviour
 
 	private void ExtendRope()
 	{
-	    testbool = false;
+	    extendRopeRequested = false;
 	    if (RopeParts.Count == 0)
 	        return;
 	    float distance = MaxRopeSize - StartRopeSize;
@@ -188,6 +188,6 @@ public class Anchor : MonoBehaviour
                 RopeTransforms[i].position.z));
 		}
 
-	    testbool = false;
+	    extendRopeRequested = false;
 	}
 }

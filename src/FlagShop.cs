@@ -146,8 +146,8 @@ public class FlagShop : MonoBehaviour
 		{
 			if (i < displayedFlagsCount && i < count) {
 					bool b = unlocked.Contains (CurrentFlags[currentPageIndex * Icons.Length + i].ID);
-			        string asd = CurrentFlags[currentPageIndex*Icons.Length + i].Path;
-				Icons [i].sprite = UtilityFunctions.GetAsset<Sprite>(asd, asd);
+			        string iconPath = CurrentFlags[currentPageIndex*Icons.Length + i].Path;
+				Icons [i].sprite = UtilityFunctions.GetAsset<Sprite>(iconPath, iconPath);
 					// Each icon's parent must have "Purchase" and "Owned" children, or Find
 					// returns null here.
 					Icons [i].transform.parent.Find ("Purchase").gameObject.SetActive(!b);

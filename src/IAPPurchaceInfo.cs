@@ -118,8 +118,8 @@ public class IAPPurchaceInfo : MonoBehaviour
 	void Awake()
 	{
 		// Requires a UISwitchMenu on the same GameObject; without it this throws on Awake.
-		UISwitchMenu con = GetComponent<UISwitchMenu>();
-		con.OnIndexChanged.AddListener(MenuChanged);
+		UISwitchMenu switchMenu = GetComponent<UISwitchMenu>();
+		switchMenu.OnIndexChanged.AddListener(MenuChanged);
 
 		PurchaseBtn.onClick.AddListener(PurchaseObject);
 	}

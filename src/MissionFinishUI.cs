@@ -259,11 +259,11 @@ public class MissionFinishUI : MonoBehaviour
 						continue;
 					}
 					
-					var ic = Instantiate (SlotPrefab).transform as Transform;
-					ic.SetParent(Container);
-					ic.localScale = Vector3.one;
+					var slotTransform = Instantiate (SlotPrefab).transform as Transform;
+					slotTransform.SetParent(Container);
+					slotTransform.localScale = Vector3.one;
 					
-					var inventorySlot = ic.GetComponent<InventorySlot>();
+					var inventorySlot = slotTransform.GetComponent<InventorySlot>();
 					inventorySlot.Initialize(rewards[i], 0);
 				}
 				
@@ -339,7 +339,7 @@ public class MissionFinishUI : MonoBehaviour
 				CurrentCurrency.CashText.text = CurrentCurrency.CurrentCashCount.ToString();
 
 			}
-			var coolspin = CurrentCurrency.CashObject.DOPunchScale(new Vector3(0.4f, 0.4f, 0.4f), 0.6f, 5, 1).SetDelay(delay).SetUpdate(true).OnStart(() =>
+			var punchTween = CurrentCurrency.CashObject.DOPunchScale(new Vector3(0.4f, 0.4f, 0.4f), 0.6f, 5, 1).SetDelay(delay).SetUpdate(true).OnStart(() =>
 			                                                                           {
 
 				if (CurrentCurrency.CashText != null)
@@ -348,7 +348,7 @@ public class MissionFinishUI : MonoBehaviour
 					CurrentCurrency.CashText.text = newCashCurrency.ToString();
 				}
 			});
-			_tweenPool.Add(coolspin);
+			_tweenPool.Add(punchTween);
 			
 		}
 		
@@ -360,7 +360,7 @@ public class MissionFinishUI : MonoBehaviour
 
 				CurrentCurrency.GoldText.text = "+" + CurrentCurrency.CurrentGoldCount.ToString();
 			}
-			var coolspin = CurrentCurrency.GoldObject.DOPunchScale(new Vector3(0.4f, 0.4f, 0.4f), 0.6f, 5, 1).SetDelay(delay).SetUpdate(true).OnStart(() =>
+			var punchTween = CurrentCurrency.GoldObject.DOPunchScale(new Vector3(0.4f, 0.4f, 0.4f), 0.6f, 5, 1).SetDelay(delay).SetUpdate(true).OnStart(() =>
 			                                                                           {
 
 				if (CurrentCurrency.GoldText != null)
@@ -369,7 +369,7 @@ public class MissionFinishUI : MonoBehaviour
 					CurrentCurrency.GoldText.text = newGoldCurrency.ToString();
 				}
 			});
-			_tweenPool.Add(coolspin);
+			_tweenPool.Add(punchTween);
 		}
 	}
 

@@ -94,10 +94,10 @@ namespace WelbeVel.Garage
             if (CurrencyText != null && GarageMenu.CurrentItem != null && GarageMenu.CurrentItem.PlayerShipData != null)
             {
                 PlayerShipData sd = GarageMenu.CurrentItem.PlayerShipData;
-                GlobalStats gd = Database.Instance.GlobalStats;
+                GlobalStats globalStats = Database.Instance.GlobalStats;
                 // The price is the global multiplier times the ship cost, rounded. For example,
                 // 1.5 × 333 = 499.5 gives 500.
-                int cost = Mathf.RoundToInt(gd.CombinedPurchaseCost * sd.PurchaseCost);
+                int cost = Mathf.RoundToInt(globalStats.CombinedPurchaseCost * sd.PurchaseCost);
 
                 CurrencyText.text = UtilityFunctions.ConvertToMoney(cost);
 

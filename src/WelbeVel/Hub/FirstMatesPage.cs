@@ -44,19 +44,19 @@ namespace WelbeVel.Hub {
 		}
 
 		protected virtual void CreateFirstMatesList() {
-			var fKRes = Database.Instance.Commanders;
-			_commanderUIs =  new CommanderUI[fKRes.Count];
+			var commanders = Database.Instance.Commanders;
+			_commanderUIs =  new CommanderUI[commanders.Count];
 
-			for(int i = 0; i < fKRes.Count; ++i) {
-				var ltr = Instantiate(FirstMatesPrefab.gameObject, Content).transform;
-				RectTransform ltrRect = (RectTransform)ltr.transform;
-				ltrRect.ResetLocalRectTransform();
-				ltr.gameObject.SetActive(true);
+			for(int i = 0; i < commanders.Count; ++i) {
+				var firstMate = Instantiate(FirstMatesPrefab.gameObject, Content).transform;
+				RectTransform firstMateRect = (RectTransform)firstMate.transform;
+				firstMateRect.ResetLocalRectTransform();
+				firstMate.gameObject.SetActive(true);
 
-				var kr = ltr.GetComponent<CommanderUI>();
-				kr.SetCommanderUI( i, MenuData);
+				var commanderUI = firstMate.GetComponent<CommanderUI>();
+				commanderUI.SetCommanderUI( i, MenuData);
 
-				_commanderUIs[i] = kr;
+				_commanderUIs[i] = commanderUI;
 
 
 			}

@@ -59,10 +59,10 @@ namespace WelbeVel.Hub {
         }
 
         protected override void SetListdata(BuySelectListItem ListItem, Database.Flag ShopItem, int index) {
-            FlagListItem ltr = (FlagListItem)ListItem;
+            FlagListItem flagListItem = (FlagListItem)ListItem;
             Database.Instance.InitFlag(ShopItem);
              
-            ltr.FlagIconImage.sprite = ShopItem.Icon;
+            flagListItem.FlagIconImage.sprite = ShopItem.Icon;
 
             item = ShopItem.ID;
 

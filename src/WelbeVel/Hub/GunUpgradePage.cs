@@ -41,17 +41,17 @@ namespace WelbeVel.Hub {
             base.Init();
         }
         protected override void SetListdata(BuySelectListItem ListItem, GunModifiere ShopItem, int index) {
-            UpgradeListItem ltr = (UpgradeListItem)ListItem;
+            UpgradeListItem upgradeListItem = (UpgradeListItem)ListItem;
             // An upgrade that needs a treasure stays hidden until the treasure has been collected.
             if(ShopItem.TreasureRequirement && Account.Instance.CollectedTreasures.Property.FindIndex(x => x == ShopItem.TreasureID) == -1) {
-                ltr.gameObject.SetActive(false);
+                upgradeListItem.gameObject.SetActive(false);
                 return;
             }
 
-            ltr.SetName(ShopItem.Name);
-            ltr.SetDescription(ShopItem.Description);
-            ltr.SetItemDescription(ShopItem.Boost);
-            ltr.SetIcon(ShopItem.Icon);
+            upgradeListItem.SetName(ShopItem.Name);
+            upgradeListItem.SetDescription(ShopItem.Description);
+            upgradeListItem.SetItemDescription(ShopItem.Boost);
+            upgradeListItem.SetIcon(ShopItem.Icon);
 
 
 

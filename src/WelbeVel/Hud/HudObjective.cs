@@ -113,10 +113,10 @@ namespace WelbeVel.Hud {
                 icon.UIIcon.transform.position = screenPoint;
 			} else {
 				float d = Vector3.Distance(icon.transform.position, Camera.main.transform.position);
-				var tt = Vector3.Normalize(icon.transform.position - Camera.main.transform.position);
+				var toIcon = Vector3.Normalize(icon.transform.position - Camera.main.transform.position);
 				// Behind the camera the projection flips, so the direction is mirrored across the
 				// view plane at the same distance before it is projected.
-				Vector3 n = Vector3.Reflect(tt, Camera.main.transform.forward);
+				Vector3 n = Vector3.Reflect(toIcon, Camera.main.transform.forward);
 
 				Vector3 screenPoint;
                 ClampWorldToViewportScreen(Camera.main.transform.position + n * d, offset + icon.ScreenOffset * _canvasScaler.transform.localScale.x, out screenPoint);

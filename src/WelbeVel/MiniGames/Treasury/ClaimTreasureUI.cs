@@ -263,7 +263,7 @@ namespace WelbeVel.MiniGames.Treasury
 
         protected virtual void OnClaimButton()
         {
-            if(Data.SlotsFull())
+            if(Data.HasFreeSlot())
             {
                 Data.TreasureSaveData.Add(_currentTreasure);
                 Data.Save();

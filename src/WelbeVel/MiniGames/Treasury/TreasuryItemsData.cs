@@ -346,7 +346,7 @@ namespace WelbeVel.MiniGames.Treasury
             return rewards;
         }
 
-        public virtual bool SlotsFull()
+        public virtual bool HasFreeSlot()
         {
             if (TreasureSaveData == null) return false;
             int slotItems = 0;
@@ -355,7 +355,7 @@ namespace WelbeVel.MiniGames.Treasury
                 if(TreasureSaveData[i].SlotOnly) slotItems++;
             }
             // This returns true while there is still a free slot, and false when no data has been
-            // loaded. Callers depend on this as it stands.
+            // loaded.
             return (slotItems < MaxSlots);
         }
 

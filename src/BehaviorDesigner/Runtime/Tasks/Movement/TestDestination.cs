@@ -32,8 +32,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
 
             while (yes) {
                 yield return new WaitForSeconds(_seconds);
-                Vector3 derp = GoInFront();
-                SetDestination(derp);
+                Vector3 destination = GoInFront();
+                SetDestination(destination);
                 Debug.Log("Transform: " + target.Value.transform.root.transform.position);
             }
 
@@ -52,10 +52,10 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement {
             float multiplier = 1 * 500;
             enemyPos = new Vector3(0, 0, multiplier);
 
-            Vector3 derp = t.TransformPoint(enemyPos);
+            Vector3 frontPosition = t.TransformPoint(enemyPos);
             Debug.Log("EnemyPos: " + enemyPos);
-            Debug.Log("Derp: "  + derp);
-            return derp;
+            Debug.Log("Derp: "  + frontPosition);
+            return frontPosition;
         }
 
     }
