@@ -123,27 +123,27 @@ public class Player : PlayerShip
 
 	private float EventManager_OnRequestSpecialDamage(SpecialType item)
 	{
-		float single;
+		float specialDamage;
 		switch (item)
 		{
 			case SpecialType.Torpedo:
 				{
-					single = base.CalcUpgrade(UpgradeSlotType.Damage) * 1f;
+					specialDamage = base.CalcUpgrade(UpgradeSlotType.Damage) * 1f;
 					break;
 				}
 			case SpecialType.Missile:
 			case SpecialType.Airstrike:
 				{
-					single = base.CalcUpgrade(UpgradeSlotType.Damage) * 1.5f;
+					specialDamage = base.CalcUpgrade(UpgradeSlotType.Damage) * 1.5f;
 					break;
 				}
 			default:
 				{
-					single = 0f;
+					specialDamage = 0f;
 					break;
 				}
 		}
-		return single;
+		return specialDamage;
 	}
 
 	private void EventManager_OnProjectileTypeChanged(ProjectileType item)
@@ -222,12 +222,12 @@ public class Player : PlayerShip
 	protected override void GetGunValues(int gunCount, out float damage, out float fireRate, out float range)
 	{
 		damage = base.CalcUpgrade(UpgradeSlotType.Damage) / (float)gunCount;
-		float single = 0.5f;
+		float baseReloadTime = 0.5f;
 		// Reload time starts at 0.5 and drops by the crew bonus for current crew over max crew
 		// times the global reload bonus, so a fuller crew reloads faster. The result is also
 		// stored in the field fireRate.
-		float crewBonus = single - RewardManager.GetCrewBonus(base.ShipSaveStats.CurrentCrew / base.CalcUpgrade(UpgradeSlotType.Crew)) * Singleton<Database>.Instance.GlobalStats.CrewReloadBonus;
-		fireRate = crewBonus;
+		float reloadTime = baseReloadTime - RewardManager.GetCrewBonus(base.ShipSaveStats.CurrentCrew / base.CalcUpgrade(UpgradeSlotType.Crew)) * Singleton<Database>.Instance.GlobalStats.CrewReloadBonus;
+		fireRate = reloadTime;
 		this.fireRate = fireRate;
 		range = 400f;
 	}
@@ -237,121 +237,121 @@ public class Player : PlayerShip
 		GameObject prefab = null;
 		ShipDataObject.GunSlot gunSlot = base.Data.GunSlots.Find((ShipDataObject.GunSlot x) => x.SlotType == slot);
 		// The gun variant follows the gun upgrade: Default picks the first name, the next upgrades the second and third.
-		int shipID = Mathf.Max(0, Singleton<Database>.Instance.GunsUpgrades.FindIndex((GunModifiere x) => x.ID == Singleton<Account>.Instance.CurrentGunUpgradeId.Property));
-		string empty = string.Empty;
+		int gunUpgradeIndex = Mathf.Max(0, Singleton<Database>.Instance.GunsUpgrades.FindIndex((GunModifiere x) => x.ID == Singleton<Account>.Instance.CurrentGunUpgradeId.Property));
+		string gunName = string.Empty;
 		// Only the Jap A1, B1, B2, C and D slots have Gold variants. The US, Ger and Jap A2 slots
 		// ignore this flag.
-		bool ability = this.PlayerShipData.Ability == global::PlayerShipData.SpecialAbility.Golden;
+		bool isGolden = this.PlayerShipData.Ability == global::PlayerShipData.SpecialAbility.Golden;
 		switch (slot)
 		{
 			case SlotType.US_A1:
 				{
-					empty = (shipID == 0 ? "US_A1" : (shipID == 1 ? "US_A2" : "US_A3"));
+					gunName = (gunUpgradeIndex == 0 ? "US_A1" : (gunUpgradeIndex == 1 ? "US_A2" : "US_A3"));
 					break;
 				}
 			case SlotType.US_A2:
 				{
-					empty = (shipID == 0 ? "US_A1_V2" : (shipID == 1 ? "US_A2_V2" : "US_A3_V2"));
+					gunName = (gunUpgradeIndex == 0 ? "US_A1_V2" : (gunUpgradeIndex == 1 ? "US_A2_V2" : "US_A3_V2"));
 					break;
 				}
 			case SlotType.US_B:
 				{
-					empty = (shipID == 0 ? "US_B1" : (shipID == 1 ? "US_B2" : "US_B3"));
+					gunName = (gunUpgradeIndex == 0 ? "US_B1" : (gunUpgradeIndex == 1 ? "US_B2" : "US_B3"));
 					break;
 				}
 			case SlotType.US_C:
 				{
-					empty = (shipID == 0 ? "US_C1" : (shipID == 1 ? "US_C2" : "US_C3"));
+					gunName = (gunUpgradeIndex == 0 ? "US_C1" : (gunUpgradeIndex == 1 ? "US_C2" : "US_C3"));
 					break;
 				}
 			case SlotType.US_D:
 				{
-					empty = "US_D";
+					gunName = "US_D";
 					break;
 				}
 			case SlotType.Jap_A1:
 				{
-					if (!ability)
+					if (!isGolden)
 					{
-						empty = (shipID == 0 ? "Jap_A1" : (shipID == 1 ? "Jap_A2" : "Jap_A3"));
+						gunName = (gunUpgradeIndex == 0 ? "Jap_A1" : (gunUpgradeIndex == 1 ? "Jap_A2" : "Jap_A3"));
 						break;
 					}
 					else
 					{
-						empty = "Jap_A1_Gold";
+						gunName = "Jap_A1_Gold";
 						break;
 					}
 				}
 			case SlotType.Jap_A2:
 				{
-					empty = (shipID == 0 ? "Jap_A1_V2" : (shipID == 1 ? "Jap_A2_V2" : "Jap_A3_V2"));
+					gunName = (gunUpgradeIndex == 0 ? "Jap_A1_V2" : (gunUpgradeIndex == 1 ? "Jap_A2_V2" : "Jap_A3_V2"));
 					break;
 				}
 			case SlotType.Jap_B1:
 				{
-					if (!ability)
+					if (!isGolden)
 					{
-						empty = (shipID == 0 ? "Jap_B1" : (shipID == 1 ? "Jap_B2" : "Jap_B3"));
+						gunName = (gunUpgradeIndex == 0 ? "Jap_B1" : (gunUpgradeIndex == 1 ? "Jap_B2" : "Jap_B3"));
 						break;
 					}
 					else
 					{
-						empty = "Jap_B1_Gold";
+						gunName = "Jap_B1_Gold";
 						break;
 					}
 				}
 			case SlotType.Jap_B2:
 				{
-					if (!ability)
+					if (!isGolden)
 					{
-						empty = (shipID == 0 ? "Jap_B1_V2" : (shipID == 1 ? "Jap_B2_V2" : "Jap_B3_V2"));
+						gunName = (gunUpgradeIndex == 0 ? "Jap_B1_V2" : (gunUpgradeIndex == 1 ? "Jap_B2_V2" : "Jap_B3_V2"));
 						break;
 					}
 					else
 					{
-						empty = "Jap_B2_Gold";
+						gunName = "Jap_B2_Gold";
 						break;
 					}
 				}
 			case SlotType.Jap_C:
 				{
-					if (!ability)
+					if (!isGolden)
 					{
-						empty = (shipID == 0 ? "Jap_C1" : (shipID == 1 ? "Jap_C2" : "Jap_C3"));
+						gunName = (gunUpgradeIndex == 0 ? "Jap_C1" : (gunUpgradeIndex == 1 ? "Jap_C2" : "Jap_C3"));
 						break;
 					}
 					else
 					{
-						empty = "Jap_C1_Gold";
+						gunName = "Jap_C1_Gold";
 						break;
 					}
 				}
 			case SlotType.Jap_D:
 				{
-					if (!ability)
+					if (!isGolden)
 					{
-						empty = "Jap_D";
+						gunName = "Jap_D";
 						break;
 					}
 					else
 					{
-						empty = "Jap_D_Gold";
+						gunName = "Jap_D_Gold";
 						break;
 					}
 				}
 			case SlotType.Ger_A:
 				{
-					empty = "Ger_A";
+					gunName = "Ger_A";
 					break;
 				}
 			case SlotType.Ger_B:
 				{
-					empty = "Ger_B";
+					gunName = "Ger_B";
 					break;
 				}
 			case SlotType.Ger_C:
 				{
-					empty = "Ger_C";
+					gunName = "Ger_C";
 					break;
 				}
 			default:
@@ -361,7 +361,7 @@ public class Player : PlayerShip
 		}
 		// A slot with no case leaves the name empty, and the lookup then runs with an empty
 		// string.
-		prefab = Singleton<Database>.Instance.GetGun(empty).Prefab;
+		prefab = Singleton<Database>.Instance.GetGun(gunName).Prefab;
 		return prefab;
 	}
 
@@ -509,13 +509,13 @@ public class Player : PlayerShip
 			// Base speed is 35 plus a tenth of the speed upgrade plus a crew bonus. With a speed
 			// upgrade of 50 and no crew bonus, that gives 35 + 5 = 40.
 			this.Speed = 35f + base.CalcUpgrade(UpgradeSlotType.Speed) / 10f + RewardManager.GetCrewBonus(base.ShipSaveStats.CurrentCrew / this.MaxCrew) * Singleton<Database>.Instance.GlobalStats.CrewSpeedBonus;
-			float single = base.CalcUpgrade(UpgradeSlotType.Hull);
+			float hullHealth = base.CalcUpgrade(UpgradeSlotType.Hull);
 			PlayerHealth playerHealth = base.GetComponent<PlayerHealth>();
-			playerHealth.StartHealth = single;
+			playerHealth.StartHealth = hullHealth;
 			playerHealth.StartCrew = (int)this.MaxCrew;
 			// Health is reset to the hull value scaled by the player health modifier, while
 			// StartHealth keeps the unscaled hull value.
-			playerHealth.ResetHealth(single * PlayerData.GetHealthModifier(), (float)base.ShipSaveStats.CurrentCrew);
+			playerHealth.ResetHealth(hullHealth * PlayerData.GetHealthModifier(), (float)base.ShipSaveStats.CurrentCrew);
 		}
 	}
 

@@ -46,20 +46,20 @@ public class PlayerShip : CharacterShip
 	private void Bank()
 	{
 		// Side bank uses a fixed 10 degrees at full steer, not MaxSideBank.
-		float single = 10f * -this.steerInput;
-		if (single != this.currentSideBank)
+		float targetSideBank = 10f * -this.steerInput;
+		if (targetSideBank != this.currentSideBank)
 		{
 			// Returning toward level uses five times SideBankSpeed, so the ship rights itself
 			// faster than it leans.
-			float sideBankSpeed = (Mathf.Abs(single) > Mathf.Abs(this.currentSideBank) ? this.SideBankSpeed : this.SideBankSpeed * 5f);
-			this.currentSideBank = Mathf.MoveTowards(this.currentSideBank, single, Time.deltaTime * sideBankSpeed);
+			float sideBankSpeed = (Mathf.Abs(targetSideBank) > Mathf.Abs(this.currentSideBank) ? this.SideBankSpeed : this.SideBankSpeed * 5f);
+			this.currentSideBank = Mathf.MoveTowards(this.currentSideBank, targetSideBank, Time.deltaTime * sideBankSpeed);
 		}
-		float single1 = 0.3f + Mathf.Clamp01(Mathf.Abs(this.currentSpeed) / this.Speed);
-		float forwardBankSpeed = this.ForwardBankSpeed * single1;
-		float maxForwardBank = this.MaxForwardBank * this.forwardBankDir * single1;
+		float speedFactor = 0.3f + Mathf.Clamp01(Mathf.Abs(this.currentSpeed) / this.Speed);
+		float forwardBankSpeed = this.ForwardBankSpeed * speedFactor;
+		float maxForwardBank = this.MaxForwardBank * this.forwardBankDir * speedFactor;
 		if (maxForwardBank != this.currentForwardBank)
 		{
-			this.currentForwardBank = Mathf.MoveTowards(this.currentForwardBank, maxForwardBank, Time.deltaTime * single1 * forwardBankSpeed);
+			this.currentForwardBank = Mathf.MoveTowards(this.currentForwardBank, maxForwardBank, Time.deltaTime * speedFactor * forwardBankSpeed);
 		}
 		else
 		{
@@ -67,16 +67,16 @@ public class PlayerShip : CharacterShip
 			// MoveTowards lands on the target exactly, so this check works.
 			this.forwardBankDir = this.forwardBankDir * -1f;
 		}
-		float forwardBankDir = 0.5f * this.forwardBankDir * single1;
-		if (forwardBankDir != this.currentBuoyancy)
+		float targetBuoyancy = 0.5f * this.forwardBankDir * speedFactor;
+		if (targetBuoyancy != this.currentBuoyancy)
 		{
-			this.currentBuoyancy = Mathf.MoveTowards(this.currentBuoyancy, forwardBankDir, Time.deltaTime * forwardBankSpeed * single1 * 0.5f);
+			this.currentBuoyancy = Mathf.MoveTowards(this.currentBuoyancy, targetBuoyancy, Time.deltaTime * forwardBankSpeed * speedFactor * 0.5f);
 		}
 		// The ratio of current pitch to the pitch target shapes both the pitch and the bob through
 		// BankCurve.
-		float single2 = this.BankCurve.Evaluate(Mathf.Abs(this.currentForwardBank / maxForwardBank));
-		this.ShipObject.localEulerAngles = new Vector3(single2 * this.currentForwardBank, this.ShipObject.localEulerAngles.y, this.currentSideBank);
-		this._localPosition = new Vector3(this._localPosition.x, single2 * this.currentBuoyancy, this._localPosition.z);
+		float bankCurveFactor = this.BankCurve.Evaluate(Mathf.Abs(this.currentForwardBank / maxForwardBank));
+		this.ShipObject.localEulerAngles = new Vector3(bankCurveFactor * this.currentForwardBank, this.ShipObject.localEulerAngles.y, this.currentSideBank);
+		this._localPosition = new Vector3(this._localPosition.x, bankCurveFactor * this.currentBuoyancy, this._localPosition.z);
 		this.ShipObject.localPosition = this._localPosition;
 	}
 
