@@ -38,8 +38,7 @@ public class GameSparksNetworkTransport : ITransport
 
     public static GameSparksNetworkTransport Realtime()
     {
-        var transport = new GameSparksNetworkTransport();
-        return transport;
+        return new GameSparksNetworkTransport();
     }
 
     public void Init(ITransportListener listener)

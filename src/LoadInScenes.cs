@@ -470,8 +470,7 @@ public class LoadInScenes : Singleton<LoadInScenes>
 
     public string GetCurrentScene()
     {
-        string currentScene = SceneManager.GetActiveScene().name;
-        return currentScene;
+        return SceneManager.GetActiveScene().name;
     }
 
     /// <summary>

@@ -204,15 +204,13 @@ public class Player : PlayerShip
 
 	protected override Fireable AddFireableComponent()
 	{
-		PlayerFireable playerFireable = base.gameObject.AddComponent<PlayerFireable>();
-		return playerFireable;
+		return base.gameObject.AddComponent<PlayerFireable>();
 	}
 
 	protected override ProjectileType GetProjectileForSlot(SlotType slot)
 	{
 		ProjectileType projectileType = ProjectileType.Cannonball;
-		SlotType slotType = slot;
-		if (slotType == SlotType.US_D || slotType == SlotType.Jap_D)
+		if (slot == SlotType.US_D || slot == SlotType.Jap_D)
 		{
 			projectileType = ProjectileType.Scatter;
 		}
@@ -234,7 +232,6 @@ public class Player : PlayerShip
 
 	protected override GameObject GetGunForSlot(SlotType slot, bool controllable)
 	{
-		GameObject prefab = null;
 		ShipDataObject.GunSlot gunSlot = base.Data.GunSlots.Find((ShipDataObject.GunSlot x) => x.SlotType == slot);
 		// The gun variant follows the gun upgrade: Default picks the first name, the next upgrades the second and third.
 		int gunUpgradeIndex = Mathf.Max(0, Singleton<Database>.Instance.GunsUpgrades.FindIndex((GunModifiere x) => x.ID == Singleton<Account>.Instance.CurrentGunUpgradeId.Property));
@@ -361,8 +358,7 @@ public class Player : PlayerShip
 		}
 		// A slot with no case leaves the name empty, and the lookup then runs with an empty
 		// string.
-		prefab = Singleton<Database>.Instance.GetGun(gunName).Prefab;
-		return prefab;
+		return Singleton<Database>.Instance.GetGun(gunName).Prefab;
 	}
 
 	protected override float GetMaxHealthImpactValue()

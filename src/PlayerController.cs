@@ -79,14 +79,12 @@ public class PlayerController : PlayerShip
 	protected override Fireable AddFireableComponent()
 	{
         
-        Fireable playerFireable = base.gameObject.AddComponent<PlayerFireable>();
-		return playerFireable;
+		return base.gameObject.AddComponent<PlayerFireable>();
 	}
 
 	protected override ProjectileType GetProjectileForSlot(SlotType slot)
 	{
-		ProjectileType projectileType = ProjectileType.Cannonball;
-		return projectileType;
+		return ProjectileType.Cannonball;
 	}
 
 	protected override void GetGunValues(int gunCount, out float damage, out float fireRate, out float range)

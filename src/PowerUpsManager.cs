@@ -103,7 +103,6 @@ public class PowerUpsManager : Singleton<PowerUpsManager>
 
 	public void Save()
 	{
-        string ii = GetSerializedPowerUps();
 		Singleton<Account>.Instance.PowerUpsData.Property = GetSerializedPowerUps();
 	}
 

@@ -124,8 +124,7 @@ public class QuestManager {
     /// </summary>
     public static Quest GetQuestByID(int questID)
     {
-        Quest quest = quests.Find(x => x.QuestID == questID);
-        return quest;
+        return quests.Find(x => x.QuestID == questID);
     }
 
     public static bool IsItemRequiredByQuest(ItemType item) {

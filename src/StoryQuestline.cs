@@ -25,8 +25,7 @@ public class StoryQuestline : ScriptableObject
 
     public string GetEnemyName(StoryQuestID ID)
 	{
-		var str = string.Empty;
-		return str;
+		return string.Empty;
 	}
 
 }
