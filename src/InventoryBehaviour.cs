@@ -37,7 +37,7 @@ public static class InventoryBehaviour
                 success = false;
                 // Surplus that does not fit; with 8 stored, a cap of 10 and 5 added, 3 are
                 // returned and the entry holds 10.
-                amountLeft = amount - ((int)maxAmount - (int)curItem.Amount);
+                amountLeft = amount - (maxAmount - (int)curItem.Amount);
                 curItem.Amount = maxAmount;
             }
             else
@@ -62,7 +62,7 @@ public static class InventoryBehaviour
 
                 if (CurItem.Amount + amountLeft > maxAmount)
                 {
-                    amountLeft -= (int)maxAmount - (int)CurItem.Amount;
+                    amountLeft -= maxAmount - (int)CurItem.Amount;
                     CurItem.Amount = maxAmount;
                 }
                 else

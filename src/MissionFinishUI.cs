@@ -259,7 +259,7 @@ public class MissionFinishUI : MonoBehaviour
 						continue;
 					}
 					
-					var slotTransform = Instantiate (SlotPrefab).transform as Transform;
+					var slotTransform = Instantiate (SlotPrefab).transform;
 					slotTransform.SetParent(Container);
 					slotTransform.localScale = Vector3.one;
 					

@@ -40,7 +40,7 @@ namespace MissionMap
 		{
 			trigger = gameObject.AddComponent<TriggerObject>();
 			// The radius grows with icon size, for example a size of 3 gives 1.5.
-			trigger.SetRadius( TRIGGER_RADIUS * (int) location.IconSize );
+			trigger.SetRadius( TRIGGER_RADIUS * location.IconSize );
 			trigger.SetLayer( LayerMask.NameToLayer( TRIGGER_LAYER ) );
 			trigger.OnTriggerEnterEvent += TriggerEnter;
 			trigger.OnTriggerEmptyEvent += TriggerEmpty;

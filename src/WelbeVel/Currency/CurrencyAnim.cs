@@ -142,7 +142,7 @@ namespace WelbeVel.Currency
                 Vector3 prev = transform.position;
                 
                 float dist = Vector3.Distance(transform.position, _endPos) / 2f;
-                Vector3 forwardVector = Vector3.Normalize(_endPos - (Vector3)transform.position);
+                Vector3 forwardVector = Vector3.Normalize(_endPos - transform.position);
                 float dotProduct = Vector3.Dot(forwardVector, Vector3.up);
                 forwardVector = Vector3.Lerp(Vector3.Cross(forwardVector, Vector3.forward), Vector3.Cross(forwardVector, -Vector3.forward), dotProduct);
 
@@ -150,7 +150,7 @@ namespace WelbeVel.Currency
                 for (int i = 0; i < 40; i++)
                 {
                     float t = i / 40f;
-                    Vector3 p = Math3D.CubicInterpolate(transform.position, (Vector3)transform.position + forwardVector * dist, _endPos + forwardVector * (dist / 2), _endPos, t);
+                    Vector3 p = Math3D.CubicInterpolate(transform.position, transform.position + forwardVector * dist, _endPos + forwardVector * (dist / 2), _endPos, t);
                     Debug.DrawLine(prev, p, Color.red);
                     prev = p;
                 }

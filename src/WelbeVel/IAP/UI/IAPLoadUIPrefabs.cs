@@ -60,7 +60,7 @@ namespace WelbeVel.IAP.UI
 
             for (int i = 0; i < Types.Length; i++)
             {
-                types[i] = Type.GetType(Types[i]) as Type;
+                types[i] = Type.GetType(Types[i]);
             }
 
             var pr = Singleton<IAPManager>.Instance.GetAllProducts();

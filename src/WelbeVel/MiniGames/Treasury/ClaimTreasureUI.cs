@@ -140,7 +140,7 @@ namespace WelbeVel.MiniGames.Treasury
                 if(GemUnlockButton != null)
                 {
                     GemUnlockButton.gameObject.SetActive(true);
-                    GemUnlockButton.Text.text = Mathf.CeilToInt(treasure.WaitTime / (float)TreasuryItemsData.GemPerSecondRatio).ToString();
+                    GemUnlockButton.Text.text = Mathf.CeilToInt(treasure.WaitTime / TreasuryItemsData.GemPerSecondRatio).ToString();
                 }
             }
         }
@@ -231,11 +231,11 @@ namespace WelbeVel.MiniGames.Treasury
                                     // The remaining time is end ticks minus now, priced at the
                                     // same gem rate as the full wait.
                                     System.TimeSpan earned = new System.TimeSpan(info.RemainingTime - TimeTools.ProtectedTime.GetUTCTime().Ticks);
-                                    slot.GemUnlockButton.Text.text = Mathf.CeilToInt((float)(System.TimeSpan.FromTicks(earned.Ticks).TotalSeconds / (float)TreasuryItemsData.GemPerSecondRatio)).ToString();
+                                    slot.GemUnlockButton.Text.text = Mathf.CeilToInt((float)(System.TimeSpan.FromTicks(earned.Ticks).TotalSeconds / TreasuryItemsData.GemPerSecondRatio)).ToString();
                                 }
                                 else
                                 {
-                                    slot.GemUnlockButton.Text.text = Mathf.CeilToInt(treasure.WaitTime / (float)TreasuryItemsData.GemPerSecondRatio).ToString();
+                                    slot.GemUnlockButton.Text.text = Mathf.CeilToInt(treasure.WaitTime / TreasuryItemsData.GemPerSecondRatio).ToString();
                                 }
                             }
 
@@ -353,11 +353,11 @@ namespace WelbeVel.MiniGames.Treasury
                 {
                     // The price covers only the time left, in whole gems rounded up. For example,
                     // 10000 seconds left costs 2 gems.
-                    price = Mathf.CeilToInt((float)(System.TimeSpan.FromTicks(new System.TimeSpan(treasure.RemainingTime - WelbeVel.TimeTools.ProtectedTime.GetUTCTime().Ticks).Ticks).TotalSeconds / (float)TreasuryItemsData.GemPerSecondRatio));
+                    price = Mathf.CeilToInt((float)(System.TimeSpan.FromTicks(new System.TimeSpan(treasure.RemainingTime - WelbeVel.TimeTools.ProtectedTime.GetUTCTime().Ticks).Ticks).TotalSeconds / TreasuryItemsData.GemPerSecondRatio));
                 }
                 else
                 {
-                    price = Mathf.CeilToInt(tr.WaitTime / (float)TreasuryItemsData.GemPerSecondRatio);
+                    price = Mathf.CeilToInt(tr.WaitTime / TreasuryItemsData.GemPerSecondRatio);
                 }
                 // The unlock happens only if the gem purchase succeeds.
                 if (Account.Instance.IapCurrencyProperty.PurchaseItem(price, GemUnlockButton.transform.position))
