@@ -71,7 +71,7 @@ public class IAPShopButton : IAPButtonSpecialOffer
         ShipStats stats = GarageMenu.CurrentItem.ShipSaveStats;
         foreach (UpgradeSlotInfo info in stats.Upgrades)
         {
-            if (info.Level < 4)
+            if (info.Level < UpgradeSlotInfo.MaxLevel)
             {
                 return false;
             }

@@ -209,7 +209,7 @@ public class UpgradeItemUI : MonoBehaviour
     protected void SetButtonInfomation()
     {
         // Level 4 is treated as the maximum and shows the full label with no currency icons.
-        if (!canUpgrade || _shipStats.Level == 4)
+        if (!canUpgrade || _shipStats.Level == UpgradeSlotInfo.MaxLevel)
         {
             if (UpradeButton != null)
             {
