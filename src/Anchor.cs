@@ -187,7 +187,5 @@ public class Anchor : MonoBehaviour
                 RopeTransforms[i].position.y - MaxRopeSize,
                 RopeTransforms[i].position.z));
 		}
-
-	    extendRopeRequested = false;
 	}
 }

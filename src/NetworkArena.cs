@@ -133,16 +133,10 @@ public class NetworkArena : MonoBehaviour
         }
     }
 
-    protected bool SamplePosition(Vector3 position)
+    protected bool SamplePosition(Vector3 position, out Vector3 snapped)
     {
         UnityEngine.AI.NavMeshHit hit;
         // An unlimited search distance accepts any point if there is any navmesh at all.
-        return UnityEngine.AI.NavMesh.SamplePosition(position, out hit, float.MaxValue, UnityEngine.AI.NavMesh.AllAreas);
-    }
-
-    private bool SamplePosition(Vector3 position, out Vector3 snapped)
-    {
-        UnityEngine.AI.NavMeshHit hit;
         var found = UnityEngine.AI.NavMesh.SamplePosition(position, out hit, float.MaxValue, UnityEngine.AI.NavMesh.AllAreas);
         snapped = found ? hit.position : position;
         return found;

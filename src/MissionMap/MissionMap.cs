@@ -406,7 +406,8 @@ namespace MissionMap
                     npcSpawnedShips.RemoveAt(i);
 
                     // Each finished path triggers an immediate replacement while spawning is on,
-                    // on top of the timed spawns. The refresh after it drops the removed ship from shipsInRange.
+                    // on top of the timed spawns. The refresh after it drops the removed ship from
+                    // shipsInRange.
                     if (!stopSpawning)
                         StartCoroutine(SpawnShip());
                     OnShipTriggerEmpty();

@@ -10,8 +10,8 @@ namespace BehaviorDesigner.Runtime
 {
     /// <summary>
     /// Runs its own copy of ExternalBehavior's tree. Start (and OnEnable after that) starts the tree:
-    /// every task gets OnAwake once (OnBehaviorRestart when a stopped tree starts again), then each Update ticks the tree from the root, following the
-    /// TaskStatus each task returns. OnDisable stops it (OnEnd on running tasks, then
+    /// every task gets OnAwake once (OnBehaviorRestart when a stopped tree starts again), then each
+    /// Update ticks the tree from the root, following the TaskStatus each task returns. OnDisable stops it (OnEnd on running tasks, then
     /// OnBehaviorComplete on all).
     /// Task fields of a SharedVariable kind are bound to the tree variable named by the field's
     /// variable Name or, without one, by the field's own name (case ignored); a variable marked

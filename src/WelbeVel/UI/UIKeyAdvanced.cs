@@ -328,7 +328,7 @@ namespace WelbeVel.UI
                 return false;
             }
 
-            if (p_propertiesCheck && thisAdvSlot.CheckWeight((p_otherKey as UIKeyAdvanced) != null ? ((UIKeyAdvanced)p_otherKey).Weight : 0f))
+            if (p_propertiesCheck && thisAdvSlot.CheckWeight(p_otherKey is UIKeyAdvanced otherAdvanced ? otherAdvanced.Weight : 0f))
             {
                 return true;
             }
