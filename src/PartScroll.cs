@@ -48,14 +48,11 @@ public class PartScroll : PooledScrollRect<ItemContainer, MenuPart<ItemContainer
   #region Scroll
   public void UpdateElements(List<ItemContainer> newList)
   {
-    // The new list replaces the old one. For an empty list the refresh is skipped, so pooled
-    // elements keep showing their earlier data.
+    // The new list replaces the old one; the refresh also removes the rows an emptier list no
+    // longer needs.
     _scrollListData = newList;
 
-    if(newList.Count > 0)
-    {
-      RefreshElements();
-    }
+    RefreshElements();
 
     ScrollMoved(Vector2.zero);
   }

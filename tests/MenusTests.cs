@@ -1210,6 +1210,10 @@ public class MenusTests : GameTest
         Assert.Same(parts[3], scroll.ActiveElements[2].MyPart);
         Assert.True(scroll.ActiveElements[2].IsSelected);
         Assert.Equal(3, picked.Count);
+
+        // An empty list leaves no rows of the old parts to show or pick.
+        scroll.UpdateElements(new List<ItemContainer>());
+        Assert.Empty(scroll.ActiveElements);
     }
 
     [Fact]
