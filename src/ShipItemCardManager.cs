@@ -133,6 +133,7 @@ public class ShipItemCardManager : MonoBehaviour
 		if (MysteryCombine)
 		{
 			MysteryCombineCard.gameObject.SetActive(true);
+			MysteryCombineCard.Unpause();
 		}
 		else
 		{

@@ -1138,6 +1138,15 @@ public class MenusTests : GameTest
         Assert.Equal("25", manager.CombineCard.SpeedText.text);
         Assert.Equal(40, longGun.Damage);
 
+        // A mystery combination shows its card instead, at full size.
+        manager.DisableCombinationMenu();
+        manager.MysteryCombine = true;
+        EngineHost.RunFor(0.3f);
+        Tap(manager.CombineBTN);
+        EngineHost.RunFor(0.6f);
+        Assert.True(manager.MysteryCombineCard.gameObject.activeSelf);
+        Assert.Equal(1f, manager.MysteryCombineCard.transform.localScale.x, 3);
+
         // Tapping a selected key again drops its card and leaves the combination.
         Tap(longGunKey);
         EngineHost.RunFor(0.6f);
