@@ -223,7 +223,7 @@ namespace WelbeVel.Hub
 			MarketCurrentItem.ItemType = itemStats.ItemType;
 			MarketCurrentItem.SetPrice(itemPrice);
 			// item is dereferenced here even though the icon above is null-guarded.
-			MarketCurrentItem.SetName(item.Type);
+			MarketCurrentItem.SetName(itemStats.ItemType);
 			MarketCurrentItem.SetMaxAmount(maxAmount);
 			MarketCurrentItem.SetOwnedAmount(itemAmount);
 			MarketCurrentItem.Amount    = ownedAmount;

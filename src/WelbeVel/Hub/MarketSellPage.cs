@@ -98,7 +98,7 @@ namespace WelbeVel.Hub
 			}
 			MarketCurrentItem.ItemType = itemStats.ItemType;
 			MarketCurrentItem.SetPrice(itemPrice);
-			MarketCurrentItem.SetName(item.Type);
+			MarketCurrentItem.SetName(itemStats.ItemType);
 			MarketCurrentItem.SetMaxAmount(maxAmount);
 			// The owned amount shown here is always 0 on this page.
 			MarketCurrentItem.SetOwnedAmount(0);
