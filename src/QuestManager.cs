@@ -574,7 +574,7 @@ public class QuestManager {
         float reward = RewardManager.GetMainQuestReward(storyQuestProperties.LevelRequired);
 
         storyQuestProperties.Reward = (int)reward;
-        CreateStoryQuest(QuestType.ReachLocation, (uint)storyQuestProperties.LevelRequired, LocationID.None, (uint)reward, ItemType.None, (uint)experience, InventoryType.HubInventory, storyQuestProperties.ID);
+        CreateStoryQuest(QuestType.ReachLocation, (uint)storyQuestProperties.LevelRequired, LocationID.Story_Quest, (uint)reward, ItemType.None, (uint)experience, InventoryType.HubInventory, storyQuestProperties.ID);
         HubEvents.StoryQuestUpdated();
     }
     /// <summary>

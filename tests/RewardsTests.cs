@@ -681,6 +681,7 @@ public class RewardsTests : GameTest
             Assert.Equal(MainQuestID.MainQuest1, QuestManager.MainQuest.MainQuestID);
             Assert.Equal(LocationID.Settlement_Havanna, QuestManager.MainQuest.LocationID);
             Assert.Equal(StoryQuestID.StoryQuest1, QuestManager.StoryQuest.StoryQuestID);
+            Assert.Equal(LocationID.Story_Quest, QuestManager.StoryQuest.LocationID);
 
             // At the quest's location the briefing starts the fight with the questline's enemy.
             var briefing = BuildBriefing();
