@@ -846,6 +846,11 @@ public class RewardsTests : GameTest
         Assert.Equal(0.5f, Time.timeScale);
         Trigger<TutorialButton>("Close", TutorialEvent.EventType.CloseTutorial, "Steer").OnPointerClick(null);
         Assert.False(menus.Menus[1].Holder.gameObject.activeSelf);
+        // A closed panel opens again.
+        EngineHost.PressKey(KeyCode.Space);
+        EngineHost.Frame();
+        Assert.True(menus.Menus[1].Holder.gameObject.activeSelf);
+        menus.CloseMenu("Steer");
 
         // A chapter: page one hides the fire button, "continue" shows page two and brings it back,
         // the trigger in the world ends the chapter.

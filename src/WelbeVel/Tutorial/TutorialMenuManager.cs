@@ -236,8 +236,12 @@ namespace WelbeVel.Tutorial
         {
             if (menu != null)
             {
-                // currentMenu is set even on close. The menu last changed counts as current.
-                currentMenu = menu;
+                // The opened menu becomes current; closing or disabling the current menu leaves
+                // none current, so it can be opened again.
+                if (menuState == MenuState.Open)
+                    currentMenu = menu;
+                else if (currentMenu == menu)
+                    currentMenu = null;
                 menu.MenuState = menuState;
                 switch (menuState)
                 {
