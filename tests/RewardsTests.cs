@@ -1321,5 +1321,25 @@ public class RewardsTests : GameTest
         Assert.False(room.Canvas.activeSelf);
     }
 
+    [Fact]
+    public void J6_3_EachChestOfAPackageWaitsForAllItsCards()
+    {
+        var data = BuildTreasury();
+        var room = BuildTreasureRoom(false);
+        var info = new TreasuryItemsData.TreasureInfo { TreasureChestIndex = 0 };
+        var rewards = new List<TreasureItem> { data.TreasuryItems[0], data.TreasuryItems[0] };
+        // A package of two chests: closing the first, its cards all open, plays the second.
+        OpenTreasureAnimation.PlayTreasureAnim(info, rewards, data, () => OpenTreasureAnimation.PlayTreasureAnim(info, rewards, data));
+        EngineHost.RunFor(8f);
+        room.OpenAllCardsButton.OnPointerClick(null);
+        EngineHost.RunFor(3f);
+        room.CloseButton.OnPointerClick(null);
+        EngineHost.RunFor(3f);
+        // One card of the second chest opened: the close button waits for the other.
+        room.CardSpawnParent.GetComponentsInChildren<Cardfx>()[0].OnOpenCard();
+        EngineHost.RunFor(1f);
+        Assert.False(room.CloseButton.gameObject.activeSelf);
+    }
+
     #endregion
 }

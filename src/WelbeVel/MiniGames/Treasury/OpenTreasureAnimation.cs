@@ -342,8 +342,7 @@ namespace WelbeVel.MiniGames.Treasury
 			// is scheduled .3 s later.
 			_cardCount++;
 
-			// This relies on _cardCount being zeroed by Reset. If a replay goes through Cleanup
-			// only, the count carries over and the close button can appear early.
+			// _cardCount is zeroed by Reset and by Cleanup, so each run counts only its own cards.
 			if (_cardCount >= _cards.Length)
 			{
 				if (OpenAllCardsButton != null)
@@ -385,6 +384,9 @@ namespace WelbeVel.MiniGames.Treasury
 		/// </summary>
 		protected virtual void Cleanup()
 		{
+			//Reset vars
+			_cardCount = 0;
+
 			//Destroy things
 			if (_treasure != null)
 				Destroy(_treasure);
