@@ -681,6 +681,7 @@ public class RewardsTests : GameTest
             Assert.Equal(MainQuestID.MainQuest1, QuestManager.MainQuest.MainQuestID);
             Assert.Equal(LocationID.Settlement_Havanna, QuestManager.MainQuest.LocationID);
             Assert.Equal(StoryQuestID.StoryQuest1, QuestManager.StoryQuest.StoryQuestID);
+            Assert.Equal(LocationID.Story_Quest, QuestManager.StoryQuest.LocationID);
 
             // At the quest's location the briefing starts the fight with the questline's enemy.
             var briefing = BuildBriefing();
@@ -845,6 +846,11 @@ public class RewardsTests : GameTest
         Assert.Equal(0.5f, Time.timeScale);
         Trigger<TutorialButton>("Close", TutorialEvent.EventType.CloseTutorial, "Steer").OnPointerClick(null);
         Assert.False(menus.Menus[1].Holder.gameObject.activeSelf);
+        // A closed panel opens again.
+        EngineHost.PressKey(KeyCode.Space);
+        EngineHost.Frame();
+        Assert.True(menus.Menus[1].Holder.gameObject.activeSelf);
+        menus.CloseMenu("Steer");
 
         // A chapter: page one hides the fire button, "continue" shows page two and brings it back,
         // the trigger in the world ends the chapter.
@@ -1313,6 +1319,26 @@ public class RewardsTests : GameTest
 
         room.CloseButton.OnPointerClick(null);
         Assert.False(room.Canvas.activeSelf);
+    }
+
+    [Fact]
+    public void J6_3_EachChestOfAPackageWaitsForAllItsCards()
+    {
+        var data = BuildTreasury();
+        var room = BuildTreasureRoom(false);
+        var info = new TreasuryItemsData.TreasureInfo { TreasureChestIndex = 0 };
+        var rewards = new List<TreasureItem> { data.TreasuryItems[0], data.TreasuryItems[0] };
+        // A package of two chests: closing the first, its cards all open, plays the second.
+        OpenTreasureAnimation.PlayTreasureAnim(info, rewards, data, () => OpenTreasureAnimation.PlayTreasureAnim(info, rewards, data));
+        EngineHost.RunFor(8f);
+        room.OpenAllCardsButton.OnPointerClick(null);
+        EngineHost.RunFor(3f);
+        room.CloseButton.OnPointerClick(null);
+        EngineHost.RunFor(3f);
+        // One card of the second chest opened: the close button waits for the other.
+        room.CardSpawnParent.GetComponentsInChildren<Cardfx>()[0].OnOpenCard();
+        EngineHost.RunFor(1f);
+        Assert.False(room.CloseButton.gameObject.activeSelf);
     }
 
     #endregion
