@@ -621,6 +621,10 @@ public class AITests : GameTest
         Assert.Same(attacker, bt.FindTask<GotAttacked>().returnedObject.Value);
         EngineHost.RunFor(10.5f);
         Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+        // A later hit opens a new search window.
+        health.Damage(10f);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
 
         // SetTarget: the tagged ship becomes the target.
         SetTarget set = new SetTarget();

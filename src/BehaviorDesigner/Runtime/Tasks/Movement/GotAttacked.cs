@@ -56,13 +56,13 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
 				if(lastHealth > currentHealth)
 				{
 					lastHealth = currentHealth;
-					// Nothing in this task clears this flag once it is set.
+					// Cleared again when the search window runs out.
 					goTowardsAttacker = true;
 				}
 			}
 			if(goTowardsAttacker && attacker != null)
 			{
-				// The window starts once per arming; every Failure branch below re-arms it.
+				// A hit starts the window; hits inside it do not extend it, a hit after it starts a new one.
 				SetTime();
 				if(attackTime < Time.time)
 				{
@@ -73,6 +73,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
 						attacker =  null;
 					}	
 					attackTime = -1;
+					goTowardsAttacker = false;
+					canSetTime = true;
 					return TaskStatus.Failure; 
 				}
 			}
