@@ -64,12 +64,10 @@ public class IsShipVisibleListener : MonoBehaviour
         if(curShip == null)
             return;
         
-        // Only one visibility handler is subscribed at a time, chosen by VisibilityState, so only
-        // that one is removed.
-        if(VisibilityState)
-            curShip.BecameInVisible -= this.IsInvisible;
-        else
-            curShip.BecameVisible -= IsVisible;
+        // Only one visibility handler is subscribed at a time, but VisibilityState may already
+        // hold the new state, so both are removed.
+        curShip.BecameInVisible -= this.IsInvisible;
+        curShip.BecameVisible -= IsVisible;
     }
 
     /// <summary>

@@ -185,6 +185,33 @@ public class AITests : GameTest
     }
 
     [Fact]
+    public void SetAI_ShipSlotSwapsOnlyOnItsOwnShipsVisibility()
+    {
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
+        GameObject ship = Scene.Prefab("Ship");
+        ship.AddComponent<IsShipVisible>();
+        GameObject placeholder = Scene.Prefab("Placeholder");
+        placeholder.AddComponent<IsShipVisible>();
+        IsShipVisibleListener a = new GameObject("SlotA").AddComponent<IsShipVisibleListener>();
+        IsShipVisibleListener b = new GameObject("SlotB").AddComponent<IsShipVisibleListener>();
+
+        // A's placeholder is seen: A gets the ship, the placeholder goes back to the pool and on to B.
+        a.SetShipPrefabs(ship, placeholder, null);
+        IsShipVisible first = a.GetComponentInChildren<IsShipVisible>();
+        first.OnBecameVisible();
+        IsShipVisible shipOfA = a.GetComponentInChildren<IsShipVisible>();
+        b.SetShipPrefabs(ship, placeholder, null);
+        Assert.Same(first, b.GetComponentInChildren<IsShipVisible>());
+        shipOfA.OnBecameInvisible();
+        Assert.False(a.VisibilityState);
+
+        // B's placeholder seen swaps B only.
+        first.OnBecameVisible();
+        Assert.True(b.VisibilityState);
+        Assert.False(a.VisibilityState);
+    }
+
+    [Fact]
     public void SetAI_WithoutTreesAddsNothing()
     {
         GameObject go = Inactive("Ship");
