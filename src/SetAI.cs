@@ -316,11 +316,11 @@ public class SetAI : MonoBehaviour
 	private void OnRegisterAI( Transform tr, float size)
 	{
 		// Sizes come from every ship's registration; this instance keeps its own and the one whose
-		// root matches the "Player" tagged object.
+		// root matches the "Player" tagged object, if one is there yet.
 		if (tr.root == transform) {
 			aiShipSize = size;
 
-		}else if( GameObject.FindWithTag("Player").transform.root == tr)
+		}else if( GameObject.FindWithTag("Player") != null && GameObject.FindWithTag("Player").transform.root == tr)
 		{
 			playerShipSize =  size;
 		}

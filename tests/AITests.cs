@@ -144,6 +144,12 @@ public class AITests : GameTest
         EngineHost.RunFor(1f);
         Assert.Equal(wayPoint.transform.position, go.GetComponent<NavMeshAgent>().destination);
         Assert.InRange(go.transform.position.z, 4f, 6f);
+
+        // A ship's size registered before the player ship spawns is passed over; the player's sets the distances.
+        EventManager.RegisterShipSize(go.transform, 10f);
+        EventManager.RegisterShipSize(Target("Other", Vector3.zero).transform, 15f);
+        EventManager.RegisterShipSize(Target("Player", Vector3.zero, "Player").transform, 20f);
+        Assert.Equal(30f, (float)bt.GetVariable("moveDistance").GetValue());
     }
 
     /// <summary>A ship whose SetAI makes it a convoy ally with the given trees and convoy settings.</summary>
