@@ -144,6 +144,12 @@ public class AITests : GameTest
         EngineHost.RunFor(1f);
         Assert.Equal(wayPoint.transform.position, go.GetComponent<NavMeshAgent>().destination);
         Assert.InRange(go.transform.position.z, 4f, 6f);
+
+        // A ship's size registered before the player ship spawns is passed over; the player's sets the distances.
+        EventManager.RegisterShipSize(go.transform, 10f);
+        EventManager.RegisterShipSize(Target("Other", Vector3.zero).transform, 15f);
+        EventManager.RegisterShipSize(Target("Player", Vector3.zero, "Player").transform, 20f);
+        Assert.Equal(30f, (float)bt.GetVariable("moveDistance").GetValue());
     }
 
     /// <summary>A ship whose SetAI makes it a convoy ally with the given trees and convoy settings.</summary>
@@ -182,6 +188,33 @@ public class AITests : GameTest
         EngineHost.RunFor(1f);
         Assert.Equal(player.transform.position, go.GetComponent<NavMeshAgent>().destination);
         Assert.InRange(go.transform.position.z, 4f, 6f);
+    }
+
+    [Fact]
+    public void SetAI_ShipSlotSwapsOnlyOnItsOwnShipsVisibility()
+    {
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
+        GameObject ship = Scene.Prefab("Ship");
+        ship.AddComponent<IsShipVisible>();
+        GameObject placeholder = Scene.Prefab("Placeholder");
+        placeholder.AddComponent<IsShipVisible>();
+        IsShipVisibleListener a = new GameObject("SlotA").AddComponent<IsShipVisibleListener>();
+        IsShipVisibleListener b = new GameObject("SlotB").AddComponent<IsShipVisibleListener>();
+
+        // A's placeholder is seen: A gets the ship, the placeholder goes back to the pool and on to B.
+        a.SetShipPrefabs(ship, placeholder, null);
+        IsShipVisible first = a.GetComponentInChildren<IsShipVisible>();
+        first.OnBecameVisible();
+        IsShipVisible shipOfA = a.GetComponentInChildren<IsShipVisible>();
+        b.SetShipPrefabs(ship, placeholder, null);
+        Assert.Same(first, b.GetComponentInChildren<IsShipVisible>());
+        shipOfA.OnBecameInvisible();
+        Assert.False(a.VisibilityState);
+
+        // B's placeholder seen swaps B only.
+        first.OnBecameVisible();
+        Assert.True(b.VisibilityState);
+        Assert.False(a.VisibilityState);
     }
 
     [Fact]
@@ -621,6 +654,10 @@ public class AITests : GameTest
         Assert.Same(attacker, bt.FindTask<GotAttacked>().returnedObject.Value);
         EngineHost.RunFor(10.5f);
         Assert.Equal(TaskStatus.Failure, bt.ExecutionStatus);
+        // A later hit opens a new search window.
+        health.Damage(10f);
+        EngineHost.Frame();
+        Assert.Equal(TaskStatus.Success, bt.ExecutionStatus);
 
         // SetTarget: the tagged ship becomes the target.
         SetTarget set = new SetTarget();
