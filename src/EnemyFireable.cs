@@ -141,10 +141,11 @@ public class EnemyFireable : Fireable
 
         if (player == null)
         {
-            player = GameObject.FindGameObjectWithTag("Player").GetComponent<Ship>();
+            GameObject go = GameObject.FindGameObjectWithTag("Player");
+            player = go != null ? go.GetComponent<Ship>() : null;
         }
 
-        curTarget = player.transform;
+        curTarget = player != null ? player.transform : null;
     }
 
     private Vector3 GetProjectedPosition(DifficultyType type)
@@ -157,7 +158,8 @@ public class EnemyFireable : Fireable
 
         if (player == null)
         {
-           player =  GameObject.FindGameObjectWithTag("Player").GetComponent<Ship>();
+            GameObject go = GameObject.FindGameObjectWithTag("Player");
+            player = go != null ? go.GetComponent<Ship>() : null;
         }
 
         if (player == null)

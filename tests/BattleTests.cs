@@ -677,6 +677,15 @@ public class BattleTests : GameTest
         Assert.True(Mathf.DeltaAngle(bearing, GunYaw(enemy)) > 1f);
     }
 
+    [Fact]
+    public void J7_7_NoPlayerShipGivesTheGunsNoTarget()
+    {
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
+        Enemy enemy = SpawnEnemy(new Vector3(100f, 0f, 100f));
+        // No ship is tagged Player (sunk or not yet spawned): the slot gets no target.
+        enemy.GetComponents<EnemyFireable>().First().SetTarget(false);
+    }
+
     // ---- J7.8 ----
 
     [Fact]
