@@ -32,6 +32,16 @@ public class EnemyDetection : MonoBehaviour
 
     public FireEvent FireOnEnemy = new FireEvent();
 
+    private void OnEnable()
+    {
+        // Ships still in range when the loop was stopped are targeted again, by a single loop.
+        if (targets.Count > 0)
+        {
+            StopCoroutine("LoopThroughTargets");
+            StartCoroutine("LoopThroughTargets");
+        }
+    }
+
     private void OnDisable()
     {
         StopCoroutine("LoopThroughTargets");

@@ -45,6 +45,11 @@ public class EnemyFireable : Fireable
                 EventManager.OnRegisterPlayer += EventManager_OnRegisterPlayer;
                 break;
         }
+
+        if (firingTrigger != null)
+        {
+            firingTrigger.enabled = true;
+        }
     }
 
     private void OnDisable()

@@ -652,6 +652,15 @@ public class BattleTests : GameTest
         EngineHost.RunFor(5f);
         Assert.InRange(GunYaw(enemy), 224f, 226f);
         Assert.True(health.CurrentHealth < full);
+
+        // A slot turned off and on again fires again at the player still in range.
+        EnemyFireable slot = enemy.GetComponents<EnemyFireable>().First(f => f.SlotType == SlotType.US_A1);
+        slot.enabled = false;
+        slot.enabled = true;
+        EngineHost.RunFor(2f);
+        float hit = health.CurrentHealth;
+        EngineHost.RunFor(3f);
+        Assert.True(health.CurrentHealth < hit);
     }
 
     [Fact]
