@@ -17,10 +17,11 @@ public class DefeatedShipInventory : ShipInventory
         WarehouseEvents.RegisterWarehouseInventory(this);
     }
 
-    protected override void OnDisable()
+    // Registered once from Start, it stays registered while hidden and leaves the registry when
+    // destroyed, e.g. when the battle scene is left.
+    private void OnDestroy()
     {
-        base.OnDisable();
-        WarehouseEvents.RegisterWarehouseInventory(this);
+        WarehouseEvents.UnregisterWarehouseInventory(this);
     }
 
     public override void Initialize(InventoryItem[] items)

@@ -910,6 +910,35 @@ public class BattleTests : GameTest
         Assert.Equal(piles + 1, Account.Instance.DeathInventoryPileCount);
     }
 
+    [Fact]
+    public void J7_10_TheBeatenShipsHoldLeavesTheRegistryWhenDestroyed()
+    {
+        List<string> calls = new List<string>();
+        EventManager.GenericDelegate<Inventory> registered = i => calls.Add("register");
+        EventManager.GenericDelegate<Inventory> unregistered = i => calls.Add("unregister");
+        WarehouseEvents.OnRegisterWarehouseInventory += registered;
+        WarehouseEvents.OnUnregisterWarehouseInventory += unregistered;
+        try
+        {
+            GameObject hold = Inactive("DefeatedShipInventory");
+            hold.AddComponent<ScrollRect>();
+            hold.AddComponent<DefeatedShipInventory>();
+            hold.SetActive(true);
+            EngineHost.Frame();
+            // Hidden and shown again it stays registered once; leaving the battle destroys it and it unregisters.
+            hold.SetActive(false);
+            hold.SetActive(true);
+            UnityEngine.Object.Destroy(hold);
+            EngineHost.Frame();
+            Assert.Equal(new[] { "register", "unregister" }, calls);
+        }
+        finally
+        {
+            WarehouseEvents.OnRegisterWarehouseInventory -= registered;
+            WarehouseEvents.OnUnregisterWarehouseInventory -= unregistered;
+        }
+    }
+
     // ---- J7.11 ----
 
     private static ObjectiveConditionData Condition(ConditionType type)
