@@ -652,6 +652,15 @@ public class BattleTests : GameTest
         EngineHost.RunFor(5f);
         Assert.InRange(GunYaw(enemy), 224f, 226f);
         Assert.True(health.CurrentHealth < full);
+
+        // A slot turned off and on again fires again at the player still in range.
+        EnemyFireable slot = enemy.GetComponents<EnemyFireable>().First(f => f.SlotType == SlotType.US_A1);
+        slot.enabled = false;
+        slot.enabled = true;
+        EngineHost.RunFor(2f);
+        float hit = health.CurrentHealth;
+        EngineHost.RunFor(3f);
+        Assert.True(health.CurrentHealth < hit);
     }
 
     [Fact]
@@ -675,6 +684,15 @@ public class BattleTests : GameTest
         // The ship sails north (+z): the guns aim ahead of it, not at it.
         float bearing = Quaternion.LookRotation(player.transform.position - enemy.transform.position).eulerAngles.y;
         Assert.True(Mathf.DeltaAngle(bearing, GunYaw(enemy)) > 1f);
+    }
+
+    [Fact]
+    public void J7_7_NoPlayerShipGivesTheGunsNoTarget()
+    {
+        new GameObject("SpawnManager").AddComponent<SpawnManager>();
+        Enemy enemy = SpawnEnemy(new Vector3(100f, 0f, 100f));
+        // No ship is tagged Player (sunk or not yet spawned): the slot gets no target.
+        enemy.GetComponents<EnemyFireable>().First().SetTarget(false);
     }
 
     // ---- J7.8 ----
@@ -890,6 +908,35 @@ public class BattleTests : GameTest
         int piles = Account.Instance.DeathInventoryPileCount;
         MissionEvents.MissionComplete();
         Assert.Equal(piles + 1, Account.Instance.DeathInventoryPileCount);
+    }
+
+    [Fact]
+    public void J7_10_TheBeatenShipsHoldLeavesTheRegistryWhenDestroyed()
+    {
+        List<string> calls = new List<string>();
+        EventManager.GenericDelegate<Inventory> registered = i => calls.Add("register");
+        EventManager.GenericDelegate<Inventory> unregistered = i => calls.Add("unregister");
+        WarehouseEvents.OnRegisterWarehouseInventory += registered;
+        WarehouseEvents.OnUnregisterWarehouseInventory += unregistered;
+        try
+        {
+            GameObject hold = Inactive("DefeatedShipInventory");
+            hold.AddComponent<ScrollRect>();
+            hold.AddComponent<DefeatedShipInventory>();
+            hold.SetActive(true);
+            EngineHost.Frame();
+            // Hidden and shown again it stays registered once; leaving the battle destroys it and it unregisters.
+            hold.SetActive(false);
+            hold.SetActive(true);
+            UnityEngine.Object.Destroy(hold);
+            EngineHost.Frame();
+            Assert.Equal(new[] { "register", "unregister" }, calls);
+        }
+        finally
+        {
+            WarehouseEvents.OnRegisterWarehouseInventory -= registered;
+            WarehouseEvents.OnUnregisterWarehouseInventory -= unregistered;
+        }
     }
 
     // ---- J7.11 ----
