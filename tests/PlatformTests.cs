@@ -211,7 +211,7 @@ public class PlatformTests : GameTest
         SocialScene();
         Assert.True(SocialManager.Authenticated);
         Assert.Equal("Ann", SocialManager.UserName);
-        Assert.Contains(true, raised);
+        Assert.Equal(new[] { true }, raised);
 
         raised.Clear();
         Build<AuthenticateUser>("Logout").SignOut();

@@ -123,8 +123,6 @@ namespace WelbeVel.SocialPlatforms {
                 Singleton<SocialManager>.Instance.InitializeAuthenticated(Succeeded);
                 if (callback != null)
                     callback(Succeeded);
-                if (Succeeded && OnAuthenticated != null)
-                    OnAuthenticated(Succeeded);
                 Debug.Log("Authenticated succesful: " + Succeeded);
                 // Only a failure while the network is reachable turns off auto prompts; failing
                 // offline keeps prompting on later launches.
