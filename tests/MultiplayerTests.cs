@@ -599,6 +599,30 @@ public class MultiplayerTests : GameTest
         Assert.True(barrel == null);
     }
 
+    [Fact]
+    public void J10_4_APlayerOfAnEarlierMatchIsSentTheObjectsInTheNext()
+    {
+        Peer first = EnterArena();
+        first.SendBytes(Message(MessageConstants.CONNECTEDTOGAME));
+        EngineHost.Frames(2);
+        handler.Quit();
+        EngineHost.Frames(4);
+
+        // A new match, the other player again holding the same peer number: it says it joined.
+        Peer peer = SecondPlayer("MATCH_0", "next-device");
+        new AuthenticationRequest().SetUserName(handler.DeviceID).SetPassword(handler.DeviceID).Send(null);
+        EngineHost.Frame();
+        menu.StartMatchMaking();
+        EngineHost.Frames(8);
+        BuildArena();
+        peer.ToServer(ReservedRPC.NetMessageType.START_READY, RTData.Get().SetInt(1, 1));
+        EngineHost.Frames(6);
+        int spawns = peer.Messages(MessageConstants.SPAWNOBJECT).Count;
+        peer.SendBytes(Message(MessageConstants.CONNECTEDTOGAME));
+        EngineHost.Frames(2);
+        Assert.Equal(spawns + 1, peer.Messages(MessageConstants.SPAWNOBJECT).Count);
+    }
+
     private static NetworkWriter Message(byte type)
     {
         NetworkWriter message = new NetworkWriter();

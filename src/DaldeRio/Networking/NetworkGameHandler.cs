@@ -308,6 +308,7 @@ namespace DaldeRio.Networking {
             if(gameState != GameState.None) {
                 Debug.Log("CLEAN UP");
                 NetworkGameObjects.Cleanup();
+                gamePlayers.Clear();
                 multiplayerClient.LeaveRoom();
                 // Clears every subscriber so handlers from the old match do not get messages from
                 // the next one.
