@@ -62,12 +62,8 @@ public class GameSparksDatabase
         GSData query = null;
         var request = new LogEventRequest().SetEventKey(QUERYKEY);
 
-        // Every pass sets the same attribute key, so each path replaces the last and only the
-        // final path is sent.
-        for (var i = 0; i < paths.Length; i++)
-        {
-            request.SetEventAttribute(PATHKEY, paths[i]);
-        }
+        // Every path is sent in one list; the answer holds the values of all of them.
+        request.SetEventAttribute(PATHKEY, new List<string>(paths));
 
         request.Send(response =>
         {

@@ -581,6 +581,12 @@ public class ProfileTests : GameTest
         Assert.Equal(2, ship);
         Assert.Equal(new List<string> { "Jolly", "Union" }, flags);
 
+        GameSparks.Core.GSData both = null;
+        GameSparksDatabase.Query(new[] { "SavedShip", "Flags" }, data => both = data);
+        EngineHost.Frames(2);
+        Assert.Equal(2, GameSparksDatabase.LoadIntValue("SavedShip", both));
+        Assert.Equal(flags, GameSparksDatabase.LoadStringListValue("Flags", both));
+
         int stored = 0;
         GameSparksDatabase.Load(all => stored = all.Count);
         EngineHost.Frames(2);

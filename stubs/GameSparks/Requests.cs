@@ -143,9 +143,10 @@ namespace GameSparks.Api.Requests
 
     /// <summary>
     /// Runs a backend event. The backend knows the game's save events: SAVEDATA_UPDATE (PATH,
-    /// VAL) stores a value for the player, SAVEDATA_QUERY (PATH) answers {"data":[{PATH:value}]}
-    /// (an empty list when nothing is stored) and SAVEDATA_LOAD answers every stored value that way.
-    /// A dotted PATH ("Stats.Speed") names a field of a nested object, as a document store's $set does.
+    /// VAL) stores a value for the player, SAVEDATA_QUERY (PATH, or a list of paths) answers
+    /// {"data":[{PATH:value, ...}]} (an empty list when nothing is stored) and SAVEDATA_LOAD
+    /// answers every stored value that way. A dotted PATH ("Stats.Speed") names a field of a nested
+    /// object, as a document store's $set does.
     /// </summary>
     public class LogEventRequest : GSTypedRequest<LogEventRequest, LogEventResponse>
     {
@@ -219,9 +220,16 @@ namespace GameSparks.Api.Requests
                     if (path == null)
                         return Failed(GSBackend.Error(PathKey, "REQUIRED"));
                     var found = new List<GSData>();
-                    object stored;
-                    if (Find(account.Data, path.ToString().Split('.'), out stored))
-                        found.Add(new GSData().Add(path.ToString(), stored));
+                    var asked = path as List<object> ?? new List<object> { path };
+                    var values = new Dictionary<string, object>();
+                    foreach (object one in asked)
+                    {
+                        object stored;
+                        if (Find(account.Data, one.ToString().Split('.'), out stored))
+                            values[one.ToString()] = stored;
+                    }
+                    if (values.Count > 0)
+                        found.Add(new GSData(values));
                     return new LogEventResponse(null, new GSData().Add("data", found));
 
                 case "SAVEDATA_LOAD":
