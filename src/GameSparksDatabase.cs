@@ -272,9 +272,7 @@ public class GameSparksDatabase
     // Helper methods for saving single values with the specified type
     public static void SaveValue(string path, float value)
     {
-        // Stored as a long, so the fraction is dropped: 3.9 saves as 3 and -2.7 as -2, and
-        // LoadFloatValue then returns the whole number.
-        SaveValue(path, (long)value);
+        SaveValue(path).SetEventAttribute(VALUEKEY, value).Send(Response);
     }
 
     public static void SaveValue(string path, string value)

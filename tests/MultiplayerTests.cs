@@ -491,9 +491,10 @@ public class MultiplayerTests : GameTest
         EngineHost.Frames(2);
         Assert.True(UnityEngine.Object.FindObjectsOfType<Projectile>().Length > shells);
 
-        // The crosshair on the other player's ship and a broadside: its copy here takes the shells'
-        // damage, and each hit goes to its owner as an RPC with the same damage. Its shells' copies
-        // here hit no one: its owner's game decides them.
+        // Once this ship's guns have reloaded, the crosshair on the other player's ship and a
+        // broadside: its copy here takes the shells' damage, and each hit goes to its owner as an
+        // RPC with the same damage. Its shells' copies here hit no one: its owner's game decides them.
+        EngineHost.RunFor(1f);
         Health health = ship.GetComponent<Health>();
         Health remoteHealth = remote.GetComponent<Health>();
         float before = health.CurrentHealth;

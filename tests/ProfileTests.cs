@@ -591,6 +591,14 @@ public class ProfileTests : GameTest
         GameSparksDatabase.Load(all => stored = all.Count);
         EngineHost.Frames(2);
         Assert.Equal(2, stored);
+
+        // A fraction is kept, as a ship's reload time of half a second.
+        float reload = -1f;
+        GameSparksDatabase.SaveValue("Stats.ReloadSpeed", 0.5f);
+        EngineHost.Frames(2);
+        GameSparksDatabase.LoadFloatValue("Stats.ReloadSpeed", value => reload = value);
+        EngineHost.Frames(2);
+        Assert.Equal(0.5f, reload);
     }
 
     static GameObject BuildStatsUpdater()

@@ -168,6 +168,11 @@ namespace GameSparks.Api.Requests
             return Set("attr:" + key, value);
         }
 
+        public LogEventRequest SetEventAttribute(string key, double value)
+        {
+            return Set("attr:" + key, value);
+        }
+
         public LogEventRequest SetEventAttribute(string key, List<string> value)
         {
             return Set("attr:" + key, CopyList(value));
