@@ -62,12 +62,8 @@ public class GameSparksDatabase
         GSData query = null;
         var request = new LogEventRequest().SetEventKey(QUERYKEY);
 
-        // Every pass sets the same attribute key, so each path replaces the last and only the
-        // final path is sent.
-        for (var i = 0; i < paths.Length; i++)
-        {
-            request.SetEventAttribute(PATHKEY, paths[i]);
-        }
+        // Every path is sent in one list; the answer holds the values of all of them.
+        request.SetEventAttribute(PATHKEY, new List<string>(paths));
 
         request.Send(response =>
         {
@@ -276,9 +272,7 @@ public class GameSparksDatabase
     // Helper methods for saving single values with the specified type
     public static void SaveValue(string path, float value)
     {
-        // Stored as a long, so the fraction is dropped: 3.9 saves as 3 and -2.7 as -2, and
-        // LoadFloatValue then returns the whole number.
-        SaveValue(path, (long)value);
+        SaveValue(path).SetEventAttribute(VALUEKEY, value).Send(Response);
     }
 
     public static void SaveValue(string path, string value)

@@ -491,9 +491,10 @@ public class MultiplayerTests : GameTest
         EngineHost.Frames(2);
         Assert.True(UnityEngine.Object.FindObjectsOfType<Projectile>().Length > shells);
 
-        // The crosshair on the other player's ship and a broadside: its copy here takes the shells'
-        // damage, and each hit goes to its owner as an RPC with the same damage. Its shells' copies
-        // here hit no one: its owner's game decides them.
+        // Once this ship's guns have reloaded, the crosshair on the other player's ship and a
+        // broadside: its copy here takes the shells' damage, and each hit goes to its owner as an
+        // RPC with the same damage. Its shells' copies here hit no one: its owner's game decides them.
+        EngineHost.RunFor(1f);
         Health health = ship.GetComponent<Health>();
         Health remoteHealth = remote.GetComponent<Health>();
         float before = health.CurrentHealth;
@@ -597,6 +598,30 @@ public class MultiplayerTests : GameTest
         peer.SendBytes(destroy);
         EngineHost.Frames(2);
         Assert.True(barrel == null);
+    }
+
+    [Fact]
+    public void J10_4_APlayerOfAnEarlierMatchIsSentTheObjectsInTheNext()
+    {
+        Peer first = EnterArena();
+        first.SendBytes(Message(MessageConstants.CONNECTEDTOGAME));
+        EngineHost.Frames(2);
+        handler.Quit();
+        EngineHost.Frames(4);
+
+        // A new match, the other player again holding the same peer number: it says it joined.
+        Peer peer = SecondPlayer("MATCH_0", "next-device");
+        new AuthenticationRequest().SetUserName(handler.DeviceID).SetPassword(handler.DeviceID).Send(null);
+        EngineHost.Frame();
+        menu.StartMatchMaking();
+        EngineHost.Frames(8);
+        BuildArena();
+        peer.ToServer(ReservedRPC.NetMessageType.START_READY, RTData.Get().SetInt(1, 1));
+        EngineHost.Frames(6);
+        int spawns = peer.Messages(MessageConstants.SPAWNOBJECT).Count;
+        peer.SendBytes(Message(MessageConstants.CONNECTEDTOGAME));
+        EngineHost.Frames(2);
+        Assert.Equal(spawns + 1, peer.Messages(MessageConstants.SPAWNOBJECT).Count);
     }
 
     private static NetworkWriter Message(byte type)

@@ -581,10 +581,24 @@ public class ProfileTests : GameTest
         Assert.Equal(2, ship);
         Assert.Equal(new List<string> { "Jolly", "Union" }, flags);
 
+        GameSparks.Core.GSData both = null;
+        GameSparksDatabase.Query(new[] { "SavedShip", "Flags" }, data => both = data);
+        EngineHost.Frames(2);
+        Assert.Equal(2, GameSparksDatabase.LoadIntValue("SavedShip", both));
+        Assert.Equal(flags, GameSparksDatabase.LoadStringListValue("Flags", both));
+
         int stored = 0;
         GameSparksDatabase.Load(all => stored = all.Count);
         EngineHost.Frames(2);
         Assert.Equal(2, stored);
+
+        // A fraction is kept, as a ship's reload time of half a second.
+        float reload = -1f;
+        GameSparksDatabase.SaveValue("Stats.ReloadSpeed", 0.5f);
+        EngineHost.Frames(2);
+        GameSparksDatabase.LoadFloatValue("Stats.ReloadSpeed", value => reload = value);
+        EngineHost.Frames(2);
+        Assert.Equal(0.5f, reload);
     }
 
     static GameObject BuildStatsUpdater()
