@@ -20,6 +20,9 @@ public class EMailService : MonoBehaviour
     public static string SmtpHost = "smtp.gmail.com";
     public static int SmtpPort = 587;
     public static bool SmtpSsl = true;
+    // The account's password is not kept in the client: it comes from the SMTP_PASSWORD
+    // environment variable where one is set.
+    public static string SmtpPassword = System.Environment.GetEnvironmentVariable("SMTP_PASSWORD");
 
     private InputField inputfieldText;
     private InputField inputfieldSenderText;
@@ -40,7 +43,7 @@ public class EMailService : MonoBehaviour
 
         System.Net.Mail.SmtpClient SmtpServer = new System.Net.Mail.SmtpClient(SmtpHost);
         SmtpServer.Port = SmtpPort;
-        SmtpServer.Credentials = new System.Net.NetworkCredential("feedback@mailer.example", "<SMTP_PASSWORD>") as System.Net.ICredentialsByHost;
+        SmtpServer.Credentials = new System.Net.NetworkCredential("feedback@mailer.example", SmtpPassword) as System.Net.ICredentialsByHost;
         SmtpServer.EnableSsl = SmtpSsl;
 
         // This callback is process-wide and affects every later TLS connection in the app. Only
