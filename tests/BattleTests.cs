@@ -692,7 +692,9 @@ public class BattleTests : GameTest
         new GameObject("SpawnManager").AddComponent<SpawnManager>();
         Enemy enemy = SpawnEnemy(new Vector3(100f, 0f, 100f));
         // No ship is tagged Player (sunk or not yet spawned): the slot gets no target.
-        enemy.GetComponents<EnemyFireable>().First().SetTarget(false);
+        EnemyFireable slot = enemy.GetComponents<EnemyFireable>().First();
+        slot.SetTarget(false);
+        Assert.Null(Field<Transform>(slot, "curTarget"));
     }
 
     // ---- J7.8 ----
