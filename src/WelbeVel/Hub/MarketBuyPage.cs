@@ -222,7 +222,6 @@ namespace WelbeVel.Hub
 			}
 			MarketCurrentItem.ItemType = itemStats.ItemType;
 			MarketCurrentItem.SetPrice(itemPrice);
-			// item is dereferenced here even though the icon above is null-guarded.
 			MarketCurrentItem.SetName(itemStats.ItemType);
 			MarketCurrentItem.SetMaxAmount(maxAmount);
 			MarketCurrentItem.SetOwnedAmount(itemAmount);
