@@ -382,6 +382,7 @@ public class PlatformTests : GameTest
         var threads = new List<int>();
         RemoteConfigObject ads = new RemoteConfigObject { Key = "interstitial_ads_enabled" };
         RemoteConfigObject houseAds = new RemoteConfigObject { Key = "houseads" };
+        RemoteConfigObject sameKeyAds = new RemoteConfigObject { Key = "interstitial_ads_enabled" };
         LoadInScenes.DynamicScene halloween = new LoadInScenes.DynamicScene { Key = "halloween_enabled", OnActiveSceneName = "HubHalloween" };
         LoadInScenes.DynamicScene offers = new LoadInScenes.DynamicScene { Key = "fullscreen_offer_cooldown", OnActiveSceneName = "HubOffers" };
 
@@ -390,6 +391,7 @@ public class PlatformTests : GameTest
         bool houseAdsOff = false;
         ads.OnValidate(v => { adsValue = v; threads.Add(Environment.CurrentManagedThreadId); });
         houseAds.OnValidate(null, () => houseAdsOff = true);
+        sameKeyAds.OnValidate();
         halloween.OnValidate();
         offers.OnValidate();
         EngineHost.Frames(3);
@@ -397,6 +399,7 @@ public class PlatformTests : GameTest
         Assert.True(RemoteConfig.Initialized);
         Assert.Equal(1L, adsValue);
         Assert.True(ads.IsActive);
+        Assert.True(sameKeyAds.IsActive);
         Assert.True(houseAdsOff);
         Assert.False(houseAds.IsActive);
         Assert.Equal(string.Empty, halloween.curScene);

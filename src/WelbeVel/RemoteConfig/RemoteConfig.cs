@@ -172,6 +172,10 @@ namespace WelbeVel.RemoteConfig
 			{
 				Instance.preInitializedRequests.Add(key, callback);
 			}
+			else if (!Initialized && Instance.preInitializedRequests[key] != callback)
+			{
+				Instance.preInitializedRequests[key] += callback;
+			}
 
 			if (OnCheckKeyEnabled != null)
 				OnCheckKeyEnabled(key, callback);
