@@ -351,6 +351,11 @@ public class PlatformTests : GameTest
         Assert.StartsWith("https://www.facebook.com/", EngineHost.LastOpenedUrl);
         card.Twitter();
         Assert.StartsWith("https://twitter.com/", EngineHost.LastOpenedUrl);
+
+        // A closed card no longer hangs on the manager's avatar listeners.
+        UnityEngine.Object.Destroy(card.gameObject);
+        EngineHost.Frame();
+        Assert.Null(typeof(SocialManager).GetField("OnAvatarImageLoaded", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(WelbeVel.Singleton<SocialManager>.Instance));
     }
 
     [Fact]

@@ -156,8 +156,9 @@ namespace WelbeVel.SocialPlatforms {
 		}
 
 		public static void GetAvatarImage(Action<Texture2D> loaded, bool refresh = false) {
-			// The listener is added on every call and never removed, so it also gets later
-			// downloads and sign-out nulls.
+			// The listener is added once per caller and kept until RemoveAvatarImageListener, so it
+			// also gets later downloads and sign-out nulls.
+			Singleton<SocialManager>.Instance.OnAvatarImageLoaded -= loaded;
 			Singleton<SocialManager>.Instance.OnAvatarImageLoaded += loaded;
 			if (Singleton<SocialManager>.Instance.AvatarImage != null && !refresh) {
 				loaded(Singleton<SocialManager>.Instance.AvatarImage);
@@ -181,6 +182,10 @@ namespace WelbeVel.SocialPlatforms {
 					Singleton<SocialManager>.Instance.loadingAvatarImage = false;
 				}
 			}
+		}
+
+		public static void RemoveAvatarImageListener(Action<Texture2D> loaded) {
+			Singleton<SocialManager>.Instance.OnAvatarImageLoaded -= loaded;
 		}
 
 		IEnumerator DownloadAvatarImage() {

@@ -20,7 +20,7 @@ namespace WelbeVel.SocialPlatforms.UI
             if (UserNameTekst != null)
                 UserNameTekst.text = SocialManager.UserName;
             // Gets the cached avatar right away if there is one, or the result of a download; the
-            // listener also gets later downloads and the null sent on sign-out.
+            // listener also gets later downloads and the null sent on sign-out, until OnDestroy.
             SocialManager.GetAvatarImage(OnAvatarImageLoaded);
             // The name may still be empty at Start, so it is set again when sign-in finishes.
             SocialManager.OnAuthenticated += OnAuthenticated;
@@ -32,6 +32,7 @@ namespace WelbeVel.SocialPlatforms.UI
         void OnDestroy()
         {
             SocialManager.OnAuthenticated -= OnAuthenticated;
+            SocialManager.RemoveAvatarImageListener(OnAvatarImageLoaded);
         }
 
         protected virtual void OnAvatarImageLoaded(Texture2D texture)
