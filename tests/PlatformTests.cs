@@ -581,11 +581,23 @@ public class PlatformTests : GameTest
             string state = null;
             bool online = new DailyRewardService().CheckInternetConnectivity();
             using (var service = new ServerTimeService(online, new NistDateTimeParser(), new TcpConnection(server.Host, server.Port, 2000), new StreamResponse()))
+            {
                 service.GetServerTime((date, s) => { got = date; state = s; });
 
-            Assert.Equal("Succes", state);
-            Assert.Equal(now, got);
-            Assert.Equal(DateTimeKind.Utc, got.Kind);
+                Assert.Equal("Succes", state);
+                Assert.Equal(now, got);
+                Assert.Equal(DateTimeKind.Utc, got.Kind);
+
+                // The same service asks again: while the server is down, then once it is back.
+                server.Stop();
+                service.GetServerTime((date, s) => state = s);
+                Assert.Equal(TcpConnection.FailedToConnectMessage, state);
+                server.Start(server.Port);
+                now = now.AddMinutes(1);
+                service.GetServerTime((date, s) => { got = date; state = s; });
+                Assert.Equal("Succes", state);
+                Assert.Equal(now, got);
+            }
         }
     }
 

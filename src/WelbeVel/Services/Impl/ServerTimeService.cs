@@ -123,8 +123,7 @@ namespace WelbeVel.Services.Impl
                     {
                         var networkStream = NetworkStream;
                         // Error is compared with string.Empty, so the connection must keep it
-                        // non-null; a stale error from an earlier call still overrides Succes
-                        // here.
+                        // non-null; Connect clears an earlier call's error before it dials.
                         if (_connection.Error != string.Empty)
                         {
                             _state = _connection.Error;

@@ -13,7 +13,7 @@ namespace WelbeVel.Services.Impl
         public const string FailedToConnectMessage = "Failed to connect";
         public const string NoStreamMessage = "Couldn't get a network stream";
 
-        private readonly TcpClient _client;
+        private TcpClient _client;
         private readonly int _timeOut;
         private readonly string _hostName;
         private readonly int _port;
@@ -53,6 +53,11 @@ namespace WelbeVel.Services.Impl
         /// </summary>
         public bool Connect(Action<NetworkStream> callback)
         {
+            // A TcpClient connects only once, so each call ends the last one and dials on a new one.
+            this._client.Close();
+            this._client = new TcpClient();
+            _error = string.Empty;
+
             // State starts as success so that EndConnect, if it fires before the wait finishes,
             // does not close a client that is still in time.
             State state = new State(this._client, true);
@@ -106,7 +111,7 @@ namespace WelbeVel.Services.Impl
             }
 
             // Keeps the socket only when it connected and the wait had not timed out; otherwise
-            // the client is closed, which also ends this TcpClient for later calls.
+            // this attempt's client is closed (the next Connect makes a new one).
             if (client.Connected && state.Succes)
             {
                 return;
