@@ -154,7 +154,7 @@ public class AdMobHandler : AAdsHandler
 		_rewardBasedVideoAd = RewardBasedVideoAd.Instance;
 
 		_rewardBasedVideoAd.OnAdRewarded += (sender, args) => this.OnRewardedVideoSuccessfullyWatched();
-		_rewardBasedVideoAd.OnAdRewarded += (sender, args) => this.OnAdAudioFinished();
+		_rewardBasedVideoAd.OnAdClosed += (sender, args) => this.OnAdAudioFinished();
 		_rewardBasedVideoAd.OnAdFailedToLoad += (sender, args) =>
 			this.SafelyCall(OnRewardedVideoAdFetchFailed, string.Format("admob-rw-fetch-failed:{0}", args.Message));
 
@@ -172,8 +172,8 @@ public class AdMobHandler : AAdsHandler
 				this.SafelyCall(OnRewardedVideoAdResultIncomplete, "admob-rw-incomplete");
 			}
 		};
-		// The hide event reaches the game one real-time second after the reward.
-		_rewardBasedVideoAd.OnAdRewarded += (sender, args) => this.CallWithDelay(() => this.SafelyCall(OnRewardedVideoAdHide, "admob-rw-hide"));
+		// The hide event reaches the game one real-time second after the ad closes, watched or not.
+		_rewardBasedVideoAd.OnAdClosed += (sender, args) => this.CallWithDelay(() => this.SafelyCall(OnRewardedVideoAdHide, "admob-rw-hide"));
 
 		_rewardBasedVideoAd.OnAdLoaded += (sender, args) => this.SafelyCall(OnRewardedVideoAdAvailable, "admob-rw-available");
 

@@ -120,14 +120,21 @@ public class PlatformTests : GameTest
     public void RewardedVideo_ReportsOneResultAndOnlyAWatchedVideoRewards()
     {
         AdMobHandler ads = AdsScene();
+        EngineHost.Platform = RuntimePlatform.IPhonePlayer;
         var results = new List<string>();
         ads.OnRewardedVideoAdResultComplete += tag => results.Add(tag);
         ads.OnRewardedVideoAdResultIncomplete += tag => results.Add(tag);
+        int hides = 0;
+        ads.OnRewardedVideoAdHide += tag => hides++;
 
         int rewards = 0;
         VideoAdHandler.Instance.ShowRewardVideo(() => rewards++);
         Assert.Equal(0, rewards);
         Assert.Equal(new[] { "admob-rw-incomplete" }, results);
+        // A skipped video still gives the game's audio back and hides one second later.
+        Assert.False(AudioListener.pause);
+        EngineHost.RunFor(1.1f);
+        Assert.Equal(1, hides);
 
         results.Clear();
         ads.PreloadRewardedVideoAd();
