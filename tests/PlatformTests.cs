@@ -120,14 +120,21 @@ public class PlatformTests : GameTest
     public void RewardedVideo_ReportsOneResultAndOnlyAWatchedVideoRewards()
     {
         AdMobHandler ads = AdsScene();
+        EngineHost.Platform = RuntimePlatform.IPhonePlayer;
         var results = new List<string>();
         ads.OnRewardedVideoAdResultComplete += tag => results.Add(tag);
         ads.OnRewardedVideoAdResultIncomplete += tag => results.Add(tag);
+        int hides = 0;
+        ads.OnRewardedVideoAdHide += tag => hides++;
 
         int rewards = 0;
         VideoAdHandler.Instance.ShowRewardVideo(() => rewards++);
         Assert.Equal(0, rewards);
         Assert.Equal(new[] { "admob-rw-incomplete" }, results);
+        // A skipped video still gives the game's audio back and hides one second later.
+        Assert.False(AudioListener.pause);
+        EngineHost.RunFor(1.1f);
+        Assert.Equal(1, hides);
 
         results.Clear();
         ads.PreloadRewardedVideoAd();
@@ -589,11 +596,23 @@ public class PlatformTests : GameTest
             string state = null;
             bool online = new DailyRewardService().CheckInternetConnectivity();
             using (var service = new ServerTimeService(online, new NistDateTimeParser(), new TcpConnection(server.Host, server.Port, 2000), new StreamResponse()))
+            {
                 service.GetServerTime((date, s) => { got = date; state = s; });
 
-            Assert.Equal("Succes", state);
-            Assert.Equal(now, got);
-            Assert.Equal(DateTimeKind.Utc, got.Kind);
+                Assert.Equal("Succes", state);
+                Assert.Equal(now, got);
+                Assert.Equal(DateTimeKind.Utc, got.Kind);
+
+                // The same service asks again: while the server is down, then once it is back.
+                server.Stop();
+                service.GetServerTime((date, s) => state = s);
+                Assert.Equal(TcpConnection.FailedToConnectMessage, state);
+                server.Start(server.Port);
+                now = now.AddMinutes(1);
+                service.GetServerTime((date, s) => { got = date; state = s; });
+                Assert.Equal("Succes", state);
+                Assert.Equal(now, got);
+            }
         }
     }
 
