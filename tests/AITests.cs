@@ -311,6 +311,32 @@ public class AITests : GameTest
         Assert.Equal(TaskStatus.Running, raider.ExecutionStatus);
         EngineHost.RunFor(1f);
         Assert.Equal(TaskStatus.Failure, raider.ExecutionStatus);
+
+        // On interval: one step per Interval (5 s), from the ship's own bearing on the target, however
+        // often the target moves; none while the tree is stopped, and the steps go on when it starts again.
+        CircleAttack timed = new CircleAttack();
+        timed.target = target;
+        timed.CircleOnInterval = true;
+        timed.arriveDistance = 5f;
+        BehaviorTree stepper = Agent("Stepper", new Vector3(300f, 0f, 0f), timed, 40f);
+        NavMeshAgent stepAgent = stepper.GetComponent<NavMeshAgent>();
+        EngineHost.RunFor(5f);
+        target.transform.position = new Vector3(600f, 0f, 200f);
+        EngineHost.RunFor(1f);
+        target.transform.position = new Vector3(600f, 0f, 220f);
+        EngineHost.RunFor(5.2f);
+        Vector3 step = stepAgent.destination;
+        Assert.InRange(Vector3.Angle(Flat(stepper.transform.position - target.transform.position), Flat(step - target.transform.position)), 30f, 40f);
+        EngineHost.RunFor(4.5f);
+        Assert.Equal(step, stepAgent.destination);
+        stepper.enabled = false;
+        EngineHost.RunFor(6f);
+        Assert.Equal(step, stepAgent.destination);
+        stepper.enabled = true;
+        EngineHost.Frame();
+        step = stepAgent.destination;
+        EngineHost.RunFor(5.2f);
+        Assert.NotEqual(step, stepAgent.destination);
     }
 
     // ---- J8.4 ----

@@ -36,6 +36,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
         private Vector3 lastTargetPosition;
         private Health objectHealth;
         private float lastHealth;
+        private Coroutine resetRoutine;
 
         // Pick a circle size and move to the closest point on the circle.
         public override void OnStart()
@@ -61,6 +62,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
             // transform.
             lastTargetPosition = target.Value.transform.position;
             startAngle = true;
+            // An interval chain stopped when the task ended goes on from the new start.
+            if (resetRoutine != null && CircleOnInterval.Value) resetRoutine = StartCoroutine(Reset(Interval.Value));
 
             // Health may be missing at start. OnUpdate keeps looking for it until it is found.
             objectHealth = transform.root.GetComponent<Health>();
@@ -151,8 +154,10 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
             if (CircleOnInterval.Value)
             {
                 // Each interval step schedules a Reset, and Reset calls SetAngle again, so the
-                // coroutines chain one after another for as long as the task runs.
-                StartCoroutine(Reset(Interval.Value));
+                // coroutines chain one after another for as long as the task runs. A pending
+                // Reset is stopped first, so only one chain runs.
+                if (resetRoutine != null) Owner.StopCoroutine(resetRoutine);
+                resetRoutine = StartCoroutine(Reset(Interval.Value));
             }
             hasMoved = true;
         }
@@ -209,13 +214,14 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
         /// </summary>
         private void SetStartAngle()
         {
-            Vector3 cross = Vector3.Cross(Vector3.up, target.Value.transform.position);
-            angle = Vector3.Angle(transform.position, target.Value.transform.position);
-            float sign = Mathf.Sign(Vector3.Dot(transform.position, cross));
+            Vector3 offset = transform.position - target.Value.transform.position;
+            Vector3 cross = Vector3.Cross(Vector3.up, Vector3.forward);
+            angle = Vector3.Angle(Vector3.forward, new Vector3(offset.x, 0f, offset.z));
+            float sign = Mathf.Sign(Vector3.Dot(offset, cross));
             float signed_angle = (sign * angle);
-            // Vector3.Angle returns 0–180 degrees. After the sign, any result of at least 1 clamps
-            // to 1 and any negative result clamps to 0.
-            angle = Mathf.Clamp(signed_angle, 0f, 1f);
+            // Vector3.Angle returns 0–180 degrees from +z, signed positive toward +x. As a
+            // fraction of a full turn it is the bearing that RandomCircle reads.
+            angle = Mathf.Repeat(signed_angle / 360f, 1f);
             startAngle = false;
             SetAngle();
         }
@@ -242,7 +248,8 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
                 lastTargetPosition = target.Value.transform.position;
                 if(CircleOnInterval.Value)
                 {
-                    StartCoroutine(Reset(Interval.Value));
+                    if (resetRoutine != null) Owner.StopCoroutine(resetRoutine);
+                    resetRoutine = StartCoroutine(Reset(Interval.Value));
                     hasMoved = true;
                 }
                 else
@@ -279,6 +286,7 @@ namespace BehaviorDesigner.Runtime.Tasks.Movement
             base.OnEnd();
             // Makes the next interval Reset compute a start angle first.
             startAngle = true;
+            if (resetRoutine != null) Owner.StopCoroutine(resetRoutine);
         }
     }
 }
