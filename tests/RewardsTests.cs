@@ -109,6 +109,13 @@ public class RewardsTests : GameTest
         Assert.Equal(gems + 5, Account.Instance.IapCurrencyProperty.Property);
         Assert.Equal(ui.dailyCards[1].transform.position, fxFrom); // the gems fly from the card
         Assert.Equal(0, Account.Instance.HardCurrencyProperty.Property);
+        // A later time check the same day grants nothing more.
+        var controller = (WelbeVel.GamerServices.DailyReward.Controller.IDailyRewardController)typeof(DailyRewardMediator)
+            .GetField("controller", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ui.GetComponent<DailyRewardMediator>());
+        bool? rewarded = null;
+        controller.OnRewardedResult += result => rewarded = result;
+        WelbeVel.TimeTools.ProtectedTime.ForceTimeUpdate();
+        Assert.False(rewarded);
 
         EngineHost.Restart();
         SaveStreak(2, DateTime.Now.AddDays(-3), true, true, false);

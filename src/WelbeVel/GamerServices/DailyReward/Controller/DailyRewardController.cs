@@ -127,10 +127,11 @@ namespace WelbeVel.GamerServices.DailyReward.Controller
         }
         /// <summary>
         /// The stored last-rewarded time is the latest SecureTime, which is the moment of the last
-        /// check, not of the claim.
+        /// check, not of the claim. The model keeps the same time, so later checks compare with it.
         /// </summary>
         public void Save()
         {
+            model.LastRewardedTime = model.SecureTime;
             service.SaveCurrentDay(model.CurrentDay);
             service.SaveLastRewardedDay(model.SecureTime);
         }
