@@ -508,6 +508,10 @@ public class ProfileTests : GameTest
 
         WelbeVel.Cloud.CloudDatabase.SetInt("Gold", 300);
         WelbeVel.Cloud.CloudDatabase.SetString("Flag", "Jolly");
+        // A load that finds no save keeps the values set here.
+        WelbeVel.Cloud.CloudDatabase.Load();
+        EngineHost.Frames(3);
+        Assert.Equal(300, WelbeVel.Cloud.CloudDatabase.GetInt("Gold", 7));
         bool? saved = null;
         WelbeVel.Cloud.CloudDatabase.Save(ok => saved = ok);
         Assert.True(WelbeVel.Cloud.CloudDatabase.IsSaving);

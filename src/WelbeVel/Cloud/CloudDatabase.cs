@@ -365,8 +365,11 @@ namespace WelbeVel.Cloud
             Singleton<CloudDatabase>.Instance.cloudData.Load(vg_interstitial.UniqueIdentifier, (cloudSaveInfo) =>
             {
                 Debug.Log("Database Load executed");
-                // A null result replaces any data already held, wiping values set before the load.
-                Singleton<CloudDatabase>.Instance.currentData = cloudSaveInfo;
+                // A null result (failed or no save) keeps the data already held.
+                if (cloudSaveInfo != null)
+                {
+                    Singleton<CloudDatabase>.Instance.currentData = cloudSaveInfo;
+                }
                 Singleton<CloudDatabase>.Instance.loadComplete = cloudSaveInfo != null;
 
                 if (OnDataLoaded != null)
@@ -623,7 +626,8 @@ namespace WelbeVel.Cloud
         /// <param name="DataType">Data type.</param>
         protected static void SetData(string key, byte[] Value, DataType DataType)
         {
-            // Writing before a load creates fresh data, which a later Load then replaces.
+            // Writing before a load creates fresh data, which a later Load that finds a save
+            // replaces.
             if (Singleton<CloudDatabase>.Instance.currentData == null)
             {
                 Singleton<CloudDatabase>.Instance.currentData = new SaveInfo();
